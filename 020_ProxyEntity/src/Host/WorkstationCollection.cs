@@ -1,0 +1,12 @@
+namespace Proxy.Entity.Host
+{
+    /// <summary>
+    /// List of managed hosts.
+    /// </summary>
+    public class WorkstationCollection : ProxyCollectionBase<Workstation>
+    {
+        public WorkstationCollection()
+            : base()
+        { }
+    }
+}

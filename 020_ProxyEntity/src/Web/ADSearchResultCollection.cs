@@ -1,0 +1,11 @@
+using Proxy.Common;
+
+namespace Proxy.Entity.Web
+{
+    /// <summary>
+    /// Typed collection of ADSearchResult items.
+    /// </summary>
+    public class ADSearchResultCollection : ProxyCollectionBase<ADSearchResult>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Proxy.Entity.Web
+{
+    /// <summary>
+    /// Typed list of polling targets.
+    /// </summary>
+    public class GatewayPollScheduleCollection : ProxyCollectionBase<GatewayPollSchedule>
+    {
+    }
+}

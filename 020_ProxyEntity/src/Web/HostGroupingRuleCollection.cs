@@ -1,0 +1,11 @@
+using Proxy.Common.UI;
+
+namespace Proxy.Entity.Web
+{
+    /// <summary>
+    /// Collection of host grouping rules.
+    /// </summary>
+    public class HostGroupingRuleCollection : ProxyCollectionBase<HostGroupingRule>
+    {
+    }
+}

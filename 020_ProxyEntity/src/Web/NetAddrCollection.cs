@@ -1,0 +1,12 @@
+using Proxy.Common;
+using Proxy.Common.UI;
+
+namespace Proxy.Entity.Web
+{
+    /// <summary>
+    /// Collection of address entries.
+    /// </summary>
+    public class NetAddrCollection : ProxyCollectionBase<NetAddr>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Proxy.Entity.Web
+{
+    /// <summary>
+    /// Typed list of installed license keys.
+    /// </summary>
+    public class ProxyLicenseKeyCollection : ProxyCollectionBase<ProxyLicenseKey>
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Proxy.Common.UI;
+using Proxy.Common;
+
+namespace Proxy.Entity.Web
+{
+    /// <summary>
+    /// Collection of restriction entries.
+    /// </summary>
+    public class RestrictionEntryCollection : ProxyCollectionBase<RestrictionEntry>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Proxy.Common;
+
+namespace Proxy.Entity.Web
+{
+    /// <summary>
+    /// Typed collection of SortListItem items.
+    /// </summary>
+    public class SortListItemCollection : ProxyCollectionBase<SortListItem>
+    {
+    }
+}
