@@ -4,7 +4,7 @@ using System.DirectoryServices.ActiveDirectory;
 using System.DirectoryServices;
 using System.Linq;
 using System.Text;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 using System.Collections.Specialized;
 
 namespace Proxy.Common.DirectoryServices
