@@ -546,7 +546,7 @@ namespace PM32PRNLib {
     public void Dispose() {
       // Finalize is called directly and then suppressed, so the runtime does not run it a second
       // time for this object.
-      this.Finalize();
+      this.ReleaseSubscriptions();
       System.GC.SuppressFinalize(this);
     }
   }
