@@ -1,4 +1,4 @@
-namespace ProxyInstallerWizardUI {
+namespace ProxyInstallerWizardUI.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>

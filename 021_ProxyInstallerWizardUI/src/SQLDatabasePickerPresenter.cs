@@ -1,4 +1,3 @@
-using PrxSdkLogging;
 using ProxyDbHelper;
 using ProxyInstallerSharedLib;
 using System;
