@@ -1,11 +1,10 @@
 using System;
 using System.Configuration;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Linq;
 using System.Runtime.InteropServices;
 
-using Proxy.ProxySDK.ProxySDKv11;
 using Proxy.Log;
 
 namespace ProxyIdentityManager
@@ -392,7 +391,7 @@ namespace ProxyIdentityManager
             try
             {
                 Type proxyGwType = Type.GetTypeFromCLSID(new Guid("F632313B-2910-11E2-A0AC-005056C00008"));
-                proxyGW = (ProxySDKv10.ProxyGW)Activator.CreateInstance(proxyGwType);
+                proxyGW = new ProxySDKv10.ProxyGW();
                 // Substring(2) skips the first two characters of workstationID before parsing; a
                 // value shorter than two characters throws and is caught below.
                 Guid.TryParse(proxyGW.workstationID.Substring(2), out workstationId);
@@ -405,7 +404,7 @@ namespace ProxyIdentityManager
             }
             finally
             {
-                if (proxyGW != null)
+                if (proxyGW != null && Marshal.IsComObject(proxyGW))
                 {
                     // Released in finally so the COM object is freed even when reading
                     // workstationID fails.

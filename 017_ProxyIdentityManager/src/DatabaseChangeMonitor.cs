@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Web;
 
-using Proxy.ProxySDK.ProxySDKv11;
 using Proxy.Log;
 
 namespace ProxyIdentityManager

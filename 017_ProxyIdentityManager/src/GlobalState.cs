@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 
-using Proxy.ProxySDK.ProxySDKv11;
 using Proxy.Log;
 
 namespace ProxyIdentityManager
@@ -54,7 +53,7 @@ namespace ProxyIdentityManager
                 {
                     LogManager.PrxLog.WriteInfo("ProxyUtils::EvaluateClientIpAddress - includes xForwardedFor try to find client's IP Address");
 
-                    ProxySDKv10.IProxyNetworkUtilities INetUtils = (ProxySDKv10.ProxyNetworkUtilities)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("F63231F9-2910-11E2-A0AC-005056C00008")));
+                    ProxySDKv10.IProxyNetworkUtilities INetUtils = (ProxySDKv10.ProxyNetworkUtilities)new ProxySDKv10.ProxyNetworkUtilities();
                     // Appending remoteAddr makes it the first entry after reversing. With "a, b"
                     // and r the order is r, " b", "a"; entries after the first comma keep their
                     // leading space.
@@ -177,7 +176,7 @@ namespace ProxyIdentityManager
             try
             {
                 string clientIpAddress = EvaluateClientIpAddress(xForwardedFor, remoteAddr);
-                ProxySDKv10.IProxyNetworkUtilities INetUtils = (ProxySDKv10.ProxyNetworkUtilities)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("F63231F9-2910-11E2-A0AC-005056C00008")));
+                ProxySDKv10.IProxyNetworkUtilities INetUtils = (ProxySDKv10.ProxyNetworkUtilities)new ProxySDKv10.ProxyNetworkUtilities();
                 isIPAddressLocal = (INetUtils.EvaluateLocalNetworkAddressWithExceptions(clientIpAddress,
                                                                                     StartupConfiguration.LocalNetworkAddresses,
                                                                                     StartupConfiguration.LocalNetworkAddressExceptions) == 0

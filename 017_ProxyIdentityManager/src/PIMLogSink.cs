@@ -1,4 +1,5 @@
 using IdentityServer3.Core.Logging;
+using Logger = IdentityServer3.Core.Logging.Logger;
 
 using Proxy.Interface.Log;
 using Proxy.Log;

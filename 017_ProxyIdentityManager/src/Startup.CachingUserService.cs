@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using IdentityServer3.Core.Extensions;
 using IdentityServer3.Core.Services;
 using IdentityServer3.Core.Models;
-using LogManager;
+using static ProxyIdentityManager.LogManager;
 
 
 namespace ProxyIdentityManager

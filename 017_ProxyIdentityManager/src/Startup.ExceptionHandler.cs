@@ -3,7 +3,7 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 
-using LogManager;
+using static ProxyIdentityManager.LogManager;
 
 namespace ProxyIdentityManager
 {

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Web;
 
-using LogManager;
+using static ProxyIdentityManager.LogManager;
 using ProxyOnDemandMgrLib;
 
 namespace ProxyIdentityManager
@@ -24,7 +24,7 @@ namespace ProxyIdentityManager
             try
             {
                 Guid proxyOnDemandMgrGuid = new Guid("F632320E-2910-11E2-A0AC-005056C00008");
-                IProxyOnDemandMgr2 proxyOnDemandMgr = (ProxyOnDemandMgr)Activator.CreateInstance(Type.GetTypeFromCLSID(proxyOnDemandMgrGuid));
+                IProxyOnDemandMgr2 proxyOnDemandMgr = (ProxyOnDemandMgr)new ProxyOnDemandMgr();
 
                 // indirect through HttpRuntime, not global
                 // also confirm this via the path so we don't mis-match
@@ -51,7 +51,7 @@ namespace ProxyIdentityManager
             try
             {
                 Guid proxyOnDemandMgrGuid = new Guid("F632320E-2910-11E2-A0AC-005056C00008");
-                ProxyOnDemandMgr proxyOnDemandMgr = (ProxyOnDemandMgr)Activator.CreateInstance(Type.GetTypeFromCLSID(proxyOnDemandMgrGuid));
+                ProxyOnDemandMgr proxyOnDemandMgr = (ProxyOnDemandMgr)new ProxyOnDemandMgr();
                 return proxyOnDemandMgr.CreateIdentityManagerSigningCertificate();
             }
             catch (COMException exc)

@@ -2,7 +2,7 @@ using System;
 using System.Security.Principal;
 using Microsoft.Owin;
 
-using LogManager;
+using static ProxyIdentityManager.LogManager;
 using ProxySDKv10;
 
 namespace ProxyIdentityManager
@@ -142,7 +142,7 @@ namespace ProxyIdentityManager
             {
                 PrxLog.WriteInfo("ProxyRedirectToCannonicalURLClass remote ipaddress='{0}'", ipaddr);
                 Guid proxyNetLocGuid = new Guid("F63231F9-2910-11E2-A0AC-005056C00008");
-                ProxyNetworkUtilities proxyNetLoc = (ProxyNetworkUtilities)System.Activator.CreateInstance(Type.GetTypeFromCLSID(proxyNetLocGuid));
+                ProxyNetworkUtilities proxyNetLoc = (ProxyNetworkUtilities)new ProxyNetworkUtilities();
                 blnIsPIMTrustedDevice = proxyNetLoc.EvaluateLocalNetworkAddress(ipaddr, trusteddevicelist_) == 0 ? false : true;
             }
 

@@ -13,7 +13,7 @@ using IdentityServer3.Core.Configuration;
 
 using IdentityServer3.Core.Models;
 
-using LogManager;
+using static ProxyIdentityManager.LogManager;
 
 namespace ProxyIdentityManager
 {
