@@ -1,0 +1,9 @@
+using System;
+
+namespace Proxy.Entity.Common
+{
+    [Serializable]
+    public class ProxyConfigCollection : ProxyCollectionBase<ProxyConfig>
+    {
+    }
+}

@@ -1,0 +1,41 @@
+// Part of the gateway stand-in (see ProxyGWClass.cs): a host group from the data file; its
+// <member key="..."/> children name the member hosts.
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using PRXCMNLib;
+
+namespace ProxyGWLib
+{
+    internal class GwGroup : IProxyGWGroup
+    {
+        private readonly XElement m_Element;
+        private readonly ProxyGWClass m_Gateway;
+
+        public GwGroup(XElement element, ProxyGWClass gateway)
+        {
+            m_Element = element;
+            m_Gateway = gateway;
+        }
+
+        public string groupID => (string)m_Element.Attribute("groupID");
+        public string groupName { get => (string)m_Element.Attribute("groupName"); set => m_Element.SetAttributeValue("groupName", value); }
+        public string description { get => (string)m_Element.Attribute("description"); set => m_Element.SetAttributeValue("description", value); }
+        public GroupType GroupType => (GroupType)((int?)m_Element.Attribute("GroupType") ?? 0);
+        public int ordinal => (int?)m_Element.Attribute("ordinal") ?? 0;
+        public IProxySecurity security => new GwSecurity((string)m_Element.Attribute("security"), typeof(GroupRights));
+        public IProxySecurity sessionSecurity => new GwSecurity((string)m_Element.Attribute("sessionSecurity"), typeof(SessionRights));
+        public IProxySecurity hostSecurity => new GwSecurity((string)m_Element.Attribute("hostSecurity"), typeof(HostRights));
+
+        public IProxyGWHosts getHosts()
+        {
+            return new GwList(m_Element.Elements("member").Select(m => (object)m_Gateway.Host((string)m.Attribute("key"))).Where(h => h != null));
+        }
+
+        public void addHost(IProxyGWHost pHost) => m_Element.Add(new XElement("member", new XAttribute("key", pHost.key)));
+
+        public void removeHost(IProxyGWHost pHost) => m_Element.Elements("member").Where(m => (string)m.Attribute("key") == pHost.key).Remove();
+
+        public void deleteGroup() => throw new NotSupportedException("deleteGroup is not available on the stand-in gateway.");
+    }
+}
