@@ -15,7 +15,10 @@ namespace Proxy.Common.Enums
         /// <summary>
         /// usercatLast is an alias and must be moved if a higher value is added.
         /// </summary>
-        usercatLast = usercatLimitedAdmin
+        usercatLast = usercatLimitedAdmin,
+        // Names the console's pages use: personal users own a station, master users are given groups.
+        PersonalUser = usercatPersonal,
+        LocalUserGroup = usercatMaster
     }
     #endregion
 

@@ -110,7 +110,7 @@ namespace Proxy.Entity.Security
             this.SessionRights = new Security.SessionRightsCollection();
             // OK is set after all three parses, so an object that exists never holds a partly
             // parsed state.
-            this.DataState = Common.Enums.DataState.OK;
+            this.DataState = Proxy.Common.Enums.DataState.OK;
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace Proxy.Entity.Security
             this.GroupAccessMask = groupAccesssMask;
             this.SessionAccessMask = sessionAccessMask;
             this.HostAccessMask = hostAccessMask;
-            this.DataState = Common.Enums.DataState.OK;
+            this.DataState = Proxy.Common.Enums.DataState.OK;
         }
     }
 }

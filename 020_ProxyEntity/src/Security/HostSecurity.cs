@@ -79,7 +79,7 @@ namespace Proxy.Entity.Security
             // caller.
             this.HostRights = new Security.HostRightsCollection();
             this.SessionRights = new Security.SessionRightsCollection();
-            this.DataState = Common.Enums.DataState.OK;
+            this.DataState = Proxy.Common.Enums.DataState.OK;
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Proxy.Entity.Security
             // HostRights and SessionRights cannot be assigned afterwards from outside.
             this.HostAccessMask = hostAccessMask;
             this.SessionAccessMask = sessionAccessMask;
-            this.DataState = Common.Enums.DataState.OK;
+            this.DataState = Proxy.Common.Enums.DataState.OK;
         }
     }
 }

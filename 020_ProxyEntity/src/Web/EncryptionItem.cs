@@ -1,5 +1,4 @@
 using Proxy.Common;
-using Proxy.Structures;
 
 namespace Proxy.Entity.Web
 {

@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Proxy.Common;
-using Proxy.Structures;
 using Proxy.Common.Enums;
-using Proxy.Common.Resources.LocalizeManager;
+using static Proxy.Common.Resources.LocalizeManager;
 using System.Net;
 using Proxy.Common.Utils;
 

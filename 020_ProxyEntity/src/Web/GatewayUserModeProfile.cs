@@ -2,8 +2,7 @@ using System;
 using System.Linq;
 using Proxy.Common;
 using Proxy.Common.Enums;
-using Proxy.Common.Resources.LocalizeManager;
-using Proxy.Common.UI;
+using static Proxy.Common.Resources.LocalizeManager;
 using Proxy.Common.Utils;
 
 namespace Proxy.Entity.Web

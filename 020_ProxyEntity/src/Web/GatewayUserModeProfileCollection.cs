@@ -1,4 +1,3 @@
-using Proxy.Common.UI;
 using Proxy.Common;
 
 namespace Proxy.Entity.Web

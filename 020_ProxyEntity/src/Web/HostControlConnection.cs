@@ -1,5 +1,4 @@
 using Proxy.Common;
-using Proxy.Common.Interfaces;
 using Proxy.Common.Utils;
 using System;
 

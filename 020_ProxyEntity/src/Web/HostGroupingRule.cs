@@ -1,6 +1,6 @@
 using Proxy.Common;
 using Proxy.Common.Enums;
-using Proxy.Common.Resources.LocalizeManager;
+using static Proxy.Common.Resources.LocalizeManager;
 using Proxy.Common.Utils;
 
 namespace Proxy.Entity.Web

@@ -1,4 +1,3 @@
-using Proxy.Common.UI;
 
 namespace Proxy.Entity.Web
 {

@@ -9,7 +9,6 @@ using System.Text;
 using Proxy.Common;
 using Proxy.Common.Enums;
 using Proxy.Common.Resources;
-using Proxy.Common.Security;
 using Proxy.Common.Utils;
 
 namespace Proxy.Entity.Web
@@ -1005,7 +1004,7 @@ namespace Proxy.Entity.Web
                 int i = 1;
                 foreach (string denied in entriesList.Split(','))
                 {
-                    if (accessMode == Common.Enums.AccessMode.Denied)
+                    if (accessMode == Proxy.Common.Enums.AccessMode.Denied)
                         resEntries.Add(
                         new RestrictionEntry
                         {

@@ -1,5 +1,4 @@
 using Proxy.Common;
-using Proxy.Common.UI;
 
 namespace Proxy.Entity.Web
 {

@@ -22,8 +22,8 @@ namespace Proxy.Entity.Web
                 {
                     this._ddlValues = new SortListItemCollection
                     {
-                        new SortListItem { Text = LocalizeManager.Localize.LocalizeString(@"IDS_IMAGETYPE_HEXTILE", this.BrowserLocale), Value = ((int) GatewayUserModeProfile.HexTile).ToString() },
-                        new SortListItem { Text = LocalizeManager.Localize.LocalizeString(@"IDS_IMAGETYPE_JPEG", this.BrowserLocale), Value = ((int) GatewayUserModeProfile.Jpeg).ToString() }
+                        new SortListItem { Text = LocalizeManager.Localize.LocalizeString(@"IDS_IMAGETYPE_HEXTILE", this.BrowserLocale), Value = ((int) ImageType.Hextile).ToString() },
+                        new SortListItem { Text = LocalizeManager.Localize.LocalizeString(@"IDS_IMAGETYPE_JPEG", this.BrowserLocale), Value = ((int) ImageType.JPEG).ToString() }
                     };
                 }
 

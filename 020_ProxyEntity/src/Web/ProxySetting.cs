@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Proxy.Common.Enums;
 using Proxy.Common.Resources;
-using Proxy.Common.Security;
 using Proxy.Common.Utils;
 using Proxy.Entity.Gateway;
 using Proxy.Entity.Security;

@@ -1,5 +1,4 @@
 using Proxy.Common.Enums;
-using Proxy.Common.Interfaces;
 using System;
 
 namespace Proxy.Entity.Web

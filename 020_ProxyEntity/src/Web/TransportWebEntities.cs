@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
-using Proxy.Common.UI;
 using Proxy.Common.Enums;
 using Proxy.Common;
-using Proxy.Structures;
 
 namespace Proxy.Entity.Web
 {

@@ -1,6 +1,5 @@
 using System;
 using Proxy.Common;
-using Proxy.Common.Config;
 using  Proxy.Common.Enums;
 using Proxy.Common.Resources;
 using Proxy.Common.Utils;

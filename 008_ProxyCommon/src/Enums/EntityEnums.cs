@@ -1,0 +1,418 @@
+using System;
+
+namespace Proxy.Common.Enums
+{
+    // Enums of the entities (020) and EF data (010). Where a gateway COM enum of 016 means the
+    // same, its numbers are taken; the others number their members in order.
+
+    /// <summary>Edit state of an entity row.</summary>
+    public enum DataState
+    {
+        None = 0,
+        Unchanged,
+        Normal,
+        OK,
+        Add,
+        Deleted
+    }
+
+    /// <summary>How far an ACE applies down the group/host tree.</summary>
+    public enum PropagationType
+    {
+        CurrentObject = 0,
+        ChildObjects,
+        CurrentAndChildObjects
+    }
+
+    /// <summary>Kind of account an identity is.</summary>
+    public enum ProxyAccountType
+    {
+        Unknown = 0,
+        User,
+        Group,
+        Computer,
+        WellKnownGroup
+    }
+
+    /// <summary>Address restriction mode of a protocol; an entry's RestrictionIdentifier holds it.</summary>
+    public enum AccessMode
+    {
+        Granted = 0,
+        Denied = 1,
+        RestrictedAccessDeny = Denied
+    }
+
+    public enum NetworkTarget
+    {
+        All = 0,
+        IPv4,
+        IPv6,
+        Dual
+    }
+
+    /// <summary>Form of an address list entry; Unknown is the default, for text of no known form.</summary>
+    public enum NetworkItemType
+    {
+        Unknown = 0,
+        StandardAddress,
+        IPV4Mask,
+        IPV4Count,
+        IPV6,
+        IPV6Count
+    }
+
+    /// <summary>Poll address kind: broadcast or scan over IPv4, IPv6 link/site broadcast, one IPv6 host.</summary>
+    public enum PollingNetworkType
+    {
+        BRDIPV4 = 0,
+        SCNIPV4,
+        BRDIPV6LL,
+        BRDIPV6SL,
+        IPV6SGL
+    }
+
+    /// <summary>Host status as the gateway reports it (host.lastStatus).</summary>
+    public enum LastHostStatus
+    {
+        Ok = 0,
+        NotFound,
+        HostOff,
+        HostChanged,
+        InvalidLogonUserName,
+        LogonFailure,
+        NotAuthorised,
+        GatewayError,
+        Error,
+        Refused,
+        Busy,
+        Unsupported,
+        Timeout,
+        NoRevConn
+    }
+
+    /// <summary>ProxyGWLib.HostType.</summary>
+    public enum HostType
+    {
+        Invalid = 0,
+        Workstation = 1,
+        User = 2
+    }
+
+    /// <summary>Service codes of host connections and audit events.</summary>
+    public enum HostService
+    {
+        RemoteDisplay = 1,
+        Clipboard = 2,
+        FileTransfer = 3,
+        RemotePrinting = 4,
+        RemoteManagement = 5,
+        Chat = 6,
+        RemoteSpeaker = 8,
+        RemoteTerminal = 9
+    }
+
+    /// <summary>ProxyGWLib.GroupType; GrpUnmanagedHosts is the next system bit.</summary>
+    public enum GroupType
+    {
+        GrpUserFolder = 0x00000000,
+        GrpSystem = 0x40000000,
+        GrpAllHosts = GrpSystem | 0x00000001,
+        GrpSys_SysInfo = GrpSystem | 0x00000002,
+        GrpSys_Diagnostic = GrpSystem | 0x00000004,
+        GrpSys_ProvisionHost = GrpSystem | 0x00000008,
+        GrpSys_Remote_Support = GrpSystem | 0x00000010,
+        GrpUnmanagedHosts = GrpSystem | 0x00000020
+    }
+
+    /// <summary>ProxyGWLib.HostGroupingPolicy.</summary>
+    public enum HostGroupingPolicy
+    {
+        Managment = 0,
+        RuleGroupsOnly = 1,
+        AdditiveOnly = 2,
+        ManageIfMatched = 3
+    }
+
+    /// <summary>ProxyGWLib.HostGroupingRuleType.</summary>
+    public enum HostGroupingRuleType
+    {
+        AD = 0,
+        IPv4 = 1,
+        Tag = 2,
+        AD_Root = 3
+    }
+
+    /// <summary>ProxyGWLib.HostManagementPolicy, as the settings page names it.</summary>
+    public enum HostManagement
+    {
+        None = 0,
+        Auto = 1,
+        Manual = 2,
+        AutoWithUsers = 3
+    }
+
+    /// <summary>ProxyGWLib.AuditRollover, in hours.</summary>
+    public enum AuditFileRollover
+    {
+        EverySixHours = 6,
+        Daily = 24,
+        Weekly = 168
+    }
+
+    /// <summary>Gateway scheduled task kind; Undefined means not yet worked out.</summary>
+    public enum ScheduleType
+    {
+        Undefined = 0,
+        OnceDaily,
+        Periodic,
+        Advanced
+    }
+
+    /// <summary>PRXCMNLib.UserModeImageType for JPEG and Hextile; the host's tight encodings follow.</summary>
+    public enum ImageType
+    {
+        JPEG = 1,
+        Hextile = 4,
+        TightJpeg = 7,
+        TightHextile = 8
+    }
+
+    /// <summary>Groups of the gateway settings page.</summary>
+    public enum SettingGroup
+    {
+        General = 0,
+        Audit,
+        Protocol,
+        Encryption,
+        ScheduledTask,
+        Recording,
+        AutoRecording,
+        Network,
+        HostGrouping,
+        Session
+    }
+
+    /// <summary>Groups of the host settings page.</summary>
+    public enum HostSettingGroup
+    {
+        Details = 0,
+        Settings,
+        Security,
+        Options,
+        Access,
+        Effects,
+        Network,
+        Gateways,
+        Screen,
+        TSServices,
+        Diagnostics,
+        ExtensionTags,
+        Licenses,
+        Host
+    }
+
+    /// <summary>Groups of the console settings page.</summary>
+    public enum ConsoleSettingGroup
+    {
+        General = 0,
+        Internal,
+        External,
+        HOD
+    }
+
+    public enum WindowAppearance
+    {
+        Hidden = 0,
+        Shown,
+        Minimized
+    }
+
+    public enum WCAuthentication
+    {
+        None = 0,
+        Forms,
+        Windows,
+        Basic
+    }
+
+    [Flags]
+    public enum VisualEffectsFlags
+    {
+        VE_NONE = 0x0000,
+        VE_WALLPAPER = 0x0001,
+        VE_FULLDRAG = 0x0002,
+        VE_FONTSMOOTHING = 0x0004,
+        VE_ACTIVEDESKTOP = 0x0008,
+        VE_MOUSEEFFECTS = 0x0010,
+        VE_WINDOWEFFECTS = 0x0020,
+        VE_SCREENSAVE = 0x0040,
+        VE_AEROGLASS = 0x0080,
+        VE_ALLEFFECTS = 0x00FF
+    }
+
+    public enum ManageVisualEffectsMode
+    {
+        NeverYield = 0,
+        PermitYield,
+        AlwaysYield
+    }
+
+    public enum SuppressKeys
+    {
+        None = 0,
+        Windows,
+        FullScreen
+    }
+
+    /// <summary>Admin password the host asks for: the connect password or a different one.</summary>
+    public enum RequiredAdminPassword
+    {
+        RAP_SAME = 0,
+        RAP_DIFF
+    }
+
+    /// <summary>Permission to connect a host asks for.</summary>
+    public enum HostPermission
+    {
+        None = 0,
+        Granted,
+        PromptAdmin
+    }
+
+    public enum HostAccess
+    {
+        Always = 0,
+        Never,
+        Time
+    }
+}
+
+namespace Proxy.Common.Enums
+{
+    /// <summary>Services whose gateway connections are encrypted (bit mask).</summary>
+    [Flags]
+    public enum GatewayEncryption
+    {
+        None = 0,
+        DataServices = 1,
+        MasterConnection = 2,
+        HostAdmin = 4,
+        HostConnection = 8
+    }
+
+    /// <summary>Status of an active recording as the gateway reports it (cast from its number).</summary>
+    public enum RecordingStatus
+    {
+    }
+
+    /// <summary>Kind of an audit event (the export writes its number).</summary>
+    public enum EventType
+    {
+    }
+
+    public enum ContextMenuLinkType
+    {
+    }
+
+    /// <summary>How a group list is shown.</summary>
+    public enum GroupListDisplayMode
+    {
+        Levels = 0,
+        GroupViewTable,
+        MultiInclusive,
+        AllExclusive,
+        FilesAndCommandsSync
+    }
+}
+
+namespace Proxy.Common.Enums
+{
+    /// <summary>Tabs of the host settings dialog; a row's GroupId.</summary>
+    public enum HostSettingsTab
+    {
+        Details = 0,
+        Settings,
+        Security,
+        Options,
+        Access,
+        Effects,
+        Network,
+        Gateways,
+        Screen,
+        TSServices,
+        Diagnostics,
+        ExtensionTags,
+        Licenses,
+        Host
+    }
+
+    /// <summary>How a host settings row is edited; a row's SettingType.</summary>
+    public enum eHostSettingsType
+    {
+        simpleString = 0
+    }
+
+    /// <summary>How a gateway settings row is shown; set straight into a row's int SettingType.</summary>
+    public static class SettingType
+    {
+        public const int Label = 0;
+    }
+
+    /// <summary>How a console settings row is edited; a row's SettingType.</summary>
+    public enum ConsoleSettingType
+    {
+        Simple = 0
+    }
+
+    /// <summary>Where the ClickOnce client is served from: this server by http, by https, or a URL the admin gives.</summary>
+    public enum ClickOnceApplicationUrlMode
+    {
+        Http = 0,
+        Https = 1,
+        UserDefined = 2
+    }
+
+    /// <summary>A host's Transience: installed for good, or a kind of host on demand.</summary>
+    public enum ConnectionType
+    {
+        Installed = 0,
+        HodOneToOne,
+        HodPersistent,
+        HodPublishedRds,
+        HodPublishedVdi,
+        HostOnDemandForRds,
+        HostOnDemandForVdi,
+        HostRdsOneToOne
+    }
+
+    /// <summary>A host's Transience as the host settings read it.</summary>
+    public enum eHostTransientType
+    {
+        Permanent = 0,
+        Temporary,
+        License
+    }
+
+    /// <summary>Kinds of specific rights lists; a rights entry's SpecificRightsKey is the name.</summary>
+    public enum ProxySecurityType
+    {
+        HostSpecificAdminRights,
+        HostSpecificServiceRights,
+        HostSpecificSettingsRights,
+        SessionSpecificViewRights,
+        WksHostSpecificRights,
+        WksSessionSpecificRights
+    }
+
+    /// <summary>Services a host lets masters use (bit mask, the HostServicesEnabled setting).</summary>
+    [Flags]
+    public enum HostServicesEnabled
+    {
+        RemoteControl = 0x01,
+        FileTransfer = 0x02,
+        Clipboard = 0x04,
+        RemoteManagement = 0x08,
+        RemotePrinting = 0x10,
+        Chat = 0x20
+    }
+}

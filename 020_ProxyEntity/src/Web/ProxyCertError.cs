@@ -1,0 +1,9 @@
+namespace Proxy.Entity.Web
+{
+    /// <summary>
+    /// The certificate error a gateway connection test met; null on the event when there was none.
+    /// </summary>
+    public class ProxyCertError : BrineLioBase
+    {
+    }
+}
