@@ -4,7 +4,7 @@ using ProxyHelperManaged;
 using ProxyInterface;
 using Proxy.OnDemandMgr.Helper;
 using ProxyServerConfigUtil;
-using PrxLog = Proxy.Log.LogManager.PrxLog;
+using static Proxy.Log.LogManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -913,11 +913,11 @@ namespace ServerConfigCheck
              */
             if (bIsPIMInstalled && actualWebSitePorts != pimWebSitePorts)
             {
-                changeRequestList.Add(new ChangeRequest_WriteRegistryValue("Software\\BrisaRix, Inc.\\Proxy v10\\Proxy Identity Manager", "SecureSitePort", actualWebSitePorts));
+                changeRequestList.Add(new ChangeRequest_WriteRegistryValue("Software\\Proxy Networks, Inc.\\Proxy v10\\Proxy Identity Manager", "SecureSitePort", actualWebSitePorts));
             }
             if (bIsWCInstalled && actualWebSitePorts != wcWebSitePorts)
             {
-                changeRequestList.Add(new ChangeRequest_WriteRegistryValue("Software\\BrisaRix, Inc.\\Proxy v10\\BrineLio", "SecureSitePort", actualWebSitePorts));
+                changeRequestList.Add(new ChangeRequest_WriteRegistryValue("Software\\Proxy Networks, Inc.\\Proxy v10\\BrineLio", "SecureSitePort", actualWebSitePorts));
             }
 
             /*
