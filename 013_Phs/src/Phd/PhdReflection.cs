@@ -227,7 +227,7 @@ namespace Phd {
             new pbr::GeneratedClrTypeInfo(typeof(global::Phd.StatusUpdateMessage), global::Phd.StatusUpdateMessage.Parser, new[]{ "State", "Sharing", "Reporting", "Waiting" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Phd.UserNotificationMessage), global::Phd.UserNotificationMessage.Parser, new[]{ "Title", "Text" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Phd.ViewerJointMessage), global::Phd.ViewerJointMessage.Parser, new[]{ "Gateway", "AppIdIsGuid", "AppIdI64", "AppIdGuid", "TypeFlags", "WksId", "ProcessId", "DisplayName", "AuthenticatedName", "Protocol", "Address" }, null, null, null, null),
-            new pbr::GeneratedClrTypeInfo(typeof(global::Phd.RalsaFenControlIdMessage), global::Phd.RalsaFenControlIdMessage.Parser, new[]{ "ControlId", "ControlIdGuid", "IsGuid" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Phd.FyiMedControlIdMessage), global::Phd.FyiMedControlIdMessage.Parser, new[]{ "ControlId", "ControlIdGuid", "IsGuid" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Phd.SettingsChangedMessage), global::Phd.SettingsChangedMessage.Parser, new[]{ "DispID" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Phd.PlatformInfoMessage), global::Phd.PlatformInfoMessage.Parser, new[]{ "OSVersion", "HostVerMajor", "HostVerMinor", "HostVerBuild" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Phd.gRPCFormatEtc), global::Phd.gRPCFormatEtc.Parser, new[]{ "Format", "Name", "Aspect", "Tymed", "Size", "Data", "Index", "Local" }, null, null, null, null),

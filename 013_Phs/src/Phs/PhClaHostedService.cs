@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Grpc.Core;
 using Google.Protobuf.WellKnownTypes;
+using Proxy.Mono.Common.Host;
 using Proxy.Mono.Common.PrxDataObject;
 using Proxy.Mono.Utility.PrxCom;
 using Proxy.Mono.Utility.PrxLog;

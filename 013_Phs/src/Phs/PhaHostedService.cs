@@ -13,9 +13,9 @@ using Proxy.Mono.Utility.PrxCom;
 using Proxy.Mono.Utility.PrxPlatformInfo;
 using Proxy.Mono.Host.PhSettings;
 using Proxy.Mono.Host.PhServer;
-using Proxy.Debug;
+using static Proxy.Debug;
 
-using Debug = Proxy.Debug.Log;
+using Debug = Proxy.Debug;
 
 
 namespace Phs

@@ -14,7 +14,7 @@ namespace Phs
         }
         public override Task<Empty> StatusUpdate(StatusUpdateMessage request, ServerCallContext context)
         {
-            return _service.StatusUpdate((HostState)request.State, (HostSharingState)request.Sharing, request.Waiting, request.Reporting);
+            return _service.StatusUpdate((HostState)request.State, (HostSharingState)request.Sharing, request.Waiting, (StatusReportingModuleState)request.Reporting);
         }
         public override Task<Empty> RequestPermissionToConnect(PermissionToConnectMessage request, ServerCallContext context)
         {
