@@ -104,6 +104,7 @@ namespace ProxyIdentityManager
             string file = ConfigurationManager.AppSettings["SigningCertificateFile"];
             if (string.IsNullOrEmpty(file))
                 throw new ConfigurationErrorsException("The app setting SigningCertificateFile is not set");
+            file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
             if (!File.Exists(file) && !ProxyOnDemandManagerHelper.CreateIdentityManagerSigningCert())
                 throw new InvalidOperationException("The signing certificate could not be created");
             return new X509Certificate2(file, "", X509KeyStorageFlags.Exportable | X509KeyStorageFlags.MachineKeySet);

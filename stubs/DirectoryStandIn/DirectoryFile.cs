@@ -29,8 +29,15 @@ namespace DirectoryStandIn
         public List<DirectoryAccount> Accounts = new List<DirectoryAccount>();
         public List<DirectoryAccount> Computers = new List<DirectoryAccount>();
 
-        public static string DefaultPath =>
-            Environment.GetEnvironmentVariable("PROXY_DIRECTORY_FILE") ?? ConfigurationManager.AppSettings["DirectoryFile"];
+        /// <summary>A relative path is taken from the application's base folder.</summary>
+        public static string DefaultPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("PROXY_DIRECTORY_FILE") ?? ConfigurationManager.AppSettings["DirectoryFile"];
+                return string.IsNullOrEmpty(path) ? path : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
+            }
+        }
 
         /// <summary>The directory of the default file; empty when no file is given or it is missing.</summary>
         public static DirectoryFile Load() => Load(DefaultPath);

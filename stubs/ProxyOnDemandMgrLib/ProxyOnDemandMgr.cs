@@ -28,15 +28,17 @@ namespace ProxyOnDemandMgrLib
             return true;
         }
 
-        /// <summary>Makes the PKCS#12 signing certificate named by the app setting "SigningCertificateFile" with openssl.</summary>
+        /// <summary>Makes the PKCS#12 signing certificate named by the app setting "SigningCertificateFile" (relative to the application) with openssl.</summary>
         public bool CreateIdentityManagerSigningCertificate()
         {
             string file = ConfigurationManager.AppSettings["SigningCertificateFile"];
             if (string.IsNullOrEmpty(file))
                 return false;
+            file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
             string key = file + ".key.pem", cert = file + ".crt.pem";
             return Run("req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=ProxyIdentityManagerSigning -keyout \"" + key + "\" -out \"" + cert + "\"")
-                && Run("pkcs12 -export -passout pass: -inkey \"" + key + "\" -in \"" + cert + "\" -out \"" + file + "\"");
+                && Run("pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -passout pass: -inkey \"" + key + "\" -in \"" + cert + "\" -out \"" + file + "\"");
         }
 
         private static bool Run(string arguments)

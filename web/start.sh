@@ -1,0 +1,49 @@
+#!/bin/bash
+# Serves the web applications over HTTPS on 127.0.0.1: nginx in front of fastcgi-mono-server4.
+# /pim/ is the identity manager (017). More applications go in WEB_APPS ("/vpath:folder,...").
+# Env: WEB_HTTPS_PORT (8443), WEB_FASTCGI_PORT (9010), WEB_RUN_DIR (web/run), PROXY_DIRECTORY_FILE
+# (the directory stand-in's accounts; default web/directory.sample.txt). "web/start.sh stop" stops both.
+set -e
+ROOT=$(cd "$(dirname "$0")/.." && pwd)
+RUN=${WEB_RUN_DIR:-$ROOT/web/run}
+PORT=${WEB_HTTPS_PORT:-8443}
+FASTCGI=${WEB_FASTCGI_PORT:-9010}
+APPS=${WEB_APPS:-/pim:$ROOT/017_ProxyIdentityManager}
+DB=${PROXY_DB_NAME:-RemoteControlGatewayDb}
+export PROXY_DIRECTORY_FILE=${PROXY_DIRECTORY_FILE:-$ROOT/web/directory.sample.txt}
+export MONO_IOMAP=all
+
+stop() {
+    [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null || true
+    [ -f "$RUN/fastcgi.pid" ] && kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null || true
+    rm -f "$RUN/nginx.pid" "$RUN/fastcgi.pid"
+}
+if [ "$1" = stop ]; then stop; exit 0; fi
+stop
+mkdir -p "$RUN/tmp"
+
+# The TLS certificate, made once, and trusted by Mono so the applications can call themselves.
+if [ ! -f "$RUN/server.crt" ]; then
+    openssl req -x509 -newkey rsa:2048 -nodes -days 825 -subj /CN=localhost \
+        -addext "subjectAltName=IP:127.0.0.1,DNS:localhost" -keyout "$RUN/server.key" -out "$RUN/server.crt" 2>/dev/null
+fi
+cert-sync --user "$RUN/server.crt" >/dev/null
+
+# The product database, made by the database installer, and the identity manager's settings.
+if ! mysql -e "USE \`$DB\`" 2>/dev/null; then
+    mono "$ROOT/007_ProxyDbInstallerCmd/bin/Debug/net48/ProxyDbInstallerCmd.exe" install . "$DB"
+fi
+ROOTURL="https://127.0.0.1:$PORT"
+mysql "$DB" <<SQL
+CALL PrxUpdatePIMSetting('IdentityManagerRoot', '$ROOTURL/pim/');
+INSERT IGNORE INTO PrxPIMSetting (SettingName, SettingValue) VALUES ('WebConsoleRootInternal', '$ROOTURL/'), ('WebConsoleRootExternal', '$ROOTURL/');
+INSERT IGNORE INTO PrxNetworkConfig (ConfigKey, ConfigValue) VALUES ('LocalNetworkAddresses', '127.0.0.0/8,::1');
+INSERT INTO PrxComponent (ComponentId, ComponentType, ServerName, PIMAPIKey)
+  SELECT UUID(), 2, @@hostname, SHA2(UUID(), 256) FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM PrxComponent WHERE ComponentType = 2);
+SQL
+
+fastcgi-mono-server4 --applications="$APPS" --socket=tcp:127.0.0.1:$FASTCGI --printlog=false >"$RUN/fastcgi.log" 2>&1 &
+echo $! >"$RUN/fastcgi.pid"
+sed -e "s|@RUN@|$RUN|g" -e "s|@PORT@|$PORT|g" -e "s|@FASTCGI@|$FASTCGI|g" "$ROOT/web/nginx.conf.template" >"$RUN/nginx.conf"
+nginx -c "$RUN/nginx.conf" -p "$RUN"
+echo "Serving $APPS at $ROOTURL (PIM API key: mysql $DB -e 'SELECT PIMAPIKey FROM PrxComponent WHERE ComponentType=2')"
