@@ -10,7 +10,7 @@ namespace Proxy.Common.Utils
     /// <summary>
     /// Text helpers of the web console and the SDK helpers.
     /// </summary>
-    public static class ProxyUtils
+    public static partial class ProxyUtils
     {
         /// <summary>HTML-encodes a value for a page or an attribute.</summary>
         public static string EncodeString(string value)

@@ -12,7 +12,7 @@ namespace Proxy.Data
     /// from several threads run one at a time. Statements take their values as parameters, given
     /// as name/value pairs.
     /// </summary>
-    internal sealed class DataManagerDb : IDisposable
+    internal sealed partial class DataManagerDb : IDisposable
     {
         public const string ConnectionStringName = "RemoteControlGatewayDb";
         private MySqlConnection m_Connection;
