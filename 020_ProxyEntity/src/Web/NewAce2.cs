@@ -11,7 +11,7 @@ namespace Proxy.Entity.Web
     /// Same as NewAce, but ObjectType is a typed account kind and there is an extra unique-id
     /// prefix.
     /// </summary>
-    public class NewAce2: BrineLioBase
+    public class NewAce: BrineLioBase
     {
         public DomainInfoCollection SearchDomains { get; set; }
         public string GatewayDomain { get; set; }

@@ -134,7 +134,7 @@ namespace Proxy.Entity.Web
         #endregion
     }
 
-    public class GroupSecurityView : ProxySecurityView
+    public class GroupSecurityView : ProxySecurityView2
     {
         #region Constructors
 
@@ -156,7 +156,7 @@ namespace Proxy.Entity.Web
         #endregion
     }
 
-    public class GatewaySecurityView : ProxySecurityView
+    public class GatewaySecurityView : ProxySecurityView2
     {
         #region Constructors
 
@@ -176,7 +176,7 @@ namespace Proxy.Entity.Web
         #endregion
     }
 
-    public class HostSecurityView : ProxySecurityView
+    public class HostSecurityView : ProxySecurityView2
     {
         #region Properties
         public string HostKey { get; set; }
@@ -193,7 +193,7 @@ namespace Proxy.Entity.Web
     /// Effective rights row, holding the rights left after all entries on the host are combined,
     /// kept apart from the configured entries.
     /// </summary>
-    public class HostEffectiveSecurityView : ProxySecurityView
+    public class HostEffectiveSecurityView : ProxySecurityView2
     {
         #region Properties
 
@@ -206,7 +206,7 @@ namespace Proxy.Entity.Web
         #endregion
     }
 
-    public class AutoRecordingSecurityView : ProxySecurityView
+    public class AutoRecordingSecurityView : ProxySecurityView2
     {
         #region Properties
         public string AutoRecordingRightsDisplay { get; set; }
