@@ -33,7 +33,8 @@ cert-sync --user "$RUN/server.crt" >/dev/null
 if ! mysql -e "USE \`$DB\`" 2>/dev/null; then
     mono "$ROOT/007_ProxyDbInstallerCmd/bin/Debug/net48/ProxyDbInstallerCmd.exe" install . "$DB"
 fi
-ROOTURL="https://127.0.0.1:$PORT"
+# Mono checks certificate names but not IP addresses, so the canonical URL names localhost (127.0.0.1).
+ROOTURL="https://localhost:$PORT"
 mysql "$DB" <<SQL
 CALL PrxUpdatePIMSetting('IdentityManagerRoot', '$ROOTURL/pim/');
 INSERT IGNORE INTO PrxPIMSetting (SettingName, SettingValue) VALUES ('WebConsoleRootInternal', '$ROOTURL/'), ('WebConsoleRootExternal', '$ROOTURL/');
