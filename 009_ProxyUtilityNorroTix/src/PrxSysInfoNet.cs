@@ -7,7 +7,9 @@ using System.Security;
 using System.Text;
 using System.Runtime.InteropServices;
 using Microsoft.Web.Administration;
-using System.Data.SqlClient;
+using MySqlConnector;
+using ProxyDbHelper;
+using ProxyIdentityManager;
 using System.Linq;
 using System.Web.Configuration;
 
@@ -545,21 +547,19 @@ namespace Proxy.Utility.NorroTix
         /// </summary>
         public static string GenerateConnectionString(string DbInstanceName, bool SqlAuthentication, string Username, string Password, string DbName = "")
         {
-            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
-            builder.ConnectTimeout = 120;
-            builder.DataSource = DbInstanceName;
+            // The server name, login and password map to MariaDB as the database installer maps them.
+            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder(new PrxDbConnectionInfo(DbInstanceName, DbName,
+                SqlAuthentication ? SqlAuthenticationType.Sql : SqlAuthenticationType.Windows, Username, Password).ConnectionString(null));
+            builder.ConnectionTimeout = 120;
 
             if(DbName == "")
             {
                 DbName = "RemoteControlGatewayDb";
             }
-            builder.InitialCatalog = DbName;
+            builder.Database = DbName;
 
             // With integrated security the user ID and password are still written into the string.
             // The caller passes empty ones in that case.
-            builder.IntegratedSecurity = !SqlAuthentication;
-            builder.UserID = Username;
-            builder.Password = Password;
 
             return builder.ToString();
         }
@@ -567,9 +567,9 @@ namespace Proxy.Utility.NorroTix
         /// This appends one name/value pair per row to the collection. An empty result adds
         /// nothing. The reader is disposed by the using block either way.
         /// </summary>
-        private static void ReadSetting(SqlCommand command, string settingNameColumn, string settingValueColumn, ref ProxyNameValuePairCollection settingCollection)
+        private static void ReadSetting(MySqlCommand command, string settingNameColumn, string settingValueColumn, ref ProxyNameValuePairCollection settingCollection)
         {
-            using (SqlDataReader reader = command.ExecuteReader())
+            using (MySqlDataReader reader = command.ExecuteReader())
             {
                 if (reader.HasRows)
                 {
@@ -586,9 +586,9 @@ namespace Proxy.Utility.NorroTix
         /// columns become hex with no dashes, for example "0A-FF" becomes "0AFF". A listed column
         /// missing from the result throws.
         /// </summary>
-        private static void ReadMultiSetting(SqlCommand command, string[] settingValueColumn, ref ProxyRowCollection rowCollection)
+        private static void ReadMultiSetting(MySqlCommand command, string[] settingValueColumn, ref ProxyRowCollection rowCollection)
         {
-            using (SqlDataReader reader = command.ExecuteReader())
+            using (MySqlDataReader reader = command.ExecuteReader())
             {
                 if (reader.HasRows)
                 {
@@ -635,7 +635,7 @@ namespace Proxy.Utility.NorroTix
             ReportFile.OutputString("Password", (Password.Length > 0) ? "**********" : "", Indent_);
 
 
-            SqlConnection connection = new SqlConnection();
+            MySqlConnection connection = new MySqlConnection();
             if (SQLAuthenticationType != 0)
             {
                 // For SQL authentication the credentials go through SqlCredential with a
@@ -649,7 +649,7 @@ namespace Proxy.Utility.NorroTix
                     pwd.AppendChar(c);
                 }
                 pwd.MakeReadOnly();
-                connection.Credential = new SqlCredential(Username, pwd);
+                connection.ConnectionString = new MySqlConnectionStringBuilder(connection.ConnectionString) { UserID = Username, Password = new System.Net.NetworkCredential("", pwd).Password }.ConnectionString;
             }
             else
             {
@@ -674,7 +674,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyNameValuePairCollection settings = new ProxyNameValuePairCollection();
                 ReadSetting(
-                    new SqlCommand("select N'Version' ConfigKey, @@version ConfigValue")
+                    new MySqlCommand("select N'Version' ConfigKey, @@version ConfigValue")
                     {
                         Connection = connection,
                         CommandType = CommandType.Text
@@ -693,7 +693,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyRowCollection rows = new ProxyRowCollection();
                 ReadMultiSetting(
-                    new SqlCommand("Select * from PrxComponent Order By ComponentType")
+                    new MySqlCommand("Select * from PrxComponent Order By ComponentType")
                     {
                         Connection = connection,
                         CommandType = CommandType.Text
@@ -726,7 +726,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyRowCollection rows = new ProxyRowCollection();
                 ReadMultiSetting(
-                    new SqlCommand(
+                    new MySqlCommand(
                         "Select * from PrxGateway"
                     )
                     {
@@ -754,7 +754,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyNameValuePairCollection settings = new ProxyNameValuePairCollection();
                 ReadSetting(
-                    new SqlCommand(
+                    new MySqlCommand(
                         "Select * from PrxConfiguration"
                     )
                     {
@@ -794,7 +794,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyNameValuePairCollection settings = new ProxyNameValuePairCollection();
                 ReadSetting(
-                    new SqlCommand("Select * from PrxPIMSetting")
+                    new MySqlCommand("Select * from PrxPIMSetting")
                     {
                         Connection = connection,
                         CommandType = CommandType.Text
@@ -820,7 +820,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyNameValuePairCollection settings = new ProxyNameValuePairCollection();
                 ReadSetting(
-                    new SqlCommand("Select * from PrxGatewaySetting")
+                    new MySqlCommand("Select * from PrxGatewaySetting")
                     {
                         Connection = connection,
                         CommandType = CommandType.Text
@@ -840,7 +840,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyRowCollection rows = new ProxyRowCollection();
                 ReadMultiSetting(
-                    new SqlCommand("Select * from PrxGatewayProtSetting")
+                    new MySqlCommand("Select * from PrxGatewayProtSetting")
                     {
                         Connection = connection,
                         CommandType = CommandType.Text
@@ -875,7 +875,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyRowCollection rows = new ProxyRowCollection();
                 ReadMultiSetting(
-                    new SqlCommand("Select * from PrxGatewayProtStatus")
+                    new MySqlCommand("Select * from PrxGatewayProtStatus")
                     {
                         Connection = connection,
                         CommandType = CommandType.Text
@@ -907,7 +907,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyRowCollection rows = new ProxyRowCollection();
                 ReadMultiSetting(
-                    new SqlCommand("Select * from PrxGatewayPollSetting")
+                    new MySqlCommand("Select * from PrxGatewayPollSetting")
                     {
                         Connection = connection,
                         CommandType = CommandType.Text
@@ -940,7 +940,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyRowCollection rows = new ProxyRowCollection();
                 ReadMultiSetting(
-                    new SqlCommand("Select * from PrxGatewaySchSetting")
+                    new MySqlCommand("Select * from PrxGatewaySchSetting")
                     {
                         Connection = connection,
                         CommandType = CommandType.Text
@@ -971,7 +971,7 @@ namespace Proxy.Utility.NorroTix
             {
                 ProxyRowCollection rows = new ProxyRowCollection();
                 ReadMultiSetting(
-                    new SqlCommand("Select * from PrxGatewayCertificate")
+                    new MySqlCommand("Select * from PrxGatewayCertificate")
                     {
                         Connection = connection,
                         CommandType = CommandType.Text
@@ -1004,7 +1004,7 @@ namespace Proxy.Utility.NorroTix
                 // 256 pages is 2.00 MB. The result is grouped per table and row count, so a table
                 // whose partitions hold different row counts shows up on more than one line.
                 ReadMultiSetting(
-                    new SqlCommand("SELECT t.Name AS TableName, p.rows AS RowCounts, CAST(ROUND((SUM(a.total_pages) / 128.00), 2) AS NUMERIC(36, 2)) AS TotalSizeMB " +
+                    new MySqlCommand("SELECT t.Name AS TableName, p.rows AS RowCounts, CAST(ROUND((SUM(a.total_pages) / 128.00), 2) AS NUMERIC(36, 2)) AS TotalSizeMB " +
                                " FROM sys.tables t INNER JOIN sys.indexes i ON t.OBJECT_ID = i.object_id " +
                                " INNER JOIN sys.partitions p ON i.object_id = p.OBJECT_ID AND i.index_id = p.index_id " +
                                " INNER JOIN sys.allocation_units a ON p.partition_id = a.container_id " +
