@@ -1,0 +1,85 @@
+using Proxy.Common.Enums;
+using Proxy.Common.Resources;
+using Proxy.Entity.Web;
+using Xunit;
+
+namespace ProxyEntity.Tests
+{
+    public class SettingTests
+    {
+        [Fact]
+        public void MissingStringsAnswerWithTheirKey()
+        {
+            Assert.Equal("IDS_YES", LocalizeManager.Localize.LocalizeString("IDS_YES", "de-DE"));
+            Assert.Equal("IDS_NO", LocalizeManager.Localize.LocalizeString("IDS_NO", "no-such-locale"));
+        }
+
+        [Fact]
+        public void BoolSettingShowsYesOrNo()
+        {
+            Assert.Equal("IDS_YES", new BoolSettingItem("x", SettingGroup.General, true, "en-US").DisplayValue);
+            Assert.Equal("IDS_NO", new BoolSettingItem("x", SettingGroup.General, false, "en-US").DisplayValue);
+        }
+
+        [Fact]
+        public void StringSettingEncodesItsValue()
+        {
+            Assert.Equal("a&lt;b&gt;", new StringSettingItem("x", SettingGroup.General, "a<b>").EncodedValue);
+        }
+
+        [Fact]
+        public void AuditRolloverShowsItsOptionAndBlankOtherwise()
+        {
+            var item = new AuditFileRolloverSettingItem { Value = AuditFileRollover.Daily };
+            Assert.Equal("IDS_AUDIT_ROLLOVER_DAILY", item.DisplayValue);
+            Assert.Equal(new[] { "6", "24", "168" }, item.AuditRolloverItems.ConvertAll(i => i.Value).ToArray());
+
+            item.Value = (AuditFileRollover)12;
+            Assert.Equal(string.Empty, item.DisplayValue);
+        }
+
+        [Fact]
+        public void SuppressKeysReportsItsMode()
+        {
+            var item = new SuppressKeysSettingItem { Value = SuppressKeys.Windows };
+            Assert.True(item.SuppressAlways);
+            Assert.Equal("IDC_SUPPRESS_ALWAYS", item.SuppressKeysDisplay);
+
+            item.Value = SuppressKeys.None;
+            Assert.Equal("IDC_SUPPRESS_NEVER", item.SuppressKeysDisplay);
+        }
+
+        [Fact]
+        public void GatewayEncryptionReadsItsServiceBits()
+        {
+            var item = new GatewayEncryptionSettingItem("x", SettingGroup.Encryption, 5, "A4A233", "", "", "en-US");
+
+            Assert.True(item.GatewayDataServices);
+            Assert.False(item.MasterConnectionServices);
+            Assert.True(item.HostAdminServices);
+            Assert.False(item.HostConnectionServices);
+            Assert.Equal(new[] { "A4", "A2", "33" }, item.SupportedCiphersList.ToArray());
+        }
+
+        [Fact]
+        public void HostServicesShowEachEnabledService()
+        {
+            var item = new HostServicesEnabledItem { Value = HostServicesEnabled.RemoteControl | HostServicesEnabled.Chat };
+
+            Assert.Equal("IDS_YES", item.ServicesEnabledInputControlDisplay);
+            Assert.Equal("IDS_NO", item.ServicesEnabledFileTransferDisplay);
+            Assert.Equal("IDS_YES", item.ServicesEnabledChatDisplay);
+        }
+
+        [Fact]
+        public void HostManagementMovesHostsAndUsersByPolicy()
+        {
+            var item = new HostManagementSettingItem { Value = HostManagement.AutoWithUsers };
+            Assert.True(item.AutoMoveHosts && item.AutoMoveUsers);
+
+            item.Value = HostManagement.Auto;
+            Assert.True(item.AutoMoveHosts);
+            Assert.False(item.AutoMoveUsers);
+        }
+    }
+}
