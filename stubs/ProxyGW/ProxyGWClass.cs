@@ -17,8 +17,10 @@ namespace ProxyGWLib
 {
     public class ProxyGWClass : ProxyGW, IProxyGWSettings2
     {
-        /// <summary>The data file; the app setting ProxyGWDataFile unless set here.</summary>
+        /// <summary>The data file (relative to the program's folder); the app setting ProxyGWDataFile unless set here.</summary>
         public static string DataFile = ConfigurationManager.AppSettings["ProxyGWDataFile"];
+
+        private static string DataPath => DataFile == null ? null : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DataFile);
 
         private const int HResultFileNotFound = unchecked((int)0x80070002);
         private readonly object m_Lock = new object();
@@ -81,14 +83,14 @@ namespace ProxyGWLib
             {
                 lock (m_Lock)
                 {
-                    if (DataFile == null || !File.Exists(DataFile))
+                    if (DataPath == null || !File.Exists(DataPath))
                     {
                         m_Data = null;
                         onConnectFailed?.Invoke(HResultFileNotFound);
                         return;
                     }
-                    m_Stamp = File.GetLastWriteTimeUtc(DataFile);
-                    m_Data = XElement.Load(DataFile);
+                    m_Stamp = File.GetLastWriteTimeUtc(DataPath);
+                    m_Data = XElement.Load(DataPath);
                     m_Watch = new Timer(Watch, null, 1000, 1000);
                     onConnectSucceeded?.Invoke();
                 }
@@ -111,19 +113,19 @@ namespace ProxyGWLib
             {
                 if (m_Data == null)
                     return;
-                if (!File.Exists(DataFile))
+                if (!File.Exists(DataPath))
                 {
                     disconnect();
                     onDisconnect?.Invoke();
                     return;
                 }
-                DateTime stamp = File.GetLastWriteTimeUtc(DataFile);
+                DateTime stamp = File.GetLastWriteTimeUtc(DataPath);
                 if (stamp == m_Stamp)
                     return;
                 XElement old = m_Data;
                 try
                 {
-                    m_Data = XElement.Load(DataFile);
+                    m_Data = XElement.Load(DataPath);
                     m_Stamp = stamp;
                 }
                 catch (System.Xml.XmlException)

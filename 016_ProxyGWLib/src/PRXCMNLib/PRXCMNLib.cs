@@ -13,7 +13,6 @@ namespace PRXCMNLib {
     /// The type library id and name let this embedded enum match the one in the registered library
     /// across assemblies.
     /// </summary>
-    [TypeIdentifierAttribute("d1290a0e-156a-11d4-8356-00105a6bc646", "PRXCMNLib.UserModeImageType")]
     public enum UserModeImageType {
         
         imagetypeJPEG = 1,
@@ -29,7 +28,6 @@ namespace PRXCMNLib {
         imagetypeBMPXOR = 6,
     }
     
-    [TypeIdentifierAttribute("d1290a0e-156a-11d4-8356-00105a6bc646", "PRXCMNLib.ProxyAccessRightType")]
     public enum ProxyAccessRightType {
         
         /// <summary>
@@ -45,7 +43,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290CD8-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     public interface IProxyAccessRight {
         
         [DispId(1)]
@@ -61,7 +58,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290CD9-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     [DefaultMemberAttribute("Item")]
     public interface IProxyAccessRights : IEnumerable {
         
@@ -77,7 +73,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290C24-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     public interface IProxyEncodedCert {
         
         [DispId(1)]
@@ -103,7 +98,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290C25-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     public interface IProxyCertError {
         
         [DispId(1)]
@@ -133,7 +127,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290B7D-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     [DefaultMemberAttribute("license")]
     public interface IProxyLicense {
 
@@ -156,7 +149,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290B84-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     public interface IProxyLicenseSummary {
         
         /// <summary>
@@ -186,7 +178,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290B7E-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     [DefaultMemberAttribute("Item")]
     public interface IProxyLicenses : IEnumerable {
         
@@ -198,7 +189,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290B81-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     public interface IProxySecurity {
         
         [DispId(1)]
@@ -207,7 +197,6 @@ namespace PRXCMNLib {
 
     [ComImportAttribute()]
     [GuidAttribute("D1290CD7-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     public interface IProxySecurity2 : IProxySecurity {
 
         /// <summary>
@@ -242,7 +231,6 @@ namespace PRXCMNLib {
  
     [ComImportAttribute()]
     [GuidAttribute("D1290B73-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     public interface IProxyVersion {
         
         [DispId(1)]
@@ -264,7 +252,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290B83-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     [DefaultMemberAttribute("Item")]
     public interface IProxyProtocolDescriptors : IEnumerable {
         
@@ -276,7 +263,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290C78-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     public interface IProxyUserModeProfile {
         
         /// <summary>
@@ -321,7 +307,6 @@ namespace PRXCMNLib {
     
     [ComImportAttribute()]
     [GuidAttribute("D1290C7A-156A-11D4-8356-00105A6BC646")]
-    [TypeIdentifierAttribute()]
     [DefaultMemberAttribute("Item")]
     public interface IProxyUserModeProfiles : IEnumerable {
         
@@ -335,7 +320,6 @@ namespace PRXCMNLib {
     /// Ordered from most strict to least: 0 rejects, 1 accepts the certificate in error, 2 accepts
     /// any.
     /// </summary>
-    [TypeIdentifierAttribute("d1290a0e-156a-11d4-8356-00105a6bc646", "PRXCMNLib.CertErrorAction")]
     public enum CertErrorAction {
         
         certReject = 0,

@@ -9,7 +9,6 @@ namespace ProxyGWLib
     /// Flags naming which properties of an active concurrent user changed in a notification; values
     /// combine with bitwise OR.
     /// </summary>
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.ActiveUserProperties")]
     public enum ActiveUserProperties
     {
 
@@ -45,7 +44,6 @@ namespace ProxyGWLib
         activeuserpropDeleted = unchecked((int)0x80000000),
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.AuditRollover")]
     public enum AuditRollover
     {
 
@@ -66,7 +64,6 @@ namespace ProxyGWLib
         auditFileRolloverDefault = 168,
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.AutoRecordingRights")]
     public enum AutoRecordingRights
     {
 
@@ -90,7 +87,6 @@ namespace ProxyGWLib
     /// Access-right bits on the gateway object; several names are aliases sharing one bit, so a
     /// check on one also passes for the other.
     /// </summary>
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.GatewayRights")]
     public enum GatewayRights
     {
 
@@ -176,7 +172,6 @@ namespace ProxyGWLib
         gatewayConnectEditSecurityGeneral = gatewayConnect | 0x000E0000,
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.GroupMembershipProperty")]
     public enum GroupMembershipProperty
     {
 
@@ -197,7 +192,6 @@ namespace ProxyGWLib
         groupmembershippropDeleted = unchecked((int)0x80000000),
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.GroupProperty")]
     public enum GroupProperty
     {
 
@@ -223,7 +217,6 @@ namespace ProxyGWLib
         grouppropDeleted = unchecked((int)0x80000000),
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.GroupRights")]
     public enum GroupRights
     {
 
@@ -251,7 +244,6 @@ namespace ProxyGWLib
         groupEditSecurityGeneral = groupRead | 0x000E0000,
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.GroupType")]
     public enum GroupType
     {
 
@@ -277,7 +269,6 @@ namespace ProxyGWLib
     /// <summary>
     /// Capability bits a host reports; bits 0x01 and 0x02 are not used.
     /// </summary>
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.HostCaps")]
     public enum HostCaps
     {
 
@@ -304,7 +295,6 @@ namespace ProxyGWLib
         hostcapInventory = 0x00001000,
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.HostGroupingPolicy")]
     public enum HostGroupingPolicy
     {
 
@@ -320,7 +310,6 @@ namespace ProxyGWLib
         hostgrouppolicyManageIfMatched = 0x00000003,
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.HostGroupingRuleType")]
     public enum HostGroupingRuleType
     {
 
@@ -333,7 +322,6 @@ namespace ProxyGWLib
         hostgroupruleActiveDirectoryRoot = 0x00000003,
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.HostManagementPolicy")]
     public enum HostManagementPolicy
     {
 
@@ -349,7 +337,6 @@ namespace ProxyGWLib
         manageBoth = 0x00000003,
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.HostProperty")]
     public enum HostProperty
     {
 
@@ -418,7 +405,6 @@ namespace ProxyGWLib
         hostpropDeleted = unchecked((int)0x80000000),
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.HostRights")]
     public enum HostRights
     {
 
@@ -492,7 +478,6 @@ namespace ProxyGWLib
         hostEditSecurityGeneral = hostRead | 0x000E0000,
     }
 
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.HostType")]
     public enum HostType
     {
 
@@ -512,7 +497,6 @@ namespace ProxyGWLib
     /// </summary>
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290CEB-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveConcurrentUser
     {
@@ -525,7 +509,6 @@ namespace ProxyGWLib
 
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290CFA-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveConcurrentUser2 : IProxyGWActiveConcurrentUser
     {
@@ -561,7 +544,6 @@ namespace ProxyGWLib
 
     [global::System.Reflection.DefaultMemberAttribute("Item")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290CEA-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveConcurrentUsers : IEnumerable
     {

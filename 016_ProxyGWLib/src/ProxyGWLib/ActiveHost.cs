@@ -7,7 +7,6 @@ namespace ProxyGWLib
 {
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290BE7-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveHost
     {
@@ -23,7 +22,6 @@ namespace ProxyGWLib
     /// </summary>
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290C7F-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveHost3 : IProxyGWActiveHost2, IProxyGWActiveHost
     {
@@ -55,7 +53,6 @@ namespace ProxyGWLib
 
     [global::System.Reflection.DefaultMemberAttribute("Item")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290BE8-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveHosts : IEnumerable
     {

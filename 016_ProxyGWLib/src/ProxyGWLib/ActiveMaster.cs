@@ -10,7 +10,6 @@ namespace ProxyGWLib
     /// </summary>
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290C18-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveMaster : IProxyGWViewer
     {
@@ -35,7 +34,6 @@ namespace ProxyGWLib
     /// </summary>
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290CA9-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveMaster3 : IProxyGWActiveMaster2, IProxyGWActiveMaster, IProxyGWViewer
     {
@@ -48,7 +46,6 @@ namespace ProxyGWLib
     /// </summary>
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290CE1-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveMaster5 : IProxyGWActiveMaster4, IProxyGWActiveMaster3, IProxyGWActiveMaster2, IProxyGWActiveMaster, IProxyGWViewer
     {
@@ -97,7 +94,6 @@ namespace ProxyGWLib
 
     [global::System.Reflection.DefaultMemberAttribute("Item")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290C17-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveMasters : IProxyGWViewers, IEnumerable
     {

@@ -10,7 +10,6 @@ namespace ProxyGWLib
     /// </summary>
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290C16-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveRecording : IProxyGWRecording
     {
@@ -24,7 +23,6 @@ namespace ProxyGWLib
 
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290CBA-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveRecording2 : IProxyGWActiveRecording, IProxyGWRecording
     {
@@ -50,7 +48,6 @@ namespace ProxyGWLib
     /// </summary>
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290CCD-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveRecording3 : IProxyGWActiveRecording2, IProxyGWActiveRecording, IProxyGWRecording
     {
@@ -85,7 +82,6 @@ namespace ProxyGWLib
 
     [global::System.Reflection.DefaultMemberAttribute("Item")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290C15-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWActiveRecordings : IProxyGWRecordings, IEnumerable
     {

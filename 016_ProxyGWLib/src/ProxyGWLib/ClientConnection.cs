@@ -8,7 +8,6 @@ namespace ProxyGWLib
     /// </summary>
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290B59-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWClientConnection
     {
@@ -21,7 +20,6 @@ namespace ProxyGWLib
     /// </summary>
     [global::System.Reflection.DefaultMemberAttribute("key")]
     [global::System.Runtime.InteropServices.GuidAttribute("D1290CAA-156A-11D4-8356-00105A6BC646")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     [global::System.Runtime.InteropServices.ComImportAttribute()]
     public interface IProxyGWClientConnection3 : IProxyGWClientConnection2, IProxyGWClientConnection
     {

@@ -5,7 +5,6 @@ namespace ProxyGWLib {
     using System.Runtime.InteropServices.ComTypes;
     
     
-    [TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.ActiveClientProperty")]
     public enum ActiveClientProperty {
         
         activeclientpropAppName = 1,
@@ -23,7 +22,6 @@ namespace ProxyGWLib {
         activeclientpropDeleted = -2147483648,
     }
     
-    [TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.ActiveHostCtrlConnectionProperty")]
     public enum ActiveHostCtrlConnectionProperty {
 
         controlpropWorkstationID = 1,
@@ -56,7 +54,6 @@ namespace ProxyGWLib {
         controlDeleted = -2147483648,
     }
     
-    [TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.ActiveHostProperty")]
     public enum ActiveHostProperty {
 
         activehostpropInputControl = 1,
@@ -71,7 +68,6 @@ namespace ProxyGWLib {
         activehostpropDeleted = -2147483648,
     }
     
-    [TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.ActiveMasterProperty")]
     public enum ActiveMasterProperty {
 
         activemasterpropInputControl = 1,
@@ -90,7 +86,6 @@ namespace ProxyGWLib {
         activemasterpropDeleted = -2147483648,
     }
     
-    [TypeIdentifierAttribute("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.ActiveRecordingProperty")]
     public enum ActiveRecordingProperty {
 
         activerecordingpropStartTime = 1,

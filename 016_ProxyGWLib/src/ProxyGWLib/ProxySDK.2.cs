@@ -5,7 +5,6 @@ namespace ProxyGWLib
 	///<summary>
 	///strongly typed enumerator declaration 
 	///</summary>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.SupportedGWSettings")]
 	public enum SupportedGWSettings : int
 	{
 		/// <summary>
@@ -184,7 +183,6 @@ namespace ProxyGWLib
 	///<summary>
 	///strongly typed enumerator declaration 
 	///</summary>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib.UserCategory")]
 	public enum UserCategory : int
 	{
 		/// <summary>
@@ -216,64 +214,54 @@ namespace ProxyGWLib
 	///</summary>
 	///<param name="eFlags">type ActiveClientProperty</param>
 	///<param name="pClient">type IProxyGWClientConnection</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onActiveClientDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onActiveClientDataChangedEventHandler(ActiveClientProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWClientConnection pClient);
 	///<summary>
 	///signature for the onActiveConcurrentUserDataChanged
 	///</summary>
 	///<param name="eFlags">type ActiveUserProperties</param>
 	///<param name="pActiveConcurrentUser">type IProxyGWActiveConcurrentUser</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onActiveConcurrentUserDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onActiveConcurrentUserDataChangedEventHandler(ActiveUserProperties eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWActiveConcurrentUser pActiveConcurrentUser);
 	///<summary>
 	///signature for the onActiveHostCtrlDataChanged
 	///</summary>
 	///<param name="eFlags">type ActiveHostCtrlConnectionProperty</param>
 	///<param name="pHostCtrlConnection">type IProxyGWHostCtrlConnection</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onActiveHostCtrlDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onActiveHostCtrlDataChangedEventHandler(ActiveHostCtrlConnectionProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWHostCtrlConnection pHostCtrlConnection);
 	///<summary>
 	///signature for the onActiveHostDataChanged
 	///</summary>
 	///<param name="eFlags">type ActiveHostProperty</param>
 	///<param name="pActiveHost">type IProxyGWActiveHost</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onActiveHostDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onActiveHostDataChangedEventHandler(ActiveHostProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWActiveHost pActiveHost);
 	///<summary>
 	///signature for the onActiveMasterDataChanged
 	///</summary>
 	///<param name="eFlags">type ActiveMasterProperty</param>
 	///<param name="pActiveMaster">type IProxyGWActiveMaster</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onActiveMasterDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onActiveMasterDataChangedEventHandler(ActiveMasterProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWActiveMaster pActiveMaster);
 	///<summary>
 	///signature for the onConnectFailed
 	///</summary>
 	///<param name="hr">type int</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onConnectFailedEventHandler")]
 	public delegate void _ProxyGWEvents_onConnectFailedEventHandler(int hr);
 	///<summary>
 	///signature for the onConnectProgress
 	///</summary>
 	///<param name="hr">type int</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onConnectProgressEventHandler")]
 	public delegate void _ProxyGWEvents_onConnectProgressEventHandler(int hr);
 	///<summary>
 	///signature for the onConnectSucceeded
 	///</summary>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onConnectSucceededEventHandler")]
 	public delegate void _ProxyGWEvents_onConnectSucceededEventHandler();
 	///<summary>
 	///signature for the onDisconnect
 	///</summary>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onDisconnectEventHandler")]
 	public delegate void _ProxyGWEvents_onDisconnectEventHandler();
 	///<summary>
 	///signature for the onGroupDataChanged
 	///</summary>
 	///<param name="eFlags">type GroupProperty</param>
 	///<param name="pGroup">type IProxyGWGroup</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onGroupDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onGroupDataChangedEventHandler(GroupProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWGroup pGroup);
 	///<summary>
 	///signature for the onGroupMembershipChanged
@@ -281,62 +269,53 @@ namespace ProxyGWLib
 	///<param name="eFlags">type GroupMembershipProperty</param>
 	///<param name="pGroup">type IProxyGWGroup</param>
 	///<param name="pHost">type IProxyGWHost</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onGroupMembershipChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onGroupMembershipChangedEventHandler(GroupMembershipProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWGroup pGroup, [MarshalAs(UnmanagedType.Interface)] IProxyGWHost pHost);
 	///<summary>
 	///signature for the onhostDataChanged
 	///</summary>
 	///<param name="eFlags">type HostProperty</param>
 	///<param name="pHost">type IProxyGWHost</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onHostDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onHostDataChangedEventHandler(HostProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWHost pHost);
 	///<summary>
 	///signature for the onLicenseDataChanged
 	///</summary>
 	///<param name="eFlags">type LicenseProperty</param>
 	///<param name="pLicense">type IProxyLicense</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onLicenseDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onLicenseDataChangedEventHandler(LicenseProperty eFlags, [MarshalAs(UnmanagedType.Interface)] PRXCMNLib.IProxyLicense pLicense);
 	///<summary>
 	///signature for the onRecordingDataChanged
 	///</summary>
 	///<param name="eFlags">type ActiveRecordingProperty</param>
 	///<param name="pActiveRecording">type IProxyGWActiveRecording</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onRecordingDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onRecordingDataChangedEventHandler(ActiveRecordingProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWActiveRecording pActiveRecording);
 	///<summary>
 	///signature for the onSessionDataChanged
 	///</summary>
 	///<param name="eFlags">type SessionProperty</param>
 	///<param name="pSession">type IProxyGWSession</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onSessionDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onSessionDataChangedEventHandler(SessionProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWSession pSession);
 	///<summary>
 	///signature for the onSettingsDataChanged
 	///</summary>
 	///<param name="eFlags">type SettingsProperty</param>
 	///<param name="pSettings2">type IProxyGWSettings2</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onSettingsDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onSettingsDataChangedEventHandler(SettingsProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWSettings2 pSettings2);
 	///<summary>
 	///signature for the onTransportError
 	///</summary>
 	///<param name="nID">type int</param>
 	///<param name="strMessage">type System.string</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onTransportErrorEventHandler")]
 	public delegate void _ProxyGWEvents_onTransportErrorEventHandler([In] int nID, [In][MarshalAs(UnmanagedType.BStr)] string strMessage);
 	///<summary>
 	///signature for the onunmanagedhostDataChanged
 	///</summary>
 	///<param name="eFlags">type HostProperty</param>
 	///<param name="pHost">type IProxyGWHost</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onUnmanagedHostDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onUnmanagedHostDataChangedEventHandler(HostProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWHost pHost);
 	///<summary>
 	///signature for the onUnmanagedWorkstationDataChanged
 	///</summary>
 	///<param name="eFlags">type HostProperty</param>
 	///<param name="pHost">type IProxyGWHost</param>
-	[TypeIdentifier("d1290a09-156a-11d4-8356-00105a6bc646", "ProxyGWLib._ProxyGWEvents_onUnmanagedWorkstationDataChangedEventHandler")]
 	public delegate void _ProxyGWEvents_onUnmanagedWorkstationDataChangedEventHandler(HostProperty eFlags, [MarshalAs(UnmanagedType.Interface)] IProxyGWHost pHost);
 }

@@ -7,7 +7,6 @@ using System.Linq;
 using Proxy.Log;
 using Proxy.Common.Enums;
 using System.Text;
-using Proxy.Common.Enums.Account;
 using Proxy.Common.Utils;
 
 namespace Proxy.SDK
@@ -162,7 +161,7 @@ namespace Proxy.SDK
                     activeMaster.ProcessId              = new Guid(pActiveMaster.processID);
 
                     activeMaster.ApplicationName        = pActiveMaster.appname;
-                    activeMaster.UserCategory           = pActiveMaster.UserCategory;
+                    activeMaster.UserCategory           = (ProxyUserCategory)pActiveMaster.UserCategory;
                     activeMaster.SessionKey             = pActiveMaster.sessionKey;
 
                     activeMaster.AuthPackageName        = pActiveMaster.authPackageName;
@@ -403,7 +402,7 @@ namespace Proxy.SDK
                     activeConcurrentUser.AuthenticatedUser
                         = pActiveConcurrentUser.authenticated;
                     activeConcurrentUser.UserCategory
-                        = pActiveConcurrentUser.category;
+                        = (ProxyUserCategory)pActiveConcurrentUser.category;
                     activeConcurrentUser.IpAddress
                         = pActiveConcurrentUser.address;
 

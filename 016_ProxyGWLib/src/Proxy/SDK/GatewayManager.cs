@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using ProxyGWLib;
 using Proxy.Interface.Log;
 
@@ -92,7 +91,7 @@ namespace Proxy.SDK
         /// </summary>
         private static ProxyGW CreateGateway()
         {
-            string typeName = ConfigurationManager.AppSettings["ProxyGWType"];
+            string typeName = System.Configuration.ConfigurationManager.AppSettings["ProxyGWType"];
             if (string.IsNullOrEmpty(typeName))
                 typeName = "ProxyGWLib.ProxyGWClass, ProxyGW";
             return (ProxyGW)Activator.CreateInstance(Type.GetType(typeName, true));

@@ -5,11 +5,6 @@ using Proxy.Data;
 using Proxy.Common.Utils;
 using Proxy.Entity.Group;
 using ProxyGWLib;
-using Proxy.Entity.Workstation;
-using Proxy.Entity.User;
-using Proxy.Entity.Client;
-using Proxy.Entity.Policy;
-using Proxy.Entity.License;
 
 namespace Proxy.SDK
 {
@@ -176,7 +171,7 @@ namespace Proxy.SDK
           prxGroup.Name = group.groupName;
           prxGroup.Description = group.description;
           prxGroup.Ordinal = group.ordinal;
-          prxGroup.Type = group.GroupType;
+          prxGroup.Type = (Proxy.Common.Enums.GroupType)group.GroupType;
 
           // Success is reported only if the insert itself returns without throwing.
           m_GroupDataMgr.InsertGroup(prxGroup);
@@ -205,7 +200,7 @@ namespace Proxy.SDK
           prxGroup.Name = group.groupName;
           prxGroup.Description = group.description;
           prxGroup.Ordinal = group.ordinal;
-          prxGroup.Type = group.GroupType;
+          prxGroup.Type = (Proxy.Common.Enums.GroupType)group.GroupType;
           m_GroupDataMgr.UpdateGroup(prxGroup);
         }
       }

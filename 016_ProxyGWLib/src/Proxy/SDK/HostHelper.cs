@@ -5,13 +5,8 @@ using Proxy.Common;
 using Proxy.Common.Utils;
 using Proxy.Log;
 using Proxy.Data;
-using Proxy.Entity.ManagedObject;
-using Proxy.Entity.SupportedHost;
-using Proxy.Entity.Company;
-using Proxy.Entity.Application;
 using System.Data;
 using Proxy.Common.Enums;
-using Proxy.Entity.Project;
 
 namespace Proxy.SDK
 {
@@ -152,7 +147,7 @@ namespace Proxy.SDK
                 workstation.LastUpdate = dateTime.ToUniversalTime();
 
                 workstation.HostKey = host.key;
-                workstation.HostType = host.HostType;
+                workstation.HostType = (HostType)host.HostType;
                 workstation.DisplayName = host.name;
                 workstation.StationName = host.stationName;
                 workstation.MachineName = host.machine;
@@ -204,7 +199,7 @@ namespace Proxy.SDK
                 {
                     DateTime lastConnect = DateTime.Parse(host.lastConnect.ToString());
                     DateTime lastUpdate = DateTime.Parse(host.lastUpdate.ToString());
-                    m_HostDataMgr.UpdateHeartbeat(new Guid(host.workstationID), host.HostType,
+                    m_HostDataMgr.UpdateHeartbeat(new Guid(host.workstationID), (HostType)host.HostType,
                         (LastHostStatus)host.lastStatus, lastConnect.ToUniversalTime(),
                         lastUpdate.ToUniversalTime());
                 }

@@ -117,10 +117,11 @@ namespace Proxy.SDK
         /// stored.
         /// </summary>
         private void ImportSecurity(
-            PRXCMNLib.IProxySecurity2 secObj, string rightTypeName, Guid contextId, byte target)
+            PRXCMNLib.IProxySecurity proxySecurity, string rightTypeName, Guid contextId, byte target)
         {
             try
             {
+                PRXCMNLib.IProxySecurity2 secObj = (PRXCMNLib.IProxySecurity2)proxySecurity;
                 // Transform the binary security into a security descriptor
                 CommonSecurityDescriptor RawSC = new CommonSecurityDescriptor(true, true, (byte[])secObj.sd, 0);
 

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using ProxyGWLib;
-using Proxy.Common.Host;
 using Proxy.Entity;
-using Proxy.Utils;
 using Proxy.Data;
 using Proxy.Common.Utils;
 
