@@ -1,6 +1,4 @@
 using System.Web.UI;
-using ProxyData.DataModel;
-using Proxy.Entitlement;
 using BrineLioRoot.Core;
 using BrineLioRoot.Controllers;
 using System.Web.Mvc;

@@ -61,11 +61,11 @@ namespace BrineLioRoot.Controllers
             ViewBag.ProductName = SiteManager.ProductName();
 
             // Use browser and user agent to determine download link visibility
-            if (HttpContext.Current.Request.Headers != null && HttpContext.Current.Request.Headers["User-Agent"] != null)
+            if (System.Web.HttpContext.Current.Request.Headers != null && System.Web.HttpContext.Current.Request.Headers["User-Agent"] != null)
             {
-                if (HttpContext.Current.Session["BROWSERINFO"] == null)
+                if (System.Web.HttpContext.Current.Session["BROWSERINFO"] == null)
                     InitBrowserInfo();
-                BrowserInfo inBrowserInfo = (BrowserInfo) HttpContext.Current.Session["BROWSERINFO"];
+                BrowserInfo inBrowserInfo = (BrowserInfo) System.Web.HttpContext.Current.Session["BROWSERINFO"];
                 ViewBag.ShowDownlaodLink = "nodisplay";
                 ViewBag.ShowHelpImage = string.Empty;
                 ViewBag.DownloadLink = string.Empty;
@@ -86,19 +86,19 @@ namespace BrineLioRoot.Controllers
         /// </summary>
         protected void InitBrowserInfo()
         {
-            LogManager.PrxLog.WriteInfo("User-Agent: {0}", HttpContext.Current.Request.Headers["User-Agent"]);
-            if (HttpContext.Current.Request.Headers["X-ClickOnceSupport"] != null)
-                LogManager.PrxLog.WriteInfo("X-ClickOnceSupport: {0}", HttpContext.Current.Request.Headers["X-ClickOnceSupport"]);
+            LogManager.PrxLog.WriteInfo("User-Agent: {0}", System.Web.HttpContext.Current.Request.Headers["User-Agent"]);
+            if (System.Web.HttpContext.Current.Request.Headers["X-ClickOnceSupport"] != null)
+                LogManager.PrxLog.WriteInfo("X-ClickOnceSupport: {0}", System.Web.HttpContext.Current.Request.Headers["X-ClickOnceSupport"]);
 
-            HttpBrowserCapabilities browser = HttpContext.Current.Request.Browser;
+            HttpBrowserCapabilities browser = System.Web.HttpContext.Current.Request.Browser;
 
             BrowserInfo inBrowserInfo = new BrowserInfo(
-                HttpContext.Current.Request.Headers["User-Agent"],
-                HttpContext.Current.Request.Headers["X-ClickOnceSupport"],
+                System.Web.HttpContext.Current.Request.Headers["User-Agent"],
+                System.Web.HttpContext.Current.Request.Headers["X-ClickOnceSupport"],
                 browser.IsMobileDevice,
                 browser.Cookies
             );
-            HttpContext.Current.Session["BROWSERINFO"] = inBrowserInfo;
+            System.Web.HttpContext.Current.Session["BROWSERINFO"] = inBrowserInfo;
             LogManager.PrxLog.WriteInfo(string.Format(inBrowserInfo.BrowserOSType.Equals("mac") ? "Browser Name:{0}, Version:{1}, OS:{2}, Platform:{3}, Mac Major Version:{4}, Mac Minor Version: {5}" : "Browser Name:{0}, Version:{1}, OS:{2}, Platform:{3}", inBrowserInfo.BrowserName, inBrowserInfo.BrowserVersionStr, inBrowserInfo.BrowserOS, inBrowserInfo.BrowserPlatform, inBrowserInfo.MacMajorVersion, inBrowserInfo.MacMinorVersion));
         }
 
@@ -113,9 +113,9 @@ namespace BrineLioRoot.Controllers
             if (wc.EndsWith("/"))
                 wc = wc.TrimEnd(new char[] { '/' });
 
-            if (HttpContext.Current.Session["BROWSERINFO"] == null)
+            if (System.Web.HttpContext.Current.Session["BROWSERINFO"] == null)
                 InitBrowserInfo();
-            BrowserInfo inBrowserInfo = (BrowserInfo)HttpContext.Current.Session["BROWSERINFO"];
+            BrowserInfo inBrowserInfo = (BrowserInfo)System.Web.HttpContext.Current.Session["BROWSERINFO"];
             bool isHodLicensed = IsHODEnabled();
             LogManager.PrxLog.WriteInfo(string.Format("ShareLink - HOD Enabled: {0}", isHodLicensed));
             bool isAddressLocal = IsIPAddressLocal(Request.ServerVariables["HTTP_X_FORWARDED_FOR"], Request.ServerVariables["REMOTE_ADDR"]);
@@ -166,9 +166,9 @@ namespace BrineLioRoot.Controllers
 
             string displayBanner = string.Empty;
 
-            if (HttpContext.Current.Session["BROWSERINFO"] == null)
+            if (System.Web.HttpContext.Current.Session["BROWSERINFO"] == null)
                 InitBrowserInfo();
-            BrowserInfo inBrowserInfo = (BrowserInfo)HttpContext.Current.Session["BROWSERINFO"];
+            BrowserInfo inBrowserInfo = (BrowserInfo)System.Web.HttpContext.Current.Session["BROWSERINFO"];
 
             bool isBrowserSupported = inBrowserInfo.SupportedBrowser();
 
@@ -197,9 +197,9 @@ namespace BrineLioRoot.Controllers
         /// <returns></returns>
         public ActionResult BrowserCompatibility(Boolean clickOnce3Ready, Boolean clickOnce4Ready, string wc)
         {
-            if (HttpContext.Current.Session["BROWSERINFO"] == null)
+            if (System.Web.HttpContext.Current.Session["BROWSERINFO"] == null)
                 InitBrowserInfo();
-            BrowserInfo inBrowserInfo = (BrowserInfo)HttpContext.Current.Session["BROWSERINFO"];
+            BrowserInfo inBrowserInfo = (BrowserInfo)System.Web.HttpContext.Current.Session["BROWSERINFO"];
 
             BrowserCompatibility browserCompat = inBrowserInfo.BrowserCompatibility(
                                         clickOnce3Ready,
@@ -249,9 +249,9 @@ namespace BrineLioRoot.Controllers
             bool isAddressLocal = IsIPAddressLocal(Request.ServerVariables["HTTP_X_FORWARDED_FOR"], Request.ServerVariables["REMOTE_ADDR"]);       
             if(!downloaded)
             {
-                if (HttpContext.Current.Session["BROWSERINFO"] == null)
+                if (System.Web.HttpContext.Current.Session["BROWSERINFO"] == null)
                     InitBrowserInfo();
-                BrowserInfo inBrowserInfo = (BrowserInfo)HttpContext.Current.Session["BROWSERINFO"];
+                BrowserInfo inBrowserInfo = (BrowserInfo)System.Web.HttpContext.Current.Session["BROWSERINFO"];
                 bool isHodLicensed = IsHODEnabled();
                 LogManager.PrxLog.WriteInfo(string.Format("LaunchMacShareLink - HOD Enabled: {0}", isHodLicensed));
                 ViewBag.DisplayNote1 = string.Empty;                  
@@ -278,9 +278,9 @@ namespace BrineLioRoot.Controllers
                 wc = wc.TrimEnd(new char[] { '/' });
 
             BrowserInfo inBrowserInfo;
-            if (HttpContext.Current.Session["BROWSERINFO"] == null)
+            if (System.Web.HttpContext.Current.Session["BROWSERINFO"] == null)
                 InitBrowserInfo();
-            inBrowserInfo = (BrowserInfo)HttpContext.Current.Session["BROWSERINFO"];
+            inBrowserInfo = (BrowserInfo)System.Web.HttpContext.Current.Session["BROWSERINFO"];
             bool isHodLicensed = IsHODEnabled();
             LogManager.PrxLog.WriteInfo(string.Format("MacDownloadLink - HOD Enabled: {0}", isHodLicensed));
             bool isAddressLocal = IsIPAddressLocal(Request.ServerVariables["HTTP_X_FORWARDED_FOR"], Request.ServerVariables["REMOTE_ADDR"]);
@@ -319,12 +319,12 @@ namespace BrineLioRoot.Controllers
                         (string.IsNullOrEmpty(this.LocalNetworkAddressExceptions)? string.Empty : this.LocalNetworkAddressExceptions),
                         (string.IsNullOrEmpty(this.TrustedDeviceList)? string.Empty : this.TrustedDeviceList));
 
-            HttpContext.Current.Session["BROWSERIPADDRESS"] = badApple;
+            System.Web.HttpContext.Current.Session["BROWSERIPADDRESS"] = badApple;
 
             try
             {
                 Type networkUtilityType = Type.GetTypeFromCLSID(new Guid("D1290AD0-156A-11D4-8356-00105A6BC646"));
-                PRXCMNLib.IProxyNetworkUtilities2 networkUtility = (PRXCMNLib.ProxyNetworkUtilities)Activator.CreateInstance(networkUtilityType);
+                PRXCMNLib.IProxyNetworkUtilities2 networkUtility = new PRXCMNLib.ProxyNetworkUtilities();
 
                 result = ((networkUtility.EvaluateLocalNetworkAddressWithExceptions(badApple,
                                 (string.IsNullOrEmpty(this.LocalNetworkAddresses) ? string.Empty : this.LocalNetworkAddresses),
@@ -371,8 +371,8 @@ namespace BrineLioRoot.Controllers
         /// </summary>
         public string ClickOnceApplicationUrl
         {
-            get { return (string)HttpContext.Current.Application["CLICKONCEAPPLICATIONURL"]; }
-            set { HttpContext.Current.Application["CLICKONCEAPPLICATIONURL"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["CLICKONCEAPPLICATIONURL"]; }
+            set { System.Web.HttpContext.Current.Application["CLICKONCEAPPLICATIONURL"] = value; }
         }
 
         /// <summary>
@@ -383,8 +383,8 @@ namespace BrineLioRoot.Controllers
         /// </value>
         public string ClickOnceApplicationUrlMode
         {
-            get { return (string)HttpContext.Current.Application["CLICKONCEAPPLICATIONURLMODE"]; }
-            set { HttpContext.Current.Application["CLICKONCEAPPLICATIONURLMODE"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["CLICKONCEAPPLICATIONURLMODE"]; }
+            set { System.Web.HttpContext.Current.Application["CLICKONCEAPPLICATIONURLMODE"] = value; }
         }
 
         /// <summary>
@@ -395,8 +395,8 @@ namespace BrineLioRoot.Controllers
         /// </value>
         public string ClickOnceGatewaySpecifier
         {
-            get { return (string)HttpContext.Current.Application["CLICKONCEGATEWAYSPECIFIER"]; }
-            set { HttpContext.Current.Application["CLICKONCEGATEWAYSPECIFIER"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["CLICKONCEGATEWAYSPECIFIER"]; }
+            set { System.Web.HttpContext.Current.Application["CLICKONCEGATEWAYSPECIFIER"] = value; }
         }
 
         /// <summary>
@@ -407,8 +407,8 @@ namespace BrineLioRoot.Controllers
         /// </value>
         public string ClickOnceGatewayProtocol
         {
-            get { return (string)HttpContext.Current.Application["CLICKONCEGATEWAYPROTOCOL"]; }
-            set { HttpContext.Current.Application["CLICKONCEGATEWAYPROTOCOL"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["CLICKONCEGATEWAYPROTOCOL"]; }
+            set { System.Web.HttpContext.Current.Application["CLICKONCEGATEWAYPROTOCOL"] = value; }
         }
 
         /// <summary>
@@ -419,8 +419,8 @@ namespace BrineLioRoot.Controllers
         /// </value>
         public string ClickOnceAuthenticationMode
         {
-            get { return (string)HttpContext.Current.Application["CLICKONCEAUTHENTICATIONMODE"]; }
-            set { HttpContext.Current.Application["CLICKONCEAUTHENTICATIONMODE"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["CLICKONCEAUTHENTICATIONMODE"]; }
+            set { System.Web.HttpContext.Current.Application["CLICKONCEAUTHENTICATIONMODE"] = value; }
         }
 
         /// <summary>
@@ -431,8 +431,8 @@ namespace BrineLioRoot.Controllers
         /// </value>
         public string ClickOnceApplicationUrlExt
         {
-            get { return (string)HttpContext.Current.Application["CLICKONCEAPPLICATIONURLEXT"]; }
-            set { HttpContext.Current.Application["CLICKONCEAPPLICATIONURLEXT"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["CLICKONCEAPPLICATIONURLEXT"]; }
+            set { System.Web.HttpContext.Current.Application["CLICKONCEAPPLICATIONURLEXT"] = value; }
         }
 
         /// <summary>
@@ -443,8 +443,8 @@ namespace BrineLioRoot.Controllers
         /// </value>
         public string ClickOnceApplicationUrlModeExt
         {
-            get { return (string)HttpContext.Current.Application["CLICKONCEAPPLICATIONURLMODEEXT"]; }
-            set { HttpContext.Current.Application["CLICKONCEAPPLICATIONURLMODEEXT"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["CLICKONCEAPPLICATIONURLMODEEXT"]; }
+            set { System.Web.HttpContext.Current.Application["CLICKONCEAPPLICATIONURLMODEEXT"] = value; }
         }
 
         /// <summary>
@@ -455,8 +455,8 @@ namespace BrineLioRoot.Controllers
         /// </value>
         public string ClickOnceGatewaySpecifierExt
         {
-            get { return (string)HttpContext.Current.Application["CLICKONCEGATEWAYSPECIFIEREXT"]; }
-            set { HttpContext.Current.Application["CLICKONCEGATEWAYSPECIFIEREXT"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["CLICKONCEGATEWAYSPECIFIEREXT"]; }
+            set { System.Web.HttpContext.Current.Application["CLICKONCEGATEWAYSPECIFIEREXT"] = value; }
         }
 
         /// <summary>
@@ -467,8 +467,8 @@ namespace BrineLioRoot.Controllers
         /// </value>
         public string ClickOnceGatewayProtocolExt
         {
-            get { return (string)HttpContext.Current.Application["CLICKONCEGATEWAYPROTOCOLEXT"]; }
-            set { HttpContext.Current.Application["CLICKONCEGATEWAYPROTOCOLEXT"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["CLICKONCEGATEWAYPROTOCOLEXT"]; }
+            set { System.Web.HttpContext.Current.Application["CLICKONCEGATEWAYPROTOCOLEXT"] = value; }
         }
 
         /// <summary>
@@ -479,83 +479,83 @@ namespace BrineLioRoot.Controllers
         /// </value>
         public string ClickOnceAuthenticationModeExt
         {
-            get { return (string)HttpContext.Current.Application["CLICKONCEAUTHENTICATIONMODEEXT"]; }
-            set { HttpContext.Current.Application["CLICKONCEAUTHENTICATIONMODEEXT"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["CLICKONCEAUTHENTICATIONMODEEXT"]; }
+            set { System.Web.HttpContext.Current.Application["CLICKONCEAUTHENTICATIONMODEEXT"] = value; }
         }
 
         public string HODJsonInternal
         {
-            get { return (string)HttpContext.Current.Application["HODJSONINTERNAL"]; }
-            set { HttpContext.Current.Application["HODJSONINTERNAL"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["HODJSONINTERNAL"]; }
+            set { System.Web.HttpContext.Current.Application["HODJSONINTERNAL"] = value; }
         }
 
         public string HODJsonExternal
         {
-            get { return (string)HttpContext.Current.Application["HODJSONEXTERNAL"]; }
-            set { HttpContext.Current.Application["HODJSONEXTERNAL"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["HODJSONEXTERNAL"]; }
+            set { System.Web.HttpContext.Current.Application["HODJSONEXTERNAL"] = value; }
         }
 
         public string MacHODJsonInternal
         {
-            get { return (string)HttpContext.Current.Application["MACHODJSONINTERNAL"]; }
-            set { HttpContext.Current.Application["MACHODJSONINTERNAL"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["MACHODJSONINTERNAL"]; }
+            set { System.Web.HttpContext.Current.Application["MACHODJSONINTERNAL"] = value; }
         }
 
         public string MacHODJsonExternal
         {
-            get { return (string)HttpContext.Current.Application["MACHODJSONEXTERNAL"]; }
-            set { HttpContext.Current.Application["MACHODJSONEXTERNAL"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["MACHODJSONEXTERNAL"]; }
+            set { System.Web.HttpContext.Current.Application["MACHODJSONEXTERNAL"] = value; }
         }
 
         public string HODJsonDeliveryMode
         {
-            get { return (string)HttpContext.Current.Application["HODJSONDELIVERYMODE"]; }
-            set { HttpContext.Current.Application["HODJSONDELIVERYMODE"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["HODJSONDELIVERYMODE"]; }
+            set { System.Web.HttpContext.Current.Application["HODJSONDELIVERYMODE"] = value; }
         }
 
         public string LocalNetworkAddresses
         {
-            get { return (string)HttpContext.Current.Application["LOCALNETWORKADDRESSES"]; }
-            set { HttpContext.Current.Application["LOCALNETWORKADDRESSES"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["LOCALNETWORKADDRESSES"]; }
+            set { System.Web.HttpContext.Current.Application["LOCALNETWORKADDRESSES"] = value; }
         }
 
         public string LocalNetworkAddressExceptions
         {
-            get { return (string)HttpContext.Current.Application["LOCALNETWORKADDRESSEXCEPTIONS"]; }
-            set { HttpContext.Current.Application["LOCALNETWORKADDRESSEXCEPTIONS"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["LOCALNETWORKADDRESSEXCEPTIONS"]; }
+            set { System.Web.HttpContext.Current.Application["LOCALNETWORKADDRESSEXCEPTIONS"] = value; }
         }
 
         public string TrustedDeviceList
         {
-            get { return (string)HttpContext.Current.Application["TRUSTEDDEVICELIST"]; }
-            set { HttpContext.Current.Application["TRUSTEDDEVICELIST"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["TRUSTEDDEVICELIST"]; }
+            set { System.Web.HttpContext.Current.Application["TRUSTEDDEVICELIST"] = value; }
         }
 
         public string IsHodEnabled
         {
-            get { return (string)HttpContext.Current.Application["ISHODENABLED"]; }
-            set { HttpContext.Current.Application["ISHODENABLED"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["ISHODENABLED"]; }
+            set { System.Web.HttpContext.Current.Application["ISHODENABLED"] = value; }
         }
 
         public string IsHodLicensed
         {
-            get { return (string)HttpContext.Current.Application["ISHODLICENSED"]; }
-            set { HttpContext.Current.Application["ISHODLICENSED"] = value; }
+            get { return (string)System.Web.HttpContext.Current.Application["ISHODLICENSED"]; }
+            set { System.Web.HttpContext.Current.Application["ISHODLICENSED"] = value; }
         }
 
         public bool DisplayCustomStyle
         {
-            get { return (HttpContext.Current.Application["DISPLAYCUSTOMSTYLE"] == null) ? false : (bool)HttpContext.Current.Application["DISPLAYCUSTOMSTYLE"]; }
-            set { HttpContext.Current.Application["DISPLAYCUSTOMSTYLE"] = value; }
+            get { return (System.Web.HttpContext.Current.Application["DISPLAYCUSTOMSTYLE"] == null) ? false : (bool)System.Web.HttpContext.Current.Application["DISPLAYCUSTOMSTYLE"]; }
+            set { System.Web.HttpContext.Current.Application["DISPLAYCUSTOMSTYLE"] = value; }
         }
 
         public string RemoteDesktopAppName
         {
             get
             {
-                if (HttpContext.Current.Application["REMOTEDESKTOPAPPNAME"] == null)
-                    HttpContext.Current.Application["REMOTEDESKTOPAPPNAME"] = Core.SiteManager.RemoteDesktopAppName();
-                return (string)HttpContext.Current.Application["REMOTEDESKTOPAPPNAME"];
+                if (System.Web.HttpContext.Current.Application["REMOTEDESKTOPAPPNAME"] == null)
+                    System.Web.HttpContext.Current.Application["REMOTEDESKTOPAPPNAME"] = Core.SiteManager.RemoteDesktopAppName();
+                return (string)System.Web.HttpContext.Current.Application["REMOTEDESKTOPAPPNAME"];
             }
         }
 
@@ -563,23 +563,23 @@ namespace BrineLioRoot.Controllers
         {
             get
             {
-                if (HttpContext.Current.Application["GATEWAYID"] == null)
+                if (System.Web.HttpContext.Current.Application["GATEWAYID"] == null)
                 {
                     Type workstationIdUtilityType = Type.GetTypeFromCLSID(new Guid("D1290A58-156A-11D4-8356-00105A6BC646"));
                     ProxyGWLib.ProxyGW workstationIdUtility = null;
                     try
                     {
-                        workstationIdUtility = (ProxyGWLib.ProxyGW)Activator.CreateInstance(workstationIdUtilityType);
+                        workstationIdUtility = new ProxyGWLib.ProxyGWClass();
                         string wsId = workstationIdUtility.workstationID;
-                        HttpContext.Current.Application["GATEWAYID"] = Guid.Parse(wsId.Substring(2)).ToString();
+                        System.Web.HttpContext.Current.Application["GATEWAYID"] = Guid.Parse(wsId.Substring(2)).ToString();
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(workstationIdUtility);
+                        if (workstationIdUtility != null && Marshal.IsComObject(workstationIdUtility)) Marshal.ReleaseComObject(workstationIdUtility);
                     }
 
                 }
-                return (string)HttpContext.Current.Application["GATEWAYID"];
+                return (string)System.Web.HttpContext.Current.Application["GATEWAYID"];
             }
         }
 
@@ -590,10 +590,10 @@ namespace BrineLioRoot.Controllers
         {
             get
             {
-                if (string.IsNullOrEmpty((string)HttpContext.Current.Session["USERDATETIMEFORMAT"]))
+                if (string.IsNullOrEmpty((string)System.Web.HttpContext.Current.Session["USERDATETIMEFORMAT"]))
                 {
                     CultureInfo culture = null;
-                    string[] langs = HttpContext.Current.Request.UserLanguages;
+                    string[] langs = System.Web.HttpContext.Current.Request.UserLanguages;
                     if (langs != null && langs.Length > 0)
                     {
                         string sLang = langs.First();
@@ -603,9 +603,9 @@ namespace BrineLioRoot.Controllers
                     {
                        culture = Thread.CurrentThread.CurrentCulture;
                     }
-                    HttpContext.Current.Session["USERDATETIMEFORMAT"] = (culture.DateTimeFormat.ShortDatePattern + " " + culture.DateTimeFormat.LongTimePattern);
+                    System.Web.HttpContext.Current.Session["USERDATETIMEFORMAT"] = (culture.DateTimeFormat.ShortDatePattern + " " + culture.DateTimeFormat.LongTimePattern);
                 }
-                return (string)HttpContext.Current.Session["USERDATETIMEFORMAT"];
+                return (string)System.Web.HttpContext.Current.Session["USERDATETIMEFORMAT"];
             }
         }
 
@@ -788,7 +788,7 @@ namespace BrineLioRoot.Controllers
             try
             {
                 configuredPackageFilePath = Path.Combine(wsAppDir, "PROXYProHost.xml");
-                if (File.Exists(configuredPackageFilePath))
+                if (System.IO.File.Exists(configuredPackageFilePath))
                 {
                     using (XmlReader configuredPackageReader = XmlReader.Create(configuredPackageFilePath, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
                     {
@@ -1004,7 +1004,7 @@ namespace BrineLioRoot.Controllers
             {
                 LogManager.PrxLog.WriteInfo("Mac HOD json file not found. Generating...");
 
-                using (PrxConfigDataManager cfgDataManager = new PrxConfigDataManager((string)HttpContext.Current.Application["CONNECTIONSTRING"]))
+                using (PrxConfigDataManager cfgDataManager = new PrxConfigDataManager((string)System.Web.HttpContext.Current.Application["CONNECTIONSTRING"]))
                 {
                     ProxyConfigCollection configCollection = cfgDataManager.GetAllConfiguration();
                 
@@ -1029,7 +1029,7 @@ namespace BrineLioRoot.Controllers
                         string portstr = ClickOnceGatewayProtocol.Split('|')[1];
                         int.TryParse(portstr, out port);
                     }
-                    File.WriteAllText(wsAppDir + "\\mac.hod.internal.json.txt", utils.CreateMacJsonFileString(stationName, connPermission, connPermissionTimeout, extTagNameNoLocMax, extTagValNoLocMax, gwspecifier, proto, port));
+                    System.IO.File.WriteAllText(wsAppDir + "\\mac.hod.internal.json.txt", utils.CreateMacJsonFileString(stationName, connPermission, connPermissionTimeout, extTagNameNoLocMax, extTagValNoLocMax, gwspecifier, proto, port));
                     cfgDataManager.UpdateConfiguration("HOD", "MacHODJsonInternal", utils.CreateMacJsonDbString(stationName, connPermission, connPermissionTimeout, extTagNameNoLocMax, extTagValNoLocMax, gwspecifier, proto, port));
                     
                     //External
@@ -1043,11 +1043,11 @@ namespace BrineLioRoot.Controllers
                         string portstr = ClickOnceGatewayProtocolExt.Split('|')[1];
                         int.TryParse(portstr, out port);
                     }
-                    File.WriteAllText(wsAppDir + "\\mac.hod.external.json.txt", utils.CreateMacJsonFileString(stationName, connPermission, connPermissionTimeout, extTagNameNoLocMax, extTagValNoLocMax, gwspecifier, proto, port));
+                    System.IO.File.WriteAllText(wsAppDir + "\\mac.hod.external.json.txt", utils.CreateMacJsonFileString(stationName, connPermission, connPermissionTimeout, extTagNameNoLocMax, extTagValNoLocMax, gwspecifier, proto, port));
                     cfgDataManager.UpdateConfiguration("HOD", "MacHODJsonExternal", utils.CreateMacJsonDbString(stationName, connPermission, connPermissionTimeout, extTagNameNoLocMax, extTagValNoLocMax, gwspecifier, proto, port));
                 }
 
-                HttpContext.Current.Application["MACJSONHOD"] = 1;
+                System.Web.HttpContext.Current.Application["MACJSONHOD"] = 1;
                 LogManager.PrxLog.WriteInfo("Mac HOD json file not found. Generated successfully.");
             }
             catch (Exception e)
