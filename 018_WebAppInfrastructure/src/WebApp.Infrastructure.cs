@@ -7,7 +7,7 @@ using System.Data;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using System.Security.Cryptography;
-using Microsoft.Data.SqlClient;
+using MySqlConnector;
 using ProxyProtection;
 using Proxy;
 using Proxy.Log;
