@@ -16,7 +16,8 @@ namespace PrxCertificateLib
             store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
             try
             {
-                return store.Certificates;
+                // Copied, since Mono empties the store's own collection on Close.
+                return new X509Certificate2Collection(store.Certificates);
             }
             finally
             {
