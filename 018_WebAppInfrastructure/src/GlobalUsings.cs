@@ -1,5 +1,8 @@
 // The SQL Server client types run on MySqlConnector (MariaDB); the row types are 017's.
-global using ProxyIdentityManager;
+global using ProxyNameValuePair = ProxyIdentityManager.ProxyNameValuePair;
+global using ProxyNameValuePairCollection = ProxyIdentityManager.ProxyNameValuePairCollection;
+global using ProxyRow = ProxyIdentityManager.ProxyRow;
+global using ProxyRowCollection = ProxyIdentityManager.ProxyRowCollection;
 global using SqlConnection = MySqlConnector.MySqlConnection;
 global using SqlCommand = MySqlConnector.MySqlCommand;
 global using SqlParameter = MySqlConnector.MySqlParameter;
