@@ -548,7 +548,7 @@ namespace Proxy.Utility.NorroTix
         public static string GenerateConnectionString(string DbInstanceName, bool SqlAuthentication, string Username, string Password, string DbName = "")
         {
             // The server name, login and password map to MariaDB as the database installer maps them.
-            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder(new PrxDbConnectionInfo(DbInstanceName, DbName,
+            MySqlConnectionStringBuilder builder = new MySqlConnectionStringBuilder(new PrxDbConnectionInfo(DbInstanceName, null,
                 SqlAuthentication ? SqlAuthenticationType.Sql : SqlAuthenticationType.Windows, Username, Password).ConnectionString(null));
             builder.ConnectionTimeout = 120;
 
@@ -558,8 +558,8 @@ namespace Proxy.Utility.NorroTix
             }
             builder.Database = DbName;
 
-            // With integrated security the user ID and password are still written into the string.
-            // The caller passes empty ones in that case.
+            // With integrated security the OS user's own login is used, and no user ID or password
+            // is written into the string. The caller passes empty ones in that case.
 
             return builder.ToString();
         }
