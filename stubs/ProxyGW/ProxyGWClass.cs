@@ -69,9 +69,9 @@ namespace ProxyGWLib
             return session == null ? null : new GwItem(session, this);
         }
 
-        internal GwItem Host(string key)
+        internal GwItem Host(string key, XElement data = null)
         {
-            XElement host = Data.Elements("host").FirstOrDefault(h => (string)h.Attribute("key") == key);
+            XElement host = (data ?? Data).Elements("host").FirstOrDefault(h => (string)h.Attribute("key") == key);
             return host == null ? null : new GwItem(host, this);
         }
 
@@ -156,7 +156,7 @@ namespace ProxyGWLib
                 foreach (string key in after.Except(before))
                     onGroupMembershipChanged?.Invoke(GroupMembershipProperty.groupmembershippropAdded, group, Host(key));
                 foreach (string key in before.Except(after))
-                    onGroupMembershipChanged?.Invoke(GroupMembershipProperty.groupmembershippropDeleted, group, Host(key) ?? new GwItem(new XElement("host", new XAttribute("key", key)), this));
+                    onGroupMembershipChanged?.Invoke(GroupMembershipProperty.groupmembershippropDeleted, group, Host(key, old));
             }, "groupID");
             Diff(old, now, "activeHost", (f, e) => onActiveHostDataChanged?.Invoke((ActiveHostProperty)(f == 0 ? 1 : f), new GwItem(e.Item2 ?? e.Item1, this)));
             Diff(old, now, "activeMaster", (f, e) => onActiveMasterDataChanged?.Invoke((ActiveMasterProperty)(f == 0 ? 7 : f), new GwItem(e.Item2 ?? e.Item1, this)));
