@@ -4,6 +4,7 @@
 // but installs nothing.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace WixToolset.BootstrapperApplicationApi
 {
@@ -52,6 +53,8 @@ namespace WixToolset.BootstrapperApplicationApi
             chain = new List<string>(chainPackageIds);
             Action = action;
             Relation = relation;
+            // Burn's built-in variable; Debian marks a pending restart with this file.
+            variables["RebootPending"] = File.Exists("/run/reboot-required") ? "1" : "0";
         }
 
         public LaunchAction Action { get; }

@@ -15,6 +15,7 @@ namespace ProxyInstallerWizardUI
         public static void RemoveShieldFromButton(Button button)
         {
             button.Image = null;
+            button.TextImageRelation = TextImageRelation.Overlay;
         }
     }
 }
