@@ -30,13 +30,13 @@ namespace Microsoft.Web.Administration
 
         public Configuration GetApplicationHostConfiguration() => _host;
 
-        /// <summary>The web.config in the physical folder of the site's application at path.</summary>
+        /// <summary>The web.config in the physical folder of the site's application at path (an empty one where the folder has none, as IIS inherits).</summary>
         public Configuration GetWebConfiguration(string siteName, string path)
         {
             Site site = Sites[siteName] ?? throw new FileNotFoundException("No such site: " + siteName);
             Application app = site.Applications.FirstOrDefault(a => a.Path.Equals(path, StringComparison.OrdinalIgnoreCase))
                 ?? throw new FileNotFoundException("No such application: " + siteName + path);
-            return new Configuration(Path.Combine(app.VirtualDirectories["/"].PhysicalPath, "web.config"), false);
+            return new Configuration(Path.Combine(app.VirtualDirectories["/"].PhysicalPath, "web.config"), true);
         }
 
         public void CommitChanges() => _host.Save();
