@@ -1,6 +1,6 @@
 #!/bin/bash
 # Serves the web applications over HTTPS on 127.0.0.1: nginx in front of fastcgi-mono-server4.
-# /pim/ is the identity manager (017). More applications go in WEB_APPS ("/vpath:folder,...").
+# / is the root site (024), /pim/ the identity manager (017). More applications go in WEB_APPS ("/vpath:folder,...").
 # Env: WEB_HTTPS_PORT (8443), WEB_FASTCGI_PORT (9010), WEB_RUN_DIR (web/run), PROXY_DIRECTORY_FILE
 # (the directory stand-in's accounts; default web/directory.sample.txt). "web/start.sh stop" stops both.
 set -e
@@ -8,7 +8,7 @@ ROOT=$(cd "$(dirname "$0")/.." && pwd)
 RUN=${WEB_RUN_DIR:-$ROOT/web/run}
 PORT=${WEB_HTTPS_PORT:-8443}
 FASTCGI=${WEB_FASTCGI_PORT:-9010}
-APPS=${WEB_APPS:-/pim:$ROOT/017_ProxyIdentityManager}
+APPS=${WEB_APPS:-/:$ROOT/024_BrineLioRoot,/pim:$ROOT/017_ProxyIdentityManager}
 DB=${PROXY_DB_NAME:-RemoteControlGatewayDb}
 export PROXY_DIRECTORY_FILE=${PROXY_DIRECTORY_FILE:-$ROOT/web/directory.sample.txt}
 export MONO_IOMAP=all
