@@ -13,7 +13,7 @@ using Microsoft.Owin.Security.OpenIdConnect;
 using Microsoft.Owin.Security.Notifications;
 using Microsoft.IdentityModel.Protocols.OpenIdConnect;
 using BrineLio.Core;
-using BrineLio.Core.LogManager;
+using static BrineLio.Core.LogManager;
 using BrineLio.Models;
 
 [assembly: OwinStartup(typeof(BrineLio.Startup))]

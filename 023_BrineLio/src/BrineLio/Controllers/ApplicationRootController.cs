@@ -1,11 +1,8 @@
 using Proxy.Common;
 using Proxy.Common.Enums;
-using Proxy.Common.TraceLogEvents;
 using Proxy.Common.Utils;
 using Proxy.Data;
 using Proxy.Entity.Common;
-using Proxy.PIMInterfaceAbstract;
-using Proxy.PIMInterfaceLib;
 using Proxy.PrxException;
 using BrineLio.Core;
 using BrineLio.Models;

@@ -1,8 +1,6 @@
 using Proxy.Common.Enums;
-using Proxy.Entity.CustomClasses;
 using Proxy.PrxException;
-using BrineLio.Common;
-using BrineLio.Core.LogManager;
+using static BrineLio.Core.LogManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,11 +1,9 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
-using Proxy.Core;
 using BrineLio.Helpers;
 using System.Data.SqlClient;
 using Proxy.Data;
-using PIMInterface;
 
 namespace BrineLio.Controllers
 {

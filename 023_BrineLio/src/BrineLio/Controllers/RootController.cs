@@ -11,27 +11,16 @@ using Microsoft.Owin.Security;
 using Entity = Proxy.Entity;
 using Security = Proxy.Security;
 using ProxyDataMgr = Proxy.Data;
-using PrxLog = BrineLio.Core.LogManager.PrxLog;
+using static BrineLio.Core.LogManager;
 
 using Proxy.Common;
 using Proxy.Common.Enums;
 using Proxy.Common.Utils;
 using Proxy.Entity.Common;
-using Proxy.Security.Common;
 using BrineLio.Core;
-using BrineLio.Core.Attributes;
-using BrineLio.Core.Authentication;
-using BrineLio.Core.Models;
 using BrineLio.Models;
-using BrineLio.Models.Login;
 using BrineLio.Models.Misc;
-using BrineLio.Models.Popups;
-using ProxyEntity;
-using ProxyEntity.Common;
-using Proxy.Security.Enums;
 using System.Text.Json;
-using PIMInterfaceLib;
-using PIMInterfaceAbstract;
 
 namespace BrineLio.Controllers
 {

@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 
-using Rendalor.Interop.Rc.JavaLib;
 
 using Proxy.Common;
 using Proxy.Entity.Common;
-using Proxy.Entity.Enums;
 using Proxy.Entity.Web;
 using Proxy.PrxException;
 using Proxy.SDK;
 using Proxy.Security;
-using static Proxy.Common.Enums;
-using Proxy.Common.Util;
+using Proxy.Common.Enums;
 
 namespace BrineLio.Core
 {

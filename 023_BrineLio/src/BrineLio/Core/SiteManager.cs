@@ -14,25 +14,16 @@ using System.Web;
 using BrandInfoManaged;
 using Microsoft.Owin.Security.Cookies;
 using Newtonsoft.Json.Linq;
-using ProxyAPIClient;
 using ProxySDKv10;
-using ProxySecurity;
 using Proxy.Common;
 using Proxy.Common.Utils;
 using Proxy.Data;
-using Proxy.Entity.APIModel.WebClient.UserGateway;
 using Proxy.Entity.Common;
 using Proxy.Interface.Log;
 using Proxy.Log;
-using BrineLio.Classes;
 using BrineLio.Helpers;
 using BrineLio.Models;
-using ProxySDK.Security;
-using Proxy.Windows.Utilities;
 using Proxy.Identity.PIMInterfaceLib;
-using Proxy.Identity.PIMInterfaceLib.Interfaces;
-using Proxy.SecureDelivery.Interface.v11.Interfaces;
-using Proxy.Identity.PIMInterfaceLib.Models;
 using System.Net.Http;
 
 namespace BrineLio.Core

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Runtime.InteropServices;
-using Microsoft.Data.SqlClient;
 using ProxySDKv10;
 using Proxy.Entity;
 
