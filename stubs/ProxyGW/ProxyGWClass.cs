@@ -49,7 +49,8 @@ namespace ProxyGWLib
             get { return m_Data ?? throw new InvalidOperationException("The gateway is not connected."); }
         }
 
-        public string workstationID => (string)Data.Attribute("workstationID");
+        /// <summary>The gateway's id; like the SDK object's, readable without a connection (from the data file).</summary>
+        public string workstationID => (string)(m_Data ?? (DataPath != null && File.Exists(DataPath) ? XElement.Load(DataPath) : Data)).Attribute("workstationID");
         public IProxySecurity security => new GwSecurity((string)Data.Attribute("security"), typeof(GatewayRights));
         public IProxySecurity operationSecurity => new GwSecurity((string)Data.Attribute("operationSecurity"), typeof(OperationRights));
         public IProxyGWSettings settings => this;
