@@ -17,7 +17,7 @@ namespace ProxyInstallerWizardUI
         public PickerForm()
         {
             ClientSize = new Size(360, 320);
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
             buttons.Controls.AddRange(new Control[] { cancelButton, okButton });
