@@ -100,7 +100,7 @@ namespace Microsoft.Owin.Security
 
 namespace Microsoft.Owin.Security.Cookies
 {
-    public class CookieAuthenticationOptions
+    public partial class CookieAuthenticationOptions
     {
         public string AuthenticationType { get; set; } = "Cookies";
         public string CookieName { get; set; }

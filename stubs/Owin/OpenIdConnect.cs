@@ -15,7 +15,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Microsoft.Owin.Security.OpenIdConnect
 {
-    public class OpenIdConnectAuthenticationOptions
+    public partial class OpenIdConnectAuthenticationOptions
     {
         public string AuthenticationType { get; set; } = "OpenIdConnect";
         public string Authority { get; set; }
