@@ -125,7 +125,7 @@ namespace ProxyDbHelper
       }
     }
 
-    public int GetGatewayProtocolPort(string Protocol)
+    public ushort GetGatewayProtocolPort(string Protocol)
     {
       GetGatewayProtocolSetting(Protocol, out bool active, out ushort port, out int a, out int b, out string c, out string d);
       return port;
