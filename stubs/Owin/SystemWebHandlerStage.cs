@@ -34,7 +34,7 @@ namespace Microsoft.Owin.Host.SystemWeb
         {
             var startup = System.Web.Compilation.BuildManager.GetReferencedAssemblies().Cast<Assembly>()
                 .Select(a => a.GetCustomAttribute<OwinStartupAttribute>()).FirstOrDefault(a => a != null);
-            var app = new Owin.AppBuilder();
+            var app = new global::Owin.AppBuilder();
             if (startup != null)
                 startup.StartupType.GetMethod("Configuration").Invoke(Activator.CreateInstance(startup.StartupType), new object[] { app });
             return app.Build(new PassThrough());
