@@ -74,7 +74,7 @@ namespace BrineLio.Controllers
                 throw new Exception("Invalid logout token");
             }
 
-            var nonce = claims.FindFirstValue("nonce");
+            var nonce = claims.FindFirst("nonce")?.Value;
             // A nonce must be absent, which sets a logout token apart from an ID token.
             if (!string.IsNullOrWhiteSpace(nonce))
             {
