@@ -1,0 +1,70 @@
+namespace Proxy.Common.Enums
+{
+    /// <summary>
+    /// The signed-in user's category as the web console sees it. The first five line up with
+    /// ProxyUserCategory (-1..4); the others follow in order from 5.
+    /// </summary>
+    public enum UserCategoryEnum
+    {
+        Unknown = -1,
+        USER_CATEGORY_UNKNOWN = Unknown,
+        SystemAdministrator = 0,
+        Administrator = 1,
+        Master = 2,
+        PersonalUser = 3,
+        LimitedAdministrator = 4,
+        Limited,
+        LimitedSupervisor,
+        AccountUser,
+        AccountProvisioner,
+        HostProvisioning,
+        StandardUser,
+        SubAdministrator,
+        SubAuditor,
+        SubscriptionAdmin,
+        SubscriptionUser,
+        SubscriptionMember,
+        SubscriptionMemberLimitedAdmin,
+        SubscriptionGroup,
+        Subscription,
+        GlobalAdmin,
+        GroupGlobalAdmin,
+        GroupSubscriptionAdmin,
+        UserGroup,
+        Admin,
+        All,
+        Super,
+        SessionUser,
+        ServiceOperator,
+        ServerAdmin,
+        Reseller,
+        ReportingConsoleUser,
+        RemoteManager,
+        Provider,
+        PortalUser,
+        PlatformOperator,
+        Member,
+        Manager,
+        Global,
+        EveryoneSub,
+        Concurrent,
+        BillingAdmin,
+        Auditor,
+        USER_CATEGORY_IMPORTED,
+        USER_CATEGORY_ALL_GROUPS,
+        USER_CATEGORY_ADMIN,
+        USER_CATEGORY_TENANT_ADMIN,
+        USER_CATEGORY_SVR_ADMIN,
+        USER_CATEGORY_SRV_ADMIN,
+        USER_CATEGORY_STANDARD,
+    }
+
+    /// <summary>Status word of the console's JSON answers ("ok", "error", "fatal", ...).</summary>
+    public enum JSONStatus { OK, Error, Warning, LogOff, LogOffRedirect }
+
+    /// <summary>How the HOD client gets its settings file; an unparsable stored value reads as Dynamic.</summary>
+    public enum HODFileDeliveryMode { Dynamic, Inline, Native }
+
+    /// <summary>Where the on-demand apps are served from; an unparsable stored value reads as UNKNOWN.</summary>
+    public enum OnDemandAppsMode { UNKNOWN, NA, BUILTIN, HOSTED, CUSTOM }
+}
