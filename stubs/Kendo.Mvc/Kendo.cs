@@ -124,3 +124,15 @@ namespace Kendo.Mvc.UI
                 new KeyValuePair<string, ListSortDirection>(p[0], p.Length > 1 && p[1] == "desc" ? ListSortDirection.Descending : ListSortDirection.Ascending));
     }
 }
+
+namespace Kendo.Mvc.UI
+{
+    /// <summary>A node of a server-built tree view.</summary>
+    public class TreeViewItem
+    {
+        public string Text { get; set; }
+        public string Id { get; set; }
+        public bool Enabled { get; set; }
+        public bool Checked { get; set; }
+    }
+}

@@ -6,7 +6,6 @@ using Proxy.Security;
 using BrineLio;
 using BrineLio.Core;
 using BrineLio.Models;
-using EntitySettings = Proxy.Entity.Settings.Settings;
 
 namespace BrineLio.Controllers
 {

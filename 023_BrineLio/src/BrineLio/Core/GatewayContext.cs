@@ -409,7 +409,7 @@ namespace BrineLio.Core
             }
         }
 
-        internal void m_GatewayManager_RecordingErrorEvent(object sender, SessionEventArgs e)
+        internal void m_GatewayManager_RecordingErrorEvent(object sender, Proxy.Entity.Common.SessionEventArgs e)
         {
             lock (syncObjRec)
             {

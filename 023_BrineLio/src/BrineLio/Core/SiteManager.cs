@@ -16,6 +16,7 @@ using Microsoft.Owin.Security.Cookies;
 using Newtonsoft.Json.Linq;
 using ProxySDKv10;
 using Proxy.Common;
+using Enums = Proxy.Common.Enums;
 using Proxy.Common.Utils;
 using Proxy.Data;
 using Proxy.Entity.Common;

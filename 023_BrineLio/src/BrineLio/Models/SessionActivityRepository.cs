@@ -2,6 +2,7 @@ using Kendo.Mvc.UI;
 using Proxy.Common;
 using Proxy.Data;
 using Proxy.Entity;
+using Entity = Proxy.Entity;
 using Proxy.Entity.Web;
 using Proxy.PrxException;
 using BrineLio.Core;

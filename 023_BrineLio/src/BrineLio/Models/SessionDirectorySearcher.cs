@@ -2,6 +2,7 @@ using Proxy.Common;
 using Proxy.Common.Enums;
 using Proxy.Entity.Web;
 using Proxy.Identity.PIMInterfaceLib;
+using Identity = Proxy.Identity;
 using Proxy.PrxException;
 using System.Linq;
 using System.Runtime.InteropServices;
