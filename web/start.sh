@@ -1,14 +1,18 @@
 #!/bin/bash
 # Serves the web applications over HTTPS on 127.0.0.1: nginx in front of fastcgi-mono-server4.
-# / is the root site (024), /pim/ the identity manager (017). More applications go in WEB_APPS ("/vpath:folder,...").
-# Env: WEB_HTTPS_PORT (8443), WEB_FASTCGI_PORT (9010), WEB_RUN_DIR (web/run), PROXY_DIRECTORY_FILE
+# / is the web console (023), /pim/ the identity manager (017). More applications go in WEB_APPS ("/vpath:folder,...").
+# The root site (024) has its own server: https://localhost:WEB_ROOT_SITE_PORT/ (8444), its own fastcgi-mono-server4.
+# Env: WEB_HTTPS_PORT (8443), WEB_FASTCGI_PORT (9010), WEB_ROOT_SITE_PORT (8444), WEB_ROOT_FASTCGI_PORT (9011),
+# WEB_RUN_DIR (web/run), PROXY_DIRECTORY_FILE
 # (the directory stand-in's accounts; default web/directory.sample.txt). "web/start.sh stop" stops both.
 set -e
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 RUN=${WEB_RUN_DIR:-$ROOT/web/run}
 PORT=${WEB_HTTPS_PORT:-8443}
 FASTCGI=${WEB_FASTCGI_PORT:-9010}
-APPS=${WEB_APPS:-/:$ROOT/024_BrineLioRoot,/pim:$ROOT/017_ProxyIdentityManager}
+APPS=${WEB_APPS:-/:$ROOT/023_BrineLio,/pim:$ROOT/017_ProxyIdentityManager}
+ROOTSITE_PORT=${WEB_ROOT_SITE_PORT:-8444}
+ROOTSITE_FASTCGI=${WEB_ROOT_FASTCGI_PORT:-9011}
 DB=${PROXY_DB_NAME:-RemoteControlGatewayDb}
 export PROXY_DIRECTORY_FILE=${PROXY_DIRECTORY_FILE:-$ROOT/web/directory.sample.txt}
 export MONO_IOMAP=all
@@ -16,7 +20,8 @@ export MONO_IOMAP=all
 stop() {
     [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null || true
     [ -f "$RUN/fastcgi.pid" ] && kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null || true
-    rm -f "$RUN/nginx.pid" "$RUN/fastcgi.pid"
+    [ -f "$RUN/fastcgi-root.pid" ] && kill "$(cat "$RUN/fastcgi-root.pid")" 2>/dev/null || true
+    rm -f "$RUN/nginx.pid" "$RUN/fastcgi.pid" "$RUN/fastcgi-root.pid"
 }
 if [ "$1" = stop ]; then stop; exit 0; fi
 stop
@@ -41,10 +46,14 @@ INSERT IGNORE INTO PrxPIMSetting (SettingName, SettingValue) VALUES ('WebConsole
 INSERT IGNORE INTO PrxNetworkConfig (ConfigKey, ConfigValue) VALUES ('LocalNetworkAddresses', '127.0.0.0/8,::1');
 INSERT INTO PrxComponent (ComponentId, ComponentType, ServerName, PIMAPIKey)
   SELECT UUID(), 2, @@hostname, SHA2(UUID(), 256) FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM PrxComponent WHERE ComponentType = 2);
+INSERT INTO PrxPIMApplication (ApplicationName, PIMRedirectURI, PIMPostLogoutRedirectURI)
+  SELECT 'WebConsole', '$ROOTURL/wc/', '$ROOTURL/' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM PrxPIMApplication WHERE PIMRedirectURI = '$ROOTURL/wc/');
 SQL
 
 fastcgi-mono-server4 --applications="$APPS" --socket=tcp:127.0.0.1:$FASTCGI --printlog=false >"$RUN/fastcgi.log" 2>&1 &
 echo $! >"$RUN/fastcgi.pid"
-sed -e "s|@RUN@|$RUN|g" -e "s|@PORT@|$PORT|g" -e "s|@FASTCGI@|$FASTCGI|g" "$ROOT/web/nginx.conf.template" >"$RUN/nginx.conf"
+fastcgi-mono-server4 --applications="/:$ROOT/024_BrineLioRoot" --socket=tcp:127.0.0.1:$ROOTSITE_FASTCGI --printlog=false >"$RUN/fastcgi-root.log" 2>&1 &
+echo $! >"$RUN/fastcgi-root.pid"
+sed -e "s|@RUN@|$RUN|g" -e "s|@PORT@|$PORT|g" -e "s|@FASTCGI@|$FASTCGI|g" -e "s|@ROOTSITE_PORT@|$ROOTSITE_PORT|g" -e "s|@ROOTSITE_FASTCGI@|$ROOTSITE_FASTCGI|g" "$ROOT/web/nginx.conf.template" >"$RUN/nginx.conf"
 nginx -c "$RUN/nginx.conf" -p "$RUN"
-echo "Serving $APPS at $ROOTURL (PIM API key: mysql $DB -e 'SELECT PIMAPIKey FROM PrxComponent WHERE ComponentType=2')"
+echo "Serving $APPS at $ROOTURL, the root site at https://localhost:$ROOTSITE_PORT/ (PIM API key: mysql $DB -e 'SELECT PIMAPIKey FROM PrxComponent WHERE ComponentType=2')"
