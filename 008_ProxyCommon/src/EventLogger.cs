@@ -2,16 +2,16 @@ using Proxy.Log;
 
 namespace Proxy.Common
 {
-    /// <summary>Events a product component reports to the administrator.</summary>
-    public enum EventId
+    /// <summary>Event message ids; the top two bits are the severity (1 informational, 2 warning, 3 error).</summary>
+    public enum EventId : uint
     {
-        AuthenticationProviderServiceAvailable = 1000,
-        AuthenticationProviderServiceConnectionError = 1001,
+        AuthenticationProviderServiceAvailable = 0x400303E8,
+        AuthenticationProviderServiceConnectionError = 0xC00303E9,
     }
 
     /// <summary>
     /// Reports product events under a source name. There is no Windows event log under Mono, so
-    /// each event goes to the product log with its id and insertion strings.
+    /// each event goes to the product log with its id, at the level its severity bits give.
     /// </summary>
     public class EventLogger
     {
@@ -19,13 +19,17 @@ namespace Proxy.Common
 
         public string Source { get; }
 
-        public void LogEvent(EventId id, params string[] args)
+        public void LogEvent(EventId id, params string[] args) => LogEvent((uint)id, args);
+
+        public void LogEvent(uint id, params string[] args)
         {
-            string text = string.Format("{0} event {1} ({2}) {3}", Source, (int)id, id, string.Join(" ", args)).TrimEnd();
-            if (id.ToString().EndsWith("Error"))
-                LogManager.PrxLog.WriteError("{0}", text);
-            else
-                LogManager.PrxLog.WriteInfo("{0}", text);
+            string text = string.Format("{0} event 0x{1:X8} {2}", Source, id, string.Join(" ", args ?? new string[0])).TrimEnd();
+            switch (id >> 30)
+            {
+                case 3: LogManager.PrxLog.WriteError("{0}", text); break;
+                case 2: LogManager.PrxLog.WriteWarning("{0}", text); break;
+                default: LogManager.PrxLog.WriteInfo("{0}", text); break;
+            }
         }
     }
 }

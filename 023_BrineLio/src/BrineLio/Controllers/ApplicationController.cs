@@ -31,6 +31,7 @@ using BrineLio.Models;
 using BrineLio.Models.Accounts;
 using BrineLio.Models.Home;
 using BrineLio.Models.Misc;
+using static BrineLio.Core.LogManager;
 using Encoder = Microsoft.Security.Application.Encoder;
 
 namespace BrineLio.Controllers
@@ -40,7 +41,7 @@ namespace BrineLio.Controllers
     /// </summary>
     [ProxyExceptionHandler]
     [Authorize]
-    public abstract class ApplicationController : ApplicationRootController
+    public abstract partial class ApplicationController : ApplicationRootController
     {
         #region Error message constants
 

@@ -70,7 +70,7 @@ namespace BrineLio.Controllers
                 // Application-state reads like this one return null when the key was never set;
                 // the value-typed casts below (enum, bool) throw instead, so those keys must be
                 // populated at startup.
-                return (string)HttpContext.Current.Application["GATEWAYSPECIFIERINTERNAL"];
+                return (string)System.Web.HttpContext.Current.Application["GATEWAYSPECIFIERINTERNAL"];
             }
         }
 
@@ -78,7 +78,7 @@ namespace BrineLio.Controllers
         {
             get
             {
-                return (string)HttpContext.Current.Application["GATEWAYSPECIFIEREXTERNAL"];
+                return (string)System.Web.HttpContext.Current.Application["GATEWAYSPECIFIEREXTERNAL"];
             }
         }
 
@@ -86,7 +86,7 @@ namespace BrineLio.Controllers
         {
             get
             {
-                return (string)HttpContext.Current.Application["GATEWAYPROTOCOLINTERNAL"];
+                return (string)System.Web.HttpContext.Current.Application["GATEWAYPROTOCOLINTERNAL"];
             }
         }
 
@@ -94,7 +94,7 @@ namespace BrineLio.Controllers
         {
             get
             {
-                return (string)HttpContext.Current.Application["GATEWAYPROTOCOLEXTERNAL"];
+                return (string)System.Web.HttpContext.Current.Application["GATEWAYPROTOCOLEXTERNAL"];
             }
         }
 
@@ -102,7 +102,7 @@ namespace BrineLio.Controllers
         {
             get
             {
-                return (string)HttpContext.Current.Application["ADDITIONALGATEWAYCONFIGS"];
+                return (string)System.Web.HttpContext.Current.Application["ADDITIONALGATEWAYCONFIGS"];
             }
         }
 
@@ -112,7 +112,7 @@ namespace BrineLio.Controllers
             {
                 // Unboxing cast: throws if the key is missing or was stored as a different type
                 // than OnDemandAppsMode.
-                return (OnDemandAppsMode)HttpContext.Current.Application["ONDEMANDAPPSMODE"];
+                return (OnDemandAppsMode)System.Web.HttpContext.Current.Application["ONDEMANDAPPSMODE"];
             }
         }
 
@@ -120,7 +120,7 @@ namespace BrineLio.Controllers
         {
             get
             {
-                return (string) HttpContext.Current.Application["ONDEMANDAPPSCUSTOMURL"];
+                return (string) System.Web.HttpContext.Current.Application["ONDEMANDAPPSCUSTOMURL"];
             }
         }
 
@@ -128,7 +128,7 @@ namespace BrineLio.Controllers
         {
             get
             {
-                return (bool)HttpContext.Current.Application["DISPLAYCUSTOMSTYLE"];
+                return (bool)System.Web.HttpContext.Current.Application["DISPLAYCUSTOMSTYLE"];
             }
         }
 
@@ -160,7 +160,7 @@ namespace BrineLio.Controllers
         {
             get
             {
-                return (bool)HttpContext.Current.Application["EXTERNALLOGINALLOWED"];
+                return (bool)System.Web.HttpContext.Current.Application["EXTERNALLOGINALLOWED"];
             }
         }
 
@@ -168,7 +168,7 @@ namespace BrineLio.Controllers
         {
             get
             {
-                object valObject = HttpContext.Current.Application["SHOWQUICKCONNECT"];
+                object valObject = System.Web.HttpContext.Current.Application["SHOWQUICKCONNECT"];
                 // A missing key means "show", so quick connect is on by default and only an
                 // explicit false hides it.
                 return (valObject == null || (bool)valObject);
@@ -247,9 +247,9 @@ namespace BrineLio.Controllers
             {
                 // Lazily cached once per application; concurrent first requests may each call
                 // SiteManager, with the last write winning.
-                if (HttpContext.Current.Application["RemoteDesktopAppName"] == null)
-                    HttpContext.Current.Application["RemoteDesktopAppName"] = SiteManager.RemoteDesktopAppName();
-                return (string)HttpContext.Current.Application["RemoteDesktopAppName"];
+                if (System.Web.HttpContext.Current.Application["RemoteDesktopAppName"] == null)
+                    System.Web.HttpContext.Current.Application["RemoteDesktopAppName"] = SiteManager.RemoteDesktopAppName();
+                return (string)System.Web.HttpContext.Current.Application["RemoteDesktopAppName"];
             }
         }
 
@@ -259,7 +259,7 @@ namespace BrineLio.Controllers
             {
                 // Resolved once through the gateway COM object and cached for the application
                 // lifetime.
-                if (HttpContext.Current.Application["GATEWAYID"] == null)
+                if (System.Web.HttpContext.Current.Application["GATEWAYID"] == null)
                 {
                     ProxyGW objPrxGw=null;
                     try
@@ -270,7 +270,7 @@ namespace BrineLio.Controllers
                         // shorter or non-GUID ID throws FormatException or
                         // ArgumentOutOfRangeException out of this getter.
                         System.Guid gatewayid = System.Guid.Parse(workstationid.Substring(2));
-                        HttpContext.Current.Application["GATEWAYID"] = gatewayid.ToString();
+                        System.Web.HttpContext.Current.Application["GATEWAYID"] = gatewayid.ToString();
                     }
                     finally
                     {
@@ -278,7 +278,7 @@ namespace BrineLio.Controllers
                         Marshal.ReleaseComObject(objPrxGw);
                     }
                 }
-                return (string)HttpContext.Current.Application["GATEWAYID"];
+                return (string)System.Web.HttpContext.Current.Application["GATEWAYID"];
             }
         }
 
@@ -288,7 +288,7 @@ namespace BrineLio.Controllers
         {
             get
             {
-                return HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
+                return System.Web.HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
             }
         }
 
@@ -296,7 +296,7 @@ namespace BrineLio.Controllers
         {
             get
             {
-                return HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"];
+                return System.Web.HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"];
             }
         }
                 
@@ -390,23 +390,23 @@ namespace BrineLio.Controllers
         /// </summary>
         protected void InitBrowserInfo(bool? browserHasClickOnceExtension)
         {
-            if (HttpContext.Current.Request.Headers["User-Agent"] == null)
+            if (System.Web.HttpContext.Current.Request.Headers["User-Agent"] == null)
             {
                 LogManager.PrxLog.WriteInfo("InitBrowserInfo: User-Agent is NULL, using default configuration");
                 BrowserInfo defaultBI = new BrowserInfo();
-                HttpContext.Current.Session["BROWSERINFO"] = defaultBI;
+                System.Web.HttpContext.Current.Session["BROWSERINFO"] = defaultBI;
                 // Without a User-Agent the client-hint headers below are not logged either.
                 return;
             }
             else
             {
-                LogManager.PrxLog.WriteInfo("InitBrowserInfo: User-Agent: {0}", HttpContext.Current.Request.Headers["User-Agent"]);
-                if (HttpContext.Current.Request.Headers["X-ClickOnceSupport"] != null)
+                LogManager.PrxLog.WriteInfo("InitBrowserInfo: User-Agent: {0}", System.Web.HttpContext.Current.Request.Headers["User-Agent"]);
+                if (System.Web.HttpContext.Current.Request.Headers["X-ClickOnceSupport"] != null)
                 {
-                    LogManager.PrxLog.WriteInfo("X-ClickOnceSupport: {0}", HttpContext.Current.Request.Headers["X-ClickOnceSupport"]);
+                    LogManager.PrxLog.WriteInfo("X-ClickOnceSupport: {0}", System.Web.HttpContext.Current.Request.Headers["X-ClickOnceSupport"]);
                 }
-                BrowserInfo bi = new BrowserInfo(HttpContext.Current.Request.Browser.IsMobileDevice, browserHasClickOnceExtension ?? false);
-                HttpContext.Current.Session["BROWSERINFO"] = bi;
+                BrowserInfo bi = new BrowserInfo(System.Web.HttpContext.Current.Request.Browser.IsMobileDevice, browserHasClickOnceExtension ?? false);
+                System.Web.HttpContext.Current.Session["BROWSERINFO"] = bi;
                 // Passing six arguments to the four-placeholder format is fine: the extra Mac
                 // values are ignored for non-Mac browsers.
                 LogManager.PrxLog.WriteInfo(bi.BrowserOSType.Equals("mac") ? "Browser Name:{0}, Version:{1}, OS:{2}, Platform:{3}, Mac Major Version:{4}, Mac Minor Version: {5}"
@@ -420,16 +420,16 @@ namespace BrineLio.Controllers
             }
             //PROD-6847: Upcoming client hints seem to already be sent by Chrome v91, that makes the 302 redirect to /Account/InitializeSessionState route is redundant
             //Browser mutes unsupported request features and no mistakes arising due to double intializing so i add this output to log, just in case.
-            string secChUa = HttpContext.Current.Request.Headers["sec-ch-ua"];
+            string secChUa = System.Web.HttpContext.Current.Request.Headers["sec-ch-ua"];
             if (secChUa != null)
             {
-                string secChMobile = HttpContext.Current.Request.Headers["sec-ch-ua-mobile"];
-                string secChPlatform = HttpContext.Current.Request.Headers["sec-ch-ua-platform"];
-                string secChPlatformVer = HttpContext.Current.Request.Headers["sec-ch-ua-platform-version"];
-                string secChArch = HttpContext.Current.Request.Headers["sec-ch-ua-arch"];
-                string secChBitnes = HttpContext.Current.Request.Headers["sec-ch-ua-bitness"];
-                string secChModel = HttpContext.Current.Request.Headers["sec-ch-ua-model"];
-                string secChFullVerList = HttpContext.Current.Request.Headers["sec-ch-ua-full-version-list"];
+                string secChMobile = System.Web.HttpContext.Current.Request.Headers["sec-ch-ua-mobile"];
+                string secChPlatform = System.Web.HttpContext.Current.Request.Headers["sec-ch-ua-platform"];
+                string secChPlatformVer = System.Web.HttpContext.Current.Request.Headers["sec-ch-ua-platform-version"];
+                string secChArch = System.Web.HttpContext.Current.Request.Headers["sec-ch-ua-arch"];
+                string secChBitnes = System.Web.HttpContext.Current.Request.Headers["sec-ch-ua-bitness"];
+                string secChModel = System.Web.HttpContext.Current.Request.Headers["sec-ch-ua-model"];
+                string secChFullVerList = System.Web.HttpContext.Current.Request.Headers["sec-ch-ua-full-version-list"];
                 LogManager.PrxLog.WriteInfo("SEC-CH-UA = {0}", secChUa);
                 LogManager.PrxLog.WriteInfo("            Mobile={0}, Platform={1}, Platform-Version={2}, Arch={3}, Bitness={4}, Model={5}", secChMobile, secChPlatform, secChPlatformVer, secChArch, secChBitnes, secChModel);
                 LogManager.PrxLog.WriteInfo("            FullVersionList={0}", secChFullVerList);

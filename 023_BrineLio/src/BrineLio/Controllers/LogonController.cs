@@ -1,5 +1,6 @@
 using Proxy.Common.Enums;
 using Proxy.PrxException;
+using BrineLio.Core;
 using static BrineLio.Core.LogManager;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,7 @@ using System.Web.Mvc;
 
 using Proxy.Common;
 using Proxy.Common.Enums;
-using static Proxy.Common.Resources.LocalizeManager;
+using Proxy.Common.Resources;
 using Proxy.Common.Utils;
 using Proxy.Entity.Web;
 using Proxy.Entity.Security;
