@@ -1,6 +1,7 @@
 // Part of the gateway stand-in (see ProxyGWClass.cs): a security object whose descriptor is
 // given in the data file as SDDL and handed out in binary form, as the gateway does.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Security.AccessControl;
 using PRXCMNLib;
@@ -10,20 +11,35 @@ namespace ProxyGWLib
     internal class GwSecurity : IProxySecurity2
     {
         private readonly Type m_Rights;
+        private readonly ICollection<string> m_Caller;
         private RawSecurityDescriptor m_Descriptor;
 
-        public GwSecurity(string sddl, Type rights)
+        /// <summary>caller: the SIDs of a console user's connection (null for the gateway's own service connection).</summary>
+        public GwSecurity(string sddl, Type rights, ICollection<string> caller = null)
         {
+            m_Caller = caller;
             m_Descriptor = string.IsNullOrEmpty(sddl)
                 ? new RawSecurityDescriptor(ControlFlags.DiscretionaryAclPresent, null, null, null, new RawAcl(GenericAcl.AclRevision, 0))
                 : new RawSecurityDescriptor(sddl);
             m_Rights = rights;
         }
 
-        /// <summary>The union of the rights the descriptor allows.</summary>
-        public int maxAccess =>
-            m_Descriptor.DiscretionaryAcl == null ? 0 : m_Descriptor.DiscretionaryAcl.OfType<CommonAce>()
-                .Where(a => a.AceType == AceType.AccessAllowed).Aggregate(0, (m, a) => m | a.AccessMask);
+        /// <summary>
+        /// The union of the rights the descriptor allows; on a user's connection only the ACEs of
+        /// the user's SIDs count, and the rights they deny are taken away.
+        /// </summary>
+        public int maxAccess
+        {
+            get
+            {
+                if (m_Descriptor.DiscretionaryAcl == null)
+                    return 0;
+                var aces = m_Descriptor.DiscretionaryAcl.OfType<CommonAce>().Where(a => m_Caller == null || m_Caller.Contains(a.SecurityIdentifier.Value)).ToList();
+                int allowed = aces.Where(a => a.AceType == AceType.AccessAllowed).Aggregate(0, (m, a) => m | a.AccessMask);
+                int denied = m_Caller == null ? 0 : aces.Where(a => a.AceType == AceType.AccessDenied).Aggregate(0, (m, a) => m | a.AccessMask);
+                return allowed & ~denied;
+            }
+        }
 
         public object sd
         {
@@ -44,6 +60,28 @@ namespace ProxyGWLib
             return name ?? "0x" + dwPermissions.ToString("X8");
         }
 
-        public IProxyAccessRights GetProxyAccessRights() => throw new NotSupportedException("The stand-in gateway lists no access rights.");
+        /// <summary>The rights of the descriptor's kind: one-bit values are specific rights, the *General sets general ones.</summary>
+        public IProxyAccessRights GetProxyAccessRights() => new GwRights(Enum.GetNames(m_Rights).Where(n => !n.Contains("_") && !n.EndsWith("AllRights"))
+            .Select(n => new GwRight(n, Convert.ToInt32(Enum.Parse(m_Rights, n)))));
+    }
+
+    internal class GwRight : IProxyAccessRight
+    {
+        public GwRight(string name, int mask)
+        {
+            this.name = name;
+            bitmask = mask;
+        }
+
+        public string name { get; }
+        public int bitmask { get; }
+        public ProxyAccessRightType rightType => (bitmask & (bitmask - 1)) == 0 ? ProxyAccessRightType.PROXY_ACCESS_SPECIFIC : ProxyAccessRightType.PROXY_ACCESS_GENERAL;
+    }
+
+    internal class GwRights : List<GwRight>, IProxyAccessRights
+    {
+        public GwRights(IEnumerable<GwRight> rights) : base(rights) { }
+
+        System.Collections.IEnumerator IProxyAccessRights.GetEnumerator() => GetEnumerator();
     }
 }

@@ -15,7 +15,7 @@ using PRXCMNLib;
 
 namespace ProxyGWLib
 {
-    public class ProxyGWClass : ProxyGW, IProxyGWSettings2
+    public partial class ProxyGWClass : ProxyGW, IProxyGWSettings2
     {
         /// <summary>The data file (relative to the program's folder); the app setting ProxyGWDataFile unless set here.</summary>
         public static string DataFile = ConfigurationManager.AppSettings["ProxyGWDataFile"];
@@ -51,8 +51,8 @@ namespace ProxyGWLib
 
         /// <summary>The gateway's id; like the SDK object's, readable without a connection (from the data file).</summary>
         public string workstationID => (string)(m_Data ?? (DataPath != null && File.Exists(DataPath) ? XElement.Load(DataPath) : Data)).Attribute("workstationID");
-        public IProxySecurity security => new GwSecurity((string)Data.Attribute("security"), typeof(GatewayRights));
-        public IProxySecurity operationSecurity => new GwSecurity((string)Data.Attribute("operationSecurity"), typeof(OperationRights));
+        public IProxySecurity security => new GwSecurity((string)Data.Attribute("security"), typeof(GatewayRights), Caller);
+        public IProxySecurity operationSecurity => new GwSecurity((string)Data.Attribute("operationSecurity"), typeof(OperationRights), Caller);
         public IProxyGWSettings settings => this;
 
         public IProxyGWHosts getHosts() => List("host");
@@ -166,6 +166,7 @@ namespace ProxyGWLib
             Diff(old, now, "hostCtrl", (f, e) => onActiveHostCtrlDataChanged?.Invoke((ActiveHostCtrlConnectionProperty)(f == 0 ? 1023 : f), new GwItem(e.Item2 ?? e.Item1, this)));
             Diff(old, now, "concurrentUser", (f, e) => onActiveConcurrentUserDataChanged?.Invoke((ActiveUserProperties)(f == 0 ? 0x1F : f), new GwItem(e.Item2 ?? e.Item1, this)));
 
+            Diff(old, now, "license", (f, e) => onLicenseDataChanged?.Invoke((LicenseProperty)f, new GwLicense(e.Item2 ?? e.Item1)));
             var pair = Tuple.Create(old, now);
             int settingsFlags = Changed(pair, "security", (int)SettingsProperty.settingspropGatewaySecurity)
                 | Changed(pair, "settingsSecurity", (int)SettingsProperty.settingspropSettingsSecurity)
@@ -226,8 +227,8 @@ namespace ProxyGWLib
 
         // IProxyGWSettings: the gateway's settings object.
         IProxyVersion IProxyGWSettings.gatewayVersion => throw new NotSupportedException("The stand-in gateway reports no version.");
-        IProxySecurity IProxyGWSettings.security => new GwSecurity((string)Data.Attribute("settingsSecurity"), typeof(SettingsRights));
-        IProxyLicenseSummary IProxyGWSettings.licenseSummary => throw new NotSupportedException("The stand-in gateway holds no licences.");
+        IProxySecurity IProxyGWSettings.security => new GwSecurity((string)Data.Attribute("settingsSecurity"), typeof(SettingsRights), Caller);
+        IProxyLicenseSummary IProxyGWSettings.licenseSummary => new GwLicenses(Data.Elements("license"));
         IProxyGWHosts IProxyGWSettings.getUnmanagedHosts() => List("unmanagedHost");
 
         /// <summary>The stand-in supports the features its data file can hold.</summary>

@@ -9,6 +9,8 @@ namespace Proxy.SDK
         NotConnected,
         Connecting,
         Connected,
+        /// <summary>The console's name for Connected.</summary>
+        CONNECTED = Connected,
         Disconnected
     }
 }

@@ -9,7 +9,7 @@ namespace Proxy.SDK
     /// (importData), every successful connect copies the gateway's hosts, groups, sessions, active
     /// data and security into the database, and the gateway's change events keep it current.
     /// </summary>
-    public class GatewayManager
+    public partial class GatewayManager
     {
         private readonly object m_Lock = new object();
         private readonly bool m_ImportData;

@@ -1,0 +1,17 @@
+namespace Proxy.Entity.Web
+{
+    /// <summary>The gateway's licence as the console shows it: ProxyLicense plus the counts and features of the gateway's licence model.</summary>
+    public class GatewayLicense : ProxyLicense
+    {
+        public int MaxConcurrentSubAdmins { get; set; }
+        public int MaxConcurrentGlobalUsers { get; set; }
+        public int MaxConcurrentPersonalUsers { get; set; }
+        public string CurrentConcurrentSubAdmins { get; set; }
+        public string CurrentConcurrentGlobalUsers { get; set; }
+        public string CurrentManagedHostsMobile { get; set; }
+        public bool RecordingSupported { get; set; }
+        public bool AutoRecordingSupported { get; set; }
+        public bool RemoteTerminalSupported { get; set; }
+        public bool RemoteManagementSupported { get; set; }
+    }
+}
