@@ -28,6 +28,8 @@ namespace PRXHALib
 
         public IProxySecurity hostSecurity => (m_Gateway?.Host(m_HostKey) ?? throw new InvalidOperationException("No host is connected.")).security;
 
+        public string accountID => m_Gateway?.accountID;
+
         public void connect(string bstrProtocol, string bstrGatewayStationSpecifier, string bstrHostKey, string bstrUser, string bstrPassword,
             string bstrHostUser, string bstrHostPassword, int bForcePrompt)
         {

@@ -122,5 +122,30 @@ namespace ProxyGWLib.Tests
             Assert.Equal("None", security.GetPermissionText(0, "GatewayRightsGeneral", "en"));
             Assert.Contains(security.ParseAccessRights("GatewayRights", 0x101, null, "en"), r => r.RightName == "gatewayReadActiveHosts" && r.IsSelected);
         }
+    
+        [Fact]
+        public void HostConnectionNeedsARunningHostAndTheHostAdminRight()
+        {
+            string hosts = $"<host key=\"H1\" isRunning=\"1\" security=\"O:BAG:BAD:(A;;0x801;;;{Bob})\"/>" +
+                $"<host key=\"H2\" isRunning=\"0\" security=\"O:BAG:BAD:(A;;0x801;;;{Bob})\"/><host key=\"H3\" isRunning=\"1\" security=\"O:BAG:BAD:(A;;0x1;;;{Bob})\"/>";
+            Connect("CORP\\bob", "O:BAG:BAD:(A;;0x1;;;WD)", hosts, out _);
+            HostConnectedState Open(string key, out HostManager host)
+            {
+                host = new HostManager();
+                var done = new ManualResetEventSlim();
+                host.ProxyConnectSucceededEvent += (s, e) => done.Set();
+                host.ProxyConnectFailedEvent += (s, e) => done.Set();
+                host.ConnectToHost("TCP|2303", "localhost", key, "CORP\\bob", "access-token", "CORP\\bob", null, false);
+                Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+                return host.ConnectedState;
+            }
+
+            Assert.Equal(HostConnectedState.Connected, Open("H1", out var connected));
+            Assert.Equal(0x801, new ProxyHostSecurityManager(connected).GetRemoteHostPermission().HostAdminRights.AccessMask);
+            Assert.Equal(Bob, connected.AccountId);
+            Assert.Equal(HostConnectedState.ConnectFailed, Open("H2", out _));
+            Assert.Equal(HostConnectedState.AuthenticationFailed, Open("H3", out var refused));
+            Assert.Equal(unchecked((int)0x80070005), refused.HostConnectErrorCode);
+        }
     }
 }

@@ -51,6 +51,8 @@ namespace PRXHALib
         void resendHostStatus();
         /// <summary>The connected account's rights on the host's admin, service and settings descriptors.</summary>
         IProxySecurity hostSecurity { get; }
+        /// <summary>The account the connection was opened under (its SID).</summary>
+        string accountID { get; }
         // The PRXHALib handler types are embedded COM types that no other assembly can raise: plain delegates of the same shape.
         event System.Action onConnectSucceeded;
         event System.Action<int> onConnectFailed;

@@ -38,7 +38,7 @@ namespace Proxy.SDK
         public string HostConnectError { get; private set; }
         public int HostConnectErrorCode { get; private set; }
         public string AccountName { get; private set; }
-        public string AccountId { get; private set; }
+        public string AccountId => m_Host?.accountID;
 
         /// <summary>The signed-in user's rights on the connected host.</summary>
         public int HostMaxAccess => Host.hostSecurity.maxAccess;
