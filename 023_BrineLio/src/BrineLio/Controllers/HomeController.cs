@@ -912,7 +912,7 @@ namespace BrineLio.Controllers
                         ViewData["DisplayToggle"] = "style=\"display:none;\"";
                     }
 
-                    var groupCol = AllUserGroupsForLoggedInUser ();
+                    IEnumerable<UserGroup> groupCol = AllUserGroupsForLoggedInUser ();
 
                     // updated to default users' home id/type instead of global/all id/type
                     ViewData["SelectedGroupId"] = SessionRepository.MyHostId;

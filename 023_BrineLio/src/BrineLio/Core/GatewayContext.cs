@@ -534,7 +534,7 @@ namespace BrineLio.Core
             }
         }
 
-        internal void GetCheckInitializationSettings(bool isInit)
+        internal void GetCheckInitializationSettings(bool isInit = false)
         {
             if (isInit)
             {

@@ -5,6 +5,7 @@ namespace Proxy.PrxException
     /// <summary>An error the web console reports to the user with its own message.</summary>
     public class BrineLioException : Exception
     {
+        public BrineLioException() { }
         public BrineLioException(string message) : base(message) { }
         public BrineLioException(string message, Exception inner) : base(message, inner) { }
     }
@@ -25,5 +26,17 @@ namespace Proxy.PrxException
     public class ProxyConnectionUrlException : Exception
     {
         public ProxyConnectionUrlException(string message) : base(message) { }
+    }
+
+    /// <summary>A request the console refuses, e.g. a directory search in an unknown domain.</summary>
+    public class ProxyException : Exception
+    {
+        public ProxyException(string message) : base(message) { }
+    }
+
+    /// <summary>The gateway's security check for the signed-in account failed.</summary>
+    public class ProxySecurityException : Exception
+    {
+        public ProxySecurityException(string message) : base(message) { }
     }
 }

@@ -32,7 +32,7 @@ namespace BrineLio.Models
             return !string.IsNullOrEmpty(memberName) && memberName.All(c => char.IsLetterOrDigit(c) || c == '_' || c == '.');
         }
 
-        internal static ActiveHostCollection ActiveHosts([DataSourceRequest] DataSourceRequest request, int tokenId, out int totalCount, TimeSpan localTimeOffset, string dateTimeFormat, bool encodeStationName)
+        internal static ActiveHostCollection ActiveHosts([DataSourceRequest] DataSourceRequest request, int tokenId, out int totalCount, TimeSpan localTimeOffset, string dateTimeFormat, bool encodeStationName = false)
         {
             // Builds a comma-separated ORDER BY list from the grid sorts, e.g. IpAddress ascending
             // then StartTime descending gives "PAM.IpAddressSortable ASC, PA.StartTime DESC". An
