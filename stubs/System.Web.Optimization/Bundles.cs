@@ -14,6 +14,9 @@ namespace System.Web.Optimization
         internal readonly List<string> Files = new List<string>();
         internal readonly string TagFormat;
 
+        /// <summary>A bundle without a transform: it renders with the tag of the Scripts/Styles call naming it.</summary>
+        public Bundle(string virtualPath) : this(virtualPath, null) { }
+
         protected Bundle(string virtualPath, string tagFormat)
         {
             Path = virtualPath;
@@ -99,6 +102,9 @@ namespace System.Web.Optimization
         private static readonly BundleCollection s_Bundles = new BundleCollection();
 
         public static BundleCollection Bundles => s_Bundles;
+
+        /// <summary>Recorded only: this stand-in always renders the files of a bundle one tag each.</summary>
+        public static bool EnableOptimizations { get; set; }
     }
 
     public static class Scripts

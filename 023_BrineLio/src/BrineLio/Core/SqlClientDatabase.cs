@@ -3,6 +3,10 @@ using System.Data;
 using System.Runtime.InteropServices;
 using ProxySDKv10;
 using Proxy.Entity;
+using MySqlConnector;
+using SqlConnection = MySqlConnector.MySqlConnection;
+using SqlCommand = MySqlConnector.MySqlCommand;
+using SqlParameter = MySqlConnector.MySqlParameter;
 
 namespace BrineLio.Core
 {
@@ -26,7 +30,7 @@ namespace BrineLio.Core
             try
             {
                 // Create a gateway object to get the workstation id.
-                objProxyGW = (ProxyGW)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("F632313B-2910-11E2-A0AC-005056C00008")));
+                objProxyGW = new ProxyGW();
                 strWorkstationId = objProxyGW.workstationID;
                 // Skips the first two characters of the gateway's workstation id before parsing.
                 // If parsing fails, gWorkstationId stays Guid.Empty and no error is raised.
@@ -43,7 +47,7 @@ namespace BrineLio.Core
             {
                 // Runs on both success and failure, so the COM reference is always released even
                 // when reading workstationID throws.
-                if (objProxyGW != null)
+                if (objProxyGW != null && Marshal.IsComObject(objProxyGW))
                 {
                     Marshal.ReleaseComObject(objProxyGW);
                 }
@@ -62,9 +66,9 @@ namespace BrineLio.Core
                     };
                     // Parameters are filled by position below, so this order must stay
                     // ComponentId, ComponentType, ProcessID.
-                    cmd.Parameters.Add(new SqlParameter("ComponentId", SqlDbType.UniqueIdentifier));
-                    cmd.Parameters.Add(new SqlParameter("ComponentType", SqlDbType.TinyInt));
-                    cmd.Parameters.Add(new SqlParameter("ProcessID", SqlDbType.Int));
+                    cmd.Parameters.Add(new SqlParameter("ComponentId", MySqlDbType.Guid));
+                    cmd.Parameters.Add(new SqlParameter("ComponentType", MySqlDbType.UByte));
+                    cmd.Parameters.Add(new SqlParameter("ProcessID", MySqlDbType.Int32));
                     cmd.Parameters[0].Value = gWorkstationId;
                     // componentType is sent as TinyInt, so only values 0 to 255 fit that column
                     // type.

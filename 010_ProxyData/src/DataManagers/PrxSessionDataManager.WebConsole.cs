@@ -1,0 +1,54 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Proxy.Entity.Web;
+
+namespace Proxy.Data
+{
+    /// <summary>The console's recording searches over PrxSession, with the recorded host's workstation row.</summary>
+    public partial class PrxSessionDataManager
+    {
+        private const string SessionColumns = "s.SessionId, s.HostKey, s.WorkstationId, s.WorkstationUser, s.RecordingFile, s.SizeBytes, s.StartTime, s.Duration, s.StartedBy, " +
+            "s.ExtensionTag, w.StationName, w.IpAddress, w.Transience";
+        private static readonly Regex s_OrderBy = new Regex(@"^[\w\., ]*$");
+
+        /// <summary>
+        /// A page (0-based PageNumber) of the sessions matching the criteria (null: any; recording spans in seconds). An account whose
+        /// token is not a system or administrator account sees only the hosts listed for the criteria's user.
+        /// </summary>
+        public UserSessionCollection GetSessionForCriteria(UserSessionSearchCriteria sc, int tokenId, out int totalCount)
+        {
+            var result = new UserSessionCollection();
+            result.AddRange(m_Db.Page(SessionColumns, "FROM PrxSession s LEFT JOIN PrxWorkstation w ON w.HostId = s.WorkstationId " +
+                "WHERE (@station IS NULL OR w.StationName LIKE @station) AND (@from IS NULL OR s.StartTime >= @from) AND (@to IS NULL OR s.StartTime <= @to) " +
+                "AND (@startedBy IS NULL OR s.StartedBy LIKE @startedBy) AND (@minSpan IS NULL OR s.Duration >= @minSpan) AND (@maxSpan IS NULL OR s.Duration <= @maxSpan) " +
+                "AND (@wsUser IS NULL OR s.WorkstationUser LIKE @wsUser) AND (EXISTS (SELECT 1 FROM PrxAccount a WHERE a.TokenId = @token AND a.UserCategory IN (0, 1)) " +
+                "OR s.WorkstationId IN (SELECT u.HostId FROM PrxUserHost u WHERE u.UserName = @user AND u.UserCategory = @category))",
+                !string.IsNullOrEmpty(sc.SortExpression) && s_OrderBy.IsMatch(sc.SortExpression) ? sc.SortExpression : "StartTime DESC",
+                sc.PageNumber * sc.RowsPerPage, sc.RowsPerPage, r => ReadSession(r, TimeSpan.Zero, null), out totalCount,
+                "@station", sc.StationName, "@from", sc.StartTime, "@to", sc.EndTime, "@startedBy", sc.StartedBy, "@minSpan", sc.StartRecSpan, "@maxSpan", sc.EndRecSpan,
+                "@wsUser", sc.WorkstationUser, "@token", tokenId, "@user", sc.UserName, "@category", sc.UserCategory));
+            return result;
+        }
+
+        /// <summary>One session with its start shifted by localTimeOffset, null when it is unknown.</summary>
+        public UserSession GetSessionById(Guid sessionId, TimeSpan localTimeOffset, string dateTimeFormat)
+        {
+            return m_Db.Query("SELECT " + SessionColumns + " FROM PrxSession s LEFT JOIN PrxWorkstation w ON w.HostId = s.WorkstationId WHERE s.SessionId = @id",
+                r => ReadSession(r, localTimeOffset, dateTimeFormat), "@id", sessionId).FirstOrDefault();
+        }
+
+        private static UserSession ReadSession(IDataRecord r, TimeSpan localTimeOffset, string dateTimeFormat)
+        {
+            return new UserSession
+            {
+                SessionId = DataManagerDb.Id(r, "SessionId"), HostKey = DataManagerDb.Text(r, "HostKey"), WorkstationId = DataManagerDb.Id(r, "WorkstationId"),
+                WorkstationUser = DataManagerDb.Text(r, "WorkstationUser"), RecordingFile = DataManagerDb.Text(r, "RecordingFile"), SizeBytes = DataManagerDb.Long(r, "SizeBytes"),
+                StartTime = DataManagerDb.Time(r, "StartTime").Add(localTimeOffset), Duration = Convert.ToDouble(r["Duration"]), StartedBy = DataManagerDb.Text(r, "StartedBy"),
+                ExtensionTag = DataManagerDb.Text(r, "ExtensionTag"), StationName = DataManagerDb.Text(r, "StationName") ?? DataManagerDb.Text(r, "HostKey"),
+                HostIpAddress = DataManagerDb.Text(r, "IpAddress"), Transience = (int)DataManagerDb.Long(r, "Transience"), DateTimeFormat = dateTimeFormat
+            };
+        }
+    }
+}
