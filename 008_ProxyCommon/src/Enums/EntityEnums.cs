@@ -13,7 +13,11 @@ namespace Proxy.Common.Enums
         Normal,
         OK,
         Add,
-        Deleted
+        Deleted,
+        Modified,
+        // The console's names: a new entry is one to add, a removed one is deleted.
+        New = Add,
+        Removed = Deleted
     }
 
     /// <summary>How far an ACE applies down the group/host tree.</summary>
@@ -58,7 +62,13 @@ namespace Proxy.Common.Enums
         IPV4Mask,
         IPV4Count,
         IPV6,
-        IPV6Count
+        IPV6Count,
+        // The console's names for the same forms: single address, mask, count, IPv6 prefix.
+        IPv4Single = StandardAddress,
+        IPv4Subnet = IPV4Mask,
+        IPv4Range = IPV4Count,
+        IPv6Single = IPV6,
+        IPv6Subnet = IPV6Count
     }
 
     /// <summary>Poll address kind: broadcast or scan over IPv4, IPv6 link/site broadcast, one IPv6 host.</summary>
@@ -121,7 +131,12 @@ namespace Proxy.Common.Enums
         GrpSys_Diagnostic = GrpSystem | 0x00000004,
         GrpSys_ProvisionHost = GrpSystem | 0x00000008,
         GrpSys_Remote_Support = GrpSystem | 0x00000010,
-        GrpUnmanagedHosts = GrpSystem | 0x00000020
+        GrpUnmanagedHosts = GrpSystem | 0x00000020,
+        GrpActiveDirectory = 0x00000100,
+        // The console's own "My Hosts" entry: every type bit but the host one.
+        GroupTypeHost = 0x00000001,
+        GroupTypeAll = unchecked((int)0xC0000041),
+        GrpMyHosts = GroupTypeAll - GroupTypeHost
     }
 
     /// <summary>ProxyGWLib.HostGroupingPolicy.</summary>
@@ -401,7 +416,20 @@ namespace Proxy.Common.Enums
         HostSpecificSettingsRights,
         SessionSpecificViewRights,
         WksHostSpecificRights,
-        WksSessionSpecificRights
+        WksSessionSpecificRights,
+        // Security objects the console edits: gateway, group, host and remote-host descriptors.
+        GATEWAY_DATA,
+        GATEWAY_OPERATION,
+        GATEWAY_SETTINGS,
+        GROUP_GROUP,
+        GROUP_HOST,
+        GROUP_SESSION,
+        HOST_HOST,
+        HOST_SESSION,
+        REMOTE_HOST_ADMIN,
+        REMOTE_HOST_SERVICE,
+        REMOTE_HOST_SETTINGS,
+        TSUSERS
     }
 
     /// <summary>Services a host lets masters use (bit mask, the HostServicesEnabled setting).</summary>

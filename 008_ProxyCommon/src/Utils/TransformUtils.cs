@@ -3,7 +3,7 @@ using System.Security.Principal;
 
 namespace Proxy.Common.Utils
 {
-    public static class TransformUtils
+    public static partial class TransformUtils
     {
         /// <summary>
         /// The account name (DOMAIN\user) of a SID; a SID that does not resolve on this machine
