@@ -33,5 +33,22 @@ namespace Proxy.Data
         public static bool Bool(IDataRecord r, string name) => Long(r, name) != 0;
         public static Guid Id(IDataRecord r, string name) { Guid g; Guid.TryParse(Text(r, name), out g); return g; }
         public static DateTime Time(IDataRecord r, string name) { int i = r.GetOrdinal(name); return r.IsDBNull(i) ? DateTime.MinValue : r.GetDateTime(i); }
+
+        /// <summary>A new T whose public settable properties take the columns of the same name (Guid text, enum numbers and 0/1 converted).</summary>
+        public static T Map<T>(IDataRecord r) where T : new()
+        {
+            var item = new T();
+            for (int i = 0; i < r.FieldCount; i++)
+            {
+                var property = typeof(T).GetProperty(r.GetName(i));
+                if (property == null || property.GetSetMethod() == null || r.IsDBNull(i))
+                    continue;
+                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                object value = r.GetValue(i);
+                property.SetValue(item, type == typeof(Guid) ? (value is Guid ? value : Guid.Parse(value.ToString())) : type.IsEnum ? Enum.ToObject(type, Convert.ToInt64(value))
+                    : type == typeof(string) ? Convert.ToString(value) : Convert.ChangeType(value, type));
+            }
+            return item;
+        }
     }
 }
