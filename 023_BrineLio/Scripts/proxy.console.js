@@ -1,0 +1,37 @@
+// The console's home page: loads the dashboard widgets (partial views) and fills their grids
+// from the JSON the Select/Read actions return; every POST carries the anti-forgery token.
+(function () {
+    var token = document.querySelector('input[name="__RequestVerificationToken"]').value;
+    function post(url) {
+        return fetch(url, { method: 'POST', credentials: 'same-origin',
+            headers: { 'Content-Type': 'application/x-www-form-urlencoded' },
+            body: '__RequestVerificationToken=' + encodeURIComponent(token) });
+    }
+    function logoffIfAsked(text) {
+        if (text === 'logoff') { location.href = '/Logon/LogOut'; return true; }
+        return false;
+    }
+    function fillGrid(table) {
+        var columns = table.getAttribute('data-columns').split(',');
+        post(table.getAttribute('data-read')).then(function (r) { return r.text(); }).then(function (text) {
+            if (logoffIfAsked(text)) return;
+            var json = JSON.parse(text), rows = json.Data || json;
+            var head = '<tr>' + columns.map(function (c) { return '<th>' + c + '</th>'; }).join('') + '</tr>';
+            var body = (rows.length ? rows : []).map(function (row) {
+                return '<tr>' + columns.map(function (c) {
+                    var td = document.createElement('td'); td.textContent = row[c] == null ? '' : row[c]; return td.outerHTML;
+                }).join('') + '</tr>';
+            }).join('');
+            table.innerHTML = head + (body || '<tr><td colspan="' + columns.length + '">No items</td></tr>');
+        });
+    }
+    function load(element) {
+        post(element.getAttribute('data-load')).then(function (r) { return r.text(); }).then(function (html) {
+            if (logoffIfAsked(html)) return;
+            element.innerHTML = html;
+            element.querySelectorAll('[data-load]').forEach(load);
+            element.querySelectorAll('table[data-read]').forEach(fillGrid);
+        });
+    }
+    load(document.getElementById('dashboard'));
+})();

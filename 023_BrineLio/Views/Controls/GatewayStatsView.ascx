@@ -1,0 +1,3 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
+<h2>Gateway Statistics</h2>
+<table class="grid" data-read="/Home/ReadGatewayStats" data-columns="SettingDescription,SettingValue"></table>

@@ -1,0 +1,15 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.ProxyMenu>" %>
+<ul class="menu <%: Model.MenuClass %>">
+<% foreach (var link in Model.MenuLinks) { if (!link.IsEnabled && link.HideWhenDisabled) continue; %>
+    <li class="<%: link.Class %>">
+        <% if (link.IsEnabled) { %><a href="<%: Url.Action(link.LinkAction, link.LinkController) %>"><%: link.LinkText %></a><% } else { %><span class="disabled"><%: link.LinkText %></span><% } %>
+        <% if (link.SubMenuLinks != null) { %>
+        <ul class="submenu">
+            <% foreach (var sub in link.SubMenuLinks) { if (!sub.IsEnabled && sub.HideWhenDisabled) continue; %>
+            <li class="<%: sub.Class %>"><% if (sub.IsEnabled) { %><a href="<%: Url.Action(sub.LinkAction, sub.LinkController) %>"><%: sub.LinkText %></a><% } else { %><span class="disabled"><%: sub.LinkText %></span><% } %></li>
+            <% } %>
+        </ul>
+        <% } %>
+    </li>
+<% } %>
+</ul>
