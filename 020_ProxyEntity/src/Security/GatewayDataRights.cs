@@ -9,7 +9,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Rights Entity class for Gateway Data.
     /// </summary>
-    public class GatewayDataRights : SecurityRights
+    public partial class GatewayDataRights : SecurityRights
     {
         /// <summary>
         /// A new entry, marked for adding by the base class.

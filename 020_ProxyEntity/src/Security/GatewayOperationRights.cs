@@ -9,7 +9,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Rights Entity class for Gateway Operations.
     /// </summary>
-    public class GatewayOperationRights : SecurityRights
+    public partial class GatewayOperationRights : SecurityRights
     {
         /// <summary>
         /// A new entry, marked for adding by the base class.

@@ -14,7 +14,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Rights Entity class for Gateway Settings.
     /// </summary>
-    public class GatewaySettingsRights : SecurityRights
+    public partial class GatewaySettingsRights : SecurityRights
     {
         /// <summary>
         /// A new entry, marked for adding by the base class.

@@ -14,7 +14,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Rights Entity class for Groups.
     /// </summary>
-    public class GroupRights : SecurityRights
+    public partial class GroupRights : SecurityRights
     {
         /// <summary>
         /// A new entry, marked for adding by the base class.

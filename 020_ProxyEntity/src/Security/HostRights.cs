@@ -5,7 +5,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Data Item In Host Bag
     /// </summary>
-    public class HostRights : SecurityRights
+    public partial class HostRights : SecurityRights
     {
         /// <summary>
         /// Constructor

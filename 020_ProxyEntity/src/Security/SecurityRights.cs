@@ -15,7 +15,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Base class for Security Right Entities
     /// </summary>
-    public abstract class SecurityRights : ProxyBase
+    public abstract partial class SecurityRights : ProxyBase
     {
         #region Constructors
         /// <summary>

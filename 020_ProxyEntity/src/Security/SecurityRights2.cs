@@ -8,7 +8,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Base class for Security Right Entities
     /// </summary>
-    public abstract class SecurityRights2 : ProxyBase
+    public abstract partial class SecurityRights2 : ProxyBase
     {
         #region Constructors
         /// <summary>

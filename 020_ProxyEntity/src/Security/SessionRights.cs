@@ -14,7 +14,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Rights Entity class for Session.
     /// </summary>
-    public class SessionRights : SecurityRights
+    public partial class SessionRights : SecurityRights
     {
         /// <summary>
         /// A new entry, marked for adding by the base class.

@@ -7,7 +7,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// User Rights on "workstation session" object
     /// </summary>
-    public class WksSessionRights : SecurityRights2
+    public partial class WksSessionRights : SecurityRights2
     {
         /// <summary>
         /// Default Constructor

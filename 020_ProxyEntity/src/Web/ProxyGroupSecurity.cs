@@ -8,7 +8,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// One access entry on a group, with group, session and host rights and their display text.
     /// </summary>
-    public class ProxyGroupSecurity : BrineLioBase
+    public partial class ProxyGroupSecurity : BrineLioBase
     {
         public Guid GroupId { get; set; }
         public string UniqueId { get; set; }

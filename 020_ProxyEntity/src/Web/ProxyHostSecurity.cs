@@ -8,7 +8,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// One access entry on a host, with host and session rights and their display text.
     /// </summary>
-    public class ProxyHostSecurity : BrineLioBase
+    public partial class ProxyHostSecurity : BrineLioBase
     {
         public string HostKey { get; set; }
         public string UniqueId { get; set; }

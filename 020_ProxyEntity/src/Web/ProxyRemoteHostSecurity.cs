@@ -10,7 +10,7 @@ namespace Proxy.Entity.Web
     /// One access-control entry on a remote host, with the raw rights flags and their display text
     /// kept side by side.
     /// </summary>
-    public class ProxyRemoteHostSecurity : BrineLioBase
+    public partial class ProxyRemoteHostSecurity : BrineLioBase
     {
         #region Constructors
         public ProxyRemoteHostSecurity()

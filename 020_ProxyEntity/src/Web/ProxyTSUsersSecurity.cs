@@ -11,7 +11,7 @@ namespace Proxy.Entity.Web
     /// One identity's terminal user rights on a host, with its ACE type and display text for the
     /// permissions page.
     /// </summary>
-    public class ProxyTSUsersSecurity : BrineLioBase
+    public partial class ProxyTSUsersSecurity : BrineLioBase
     {
         #region "Properties"
         /// <summary>
