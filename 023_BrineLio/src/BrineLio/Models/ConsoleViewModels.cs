@@ -46,11 +46,4 @@ namespace BrineLio.Models.Home
         public string User { get; set; }
         public string HostPIN { get; set; }
     }
-
-    /// <summary>The gateway's license model as GatewayLicense.LicenseModel numbers it (1 personal, 4 hosted).</summary>
-    public enum LicenseModel
-    {
-        Proxy = 1,
-        Hosted = 4
-    }
 }
