@@ -55,8 +55,7 @@ namespace BrineLio
             if (!string.IsNullOrWhiteSpace(GlobalState.StartupConfiguration.TrustedDeviceList))
             {
                 LogManager.PrxLog.WriteInfo("ProxyRedirectToCannonicalURLClass remote ipaddress='{0}'", remoteIPAddress);
-                Type networkUtilsType = Type.GetTypeFromCLSID(new Guid("F63231F9-2910-11E2-A0AC-005056C00008"));
-                ProxySDKv10.ProxyNetworkUtilities networkUtils = (ProxySDKv10.ProxyNetworkUtilities)Activator.CreateInstance(networkUtilsType);
+                ProxySDKv10.ProxyNetworkUtilities networkUtils = new ProxySDKv10.ProxyNetworkUtilitiesClass();
                 trustedDevice = networkUtils.EvaluateLocalNetworkAddress(remoteIPAddress, GlobalState.StartupConfiguration.TrustedDeviceList) != 0;
             }
 

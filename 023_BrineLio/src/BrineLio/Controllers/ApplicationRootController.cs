@@ -264,7 +264,7 @@ namespace BrineLio.Controllers
                     ProxyGW objPrxGw=null;
                     try
                     {
-                        objPrxGw = (ProxyGW)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new System.Guid("F632313B-2910-11E2-A0AC-005056C00008")));
+                        objPrxGw = new ProxyGWClass();
                         string workstationid = objPrxGw.workstationID;
                         // Skips the first two characters of the workstation ID before parsing; a
                         // shorter or non-GUID ID throws FormatException or
@@ -275,7 +275,7 @@ namespace BrineLio.Controllers
                     finally
                     {
                         // Runs even when creation failed; objPrxGw is then still null.
-                        Marshal.ReleaseComObject(objPrxGw);
+                        if (objPrxGw != null && Marshal.IsComObject(objPrxGw)) Marshal.ReleaseComObject(objPrxGw);
                     }
                 }
                 return (string)System.Web.HttpContext.Current.Application["GATEWAYID"];

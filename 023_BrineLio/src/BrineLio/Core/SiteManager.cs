@@ -258,7 +258,7 @@ namespace BrineLio.Core
                     retVal = clientIPAddress;
                     // A new COM instance is created from its CLSID on each call. IsIPAddressLocal
                     // uses the same CLSID.
-                    IProxyNetworkUtilities NetUtility = (IProxyNetworkUtilities)System.Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("F63231F9-2910-11E2-A0AC-005056C00008")));
+                    IProxyNetworkUtilities NetUtility = new ProxyNetworkUtilitiesClass();
                     // The evaluator returns 0 for an address outside the internal networks and
                     // non-zero for internal ones. IsIPAddressLocal uses the same test. If creating
                     // or calling the component throws, the catch returns the bare address set
@@ -1047,7 +1047,7 @@ namespace BrineLio.Core
                 {
                     config.GetNetworkConfiguration(out internalAdapterIPs, out internalAdapterSubnetMasks, out internalExceptions);
                 }
-                IProxyNetworkUtilities NetUtility = (IProxyNetworkUtilities)System.Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("F63231F9-2910-11E2-A0AC-005056C00008")));
+                IProxyNetworkUtilities NetUtility = new ProxyNetworkUtilitiesClass();
 
                 retVal = (NetUtility.EvaluateLocalNetworkAddressWithExceptions(
                     ProxyUtils.EvaluateClientIpAddress(xForwardedFor, remoteAddr, internalAdapterIPs, internalAdapterSubnetMasks, internalExceptions),
