@@ -6,7 +6,7 @@ namespace Proxy.Entity.Web
     /// Host group as listed in the tree and group pages, carrying display text and per-user
     /// permission flags.
     /// </summary>
-    public class UserGroup : BrineLioBase
+    public partial class UserGroup : BrineLioBase
     {
         private long _ordinal;
         /// <summary>

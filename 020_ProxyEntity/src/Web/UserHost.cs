@@ -7,7 +7,7 @@ namespace Proxy.Entity.Web
     /// Full host row for the host lists. Some display text is computed here, while every image,
     /// colour and permission value is set by the caller.
     /// </summary>
-    public class UserHost : BrineLioBase
+    public partial class UserHost : BrineLioBase
     {
         /// <summary>
         /// Host Id associated with the host

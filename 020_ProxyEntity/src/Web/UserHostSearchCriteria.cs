@@ -7,7 +7,7 @@ namespace Proxy.Entity.Web
     /// Filter and paging inputs for a host search. Unset strings and null times are left for the
     /// search code to interpret.
     /// </summary>
-    public class UserHostSearchCriteria : BrineLioBase
+    public partial class UserHostSearchCriteria : BrineLioBase
     {
 
         /// <summary>
