@@ -260,7 +260,7 @@ namespace BrineLio.Controllers
             bool isCoImplantedReady = IsBrowserHostLinkable(out isMasterReady);
             bool isWin = BrowserInfo.BrowserOSType.Equals("win");
 
-            var ccSG = HttpContext.Current.Request.Cookies.Get("ProxyProMasterIsDefault");
+            var ccSG = System.Web.HttpContext.Current.Request.Cookies.Get("ProxyProMasterIsDefault");
             bool isMasterTheDefault = ccSG != null && ccSG.Value == "true";
 
             bool displayRemoteTerminal = isWin;
