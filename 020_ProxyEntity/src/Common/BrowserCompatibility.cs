@@ -8,7 +8,7 @@ namespace Proxy.Entity.Common
     /// DisplayFieldset is "nodisplay" when no note is shown.
     /// </summary>
     [Serializable]
-    public class BrowserCompatibility
+    public partial class BrowserCompatibility
     {
         public string ProductName { get; set; }
         public string BrandName { get; set; }

@@ -5,7 +5,7 @@ namespace Proxy.Entity.Common
     /// <summary>
     /// A navigation section. Properties can only be set through the full constructor.
     /// </summary>
-    public class ProxySection : BrineLioBase
+    public partial class ProxySection : BrineLioBase
     {
         public ProxySection()
             : base() { }

@@ -7,7 +7,7 @@ namespace Proxy.Entity.Common
     /// <summary>
     /// Sections of the navigation tree, searchable by id.
     /// </summary>
-    public class ProxySectionCollection : ProxyCollectionBase<ProxySection>
+    public partial class ProxySectionCollection : ProxyCollectionBase<ProxySection>
     {
         public ProxySectionCollection()
             : base()
