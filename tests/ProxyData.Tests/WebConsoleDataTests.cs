@@ -91,6 +91,23 @@ namespace ProxyData.Tests
         }
 
         [Fact]
+        public void AccountsWidgetCountsTheHostsOfEachLicenseHolder()
+        {
+            Master(1, "w=alpha", "10.0.0.1", 1, Guid.NewGuid().ToString());
+            Master(2, "w=beta", "10.0.0.1", 1, Guid.NewGuid().ToString());
+            Sql("INSERT INTO PrxActiveConcurrentUser (Id, LicenseCount, StartTime, AuthenticatedUser, UserCategory, IpAddress, MasterIdList) VALUES " +
+                "(7, 1, UTC_TIMESTAMP(), 'CORP\\\\ann', 2, '10.0.0.1', '1, 2'), (8, 1, UTC_TIMESTAMP() - INTERVAL 1 HOUR, 'CORP\\\\bob', 2, '10.0.0.2', NULL)", true);
+
+            using (var active = new PrxActiveDataManager())
+            {
+                int total;
+                var users = active.GetActiveConcurrentData(0, 5, "T1.IpAddressSortable DESC", out total, TimeSpan.Zero, "yyyy-MM-dd");
+                Assert.Equal(new[] { 0, 2 }, users.Select(u => u.ConnectedHostCount));
+                Assert.Equal(2, users[0].TotalCount);
+            }
+        }
+
+        [Fact]
         public void AuditsOfTheLastDayFilterByServiceAndStatusAndPage()
         {
             DateTime now = DateTime.UtcNow;
