@@ -7,7 +7,7 @@ namespace Proxy.Entity.Gateway
     /// <summary>
     /// One settings grid row. ValueExt renders its group header and action button as HTML.
     /// </summary>
-    public class SettingItem : BrineLioBase
+    public partial class SettingItem : BrineLioBase
     {
         public int SettingType { get; set; }
 

@@ -5,7 +5,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// Directory search hit variant that carries an email address and a separate UPN field.
     /// </summary>
-    public class ADSearchResult : BrineLioBase
+    public partial class ADSearchResult : BrineLioBase
     {
         public string Name { get; set; }
         public string DisplayName { get; set; }

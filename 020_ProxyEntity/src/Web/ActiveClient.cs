@@ -5,7 +5,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// One client connection as shown in the active-clients list.
     /// </summary>
-    public class ActiveClient : BrineLioBase
+    public partial class ActiveClient : BrineLioBase
     {
         public string ClientKey
         {

@@ -7,7 +7,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// One active licensed user row in the console grid.
     /// </summary>
-    public class ActiveConcurrentUser : BrineLioBase
+    public partial class ActiveConcurrentUser : BrineLioBase
     {
         public string AuthenticatedUser { get; set; }
 

@@ -8,7 +8,7 @@ namespace Proxy.Entity.Web
     /// One row of detail under an active licensed user: a connection or service, with its status
     /// images.
     /// </summary>
-    public class ActiveConcurrentUserDetail : BrineLioBase
+    public partial class ActiveConcurrentUserDetail : BrineLioBase
     {
         public string AuthenticatedUser { get; set; }
 

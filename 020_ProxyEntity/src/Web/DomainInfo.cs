@@ -6,7 +6,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// A domain offered in account searches.
     /// </summary>
-    public class DomainInfo : BrineLioBase
+    public partial class DomainInfo : BrineLioBase
     {
         public string NetBIOSName { get; set; }
         /// <summary>

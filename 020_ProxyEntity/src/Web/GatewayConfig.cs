@@ -3,7 +3,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// One gateway a host is configured to report to, as the host settings page lists it.
     /// </summary>
-    public class GatewayConfig : BrineLioBase
+    public partial class GatewayConfig : BrineLioBase
     {
         public string GatewayDisplayName { get; set; }
         public string GatewayStationSpecifier { get; set; }

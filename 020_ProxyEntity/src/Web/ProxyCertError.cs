@@ -3,7 +3,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// The certificate error a gateway connection test met; null on the event when there was none.
     /// </summary>
-    public class ProxyCertError : BrineLioBase
+    public partial class ProxyCertError : BrineLioBase
     {
     }
 }

@@ -9,7 +9,7 @@ namespace Proxy.Entity.Web
     /// One event history row. Times are FILETIME ticks in UTC, shifted by LocalTimeOffset for
     /// display.
     /// </summary>
-    public class ProxyEventData : BrineLioBase
+    public partial class ProxyEventData : BrineLioBase
     {
         public ProxyEventData()
         {

@@ -284,7 +284,7 @@ namespace Proxy.Entity.Web
         }
     }
 
-    public class GroupsListItem : BrineLioBase
+    public partial class GroupsListItem : BrineLioBase
     {
         public System.Guid GroupId { get; set; }
 

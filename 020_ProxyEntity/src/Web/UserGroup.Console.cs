@@ -10,7 +10,13 @@ namespace Proxy.Entity.Web
         public int Level { get; set; }
         public bool HasChildren { get; set; }
         public bool InheritPermissions { get; set; }
-        public string GroupNameWithParentPath { get; set; }
+        /// <summary>The names of the groups above this one, joined with " &gt; "; empty for a root group.</summary>
+        public string GroupParentPath { get; set; }
+
+        public string GroupNameWithParentPath
+        {
+            get { return string.IsNullOrEmpty(GroupParentPath) ? GroupName : GroupParentPath + " > " + GroupName; }
+        }
 
         public int GroupMaxAccess { get; set; }
         public int HostMaxAccess { get; set; }

@@ -9,7 +9,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// One recorded session, with grouping labels for the recordings list.
     /// </summary>
-    public class UserSession : BrineLioBase
+    public partial class UserSession : BrineLioBase
     {
         public string HostKey { get; set; }
         public Guid WorkstationId { get; set; }
