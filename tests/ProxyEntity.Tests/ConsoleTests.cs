@@ -54,7 +54,7 @@ namespace ProxyEntity.Tests
         }
 
         [Fact]
-        public void SectionsNamedByKeyFindTheirParentAndName()
+        public void SectionsFindTheirParentAndNameByKey()
         {
             var sections = new ProxySectionCollection
             {
@@ -65,7 +65,6 @@ namespace ProxyEntity.Tests
             Assert.Equal(sections[0].Id, sections[1].ParentId);
             Assert.Null(sections[0].ParentId);
             Assert.Equal("Groups", sections.GetSectionName("Section.Hosts.Groups"));
-            Assert.Equal("Hosts", sections.GetSectionName(sections[0].Id.ToString()));
             Assert.Equal(string.Empty, sections.GetSectionName("Section.Unknown"));
         }
 

@@ -14,7 +14,7 @@ namespace Proxy.Entity.Common
         /// ParentId is null for a top-level section. DisplaySequence orders sections among their
         /// siblings.
         /// </summary>
-        public ProxySection(Guid id, Guid? parentId, string displayName, string controller, string controllerAction, bool isActive, int displaySequence)
+        public ProxySection(string id, string parentId, string displayName, string controller, string controllerAction, bool isActive, int displaySequence)
             : base()
         {
             Id = id;
@@ -26,9 +26,9 @@ namespace Proxy.Entity.Common
             DisplaySequence = displaySequence;
         }
 
-        public Guid Id { get; private set; }
+        public string Id { get; private set; }
         
-        public Guid? ParentId { get; private set; }
+        public string ParentId { get; private set; }
 
         public string DisplayName { get; private set; }
         

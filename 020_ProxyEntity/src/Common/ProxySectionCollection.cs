@@ -21,7 +21,7 @@ namespace Proxy.Entity.Common
         /// when none matches or the lookup throws, so callers never see null from a missing
         /// section.
         /// </summary>
-        public string GetSectionName(Guid sectionId)
+        public string GetSectionName(string sectionId)
         {
             string retSection = string.Empty;
             try

@@ -7,7 +7,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// User Rights on "host advanced" object
     /// </summary>
-    public partial class HostAdminRights : SecurityRights2
+    public partial class HostAdminRights : SecurityRights
     {
         /// <summary>
         /// Default Constructor

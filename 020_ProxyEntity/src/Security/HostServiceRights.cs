@@ -7,7 +7,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// User Rights on "host services" object
     /// </summary>
-    public partial class HostServiceRights : SecurityRights2
+    public partial class HostServiceRights : SecurityRights
     {
         /// <summary>
         /// Default Constructor

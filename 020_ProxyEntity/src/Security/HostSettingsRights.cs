@@ -7,7 +7,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// User Rights on "host settings" object
     /// </summary>
-    public partial class HostSettingsRights : SecurityRights2
+    public partial class HostSettingsRights : SecurityRights
     {
         /// <summary>
         /// Default Constructor

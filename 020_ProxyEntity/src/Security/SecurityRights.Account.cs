@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using Proxy.Common.Enums;
@@ -96,28 +97,54 @@ namespace Proxy.Entity.Security
             return rights;
         }
 
-        private static CommonAce AccountAce(int accessMask, string accountId, bool isInherited, PropagationType propagationType)
+        private static CommonAce AccountAce(int accessMask, string accountId, bool isInherited, PropagationType propagationType, AceType aceType = AceType.AccessAllowed)
         {
             AceFlags flags = isInherited ? AceFlags.Inherited : AceFlags.None;
             if (propagationType != PropagationType.CurrentObject)
                 flags |= AceFlags.ContainerInherit | AceFlags.ObjectInherit;
             if (propagationType == PropagationType.ChildObjects)
                 flags |= AceFlags.InheritOnly;
-            return new CommonAce(flags, AceQualifier.AccessAllowed, accessMask, new SecurityIdentifier(accountId), false, null);
+            return new CommonAce(flags, aceType == AceType.AccessDenied ? AceQualifier.AccessDenied : AceQualifier.AccessAllowed, accessMask, new SecurityIdentifier(accountId), false, null);
         }
     }
 
-    /// <summary>The console's account names for the identity of a host-side right.</summary>
-    public abstract partial class SecurityRights2
+    /// <summary>
+    /// Rights read from a gateway entry or its values (the host-side rights): an ACE of the given
+    /// type for the identity's SID, the mask as selected rights until the rights lists are parsed.
+    /// </summary>
+    public abstract partial class SecurityRights
     {
-        public int IdentityId { get; set; }
+        protected SecurityRights(SecurityAce secAce)
+            : this(secAce.AccessMask, secAce.IdentitySAMName, secAce.IdentitySid, secAce.IdentityUPNName, secAce.IdentityType, secAce.IsInherited, secAce.ParentId, secAce.ParentName, secAce.PropagatinType) { }
 
-        public string AccountName { get { return IdentityName; } set { IdentityName = value; } }
+        protected SecurityRights(int accessMask, string identityName, string identitySid, string identityUPNName, ProxyAccountType identityType, bool isAceInherited, Guid parentId, string parentName, PropagationType propagationType)
+            : this(accessMask, identityName, identitySid, identityUPNName, identityType, isAceInherited, parentId, parentName, propagationType, AceType.AccessAllowed, null) { }
 
-        public string AccountId { get { return UserSID; } set { UserSID = value; } }
+        protected SecurityRights(int accessMask, string identityName, string identitySid, string identityUPNName, ProxyAccountType identityType, bool isAceInherited, Guid parentId, string parentName, PropagationType propagationType, AceType aceType, string entryId)
+            : this(AccountAce(accessMask, identitySid, isAceInherited, propagationType, aceType))
+        {
+            SpecificRights = MaskRights(accessMask);
+            UserName = identityName;
+            UserSID = identitySid;
+            IdentityUPNName = identityUPNName;
+            AccountType = identityType;
+            ParentId = parentId;
+            ParentName = parentName;
+            EntryId = entryId;
+        }
 
-        public ProxyAccountType AccountType { get { return IdentityType; } set { IdentityType = value; } }
+        public string IdentityName { get { return UserName; } set { UserName = value; } }
 
-        public string AccountAuthority { get; set; }
+        public string IdentityUPNName { get; set; }
+
+        public ProxyAccountType IdentityType { get { return AccountType; } set { AccountType = value; } }
+
+        /// <summary>"True|SID|{parent id}": entries inherited from different parents stay apart.</summary>
+        [IgnoreDataMember]
+        public string UniqueIdExt { get { return IsInherited.ToString() + "|" + UserSID + "|" + ParentId.ToString("B"); } }
+
+        /// <summary>"True|SID|Allow": allow and deny entries of one account stay apart.</summary>
+        [IgnoreDataMember]
+        public string UniqueIdWithACE { get { return IsInherited.ToString() + "|" + UserSID + "|" + AceTypeText; } }
     }
 }

@@ -15,12 +15,22 @@ namespace Proxy.Entity.Security
 
     public partial class HostRights
     {
+        public HostRights(SecurityAce secAce) : base(secAce) { }
+
+        public HostRights(int accessMask, string identityName, string identitySid, string identityUPNName, ProxyAccountType identityType, bool isAceInherited, Guid parentId, string parentName, PropagationType propagationType)
+            : base(accessMask, identityName, identitySid, identityUPNName, identityType, isAceInherited, parentId, parentName, propagationType) { }
+
         public HostRights(int accessMask, int identityId, string accountName, string accountId, string accountAuthority, ProxyAccountType accountType, bool isInherited, Guid parentId, string parentName, PropagationType propagationType)
             : base(accessMask, identityId, accountName, accountId, accountAuthority, accountType, isInherited, parentId, parentName, propagationType) { }
     }
 
     public partial class SessionRights
     {
+        public SessionRights(SecurityAce secAce) : base(secAce) { }
+
+        public SessionRights(int accessMask, string identityName, string identitySid, string identityUPNName, ProxyAccountType identityType, bool isAceInherited, Guid parentId, string parentName, PropagationType propagationType)
+            : base(accessMask, identityName, identitySid, identityUPNName, identityType, isAceInherited, parentId, parentName, propagationType) { }
+
         public SessionRights(int accessMask, int identityId, string accountName, string accountId, string accountAuthority, ProxyAccountType accountType, bool isInherited, Guid parentId, string parentName, PropagationType propagationType)
             : base(accessMask, identityId, accountName, accountId, accountAuthority, accountType, isInherited, parentId, parentName, propagationType) { }
     }

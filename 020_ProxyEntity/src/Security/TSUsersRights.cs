@@ -7,7 +7,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// User Rights on "host sessions" object
     /// </summary>
-    public partial class TSUsersRights : SecurityRights2
+    public partial class TSUsersRights : SecurityRights
     {
         /// <summary>
         /// Default Constructor

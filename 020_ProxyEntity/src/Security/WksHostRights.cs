@@ -7,7 +7,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// User Rights on "workstation host" object
     /// </summary>
-    public partial class WksHostRights : SecurityRights2
+    public partial class WksHostRights : HostRights
     {
         /// <summary>
         /// Default Constructor

@@ -7,7 +7,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// User Rights on "workstation session" object
     /// </summary>
-    public partial class WksSessionRights : SecurityRights2
+    public partial class WksSessionRights : SessionRights
     {
         /// <summary>
         /// Default Constructor

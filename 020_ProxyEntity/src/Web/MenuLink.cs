@@ -8,12 +8,12 @@ namespace Proxy.Entity.Web
     /// </summary>
     public class MenuLink : BrineLioBase
     {
-        public Guid Id
+        public string Id
         {
             get;
             set;
         }
-        public Guid? ParentId
+        public string ParentId
         {
             get;
             set;

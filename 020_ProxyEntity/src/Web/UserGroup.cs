@@ -92,11 +92,11 @@ namespace Proxy.Entity.Web
         /// <summary>
         /// Permissions 
         /// </summary>
-        public string EditPermission
+        public bool EditPermission
         { get; set; }
-        public string DeletePermission
+        public bool DeletePermission
         { get; set; }
-        public string SecurityPermission
+        public bool SecurityPermission
         { get; set; }
 
         public bool IsGWAAccessAllowed

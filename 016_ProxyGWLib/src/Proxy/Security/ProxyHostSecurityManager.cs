@@ -16,7 +16,7 @@ namespace Proxy.Security
             m_Host = hostManager;
         }
 
-        public bool CheckPermission(int right, SecurityRights2 rights)
+        public bool CheckPermission(int right, SecurityRights rights)
         {
             return CheckPermission(right, rights.ComputedAccessMask);
         }

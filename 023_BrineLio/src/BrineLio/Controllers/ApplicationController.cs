@@ -937,7 +937,7 @@ namespace BrineLio.Controllers
 
                                     if (totalRows > 0)
                                     {
-                                        this.LoggedinUserPrimaryWorkstation = dt[0].WorkstationId;
+                                        this.LoggedinUserPrimaryWorkstation = dt[0].WorkstationId?.ToString();
                                     }
                                 }
                             }
