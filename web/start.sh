@@ -40,14 +40,23 @@ if ! mysql -e "USE \`$DB\`" 2>/dev/null; then
 fi
 # Mono checks certificate names but not IP addresses, so the canonical URL names localhost (127.0.0.1).
 ROOTURL="https://localhost:$PORT"
+GWID=$(sed -n 's/.*<gateway workstationID="G_{\([0-9a-fA-F-]*\)}".*/\1/p' "$ROOT/012_ProxyGWCSvc/ProxyGW.xml")
 mysql "$DB" <<SQL
 CALL PrxUpdatePIMSetting('IdentityManagerRoot', '$ROOTURL/pim/');
-INSERT IGNORE INTO PrxPIMSetting (SettingName, SettingValue) VALUES ('WebConsoleRootInternal', '$ROOTURL/'), ('WebConsoleRootExternal', '$ROOTURL/');
+CALL PrxUpdatePIMSetting('WebConsoleRootInternal', '$ROOTURL/');
+CALL PrxUpdatePIMSetting('WebConsoleRootExternal', '$ROOTURL/');
 INSERT IGNORE INTO PrxNetworkConfig (ConfigKey, ConfigValue) VALUES ('LocalNetworkAddresses', '127.0.0.0/8,::1');
 INSERT INTO PrxComponent (ComponentId, ComponentType, ServerName, PIMAPIKey)
   SELECT UUID(), 2, @@hostname, SHA2(UUID(), 256) FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM PrxComponent WHERE ComponentType = 2);
+-- The web console (component 1) signs in to the identity manager with the PIM API key.
+INSERT INTO PrxComponent (ComponentId, ComponentType, ServerName, PIMAPIKey)
+  SELECT UUID(), 1, @@hostname, PIMAPIKey FROM PrxComponent WHERE ComponentType = 2 AND NOT EXISTS (SELECT 1 FROM PrxComponent WHERE ComponentType = 1) LIMIT 1;
 INSERT INTO PrxPIMApplication (ApplicationName, PIMRedirectURI, PIMPostLogoutRedirectURI)
   SELECT 'WebConsole', '$ROOTURL/wc/', '$ROOTURL/' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM PrxPIMApplication WHERE PIMRedirectURI = '$ROOTURL/wc/');
+-- The installed gateway server, as its installation records it: the gateway stand-in (its id from its data file), TCP on 2303.
+INSERT IGNORE INTO PrxGateway (WorkstationId, DisplayName, ServerName, IpAddress, Protocol, RunAs, GatewayVersion)
+  VALUES ('$GWID', 'Gateway', 'localhost', '127.0.0.1', 'TCP', 'LocalSystem', '1.0');
+INSERT IGNORE INTO PrxGatewayProtSetting (ProtocolName, GatewayId, IsEnabled, Port) VALUES ('TCP', '$GWID', 1, 2303);
 SQL
 
 fastcgi-mono-server4 --applications="$APPS" --socket=tcp:127.0.0.1:$FASTCGI --printlog=false >"$RUN/fastcgi.log" 2>&1 &

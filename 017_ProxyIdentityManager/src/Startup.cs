@@ -76,8 +76,9 @@ namespace ProxyIdentityManager
                 app.Use<ProxyRedirectIfExternalAccessDenied>();
                 app.Use<ProxyRedirectToCannonicalURLClass>();
                 app.Map("/core", core => core.UseIdentityServer(options));
-                // The PIM interface library addresses the protocol endpoints from the site root (/pim/connect/token).
-                app.UseIdentityServer(new IdentityServerOptions { SiteName = options.SiteName, SigningCertificate = options.SigningCertificate, Factory = factory, ProtocolEndpointsOnly = true });
+                // The PIM interface library addresses the protocol endpoints from the site root (/pim/connect/token), and the
+                // web console signs in through the discovery document there (/pim/.well-known/openid-configuration).
+                app.UseIdentityServer(options);
                 app.UseCookieAuthentication(new CookieAuthenticationOptions { AuthenticationType = "Cookies", CookieName = ".PIM.Session", ExpireTimeSpan = TimeSpan.FromMinutes(30) });
                 app.UseOpenIdConnectAuthentication(new OpenIdConnectAuthenticationOptions
                 {

@@ -32,6 +32,7 @@ namespace BrineLio
             GlobalFilters.Filters.Add(new ProxyExceptionHandler());
             RegisterRoutes(RouteTable.Routes);
             BundleConfig.RegisterBundles(BundleTable.Bundles);
+            Application["OPERATIONMODE"] = SiteManager.GetOperationMode();
 
             pimConfigHashCheck_ = new PIMConfigHashCheckManager { CurrentApplication = Application };
             pimConfigHashCheck_.InitializePIMConfigHashCheck();

@@ -123,7 +123,7 @@ namespace Microsoft.Owin.Security.Cookies
 
         public override Task Invoke(IOwinContext context)
         {
-            var identity = DataProtector.UnprotectIdentity(context.Request.Cookie(options_.CookieName));
+            var identity = DataProtector.UnprotectIdentity(ReadChunked(context));
             if (identity != null)
                 context.Request.User = new ClaimsPrincipal(identity);
             return Next.Invoke(context);
@@ -133,11 +133,49 @@ namespace Microsoft.Owin.Security.Cookies
 
         public void SignIn(IOwinContext context, ClaimsIdentity identity)
         {
-            context.Response.AppendCookie(options_.CookieName, DataProtector.ProtectIdentity(identity, options_.ExpireTimeSpan), null, CookiePath(context));
+            string value = DataProtector.ProtectIdentity(identity, options_.ExpireTimeSpan);
+            int chunks = (value.Length + ChunkSize - 1) / ChunkSize;
+            if (chunks <= 1)
+                context.Response.AppendCookie(options_.CookieName, value, null, CookiePath(context));
+            else
+            {
+                context.Response.AppendCookie(options_.CookieName, "chunks-" + chunks, null, CookiePath(context));
+                for (int i = 0; i < chunks; i++)
+                    context.Response.AppendCookie(options_.CookieName + "C" + (i + 1), value.Substring(i * ChunkSize, Math.Min(ChunkSize, value.Length - i * ChunkSize)), null, CookiePath(context));
+            }
             context.Request.User = new ClaimsPrincipal(identity);
         }
 
-        public void SignOut(IOwinContext context) => context.Response.DeleteCookie(options_.CookieName, CookiePath(context));
+        public void SignOut(IOwinContext context)
+        {
+            int chunks = ChunkCount(context.Request.Cookie(options_.CookieName));
+            context.Response.DeleteCookie(options_.CookieName, CookiePath(context));
+            for (int i = 1; i <= chunks; i++)
+                context.Response.DeleteCookie(options_.CookieName + "C" + i, CookiePath(context));
+        }
+
+        // Browsers keep cookies up to about 4 KB: a longer ticket goes in chunks, the named cookie saying "chunks-N".
+        private const int ChunkSize = 3800;
+
+        private static int ChunkCount(string value) =>
+            value != null && value.StartsWith("chunks-") && int.TryParse(value.Substring(7), out int n) ? n : 0;
+
+        private string ReadChunked(IOwinContext context)
+        {
+            string value = context.Request.Cookie(options_.CookieName);
+            int chunks = ChunkCount(value);
+            if (chunks == 0)
+                return value;
+            var sb = new System.Text.StringBuilder();
+            for (int i = 1; i <= chunks; i++)
+            {
+                string part = context.Request.Cookie(options_.CookieName + "C" + i);
+                if (part == null)
+                    return null;
+                sb.Append(part);
+            }
+            return sb.ToString();
+        }
 
         public bool Challenge(IOwinContext context) => false;
     }

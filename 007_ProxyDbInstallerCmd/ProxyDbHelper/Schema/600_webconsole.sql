@@ -1,5 +1,7 @@
 -- The web console (023): the schema generation it is built for, checked by its Startup.
 INSERT IGNORE INTO PrxConfiguration (ConfigKey, ConfigValue) VALUES ('CompatibleWebConsole', '1005170');
+-- Sign-in through the identity manager from outside the local network: off until an administrator allows it (the console reads an absent setting as off).
+INSERT IGNORE INTO PrxPIMSetting (SettingName, SettingValue) VALUES ('ExternalLoginAllowed', 'False');
 
 -- The console's configuration by module (PrxConfigDataManager.GetAccessConfiguration, GetHodConfiguration,
 -- GetWebConsoleConfiguration); a key that exists keeps its value and gets the module when it had none.

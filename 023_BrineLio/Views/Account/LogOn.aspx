@@ -4,7 +4,19 @@
 <head><meta charset="utf-8" /><title><%: SiteManager.ProductName() %></title><link href="/Content/site.css" rel="stylesheet" /></head>
 <body>
     <h1><%: SiteManager.ProductName() %></h1>
-    <p>Your session has ended. Please sign in again.</p>
-    <a class="button" href="/">LOGIN</a>
+    <%-- Signed in at the identity manager, not yet at the gateway: completes the log-on (LogonController.CompleteLogOn). --%>
+    <form id="logon" method="post" action="/Logon/CompleteLogOn">
+        <%= Html.AntiForgeryToken() %>
+        <input type="hidden" name="ct" id="ct" />
+        <input type="hidden" name="co" value="0" />
+        <input type="hidden" name="wrc" value="0" />
+        <input type="hidden" name="uach" value="" />
+        <p>Signing in...</p>
+        <noscript><button type="submit">Continue</button></noscript>
+    </form>
+    <script>
+        document.getElementById('ct').value = -new Date().getTimezoneOffset();
+        document.getElementById('logon').submit();
+    </script>
 </body>
 </html>

@@ -2163,8 +2163,8 @@ namespace BrineLio.Controllers
                         specificCSS += "active ";
 
                         //Create list of Main Menu Items
-                        var firstSecondaryMenuAction = SiteManager.ProxySection.Where(p => p.ParentId == section.Id).OrderBy(p => p.DisplaySequence).First();
-                        var lastSecondaryMenuAction = SiteManager.ProxySection.Where(p => p.ParentId == section.Id).OrderBy(p => p.DisplaySequence).Last();
+                        var firstSecondaryMenuAction = SiteManager.ProxySection.Where(p => p.ParentId == section.Id).OrderBy(p => p.DisplaySequence).FirstOrDefault();
+                        var lastSecondaryMenuAction = SiteManager.ProxySection.Where(p => p.ParentId == section.Id).OrderBy(p => p.DisplaySequence).LastOrDefault();
 
                         string activeSubSectionSessionGuid = string.Empty;
                         if (PrxContext.Current.HttpContext.Session["SECONDARYNAVIGATIONSECTIONID"] != null)
