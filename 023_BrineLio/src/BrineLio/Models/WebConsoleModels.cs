@@ -71,7 +71,7 @@ namespace BrineLio.Models.Hosts
 namespace BrineLio.Models.Misc
 {
     /// <summary>One cell of an exported list (Excel or CSV).</summary>
-    public class ExpCell
+    public partial class ExpCell
     {
         public ExpCell(string value) { Value = value; ValueType = CellValues.InlineString; }
         public string Value { get; set; }
