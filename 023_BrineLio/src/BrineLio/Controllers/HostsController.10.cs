@@ -7,23 +7,17 @@ using System.Web.Mvc;
 #endregion
 
 using Proxy.Common;
-using Proxy.Common.Data;
 using Proxy.Common.Enums;
-using Proxy.Common.Resources.LocalizeManager;
+using static Proxy.Common.Resources.LocalizeManager;
 using Proxy.Common.Utils;
 using Proxy.Entity;
-using BrineLio.Core.LogManager;
-using Proxy.Entity.Misc;
+using static BrineLio.Core.LogManager;
 using Proxy.Entity.Security;
 using Proxy.Entity.Web;
 using BrineLio.Core;
 using BrineLio.Helpers;
 using BrineLio.Models;
-using BrineLio.Models.Analysis;
 using BrineLio.Models.Misc;
-using Proxy.Common.Exceptions;
-using Proxy.DataAccess;
-using Proxy.Common.Utils.Validation;
 
 using System.Security.AccessControl;
 

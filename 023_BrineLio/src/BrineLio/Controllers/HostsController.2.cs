@@ -10,18 +10,10 @@ using Proxy.Common.Utils;
 using Proxy.Entity.Web;
 using BrineLio.Core;
 using Proxy.Common.Enums;
-using Proxy.Common.Serialization;
 using Proxy.Entity;
-using Proxy.Entity.User;
-using BrineLio.Buses.ClientConnection;
 using BrineLio.Helpers;
 using BrineLio.Models;
-using BrineLio.Resources;
-using Proxy.Rest.Messages;
 using Proxy.Data;
-using ProxyConstants = Proxy.Common.ProxyConstants;
-using Proxy.Common.Security;
-using Proxy.Common.Enums.Security;
 using Proxy.Common;
 
 namespace BrineLio.Controllers

@@ -1,6 +1,5 @@
 using Kendo.Mvc.Extensions;
 using Kendo.Mvc.UI;
-using Kendo.Mvc.UI.Fluent;
 using Proxy.Common.Enums;
 using Proxy.Common.Resources;
 using Proxy.Common.Utils;

@@ -1,30 +1,16 @@
 using System;
 using System.Web.Mvc;
 
-using Proxy.BLL.Encryption;
-using Proxy.BLL.Skins;
 using Proxy.Common;
 using Proxy.Common.Enums;
-using Proxy.Common.Exceptions;
 using Proxy.Common.Resources;
 using Proxy.Common.Utils;
-using Proxy.Data.IO;
-using Proxy.Entity.Network;
 using Proxy.Entity.Security;
 using Proxy.PrxException;
 using BrineLio.Core;
-using BrineLio.Core.Resources;
 using BrineLio.Helpers;
 using BrineLio.Models.Misc;
 
-using PIMInterface.Security;
-using ProxyCommon.Auditing;
-using ProxyCommon.Media;
-using ProxyCommon.Multicultural;
-using ProxyCommon.Utils;
-using BrineLio.Core.ExtFramework;
-using BrineLio.Core.ExtFramework.Results.HTTPCodes;
-using BrineLio.Core.ExtFramework.ViewManagement.ViewStates.States;
 using BrineLio.Controllers;
 
 namespace BrineLio.Controllers

@@ -3,9 +3,8 @@ namespace BrineLio.Controllers
     using Kendo.Mvc.UI;
 
     using Proxy.Common;
-    using Proxy.Common.Constants;
     using Proxy.Common.Enums;
-    using Proxy.Common.Resources.LocalizeManager;
+    using static Proxy.Common.Resources.LocalizeManager;
     using Proxy.Common.Utils;
     using Proxy.Entity.Security;
     using Proxy.Entity.Web;

@@ -1,22 +1,12 @@
 using Kendo.Mvc;
 using Kendo.Mvc.UI;
 using Proxy.Common.Enums;
-using Proxy.Common.LocalizeManager.Helpers;
-using Proxy.Common.Resources.LocalizeManager;
-using Proxy.Common.SrvcAgent;
+using static Proxy.Common.Resources.LocalizeManager;
 using Proxy.Common.Utils;
-using Proxy.Entity.Dashboard;
-using Proxy.Entity.Options;
 using Proxy.Entity.Security;
-using Proxy.Entity.Theme;
 using Proxy.Entity.Web;
-using Proxy.Entity.WebSetting;
-using Proxy.SDK.SDKInitialize;
 using BrineLio;
-using BrineLio.CentralDisplay;
-using BrineLio.Controllers.Security;
 using BrineLio.Core;
-using BrineLio.Models.Display;
 using BrineLio.Models.Misc;
 using System;
 using System.Collections.Generic;
@@ -25,7 +15,6 @@ using System.Linq;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Web.Mvc;
-using static Proxy.Common.Constants.Constants;
 
 namespace BrineLio.Controllers
 {

@@ -1,18 +1,12 @@
 using Kendo.Mvc;
 using Kendo.Mvc.UI;
-using Lib.Web.Mvc;
 using Proxy.Common.Enums;
 using Proxy.Common.Utils;
-using Proxy.Entity.Globalization;
-using Proxy.Entity.Local;
 using Proxy.Entity.Security;
 using Proxy.Entity.Web;
 using BrineLio.Core;
-using BrineLio.Core.LogManager;
-using BrineLio.HtmlHelpers;
-using BrineLio.Models.Common.Dialogs;
+using static BrineLio.Core.LogManager;
 using BrineLio.Models.Misc;
-using BrineLio.WebHelpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +14,6 @@ using System.Security.AccessControl;
 using System.Text;
 using System.Web.Mvc;
 using System.Web.UI;
-using PxySDK = BrineLio.PxySDK;
 
 namespace BrineLio.Controllers
 {
