@@ -7,8 +7,15 @@ namespace BrineLio.Tests
     /// <summary>The product database (brinelio_test, named in App.config) made by the installer; rows added by the tests.</summary>
     public sealed class Database : IDisposable
     {
+        static Database()
+        {
+            // The console reads its settings through System.Web: the test folder is the application's folder (Web.config).
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+        }
+
         private const string Name = "brinelio_test";
-        private const string Connection = "Server=/run/mysqld/mysqld.sock;Protocol=Unix;User ID=root;Database=" + Name;
+        public const string Connection = "Server=/run/mysqld/mysqld.sock;Protocol=Unix;User ID=root;Database=" + Name;
 
         public Database()
         {
@@ -51,4 +58,8 @@ namespace BrineLio.Tests
             Sql("DROP DATABASE IF EXISTS `" + Name + "`");
         }
     }
+
+    /// <summary>The tests share one database and run one after another (one session state at a time).</summary>
+    [Xunit.CollectionDefinition("Console")]
+    public class ConsoleCollection : Xunit.ICollectionFixture<Database> { }
 }

@@ -8,7 +8,8 @@ using Xunit;
 namespace BrineLio.Tests
 {
     /// <summary>What the dashboard and host pages read: the hosts and groups a signed-in user sees.</summary>
-    public class RepositoryTests : IClassFixture<Database>
+    [Collection("Console")]
+    public class RepositoryTests
     {
         private readonly Database m_Db;
 

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Claims;
+using System.Threading;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+using System.Web.SessionState;
+using BrineLio.Controllers;
+using BrineLio.Core;
+
+namespace BrineLio.Tests
+{
+    /// <summary>A browser session of the console: one HttpContext per request over the same session state, signed in as a directory user.</summary>
+    public sealed class Console
+    {
+        private readonly HttpSessionStateContainer m_Session = new HttpSessionStateContainer(Guid.NewGuid().ToString("N"), new SessionStateItemCollection(),
+            new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+        private readonly ClaimsPrincipal m_User;
+
+        static Console()
+        {
+            ProxyGWLib.ProxyGWClass.DataFile = "../../../../../012_ProxyGWCSvc/ProxyGW.xml";
+            Environment.SetEnvironmentVariable("PROXY_DIRECTORY_FILE", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../web/directory.sample.txt"));
+        }
+
+        public Console(string account, string sub = "sub-1", string sid = "sid-1")
+        {
+            m_User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim("name", account), new Claim("sub", sub), new Claim("sid", sid) }, "Cookies", "name", ClaimTypes.Role));
+        }
+
+        public HttpSessionState Session => (HttpSessionState)Activator.CreateInstance(typeof(HttpSessionState),
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object[] { m_Session }, null);
+
+        /// <summary>A controller for a request to the path, routed to the controller name.</summary>
+        public T Request<T>(string controller, string path = "/wc") where T : Controller, new()
+        {
+            var context = new HttpContext(new HttpRequest("", "https://localhost:8443" + path, ""), new HttpResponse(new StringWriter()));
+            SessionStateUtility.AddHttpSessionStateToContext(context, m_Session);
+            context.User = m_User;
+            Thread.CurrentPrincipal = m_User;
+            HttpContext.Current = context;
+            UseTestDatabase();
+            context.Application["OPERATIONMODE"] = "Normal";
+            var route = new RouteData();
+            route.Values["controller"] = controller;
+            context.Request.RequestContext.RouteData = route;
+            var wrapper = new HttpContextWrapper(context);
+            var c = new T();
+            c.ControllerContext = new ControllerContext(new RequestContext(wrapper, route), c);
+            c.Url = new UrlHelper(new RequestContext(wrapper, route), RouteTable.Routes);
+            return c;
+        }
+
+        /// <summary>With a request running, settings come from System.Web's configuration, which finds no application folder here: the test database is added to it.</summary>
+        private static void UseTestDatabase()
+        {
+            var strings = System.Configuration.ConfigurationManager.ConnectionStrings;
+            if (strings["RemoteControlGatewayDb"] != null)
+                return;
+            foreach (string name in new[] { "readOnly", "bReadOnly", "_bReadOnly" })
+                typeof(System.Configuration.ConfigurationElementCollection).BaseType.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.SetValue(strings, false);
+            strings.Add(new System.Configuration.ConnectionStringSettings("RemoteControlGatewayDb", Database.Connection));
+        }
+
+        /// <summary>The log-on page's first visit makes the gateway context; the user's token connects it and the session starts (as CompleteLogOn does).</summary>
+        public GatewayContext SignIn()
+        {
+            if (((System.Web.SessionState.IHttpSessionState)m_Session)["GATEWAYCONTEXT"] == null)
+                Request<HomeController>("Home").Index();
+            HttpContext.Current.Session["LOGGEDINUSERNAME"] = m_User.Identity.Name;
+            var gateway = (GatewayContext)HttpContext.Current.Session["GATEWAYCONTEXT"];
+            if (!gateway.Connect("localhost", "TCP|2303", m_User.Identity.Name, "a=token"))
+                throw new InvalidOperationException("gateway connection failed");
+            gateway.InitSession(DateTime.UtcNow, TimeSpan.Zero, "M/d/yyyy h:mm:ss tt");
+            return gateway;
+        }
+    }
+}
