@@ -10,29 +10,16 @@ using System.Configuration;
 using System;
 using Kendo.Mvc.UI;
 using Proxy.Common.Enums;
-using Proxy.Common.Resources.LocalizeManager;
+using static Proxy.Common.Resources.LocalizeManager;
 using Proxy.Common.Utils;
 using Proxy.Entity.Security;
 using Proxy.Entity.Web;
-using Proxy.Log.LogManager;
+using static Proxy.Log.LogManager;
 using Proxy.PrxException;
-using Proxy.SDK.Web.Constants;
-using Proxy.SDK.Web.Controllers;
-using Proxy.SDK.Web.DataTransferObjects;
-using Proxy.SDK.Web.Dialogues;
-using Proxy.SDK.Web.FieldConstants;
-using Proxy.SDK.Web.Models;
-using Proxy.SDK.Web.Utilities.LogManager;
-using Proxy.Security.ACL;
 using BrineLio.Core;
 using BrineLio.Helpers;
 using BrineLio.Models;
 using BrineLio.Models.Misc;
-using BrineLio.Security.Model;
-using BrineLio.SecurityMgmt.ACL;
-using BrineLio.SecurityMgmt.Constants;
-using BrineLio.SignalR.ProcessInterface;
-using BrineLio.State;
 
 namespace BrineLio.Controllers
 {

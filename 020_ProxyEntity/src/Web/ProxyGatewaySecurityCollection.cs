@@ -1,0 +1,6 @@
+namespace Proxy.Entity.Web
+{
+    public class ProxyGatewaySecurityCollection : ProxyCollectionBase<ProxyGatewaySecurity>
+    {
+    }
+}
