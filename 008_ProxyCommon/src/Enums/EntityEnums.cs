@@ -125,6 +125,7 @@ namespace Proxy.Common.Enums
     public enum GroupType
     {
         GrpUserFolder = 0x00000000,
+        Normal = GrpUserFolder,
         GrpSystem = 0x40000000,
         GrpAllHosts = GrpSystem | 0x00000001,
         GrpSys_SysInfo = GrpSystem | 0x00000002,

@@ -17,3 +17,28 @@ namespace Proxy.Common.Enums
         CSV = 1
     }
 }
+
+namespace Proxy.Common.Enums
+{
+    /// <summary>Rows of a report export: the page shown or every row of the search.</summary>
+    public enum ExportDataScope
+    {
+        ExportCurrent = 0,
+        ExportAll = 1
+    }
+
+    /// <summary>Rows of a list export as the export popup offers them.</summary>
+    public enum ExportPage
+    {
+        FirstPage = 0,
+        AllPages = 1
+    }
+
+    /// <summary>What the recordings grid groups by.</summary>
+    public enum RecordingGroupBy
+    {
+        StationName = 0,
+        WorkstationUser = 1,
+        StartedBy = 2
+    }
+}

@@ -6,7 +6,7 @@ namespace Proxy.Common.Utils
     // Input checks of the web console's popups, reports and recordings.
     public static partial class ProxyUtils
     {
-        private static readonly Regex KeyPattern = new Regex(@"^[A-Za-z0-9{}\-]{1,255}$");
+        private static readonly Regex KeyPattern = new Regex(@"^[A-Za-z0-9{}_\-]{1,255}$");
 
         /// <summary>A gateway object key (host, session, client, group): hex id, GUID (braces allowed) or name of letters/digits.</summary>
         public static bool ValidateKeyPattern(string key)

@@ -7,7 +7,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// One recording in progress on a host.
     /// </summary>
-    public class ActiveRecording : BrineLioBase
+    public partial class ActiveRecording : BrineLioBase
     {
         public long Id { get; set; }
         public string HostKey { get; set; }

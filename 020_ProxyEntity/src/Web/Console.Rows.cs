@@ -66,7 +66,7 @@ namespace Proxy.Entity.Web
     /// <summary>Recordings are grouped by their station ("Recordings of ..."); DisplayMode is the player's (0: its default).</summary>
     public partial class UserSession
     {
-        public string RecordingGroup { get { return StationNameGroup; } }
+        public string RecordingGroup { get { return RecordingGrouping == RecordingGroupBy.WorkstationUser ? WorkstationUserGroup : RecordingGrouping == RecordingGroupBy.StartedBy ? StartedByGroup : StationNameGroup; } }
         public int DisplayMode { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace Proxy.Entity.Web
     /// One connection history row. Times are FILETIME ticks in UTC, shifted by LocalTimeOffset for
     /// display.
     /// </summary>
-    public class ProxyConnectionData : BrineLioBase
+    public partial class ProxyConnectionData : BrineLioBase
     {
         public ProxyConnectionData()
         {

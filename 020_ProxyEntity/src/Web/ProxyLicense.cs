@@ -138,7 +138,7 @@ namespace Proxy.Entity.Web
         public string Version { get; set; }
     }
 
-    public class ProxyLicenseEvent : BrineLioBase
+    public partial class ProxyLicenseEvent : BrineLioBase
     {
         /// <summary>
         /// The default offset is zero and the format is empty, so timestamps display in UTC with

@@ -9,7 +9,7 @@ namespace Proxy.Entity.Web
     /// Audit row for one session-recording event, carrying the offset and format needed to show its
     /// time in the viewer's local zone.
     /// </summary>
-    public class ProxyRecordingEvent : BrineLioBase
+    public partial class ProxyRecordingEvent : BrineLioBase
     {
         #region Constructors
         public ProxyRecordingEvent()

@@ -7,7 +7,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// Filters and paging for the recording search; a null date or span leaves that filter unset.
     /// </summary>
-    public class UserSessionSearchCriteria : BrineLioBase
+    public partial class UserSessionSearchCriteria : BrineLioBase
     {
         public string StationName { get; set; }
         public DateTime? StartTime { get; set; }
