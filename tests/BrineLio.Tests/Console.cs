@@ -21,6 +21,7 @@ namespace BrineLio.Tests
 
         static Console()
         {
+            MvcApplication.RegisterRoutes(RouteTable.Routes);
             ProxyGWLib.ProxyGWClass.DataFile = "../../../../../012_ProxyGWCSvc/ProxyGW.xml";
             Environment.SetEnvironmentVariable("PROXY_DIRECTORY_FILE", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../web/directory.sample.txt"));
         }
@@ -36,7 +37,7 @@ namespace BrineLio.Tests
         /// <summary>A controller for a request to the path, routed to the controller name.</summary>
         public T Request<T>(string controller, string path = "/wc") where T : Controller, new()
         {
-            var context = new HttpContext(new HttpRequest("", "https://localhost:8443" + path, ""), new HttpResponse(new StringWriter()));
+            var context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest(path.TrimStart('/'), "", new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(context, m_Session);
             context.User = m_User;
             Thread.CurrentPrincipal = m_User;
@@ -73,8 +74,15 @@ namespace BrineLio.Tests
             var gateway = (GatewayContext)HttpContext.Current.Session["GATEWAYCONTEXT"];
             if (!gateway.Connect("localhost", "TCP|2303", m_User.Identity.Name, "a=token"))
                 throw new InvalidOperationException("gateway connection failed");
+            Request<CompleteLogOn>("Logon").RefreshLicense();
             gateway.InitSession(DateTime.UtcNow, TimeSpan.Zero, "M/d/yyyy h:mm:ss tt");
             return gateway;
+        }
+
+        /// <summary>The licence model the log-on reads from the gateway into the session.</summary>
+        private sealed class CompleteLogOn : HomeController
+        {
+            public void RefreshLicense() => RefreshLicenseModel();
         }
     }
 }

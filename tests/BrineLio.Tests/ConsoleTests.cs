@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Web;
 using System.Web.Mvc;
 using BrineLio.Controllers;
 using BrineLio.Core;
@@ -28,6 +30,68 @@ namespace BrineLio.Tests
 
             Assert.Equal(UserCategoryEnum.SystemAdministrator, gateway.UserCategory);
             Assert.Equal("~/Views/Home/Index.aspx", ((ViewResult)console.Request<HomeController>("Home").Index()).ViewName);
+        }
+        [Fact]
+        public void MenuOfAnAdministratorAndOfAUserWithoutGatewayRights()
+        {
+            string[] Menu(string account)
+            {
+                var console = new Console(account);
+                console.SignIn();
+                console.Request<HomeController>("Home").Index();
+                var menu = (ProxyMenu)((PartialViewResult)console.Request<HomeController>("Home").MainMenu()).Model;
+                return menu.MenuLinks.Select(l => l.LinkText + (l.IsEnabled ? "" : " (off)")).ToArray();
+            }
+
+            Assert.Equal(new[] { "[<icon>]", "Hosts", "At-A-Glance", "Recordings", "Accounts", "Activity", "Analytics", "Gateway" }, Menu("alice@corp.example.com"));
+            Assert.Equal(new[] { "[<icon>]", "Hosts", "At-A-Glance", "Recordings", "Accounts (off)", "Activity (off)", "Analytics (off)", "Gateway (off)" }, Menu("bob@corp.example.com"));
+        }
+
+        [Fact]
+        public void AuditsWidgetReadsTheLastDayFromTheDatabase()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            m_Db.Sql("INSERT INTO PrxEventAudit (EventId, ClientUser, StartTime, ConnectionStatus, EventType, StationName) VALUES (UUID(), 'CORP\\alice', @now, 1, 1, 'PC-AUDIT'), " +
+                "(UUID(), 'CORP\\alice', @old, 1, 1, 'PC-OLD')", "@now", DateTime.UtcNow.ToFileTimeUtc(), "@old", DateTime.UtcNow.AddDays(-3).ToFileTimeUtc());
+
+            var result = (Kendo.Mvc.UI.DataSourceResult)((JsonResult)console.Request<HomeController>("Home").SelectAudits(null)).Data;
+
+            Assert.Equal(new[] { "PC-AUDIT" }, result.Data.Cast<dynamic>().Select(a => (string)a.StationName));
+        }
+
+        [Fact]
+        public void BackChannelLogoutEndsTheSignedInSession()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            HttpContext.Current.Session["TokenSUB"] = "sub-1";
+            HttpContext.Current.Session["TokenSID"] = "sid-1";
+            SessionCollectionManager.ProcessOnStartSession(console.Session);
+
+            SessionCollectionManager.InvalidateLoginSession("sub-1", "sid-other");
+            Assert.IsType<ViewResult>(console.Request<HomeController>("Home").Index());
+
+            SessionCollectionManager.InvalidateLoginSession("sub-1", "sid-1");
+            var ended = Assert.IsType<RedirectResult>(console.Request<HomeController>("Home").Index());
+            Assert.True(ended.Permanent);
+            SessionCollectionManager.ProcessOnEndSession(console.Session);
+        }
+
+        [Fact]
+        public void LoopbackIsInternalOnlyWhenInTheLocalNetworkList()
+        {
+            new Console("alice@corp.example.com").Request<HomeController>("Home");
+            Assert.False(SiteManager.IsIPAddressLocal("", "127.0.0.1"));
+            m_Db.Sql("INSERT INTO PrxNetworkConfig (ConfigKey, ConfigValue) VALUES ('LocalNetworkAddresses', '127.0.0.0/8')");
+            try
+            {
+                Assert.True(SiteManager.IsIPAddressLocal("", "127.0.0.1"));
+            }
+            finally
+            {
+                m_Db.Sql("DELETE FROM PrxNetworkConfig WHERE ConfigKey = 'LocalNetworkAddresses'");
+            }
         }
     }
 }
