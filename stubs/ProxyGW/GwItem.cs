@@ -10,7 +10,7 @@ using PRXCMNLib;
 
 namespace ProxyGWLib
 {
-    internal class GwItem : IProxyGWHost8, IProxyGWSession2, IProxyGWActiveHost3, IProxyGWActiveMaster5,
+    internal partial class GwItem : IProxyGWHost8, IProxyGWSession2, IProxyGWActiveHost3, IProxyGWActiveMaster5,
         IProxyGWClientConnection4, IProxyGWActiveRecording3, IProxyGWHostCtrlConnection2, IProxyGWActiveConcurrentUser2
     {
         private readonly XElement m_Element;
@@ -30,7 +30,7 @@ namespace ProxyGWLib
             return value == null ? null : (object)DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
         }
         private string[] Ids([CallerMemberName] string name = null) => (S(name) ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        private IProxySecurity Sec(Type rights, [CallerMemberName] string name = null) => new GwSecurity(S(name), rights, m_Gateway.Caller);
+        private IProxySecurity Sec(Type rights, [CallerMemberName] string name = null) => new GwSecurity(S(name), rights, m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s));
 
         public string key => S();
         public string name => S();
@@ -102,14 +102,14 @@ namespace ProxyGWLib
         public object activeMasterIDs => Ids();
 
         // Operations on live hosts and connections: the stand-in gateway drives no hosts.
-        public void deleteHost() => throw Unsupported();
-        public void deleteSession() => throw Unsupported();
-        public void sendWOLSignal() => throw Unsupported();
-        public void updateHostStatus() => throw Unsupported();
-        public void disconnectHost() => throw Unsupported();
+        public void deleteHost() => Delete();
+        public void deleteSession() => m_Gateway.Remove(m_Element);
+        public void sendWOLSignal() => Stamp("lastWOL");
+        public void updateHostStatus() => Stamp("lastUpdate");
+        public void disconnectHost() => Delete();
         public void takeInputControl(int bUnconditional) => throw Unsupported();
         public void releaseInputControl() => throw Unsupported();
-        public void endRecording() => throw Unsupported();
+        public void endRecording() => m_Gateway.EndRecording(m_Element);
 
         private static NotSupportedException Unsupported([CallerMemberName] string name = null)
         {

@@ -118,7 +118,9 @@ namespace Proxy.Common.Enums
         RemoteManagement = 5,
         Chat = 6,
         RemoteSpeaker = 8,
-        RemoteTerminal = 9
+        RemoteTerminal = 9,
+        // The host's management link (the code between chat and remote speaker).
+        Management = 7
     }
 
     /// <summary>ProxyGWLib.GroupType; GrpUnmanagedHosts is the next system bit.</summary>
@@ -137,7 +139,11 @@ namespace Proxy.Common.Enums
         // The console's own "My Hosts" entry: every type bit but the host one.
         GroupTypeHost = 0x00000001,
         GroupTypeAll = unchecked((int)0xC0000041),
-        GrpMyHosts = GroupTypeAll - GroupTypeHost
+        GrpMyHosts = GroupTypeAll - GroupTypeHost,
+        // The console's names: a plain folder, a sticky (fixed) folder, the system-info group.
+        Undefined = GrpUserFolder,
+        FixedGroup = 0x00000200,
+        UPMSystemInfo = GrpSys_SysInfo
     }
 
     /// <summary>ProxyGWLib.HostGroupingPolicy.</summary>

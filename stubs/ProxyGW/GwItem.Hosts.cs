@@ -1,0 +1,28 @@
+// Part of the gateway stand-in (see ProxyGWClass.cs): the hosts page's actions. They change the
+// loaded data only (the data file is not written), as the gateway's own state would change.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace ProxyGWLib
+{
+    internal partial class GwItem : IProxyGWHost9
+    {
+        /// <summary>A stopped host instance is no longer running.</summary>
+        public void stopHostInstance() => m_Element.SetAttributeValue("isRunning", 0);
+
+        /// <summary>Records when the request was made (a wake-up packet, a status poll).</summary>
+        private void Stamp(string attribute) =>
+            m_Element.SetAttributeValue(attribute, DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture));
+
+        /// <summary>A deleted host leaves its groups too; a disconnected active item is gone.</summary>
+        private void Delete()
+        {
+            string itemKey = key;
+            if (m_Element.Name.LocalName == "host" && m_Element.Parent != null)
+                m_Element.Parent.Elements("group").Elements("member").Where(m => (string)m.Attribute("key") == itemKey).Remove();
+            m_Element.Remove();
+        }
+    }
+}
