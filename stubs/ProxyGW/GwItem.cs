@@ -30,7 +30,7 @@ namespace ProxyGWLib
             return value == null ? null : (object)DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
         }
         private string[] Ids([CallerMemberName] string name = null) => (S(name) ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        private IProxySecurity Sec(Type rights, [CallerMemberName] string name = null) => new GwSecurity(S(name), rights, m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s));
+        private IProxySecurity Sec(Type rights, [CallerMemberName] string name = null) => new GwSecurity(S(name), rights, m_Gateway.Caller);
 
         public string key => S();
         public string name => S();
@@ -103,13 +103,13 @@ namespace ProxyGWLib
 
         // Operations on live hosts and connections: the stand-in gateway drives no hosts.
         public void deleteHost() => Delete();
-        public void deleteSession() => m_Gateway.Remove(m_Element);
+        public void deleteSession() => throw Unsupported();
         public void sendWOLSignal() => Stamp("lastWOL");
         public void updateHostStatus() => Stamp("lastUpdate");
         public void disconnectHost() => Delete();
         public void takeInputControl(int bUnconditional) => throw Unsupported();
         public void releaseInputControl() => throw Unsupported();
-        public void endRecording() => m_Gateway.EndRecording(m_Element);
+        public void endRecording() => throw Unsupported();
 
         private static NotSupportedException Unsupported([CallerMemberName] string name = null)
         {
