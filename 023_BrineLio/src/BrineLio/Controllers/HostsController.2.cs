@@ -15,6 +15,7 @@ using BrineLio.Helpers;
 using BrineLio.Models;
 using Proxy.Data;
 using Proxy.Common;
+using PrxException = Proxy.PrxException;
 
 namespace BrineLio.Controllers
 {
@@ -43,7 +44,7 @@ namespace BrineLio.Controllers
                     using (var activeDataManager = new PrxActiveDataManager())
                     {
                         // Guid.Empty marks that no management service has been seen yet.
-                        var managementServiceId = Guid.Empty;
+                        var managementServiceId = 0L;
                         // Services come back in list order; the management service is held back in
                         // the loop and disconnected last, so the link used to reach the host stays
                         // up while the other services are torn down.
@@ -60,15 +61,15 @@ namespace BrineLio.Controllers
 
                             // Service ids go out as upper-case braced GUID text, e.g.
                             // "{3F2504E0-4F89-11D3-9A0C-0305E82C3301}".
-                            proxyGatewayContext.ProxyGatewayManager.DisconnectHostService(hostKey, service.Id.ToString("B").ToUpper());
+                            proxyGatewayContext.ProxyGatewayManager.DisconnectHostService(hostKey, ProxyUtils.ConvertIdToHex(service.Id));
                         }
 
                         // Guid.Empty means no management service was listed, so there is nothing
                         // left to disconnect.
-                        if (managementServiceId != Guid.Empty)
+                        if (managementServiceId != 0)
                         {
                             proxyGatewayContext.ProxyGatewayManager.DisconnectHostService(
-                                hostKey, managementServiceId.ToString("B").ToUpper());
+                                hostKey, ProxyUtils.ConvertIdToHex(managementServiceId));
                         }
                     }
 

@@ -189,7 +189,7 @@ namespace BrineLio.Controllers
                 {
                     var filepath = "";
                     // Any parsed type other than CSV produces an Excel workbook.
-                    if (exportType == (int)Common.Enums.ExportTo.CSV)
+                    if (exportType == (int)ExportTo.CSV)
                     {
                         // The generated file is held in session under a fresh Guid, and the
                         // returned URL passes the same id to GetExportedFile.

@@ -28,7 +28,7 @@ using Newtonsoft.Json;
 
 namespace BrineLio.Controllers
 {
-    public class RefactorController : ApplicationController
+    public partial class RefactorController : ApplicationController
     {
         #region 'Pre-Refactoring'...
 

@@ -8,7 +8,7 @@ using Proxy.Entity.Web;
 namespace BrineLio.Models
 {
     /// <summary>The groups a console user sees: all groups for administrators, else those listed for the account. Each call opens and disposes its own PrxGroupDataManager.</summary>
-    public static class SessionUserGroupRepository
+    public static partial class SessionUserGroupRepository
     {
         private static bool SeesAll(UserCategoryEnum category) =>
             category == UserCategoryEnum.SystemAdministrator || category == UserCategoryEnum.Administrator;
@@ -42,6 +42,7 @@ namespace BrineLio.Models
             {
                 var groups = dm.GetUserGroups(tokenId, all, groupId, string.IsNullOrEmpty(groupName) ? null : groupName, groupType);
                 groups.ForEach(g => g.IsGWAAccessAllowed = isGWAAccessAllowed);
+                SetParents(dm, groups);
                 return groups;
             }
         }

@@ -9,7 +9,7 @@ using Proxy.Entity.Web;
 namespace BrineLio.Models
 {
     /// <summary>The hosts a console user sees: all hosts for administrators, else those listed for the account. Each call opens and disposes its own PrxHostDataManager.</summary>
-    public static class SessionUserHostRepository
+    public static partial class SessionUserHostRepository
     {
         private static bool SeesAll(UserCategoryEnum category) =>
             category == UserCategoryEnum.SystemAdministrator || category == UserCategoryEnum.Administrator;
