@@ -17,7 +17,8 @@ namespace Proxy.Common.Enums
         Modified,
         // The console's names: a new entry is one to add, a removed one is deleted.
         New = Add,
-        Removed = Deleted
+        Removed = Deleted,
+        Delete = Deleted, Modify = Modified, Updated = Modified
     }
 
     /// <summary>How far an ACE applies down the group/host tree.</summary>
@@ -25,7 +26,9 @@ namespace Proxy.Common.Enums
     {
         CurrentObject = 0,
         ChildObjects,
-        CurrentAndChildObjects
+        CurrentAndChildObjects,
+        ThisOnly = CurrentObject,
+        InheritToSubItems = CurrentAndChildObjects
     }
 
     /// <summary>Kind of account an identity is.</summary>
@@ -161,7 +164,9 @@ namespace Proxy.Common.Enums
         AD = 0,
         IPv4 = 1,
         Tag = 2,
-        AD_Root = 3
+        AD_Root = 3,
+        ActiveDirectoryGroup = AD, IPAddress = IPv4, TagRule = Tag, ActiveDirectorySecurityGroup = AD_Root, AD_Group = AD_Root,
+        Group = 4, HostPool = 5, LoadBalance = 6
     }
 
     /// <summary>ProxyGWLib.HostManagementPolicy, as the settings page names it.</summary>
@@ -187,7 +192,8 @@ namespace Proxy.Common.Enums
         Undefined = 0,
         OnceDaily,
         Periodic,
-        Advanced
+        Advanced,
+        Daily = OnceDaily, Interval = Periodic, Schedule = Advanced
     }
 
     /// <summary>PRXCMNLib.UserModeImageType for JPEG and Hextile; the host's tight encodings follow.</summary>
@@ -211,7 +217,8 @@ namespace Proxy.Common.Enums
         AutoRecording,
         Network,
         HostGrouping,
-        Session
+        Session,
+        Schedule, Database, SMTP, ReserveSettings, Grouping, WebConsoleApplication, WebConsole, AccessInternal, AccessExternal, OnDemandAppsUrl, HODApplication, HostOnDemand, Event, HostGroupingRules = HostGrouping
     }
 
     /// <summary>Groups of the host settings page.</summary>
@@ -436,7 +443,11 @@ namespace Proxy.Common.Enums
         REMOTE_HOST_ADMIN,
         REMOTE_HOST_SERVICE,
         REMOTE_HOST_SETTINGS,
-        TSUSERS
+        TSUSERS,
+        // The console's names of the gateway, group and host descriptors.
+        Data = GATEWAY_DATA, Settings = GATEWAY_SETTINGS, Operation = GATEWAY_OPERATION,
+        WinNTGroup = GROUP_GROUP, Host = GROUP_HOST, Session = GROUP_SESSION,
+        HostWindows = HOST_HOST, HostSession = HOST_SESSION
     }
 
     /// <summary>Services a host lets masters use (bit mask, the HostServicesEnabled setting).</summary>
@@ -448,6 +459,8 @@ namespace Proxy.Common.Enums
         Clipboard = 0x04,
         RemoteManagement = 0x08,
         RemotePrinting = 0x10,
-        Chat = 0x20
+        Chat = 0x20,
+        TransferInitiate = 0x40, ConnectionTracking = 0x80, FormDesignerReadWriteFormat = 0x100, ReadWorkstationProperties = 0x200,
+        FormDesignerClearScreen = 0x400, SaveWorkstationProperties = 0x800, SaveEmulationParameter = 0x1000, ScriptDispatching = 0x2000
     }
 }

@@ -63,8 +63,8 @@ namespace Proxy.Common.Enums
     public enum JSONStatus { OK, Error, Warning, LogOff, LogOffRedirect }
 
     /// <summary>How the HOD client gets its settings file; an unparsable stored value reads as Dynamic.</summary>
-    public enum HODFileDeliveryMode { Dynamic, Inline, Native }
+    public enum HODFileDeliveryMode { Dynamic, Inline, Native, TAG_STATION = Inline }
 
     /// <summary>Where the on-demand apps are served from; an unparsable stored value reads as UNKNOWN.</summary>
-    public enum OnDemandAppsMode { UNKNOWN, NA, BUILTIN, HOSTED, CUSTOM }
+    public enum OnDemandAppsMode { UNKNOWN, NA, BUILTIN, HOSTED, CUSTOM, Custom = CUSTOM }
 }

@@ -1,11 +1,11 @@
 namespace Proxy.Entity.Web
 {
     /// <summary>The gateway's licence as the console shows it: ProxyLicense plus the counts and features of the gateway's licence model.</summary>
-    public class GatewayLicense : ProxyLicense
+    public partial class GatewayLicense : ProxyLicense
     {
-        public int MaxConcurrentSubAdmins { get; set; }
-        public int MaxConcurrentGlobalUsers { get; set; }
-        public int MaxConcurrentPersonalUsers { get; set; }
+        public string MaxConcurrentSubAdmins { get; set; }
+        public string MaxConcurrentGlobalUsers { get; set; }
+        public string MaxConcurrentPersonalUsers { get; set; }
         public string CurrentConcurrentSubAdmins { get; set; }
         public string CurrentConcurrentGlobalUsers { get; set; }
         public string CurrentManagedHostsMobile { get; set; }

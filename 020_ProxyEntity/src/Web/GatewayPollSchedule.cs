@@ -119,7 +119,7 @@ namespace Proxy.Entity.Web
                 return string.Empty;
             }
         }
-        public string EditPermission { get; set; }
+        public bool EditPermission { get; set; }
         public string BrowserLocale { get; set; }
 
         public SortListItemCollection ProtocolItems

@@ -8,7 +8,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// One host grouping rule: its type, its content text and the group it maps to.
     /// </summary>
-    public class HostGroupingRule : BrineLioBase
+    public partial class HostGroupingRule : BrineLioBase
     {
         public DomainInfoCollection SearchDomains { get; set; } //Valid AD Domain Names Retrieved by Service
         public string GatewayDomain { get; set; } //Gateway Domain

@@ -6,7 +6,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// Host grouping rules together with the global group and the policy applied to hosts.
     /// </summary>
-    public class HostGroupingRuleItem : SettingItemBase
+    public partial class HostGroupingRuleItem : SettingItemBase
     {
         public HostGroupingRuleCollection Value { get; set; }
 

@@ -11,7 +11,7 @@ namespace Proxy.Entity.Web
 {
     // These settings are associated with remote host settings dialog(s)
 
-    public class HostSetting : BrineLioBase
+    public partial class HostSetting : BrineLioBase
     {
         private Dictionary<HostSettingGroup, SettingItemCollection> displaySettings = null;
         private string browserLocale;

@@ -12,7 +12,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     ///  Used by UI to display setting values
     /// </summary>
-    public class ProxySetting
+    public partial class ProxySetting
     {
         /// <summary>
         /// Built lazily by DisplaySettings and kept until ClearDisplay is called. Null means "not

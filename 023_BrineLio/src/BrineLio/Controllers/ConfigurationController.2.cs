@@ -3,7 +3,6 @@ using System.Linq;
 using System.Security.AccessControl;
 using System.Text;
 using System.Web.Mvc;
-using Proxy.Common.Config;
 using Proxy.Common.Enums;
 using Proxy.Common.Resources;
 using Proxy.Common.Utils;

@@ -2,28 +2,19 @@ using Kendo.Mvc;
 using Kendo.Mvc.Extensions;
 using Kendo.Mvc.UI;
 using Proxy.Common.Enums;
-using Proxy.Common.IO;
-using Proxy.Common.Resources.LocalizeManager;
+using static Proxy.Common.Resources.LocalizeManager;
 using Proxy.Common.Utils;
-using Proxy.Entity.Misc;
 using Proxy.Entity.Web;
 using Proxy.PrxException;
 using Proxy.SDK;
-using Proxy.SDK.Web;
 using Proxy.Security;
 using BrineLio.Core;
-using BrineLio.Core.Parameter;
-using BrineLio.Core.ResourceManager;
-using BrineLio.Filters;
 using BrineLio.Models.Misc;
-using BrineLio.Models.Setting;
-using BrineLio.Models.UserProfile;
-using BrineLio.Models.Workstation;
 using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
-using PrxLog = BrineLio.Core.LogManager.PrxLog;
+using static BrineLio.Core.LogManager;
 
 namespace BrineLio.Controllers
 {

@@ -7,7 +7,7 @@ using Proxy.Common.Enums;
 using Proxy.Common.Utils;
 using Proxy.PrxException;
 using BrineLio.Core;
-using BrineLio.Enums;
+using BrineLio.Models;
 using BrineLio.Helpers;
 using BrineLio.Models.Misc;
 

@@ -3,6 +3,8 @@ using System.Text ;
 using System.Web.Mvc ;
 using System.Collections.Generic ;
 using BrineLio.Core;
+using BrineLio.Models;
+using PrxException = Proxy.PrxException;
 using BrineLio.Helpers ;
 using Proxy.Common.Utils ;
 

@@ -9,11 +9,8 @@ using BrineLio.Core;
 using BrineLio.Helpers;
 using BrineLio.Models;
 using BrineLio.Models.Misc;
-using BrineLio.Models.MosaicGrid;
-using Proxy.Entity.WebEnum;
 using System.Net.Mail;
 using Proxy.Common.Enums;
-using Proxy.Common.Resources;
 using Proxy.Common.Utils;
 using System.Linq;
 using System.Web.Security;
@@ -21,29 +18,11 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Security.Cryptography.X509Certificates;
 using System.Security;
-using Excel = BrineLio.Models.Excel;
 using System.Text;
-using static Proxy.Common.Enums.InstallEnum;
-using Proxy.Common.Resources.LocalizeManager;
-using Proxy.Common.PrxLog;
-using Proxy.Entity.SDK;
-using ProxyGatewayManager;
-using ProxyGatewayManager.ResultObject.Helpers;
-using Proxy.Common.McxTemplate;
-using static Proxy.Common.Extensions.TypeExtensions;
-using BrineLio.Exceptions;
-using Proxy.Common.Const;
+using static Proxy.Common.Resources.LocalizeManager;
 using System.Reflection;
-using Proxy.Common.Utils.Encryption;
 using Proxy.Security;
-using Proxy.Entity.HostOnDemand;
 using System.Linq.Expressions;
-using Proxy.Common.MachineInfo;
-using static BrineLio.Helpers.McxTemplateHelper;
-using MCXAccess = Proxy.Common.Enums.MCXAccess;
-using static ProcessHandler;
-using Proxy.Common.Code.WEBENUM;
-using ProxySDK.Support;
 using static BrineLio.Core.PrxContext;
 
 namespace BrineLio.Controllers
@@ -53,7 +32,7 @@ namespace BrineLio.Controllers
     /// gateway connection before it touches license data. Failures set LogOffRedirectError and send
     /// the browser to the log-off page, or return a "logoff" marker for AJAX callers.
     /// </summary>
-    public class ConfigurationController : RefactorController
+    public partial class ConfigurationController : RefactorController
     {
         private const string gwyProtErrorMessage = "Please provide a value for \"Gateway Server protocol and port\" in <protocol> or <protocol>|<port> format, where <protocol> is TCP, UDP, SSL, WS, or WSS.";
         private const string gwySpfrErrorMessage = "Please provide a value for \"Gateway Server address\".";

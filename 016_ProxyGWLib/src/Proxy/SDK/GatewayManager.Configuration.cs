@@ -1,0 +1,93 @@
+using System;
+using System.Linq;
+using ProxyGWLib;
+using PRXCMNLib;
+using Proxy.Common.Enums;
+using Proxy.Data;
+using Proxy.Entity.Web;
+
+namespace Proxy.SDK
+{
+    public partial class GatewayManager
+    {
+        /// <summary>The gateway's installed licence keys (key and description).</summary>
+        public ProxyLicenseKeyCollection GetLicenseKeys()
+        {
+            var keys = new ProxyLicenseKeyCollection();
+            foreach (IProxyLicense l in Gateway.settings.licenseSummary.getLicenses())
+                keys.Add(new ProxyLicenseKey { ProxyKey = l.license, ProxyKeyHash = ProxyUtils.GetMd5Hash(l.license ?? string.Empty), Description = l.description });
+            return keys;
+        }
+
+        /// <summary>Hands a licence key to the gateway, which checks it (a refused key throws).</summary>
+        public void AddLicense(string licenseKey)
+        {
+            Gateway.settings.licenseSummary.addLicense(licenseKey);
+        }
+
+        /// <summary>A subscription's limits from the gateway licence and the gateway's active users of the subscription categories.</summary>
+        public HostedSubscriptionUsage GetSubscriptionUsage(string subscriptionName)
+        {
+            GatewayLicense license = GetGatewayLicense();
+            var users = Gateway.getActiveConcurrentUsers().Cast<IProxyGWActiveConcurrentUser2>().ToList();
+            int In(params ProxyGWLib.UserCategory[] c) => users.Count(u => c.Contains(u.category));
+            return new HostedSubscriptionUsage
+            {
+                AdminUserLimit = int.Parse(license.MaxConcurrentSubAdmins),
+                AdminUserInUse = In(ProxyGWLib.UserCategory.usercatLimitedAdmin),
+                ConcurrentUserLimit = license.MaxConcurrentMastersCount,
+                ConcurrentUserInUse = In(ProxyGWLib.UserCategory.usercatMaster, ProxyGWLib.UserCategory.usercatPersonal),
+                ManagedHostLimit = license.MaxManagedHostsCount,
+                ManagedHostInUse = int.Parse(license.CurrentManagedHosts),
+            };
+        }
+
+        /// <summary>
+        /// Saves one settings group. The console's own groups (network access, on-demand apps,
+        /// Host on Demand, web console) are the gateway's configuration rows in its database.
+        /// </summary>
+        public void SetGatewaysettings(ProxySetting settings, SettingGroup group)
+        {
+            using (var dm = new PrxConfigDataManager())
+            {
+                switch (group)
+                {
+                    case SettingGroup.AccessInternal:
+                        dm.UpdateConfiguration("Access", "GatewaySpecifierInternal", settings.GatewaySpecifierInternal.Value);
+                        dm.UpdateConfiguration("Access", "GatewayProtocolInternal", settings.GatewayProtocolInternal.Value);
+                        break;
+                    case SettingGroup.AccessExternal:
+                        dm.UpdateConfiguration("Access", "GatewaySpecifierExternal", settings.GatewaySpecifierExternal.Value);
+                        dm.UpdateConfiguration("Access", "GatewayProtocolExternal", settings.GatewayProtocolExternal.Value);
+                        break;
+                    case SettingGroup.OnDemandAppsUrl:
+                        dm.UpdateConfiguration("Access", "OnDemandAppsMode", ((int)settings.OnDemandAppsUrlMode.Value).ToString());
+                        dm.UpdateConfiguration("Access", "OnDemandAppsCustomURL", settings.OnDemandAppsCustomURL.Value ?? string.Empty);
+                        break;
+                    case SettingGroup.HostOnDemand:
+                    case SettingGroup.HODApplication:
+                        dm.UpdateConfiguration("Access", "HodAdditionalGateways", settings.HodAdditionalGateways.Value ?? string.Empty);
+                        dm.UpdateConfiguration("HOD", "HodStationName", settings.HodStationName.Value ?? string.Empty);
+                        dm.UpdateConfiguration("HOD", "HodPermissionToConnect", ((int)settings.HodPermissionToConnect.Value).ToString());
+                        dm.UpdateConfiguration("HOD", "HodPermissionToConnectTimeout", settings.HodPermissionToConnectTimeout.Value.ToString());
+                        dm.UpdateConfiguration("HOD", "HodLockWorkstationOnDefault", settings.HodLockWorkstationOnDefault.Value ? "1" : "0");
+                        dm.UpdateConfiguration("HOD", "HodJsonDeliveryMode", settings.HodJsonDeliveryMode.Value.ToString());
+                        dm.UpdateConfiguration("HOD", "HodExtensionTag", settings.HodExtensionTag.Value ?? string.Empty);
+                        dm.UpdateConfiguration("HOD", "HodHostServicesEnabled", ((int)settings.HodHostServicesEnabled.Value).ToString());
+                        dm.UpdateConfiguration("HOD", "HodContextMode", settings.HodContextMode.Value.ToString());
+                        break;
+                    case SettingGroup.WebConsole:
+                    case SettingGroup.WebConsoleApplication:
+                        dm.UpdateConfiguration("WebConsole", "WebConsoleDefaultTableSize", settings.WebConsoleDefaultTableSize.Value.ToString());
+                        dm.UpdateConfiguration("WebConsole", "WebConsoleDisplayCustomStyle", settings.WebConsoleDisplayCustomStyle.Value ? "1" : "0");
+                        dm.UpdateConfiguration("WebConsole", "WebConsoleHideInactiveTab", settings.WebConsoleHideInactiveTab.Value ? "1" : "0");
+                        dm.UpdateConfiguration("WebConsole", "WebConsoleGatewayMessage", settings.WebConsoleGatewayMessage.Value ?? string.Empty);
+                        dm.UpdateConfiguration("WebConsole", "WebConsoleShowQuickConnect", settings.WebConsoleShowQuickConnect.Value ? "1" : "0");
+                        break;
+                    default:
+                        throw new NotSupportedException("The stand-in gateway keeps its " + group + " settings in its data file; they are not changed from the console.");
+                }
+            }
+        }
+    }
+}
