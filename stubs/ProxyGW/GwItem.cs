@@ -103,13 +103,13 @@ namespace ProxyGWLib
 
         // Operations on live hosts and connections: the stand-in gateway drives no hosts.
         public void deleteHost() => Delete();
-        public void deleteSession() => throw Unsupported();
+        public void deleteSession() => m_Gateway.Remove(m_Element);
         public void sendWOLSignal() => Stamp("lastWOL");
         public void updateHostStatus() => Stamp("lastUpdate");
         public void disconnectHost() => Delete();
         public void takeInputControl(int bUnconditional) => throw Unsupported();
         public void releaseInputControl() => throw Unsupported();
-        public void endRecording() => throw Unsupported();
+        public void endRecording() => m_Gateway.EndRecording(m_Element);
 
         private static NotSupportedException Unsupported([CallerMemberName] string name = null)
         {

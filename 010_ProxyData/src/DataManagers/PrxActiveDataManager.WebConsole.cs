@@ -95,7 +95,7 @@ namespace Proxy.Data
         {
             var result = new ActiveRecordingCollection();
             result.AddRange(m_Db.Page("PAR.Id, PAR.HostKey, IFNULL(PW.StationName, PAR.HostKey) AS StationName, PW.IpAddress AS HostIpAddress, PAR.WorkstationUser, PAR.StartedBy, " +
-                "PAR.SessionKey, PAR.RecordingFile, PAR.RelativeStopTime, PAR.RecordingStatus, PAR.ExtensionTag, " + string.Format(Shifted, "PAR.StartTime", "StartTime"),
+                "PAR.SessionKey, PAR.RecordingFile, PAR.RelativeStopTime, PAR.RecordingStatus, PAR.ExtensionTag, IFNULL((SELECT MIN(a.TokenId) FROM PrxAccount a WHERE a.AccountFullName = PAR.StartedBy), 0) AS IdentityId, " + string.Format(Shifted, "PAR.StartTime", "StartTime"),
                 "FROM PrxActiveRecording PAR LEFT JOIN PrxWorkstation PW ON PW.HostId = PAR.WorkstationId WHERE (@hostKey IS NULL OR PAR.HostKey = @hostKey) " +
                 "AND (@all OR PAR.StartedBy IN (SELECT a.AccountFullName FROM PrxAccount a WHERE a.TokenId = @identity)) AND (NOT @sessionBased OR PAR.IsSessionBased = 1) AND " +
                 string.Format(Visible, "PAR.WorkstationId"), Order(sortClause, "PAR.StartTime DESC"), page * pageSize, pageSize,

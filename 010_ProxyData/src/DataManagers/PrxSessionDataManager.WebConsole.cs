@@ -10,7 +10,7 @@ namespace Proxy.Data
     public partial class PrxSessionDataManager
     {
         private const string SessionColumns = "s.SessionId, s.HostKey, s.WorkstationId, s.WorkstationUser, s.RecordingFile, s.SizeBytes, s.StartTime, s.Duration, s.StartedBy, " +
-            "s.ExtensionTag, w.StationName, w.IpAddress, w.Transience";
+            "s.ExtensionTag, s.FileTypeVersion, w.StationName, w.MachineName, w.IpAddress, w.Transience";
         private static readonly Regex s_OrderBy = new Regex(@"^[\w\., ]*$");
 
         /// <summary>
@@ -20,15 +20,16 @@ namespace Proxy.Data
         public UserSessionCollection GetSessionForCriteria(UserSessionSearchCriteria sc, int tokenId, out int totalCount)
         {
             var result = new UserSessionCollection();
+            bool admin = IsAdministrator(tokenId);
             result.AddRange(m_Db.Page(SessionColumns, "FROM PrxSession s LEFT JOIN PrxWorkstation w ON w.HostId = s.WorkstationId " +
-                "WHERE (@station IS NULL OR w.StationName LIKE @station) AND (@from IS NULL OR s.StartTime >= @from) AND (@to IS NULL OR s.StartTime <= @to) " +
+                "WHERE (@station IS NULL OR w.StationName LIKE @station) AND (@machine IS NULL OR w.MachineName LIKE @machine) AND (@ws IS NULL OR s.WorkstationId = @ws) AND (@from IS NULL OR s.StartTime >= @from) AND (@to IS NULL OR s.StartTime <= @to) " +
                 "AND (@startedBy IS NULL OR s.StartedBy LIKE @startedBy) AND (@minSpan IS NULL OR s.Duration >= @minSpan) AND (@maxSpan IS NULL OR s.Duration <= @maxSpan) " +
                 "AND (@wsUser IS NULL OR s.WorkstationUser LIKE @wsUser) AND (EXISTS (SELECT 1 FROM PrxAccount a WHERE a.TokenId = @token AND a.UserCategory IN (0, 1)) " +
                 "OR s.WorkstationId IN (SELECT u.HostId FROM PrxUserHost u WHERE u.UserName = @user AND u.UserCategory = @category))",
                 !string.IsNullOrEmpty(sc.SortExpression) && s_OrderBy.IsMatch(sc.SortExpression) ? sc.SortExpression : "StartTime DESC",
-                sc.PageNumber * sc.RowsPerPage, sc.RowsPerPage, r => ReadSession(r, TimeSpan.Zero, null), out totalCount,
+                sc.PageNumber * sc.RowsPerPage, sc.RowsPerPage, r => With(ReadSession(r, sc.LocalTimeOffset, sc.DateTimeFormat), admin), out totalCount,
                 "@station", sc.StationName, "@from", sc.StartTime, "@to", sc.EndTime, "@startedBy", sc.StartedBy, "@minSpan", sc.StartRecSpan, "@maxSpan", sc.EndRecSpan,
-                "@wsUser", sc.WorkstationUser, "@token", tokenId, "@user", sc.UserName, "@category", sc.UserCategory));
+                "@wsUser", sc.WorkstationUser, "@machine", sc.MachineName, "@ws", sc.WorkstationId, "@token", tokenId, "@user", sc.UserName, "@category", sc.UserCategory));
             return result;
         }
 
@@ -47,7 +48,7 @@ namespace Proxy.Data
                 WorkstationUser = DataManagerDb.Text(r, "WorkstationUser"), RecordingFile = DataManagerDb.Text(r, "RecordingFile"), SizeBytes = DataManagerDb.Long(r, "SizeBytes"),
                 StartTime = DataManagerDb.Time(r, "StartTime").Add(localTimeOffset), Duration = Convert.ToDouble(r["Duration"]), StartedBy = DataManagerDb.Text(r, "StartedBy"),
                 ExtensionTag = DataManagerDb.Text(r, "ExtensionTag"), StationName = DataManagerDb.Text(r, "StationName") ?? DataManagerDb.Text(r, "HostKey"),
-                HostIpAddress = DataManagerDb.Text(r, "IpAddress"), Transience = (int)DataManagerDb.Long(r, "Transience"), DateTimeFormat = dateTimeFormat
+                HostIpAddress = DataManagerDb.Text(r, "IpAddress"), MachineName = DataManagerDb.Text(r, "MachineName"), FileTypeVersion = DataManagerDb.Long(r, "FileTypeVersion"), Transience = (int)DataManagerDb.Long(r, "Transience"), DateTimeFormat = dateTimeFormat
             };
         }
     }

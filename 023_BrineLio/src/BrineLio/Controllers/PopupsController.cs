@@ -9,28 +9,22 @@ using System.IO;
 
 using Kendo.Mvc.UI;
 using Kendo.Mvc.Extensions;
-using Kendo.Mvc.Infrastructure.Implementation;
 
 using Proxy.Entity;
 using Proxy.Entity.Web;
 using BrineLio.Core;
-using BrineLio.Core.LogManager;
-using BrineLio.DataAdapter;
+using static BrineLio.Core.LogManager;
 using BrineLio.Models;
-using BrineLio.Models.Base;
 using BrineLio.Models.Users;
 using BrineLio.Models.Hosts;
 using BrineLio.Models.Home;
 using Proxy.Common.Utils;
 using Proxy.Data;
 using Proxy.Common;
-using Proxy.Common.Resources.LocalizeManager;
+using static Proxy.Common.Resources.LocalizeManager;
 using Proxy.PrxException;
 using BrineLio.Models.Misc;
 using Proxy.Common.Enums;
-using GWAManaged;
-using Proxy.EncoderDecoder;
-using BrineLio.Core.Enum;
 
 namespace BrineLio.Controllers
 {

@@ -8,18 +8,15 @@ using Proxy.Entity.Web;
 using Proxy.Data;
 using Proxy.Common.Enums;
 using Proxy.Common.Resources;
-using Proxy.Common.Resources.LocalizeManager;
+using static Proxy.Common.Resources.LocalizeManager;
 using Proxy.Common.Utils;
 using Proxy.PrxException;
-using Proxy.Data.Helper;
 using BrineLio.Helpers;
 using BrineLio.Core;
 using BrineLio.Models.Home;
 using Kendo.Mvc.UI;
-using Kendo.Mvc.UI.Fluent;
 using BrineLio.Models.Misc;
 using BrineLio.Models;
-using Proxy.Entity.Config;
 using Kendo.Mvc;
 
 namespace BrineLio.Controllers
@@ -230,7 +227,7 @@ namespace BrineLio.Controllers
                         // Each kept member becomes "Member ASC" or "Member DESC", and members are
                         // joined by ", ". For example two sorts give "StationName ASC, StartTime
                         // DESC".
-                        sortExpr.AppendFormat("{0} {1}", sortMember, sort.SortDirection == Kendo.Mvc.ListSortDirection.Ascending ? "ASC" : "DESC");
+                        sortExpr.AppendFormat("{0} {1}", sortMember, sort.SortDirection == System.ComponentModel.ListSortDirection.Ascending ? "ASC" : "DESC");
 
                         firstTime = false;
                     }
@@ -251,7 +248,7 @@ namespace BrineLio.Controllers
                         gsearchcriteria.MachineName = ProxyUtils.EscapeInputString(machineName);                        
                         gsearchcriteria.StartedBy = ProxyUtils.EscapeInputStringQuery(ProxyUtils.DecodeInput(startedBy));
                         gsearchcriteria.StartedByAuthority = ProxyUtils.EscapeInputStringQuery(ProxyUtils.DecodeInput(startedByAuthority));
-                        gsearchcriteria.UserCategory = ProxyUserCategory;
+                        gsearchcriteria.UserCategory = (Proxy.Common.Enums.ProxyUserCategory)ProxyUserCategory;
                         gsearchcriteria.WorkstationUser = ProxyUtils.EscapeInputStringQuery(ProxyUtils.DecodeInput(hostUser));
                         gsearchcriteria.Subscription = ProxyUtils.EscapeInputString(subscription);
 
@@ -544,7 +541,7 @@ namespace BrineLio.Controllers
 
                     gsearchcriteria.StationName = ProxyUtils.EscapeInputString(stationName);
                     gsearchcriteria.MachineName = ProxyUtils.EscapeInputString(machineName);
-                    gsearchcriteria.UserCategory = ProxyUserCategory;
+                    gsearchcriteria.UserCategory = (Proxy.Common.Enums.ProxyUserCategory)ProxyUserCategory;
                     gsearchcriteria.StartedBy = ProxyUtils.EscapeInputStringQuery(ProxyUtils.DecodeInput(startedBy));
                     gsearchcriteria.StartedByAuthority = ProxyUtils.EscapeInputStringQuery(ProxyUtils.DecodeInput(startedByAuthority));
                     gsearchcriteria.WorkstationUser = ProxyUtils.EscapeInputStringQuery(ProxyUtils.DecodeInput(hostUser));

@@ -20,7 +20,7 @@ namespace BrineLio.Core
     /// Per-user wrapper around a GatewayManager: makes the asynchronous gateway connect look
     /// synchronous, and holds flags raised by gateway events until the client polls for them.
     /// </summary>
-    public class GatewayContext
+    public partial class GatewayContext
     {
         #region data
 

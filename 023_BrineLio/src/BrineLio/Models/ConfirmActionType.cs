@@ -1,0 +1,46 @@
+namespace BrineLio.Models
+{
+    /// <summary>The confirmation popup's modes (the number the pages post as "mode"), RemoveHostFromServer first, ChangeLocalAuthSubscriptionMemberPrivileges last.</summary>
+    public enum ConfirmActionType
+    {
+        RemoveHostFromServer = 1,
+        RemoveHostsFromServer,
+        RemoveSelectedSession,
+        RemoveSelectedSessionMulti,
+        RemoveGatewaySecurity,
+        RemoveGroupSecurity,
+        RemoveHostSecurity,
+        RemoveAllSecurity,
+        RemoveTerminalServicesUser,
+        RemoveGatewayAutoRecord,
+        RemoveGroupMember,
+        MoveHostToDefaultGroup,
+        MoveHostToUnmanagedGroup,
+        DisconnectConnection,
+        RemoveGroupFromServer,
+        RemoveHostedLicense,
+        DisconnectAllServices,
+        DeletePollingSchedule,
+        DisconnectMasterService,
+        DisconnectMasterServiceMulti,
+        RemoveHostFromMoreThanOneGroup,
+        RemoveGateway,
+        RemoveHostFromGroup,
+        RemoveHostsFromGroup,
+        RemoveTSUserFromGroup,
+        RequestExitForHostMulti,
+        DeleteSystemInfoReport,
+        DeleteSystemInfoReportMulti,
+        RequestUpdateForHostMulti,
+        RequestUpdateCertificateForHostMulti,
+        RemoveHostedSubscription,
+        DeleteMultipleRecording,
+        DeleteGatewayAlerts,
+        DeleteScope,
+        ReSaveAuthSettingsRestartServices,
+        AlertPopup,
+        RemoveLocalAuthSubscription,
+        RemoveLocalAuthSubscriptionMember,
+        ChangeLocalAuthSubscriptionMemberPrivileges
+    }
+}
