@@ -5,7 +5,7 @@ using Proxy.Entity.Web;
 namespace BrineLio.Models
 {
     /// <summary>The gateway's configuration as the console reads it: the licence from the session's gateway connection, hosted subscriptions from the database.</summary>
-    public static class SessionConfigurationRepository
+    public static partial class SessionConfigurationRepository
     {
         private const string LicenseKey = "GATEWAYLICENSE";
 
