@@ -30,7 +30,7 @@ namespace ProxyGWLib
             return value == null ? null : (object)DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
         }
         private string[] Ids([CallerMemberName] string name = null) => (S(name) ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        private IProxySecurity Sec(Type rights, [CallerMemberName] string name = null) => new GwSecurity(S(name), rights, m_Gateway.Caller);
+        private IProxySecurity Sec(Type rights, [CallerMemberName] string name = null) => new GwSecurity(S(name), rights, m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s));
 
         public string key => S();
         public string name => S();

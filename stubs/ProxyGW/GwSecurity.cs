@@ -13,10 +13,12 @@ namespace ProxyGWLib
         private readonly Type m_Rights;
         private readonly ICollection<string> m_Caller;
         private RawSecurityDescriptor m_Descriptor;
+        private readonly Action<string> m_Save;
 
         /// <summary>caller: the SIDs of a console user's connection (null for the gateway's own service connection).</summary>
-        public GwSecurity(string sddl, Type rights, ICollection<string> caller = null)
+        public GwSecurity(string sddl, Type rights, ICollection<string> caller = null, Action<string> save = null)
         {
+            m_Save = save;
             m_Caller = caller;
             m_Descriptor = string.IsNullOrEmpty(sddl)
                 ? new RawSecurityDescriptor(ControlFlags.DiscretionaryAclPresent, null, null, null, new RawAcl(GenericAcl.AclRevision, 0))
@@ -49,7 +51,7 @@ namespace ProxyGWLib
                 m_Descriptor.GetBinaryForm(bytes, 0);
                 return bytes;
             }
-            set { m_Descriptor = new RawSecurityDescriptor((byte[])value, 0); }
+            set { m_Descriptor = new RawSecurityDescriptor((byte[])value, 0); m_Save?.Invoke(m_Descriptor.GetSddlForm(AccessControlSections.Access)); }
         }
 
         /// <summary>The name of the rights value the mask equals, else the mask in hex.</summary>

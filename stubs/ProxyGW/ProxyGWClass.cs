@@ -51,8 +51,8 @@ namespace ProxyGWLib
 
         /// <summary>The gateway's id; like the SDK object's, readable without a connection (from the data file).</summary>
         public string workstationID => (string)(m_Data ?? (DataPath != null && File.Exists(DataPath) ? XElement.Load(DataPath) : Data)).Attribute("workstationID");
-        public IProxySecurity security => new GwSecurity((string)Data.Attribute("security"), typeof(GatewayRights), Caller);
-        public IProxySecurity operationSecurity => new GwSecurity((string)Data.Attribute("operationSecurity"), typeof(OperationRights), Caller);
+        public IProxySecurity security => new GwSecurity((string)Data.Attribute("security"), typeof(GatewayRights), Caller, s => SaveSecurity(Data, "security", s));
+        public IProxySecurity operationSecurity => new GwSecurity((string)Data.Attribute("operationSecurity"), typeof(OperationRights), Caller, s => SaveSecurity(Data, "operationSecurity", s));
         public IProxyGWSettings settings => this;
 
         public IProxyGWHosts getHosts() => List("host");
@@ -227,7 +227,7 @@ namespace ProxyGWLib
 
         // IProxyGWSettings: the gateway's settings object.
         IProxyVersion IProxyGWSettings.gatewayVersion => throw new NotSupportedException("The stand-in gateway reports no version.");
-        IProxySecurity IProxyGWSettings.security => new GwSecurity((string)Data.Attribute("settingsSecurity"), typeof(SettingsRights), Caller);
+        IProxySecurity IProxyGWSettings.security => new GwSecurity((string)Data.Attribute("settingsSecurity"), typeof(SettingsRights), Caller, s => SaveSecurity(Data, "settingsSecurity", s));
         IProxyLicenseSummary IProxyGWSettings.licenseSummary => new GwLicenses(Data.Elements("license"));
         IProxyGWHosts IProxyGWSettings.getUnmanagedHosts() => List("unmanagedHost");
 

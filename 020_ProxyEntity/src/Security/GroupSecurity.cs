@@ -7,7 +7,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Group Bag
     /// </summary>
-    public class GroupSecurity : ProxySecurity
+    public partial class GroupSecurity : ProxySecurity
     {
         /// <summary>
         /// Max Access Mask

@@ -7,7 +7,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Host Bag
     /// </summary>
-    public class HostSecurity : ProxySecurity
+    public partial class HostSecurity : ProxySecurity
     {
         /// <summary>
         /// Max Session Access Mask

@@ -44,7 +44,7 @@ namespace Proxy.Entity.Security
 
         public ProxyAccountType AccountType { get; set; }
 
-        public bool IsInherited { get { return ACE != null && ACE.IsInherited; } }
+        public bool IsInherited { get { return ACE != null && ACE.IsInherited; } set { ACE = AccountAce(ACE.AccessMask, AccountId, value, PropagationType, ACE.AceType); } }
 
         /// <summary>No inheritance flags: this object only; inherit-only: its children; else both.</summary>
         public PropagationType PropagationType
@@ -55,6 +55,7 @@ namespace Proxy.Entity.Security
                     return PropagationType.CurrentObject;
                 return (ACE.PropagationFlags & PropagationFlags.InheritOnly) != 0 ? PropagationType.ChildObjects : PropagationType.CurrentAndChildObjects;
             }
+            set { ACE = AccountAce(ACE.AccessMask, AccountId, IsInherited, value, ACE.AceType); }
         }
 
         public Guid ParentId { get; set; }

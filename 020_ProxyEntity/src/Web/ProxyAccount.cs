@@ -3,7 +3,7 @@ using Proxy.Common.Enums;
 namespace Proxy.Entity.Web
 {
     /// <summary>An account known to the gateway (user or group of a directory).</summary>
-    public class ProxyAccount : BrineLioBase
+    public partial class ProxyAccount : BrineLioBase
     {
         public string AccountId { get; set; }
         public string AccountName { get; set; }

@@ -8,7 +8,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// One access entry on the gateway, with data, settings and operation rights.
     /// </summary>
-    public class ProxyGatewaySecurity : BrineLioBase
+    public partial class ProxyGatewaySecurity : BrineLioBase
     {
         public string UniqueId { get; set; }
         public string UserSID { get; set; }

@@ -134,7 +134,7 @@ namespace Proxy.Entity.Web
         #endregion
     }
 
-    public class GroupSecurityView : ProxySecurityView2
+    public partial class GroupSecurityView : ProxySecurityView2
     {
         #region Constructors
 
@@ -176,7 +176,7 @@ namespace Proxy.Entity.Web
         #endregion
     }
 
-    public class HostSecurityView : ProxySecurityView2
+    public partial class HostSecurityView : ProxySecurityView2
     {
         #region Properties
         public string HostKey { get; set; }
@@ -217,7 +217,7 @@ namespace Proxy.Entity.Web
     /// Second permission-row base: edit, delete and read are booleans here, and inheritance details
     /// are included.
     /// </summary>
-    public class ProxySecurityView2 : BrineLioBase
+    public partial class ProxySecurityView2 : BrineLioBase
     {
         #region Constructors
         public ProxySecurityView2()

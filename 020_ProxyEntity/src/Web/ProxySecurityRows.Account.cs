@@ -13,7 +13,7 @@ namespace Proxy.Entity.Web
         public string AccountAuthority { get; set; }
         public ProxyAccountType AccountType { get; set; }
         public bool IsInherited { get; set; }
-        public Guid ParentId { get; set; }
+        public Guid? ParentId { get; set; }
         public string ParentName { get; set; }
         public PropagationType PropagationType { get; set; }
         public bool IsRecordingSupported { get; set; }
@@ -27,7 +27,7 @@ namespace Proxy.Entity.Web
         public string AccountAuthority { get; set; }
         public ProxyAccountType AccountType { get; set; }
         public bool IsInherited { get; set; }
-        public Guid ParentId { get; set; }
+        public Guid? ParentId { get; set; }
         public string ParentName { get; set; }
         public bool IsRecordingSupported { get; set; }
     }

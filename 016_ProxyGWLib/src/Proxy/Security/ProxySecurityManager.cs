@@ -11,7 +11,7 @@ namespace Proxy.Security
     /// Rights of the signed-in user on the gateway's objects, and the rights lists behind the
     /// console's permission editors (which rights a mask holds, and its text).
     /// </summary>
-    public class ProxySecurityManager
+    public partial class ProxySecurityManager
     {
         private readonly ProxyRightsList m_Rights;
         private readonly GatewayManager m_Gateway;
