@@ -6,9 +6,9 @@ namespace Proxy.Common.Utils
     // Input checks of the web console's popups, reports and recordings.
     public static partial class ProxyUtils
     {
-        private static readonly Regex KeyPattern = new Regex(@"^[A-Za-z0-9{}_\-]{1,255}$");
+        private static readonly Regex KeyPattern = new Regex(@"^[A-Za-z0-9{}_=\-]{1,255}$");
 
-        /// <summary>A gateway object key (host, session, client, group): hex id, GUID (braces allowed) or name of letters/digits.</summary>
+        /// <summary>A gateway object key (host, session, client, group): hex id, GUID (braces allowed), name of letters/digits, or "w=" + a workstation id.</summary>
         public static bool ValidateKeyPattern(string key)
         {
             return key != null && KeyPattern.IsMatch(key);
