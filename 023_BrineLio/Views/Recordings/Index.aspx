@@ -1,0 +1,22 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title><%: SiteManager.ProductName() %> - Recordings</title>
+    <link href="/Content/site.css" rel="stylesheet" />
+</head>
+<body>
+    <header>
+        <h1><%: SiteManager.ProductName() %></h1>
+        <div class="user"><%: User.Identity.Name %> | <a id="signout" href="/Logon/LogOut">Sign out</a></div>
+    </header>
+    <nav id="menu"><% Html.RenderAction("MainMenu"); %></nav>
+    <%= Html.AntiForgeryToken() %>
+    <main>
+        <h2>Recordings</h2>
+        <table id="recordings" data-read="/Recordings/SelectUserSession" data-args="hostId=<%: ViewData["WorkstationId"] %>&amp;stationName=<%: ((BrineLio.Models.Home.QuickSearch)ViewData["QuickSearchModel"]).DefaultValue %>" data-columns="StationName,StartTimeDisplay,DurationDisplay,SizeBytesDisplay,WorkstationUser,StartedBy,ExtensionTag"></table>
+    </main>
+    <script src="/Scripts/proxy.grids.js"></script>
+</body>
+</html>
