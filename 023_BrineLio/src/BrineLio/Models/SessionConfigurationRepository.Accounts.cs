@@ -45,7 +45,7 @@ namespace BrineLio.Models
             var rows = new List<ProxyGatewaySecurity>();
             using (var dm = new PrxAccountDataManager())
             {
-                foreach (var entry in all.GroupBy(r => r.UniqueId))
+                foreach (var entry in all.GroupBy(r => r.AceTypeText + r.AccountId))
                 {
                     SecurityRights first = entry.First();
                     ProxyAccount account = dm.GetAccountBySid(first.AccountId).FirstOrDefault();
@@ -59,9 +59,9 @@ namespace BrineLio.Models
                     row.DataRights = Rights(sm, entry.OfType<GatewayDataRights>().FirstOrDefault() ?? new GatewayDataRights(0, row.IdentityId, row.AccountName, row.AccountId, row.AccountAuthority, row.AccountType), row, locale);
                     row.SettingsRights = Rights(sm, entry.OfType<GatewaySettingsRights>().FirstOrDefault() ?? new GatewaySettingsRights(0, row.IdentityId, row.AccountName, row.AccountId, row.AccountAuthority, row.AccountType), row, locale);
                     row.OperationRights = Rights(sm, entry.OfType<GatewayOperationRights>().FirstOrDefault() ?? new GatewayOperationRights(0, row.IdentityId, row.AccountName, row.AccountId, row.AccountAuthority, row.AccountType), row, locale);
-                    row.DataMaxAccess = row.DataRights.AccessMask;
-                    row.SettingMaxAccess = row.SettingsRights.AccessMask;
-                    row.OperationMaxAccess = row.OperationRights.AccessMask;
+                    row.DataMaxAccess = row.DataRights.CurrentMask;
+                    row.SettingMaxAccess = row.SettingsRights.CurrentMask;
+                    row.OperationMaxAccess = row.OperationRights.CurrentMask;
                     row.DataRightsDisplay = row.DataRights.PermissionString;
                     row.SettingRightsDisplay = row.SettingsRights.PermissionString;
                     row.OperationRightsDisplay = row.OperationRights.PermissionString;
@@ -76,6 +76,7 @@ namespace BrineLio.Models
         {
             int mask = rights.CurrentMask;
             rights.IdentityId = row.IdentityId;
+            rights.AccountId = row.AccountId;
             rights.AccountName = row.AccountName;
             rights.AccountAuthority = row.AccountAuthority;
             rights.AccountType = row.AccountType;
