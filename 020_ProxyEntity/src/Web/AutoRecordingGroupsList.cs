@@ -7,7 +7,7 @@ namespace Proxy.Entity.Web
     using Proxy.Common.Enums;
     using Proxy.Common.Resources;
 
-    public class AutoRecordingGroupsList : SettingItemBase
+    public partial class AutoRecordingGroupsList : SettingItemBase
     {
         /// <summary>
         /// Property representing the field value
@@ -74,8 +74,10 @@ namespace Proxy.Entity.Web
         /// </summary>
         public string GroupsDisplayList
         {
+            set { this.displayList = value; }
             get
             {
+                if (this.displayList != null) return this.displayList;
                 GroupsListItem item;
                 StringBuilder groups = new StringBuilder();
 

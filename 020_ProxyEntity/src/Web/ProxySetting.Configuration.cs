@@ -72,6 +72,36 @@ namespace Proxy.Entity.Web
         public bool EditAccessExternalPermission { get; set; }
         public bool RecordingSupported { get; set; }
         public bool AutoRecordingSupported { get; set; }
+        public StringSettingItem DefaultManagedGroupId { get; set; }
+        public StringSettingItem DefaultManagedGroupName { get; set; }
+    }
+
+    public partial class AutoRecordingGroupsList
+    {
+        private string displayList;
+
+        /// <summary>Lists the user's groups for the dialog and names the recorded ones; false when a recorded group is not among them.</summary>
+        public bool TranslateGroupIdToNames(UserGroupCollection userGroups)
+        {
+            GroupsList = new GroupsListItemCollection();
+            foreach (UserGroup g in userGroups)
+                GroupsList.Add(new GroupsListItem(g.GroupId, g.GroupNameWithParentPath ?? g.GroupName, g.GroupNameWithParentPath, (int)g.GroupType));
+            displayList = null;
+            return GroupsArray.All(id => { System.Guid gid; return System.Guid.TryParse(id, out gid) && GroupsList.Any(i => i.GroupId == gid); });
+        }
+    }
+
+    /// <summary>A system information report the gateway wrote, as the reports grid lists it.</summary>
+    public class SysInfoReport
+    {
+        public string FileName { get; set; }
+        public System.DateTime Generated { get; set; }
+        public string GeneratedDisplay { get; set; }
+        public long Size { get; set; }
+    }
+
+    public class ProxySysInfoCollection : ProxyCollectionBase<SysInfoReport>
+    {
     }
 
     public partial class GatewayConfig

@@ -42,6 +42,22 @@ namespace Proxy.SDK
             };
         }
 
+        /// <summary>The system information reports the gateway keeps, with when each was written.</summary>
+        public ProxySysInfoCollection GetSysInfoReports()
+        {
+            var reports = (IProxyGWSysInfoReports)Gateway;
+            var list = new ProxySysInfoCollection();
+            foreach (IProxyGWSysInfoReport r in reports.getSysInfoReports())
+                list.Add(new SysInfoReport { FileName = r.name, Generated = r.created });
+            return list;
+        }
+
+        public string ReadSysInfoReport(string fileName) => ((IProxyGWSysInfoReports)Gateway).readSysInfoReport(fileName);
+
+        public void DeleteSysInfoReport(string fileName) => ((IProxyGWSysInfoReports)Gateway).deleteSysInfoReport(fileName);
+
+        public void PollNow(string protocol, string address) => ((IProxyGWPolling)Gateway).pollNow(protocol, address);
+
         /// <summary>
         /// Saves one settings group. The console's own groups (network access, on-demand apps,
         /// Host on Demand, web console) are the gateway's configuration rows in its database.

@@ -45,6 +45,10 @@ namespace BrineLio.Models
                 WebConsoleHideInactiveTab = new BoolSettingItem("WebConsoleHideInactiveTab", SettingGroup.WebConsole, B("WebConsoleHideInactiveTab"), locale),
                 WebConsoleGatewayMessage = S("WebConsoleGatewayMessage", SettingGroup.WebConsole),
                 WebConsoleShowQuickConnect = new BoolSettingItem("WebConsoleShowQuickConnect", SettingGroup.WebConsole, B("WebConsoleShowQuickConnect"), locale),
+                AutoRecordingEnabled = new BoolSettingItem("AutoRecordingEnabled", SettingGroup.AutoRecording, B("AutoRecordingEnabled"), locale),
+                AutoRecordingGroups = new AutoRecordingGroupsList { Name = "AutoRecordingGroups", Group = SettingGroup.AutoRecording, Value = V("AutoRecordingGroups"), GroupsList = new GroupsListItemCollection() },
+                DefaultManagedGroupId = S("DefaultManagedGroupId", SettingGroup.General),
+                DefaultManagedGroupName = S("DefaultManagedGroupName", SettingGroup.General),
             };
         }
     }
