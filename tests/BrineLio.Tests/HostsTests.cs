@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using System.Web.Mvc;
+using BrineLio.Controllers;
+using BrineLio.Models;
+using Kendo.Mvc.UI;
+using Proxy.Common.Enums;
+using Xunit;
+
+namespace BrineLio.Tests
+{
+    [Collection("Console")]
+    public class HostsTests
+    {
+        private static readonly Guid FrontOffice = new Guid("a1000000-0000-4000-8000-000000000001");
+        private readonly Database m_Db;
+
+        public HostsTests(Database db)
+        {
+            m_Db = db;
+        }
+
+        private Guid Group(string name, Guid? id = null)
+        {
+            Guid g = id ?? Guid.NewGuid();
+            m_Db.Sql("INSERT IGNORE INTO PrxGroup (GroupId, Name, Ordinal, GroupType) VALUES (@id, @name, 1, 0)", "@id", g.ToString(), "@name", name);
+            return g;
+        }
+
+        private static int Members(Guid group)
+        {
+            using (var dm = new Proxy.Data.PrxGroupDataManager())
+                return dm.GetUserGroups(0, true, group, null, 0).Single().HostCount;
+        }
+
+        [Fact]
+        public void HostGridListsTheGroupsHostsFromTheDatabase()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Guid group = Group("Grid group"), host = m_Db.Host("PC-GRID", "HG1");
+            m_Db.Host("PC-ELSEWHERE", "HG2");
+            System.Web.HttpContext.Current.Session["BROWSERINFO"] = new Proxy.Entity.Common.BrowserInfo(); // as the session bootstrap leaves it
+            m_Db.Sql("INSERT INTO PrxGroupMember (GroupId, HostId) VALUES (@g, @h)", "@g", group.ToString(), "@h", host.ToString());
+
+            var json = console.Request<HostsController>("Hosts").SelectHostForGroup(group, new DataSourceRequest { PageSize = 10 },
+                null, null, null, null, null, null, null, null, null, null);
+
+            Assert.Equal(new[] { "PC-GRID" }, ((DataSourceResult)((JsonResult)json).Data).Data.Cast<dynamic>().Select(h => (string)h.StationName));
+        }
+
+        [Fact]
+        public void GroupsNestAndDeletingAGroupTakesItsSubgroups()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Guid parent = Group("Parent folder");
+            var hosts = console.Request<HostsController>("Hosts");
+
+            hosts.InsertGroup("Child folder", "", parent.ToString(), true, false, false);
+            var child = SessionUserGroupRepository.GetGroupsForUser(0, UserCategoryEnum.SystemAdministrator, true, false).Single(g => g.GroupName == "Child folder");
+            Assert.Equal(parent, child.ParentGroupId);
+            Assert.Equal("Parent folder", child.ParentGroupName);
+            Assert.Equal(GroupType.FixedGroup, child.GroupType);
+
+            hosts.DeleteGroup(parent.ToString());
+            Assert.DoesNotContain(SessionUserGroupRepository.GetGroupsForUser(0, UserCategoryEnum.SystemAdministrator, true, false), g => g.GroupName == "Child folder");
+        }
+
+        [Fact]
+        public void MembershipChangesGoThroughTheGatewayAndTheLastGroupIsKept()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Group("Front office", FrontOffice);
+            var hosts = console.Request<HostsController>("Hosts");
+
+            int before = Members(FrontOffice);
+            hosts.AddHostToGroup("H2", FrontOffice);
+            Assert.Equal(before + 1, Members(FrontOffice));
+
+            // H2's only membership in the database now: it is kept (the console offers to unmanage it instead).
+            var last = (JsonResult)console.Request<HostsController>("Hosts").RemoveHostFromGroup("WS{0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}", FrontOffice);
+            Assert.Contains("UNMANAGE", Newtonsoft.Json.JsonConvert.SerializeObject(last.Data));
+            Assert.Equal(before + 1, Members(FrontOffice));
+        }
+    }
+}
