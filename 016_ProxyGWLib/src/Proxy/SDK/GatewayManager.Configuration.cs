@@ -80,7 +80,6 @@ namespace Proxy.SDK
                         dm.UpdateConfiguration("Access", "OnDemandAppsMode", ((int)settings.OnDemandAppsUrlMode.Value).ToString());
                         dm.UpdateConfiguration("Access", "OnDemandAppsCustomURL", settings.OnDemandAppsCustomURL.Value ?? string.Empty);
                         break;
-                    case SettingGroup.HostOnDemand:
                     case SettingGroup.HODApplication:
                         dm.UpdateConfiguration("Access", "HodAdditionalGateways", settings.HodAdditionalGateways.Value ?? string.Empty);
                         dm.UpdateConfiguration("HOD", "HodStationName", settings.HodStationName.Value ?? string.Empty);
@@ -92,7 +91,6 @@ namespace Proxy.SDK
                         dm.UpdateConfiguration("HOD", "HodHostServicesEnabled", ((int)settings.HodHostServicesEnabled.Value).ToString());
                         dm.UpdateConfiguration("HOD", "HodContextMode", settings.HodContextMode.Value.ToString());
                         break;
-                    case SettingGroup.WebConsole:
                     case SettingGroup.WebConsoleApplication:
                         dm.UpdateConfiguration("WebConsole", "WebConsoleDefaultTableSize", settings.WebConsoleDefaultTableSize.Value.ToString());
                         dm.UpdateConfiguration("WebConsole", "WebConsoleDisplayCustomStyle", settings.WebConsoleDisplayCustomStyle.Value ? "1" : "0");
