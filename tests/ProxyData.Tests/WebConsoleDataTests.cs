@@ -132,7 +132,7 @@ namespace ProxyData.Tests
         public void ConsoleConfigurationComesFromItsTables()
         {
             Sql("INSERT INTO PrxNetworkConfig (ConfigKey, ConfigValue) VALUES ('LocalNetworkAddresses', '10.0.0.0/8'), ('TrustedDeviceList', '10.1.1.1');" +
-                "INSERT INTO PrxPIMSetting (SettingName, SettingValue) VALUES ('IdentityManagerRoot', 'https://h/pim/'), ('ExternalLoginAllowed', 'True');" +
+                "INSERT INTO PrxPIMSetting (SettingName, SettingValue) VALUES ('IdentityManagerRoot', 'https://h/pim/'), ('ExternalLoginAllowed', 'True') ON DUPLICATE KEY UPDATE SettingValue = VALUES(SettingValue);" +
                 "UPDATE PrxConfiguration SET ConfigValue = 'Enabled' WHERE ConfigKey = 'HodIsEnabled'", true);
 
             using (var config = new PrxConfigDataManager())
