@@ -29,6 +29,7 @@ namespace BrineLio.Tests
 
                 console.Request<SecurityController>("Security").AddGatewayACE("False|" + Bob, ProxyAccountType.User, "CORP\\bob", "CORP");
                 console.Request<SecurityController>("Security").UpdateGatewayAce("False|" + Bob, "ds", true, 0x1);
+                console.Request<SecurityController>("Security").ApplyGatewaySecurity();
 
                 var entry = SessionConfigurationRepository.GetGatewaySecurity(Bob, "en-US");
                 Assert.Equal(0x1, entry.DataMaxAccess);
