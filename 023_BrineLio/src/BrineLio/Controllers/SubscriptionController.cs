@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using MySqlConnector;
+using ListSortDirection = System.ComponentModel.ListSortDirection;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -11,6 +13,7 @@ using Kendo.Mvc;
 using Kendo.Mvc.UI;
 using Proxy.Common;
 using Proxy.Common.Enums;
+using Proxy.Common.Resources;
 using static Proxy.Common.Resources.LocalizeManager;
 using Proxy.Common.Utils;
 using Proxy.Data;
@@ -430,46 +433,46 @@ namespace BrineLio.Controllers
       try
       {
 
-        using (SqlConnection connection = new SqlConnection(connectionString))
+        using (MySqlConnection connection = new MySqlConnection(connectionString))
         {
-          SqlCommand cmd = new SqlCommand("PrxInsertWorkstation")
+          MySqlCommand cmd = new MySqlCommand("PrxInsertWorkstation")
           {
             Connection = connection,
             CommandType = CommandType.StoredProcedure
           };
-          cmd.Parameters.Add(new SqlParameter("WorkstationId", SqlDbType.UniqueIdentifier));
-          cmd.Parameters.Add(new SqlParameter("LastConnect", SqlDbType.DateTime2));
-          cmd.Parameters.Add(new SqlParameter("LastStatus", SqlDbType.BigInt));
-          cmd.Parameters.Add(new SqlParameter("LastUpdate", SqlDbType.DateTime2));
-          cmd.Parameters.Add(new SqlParameter("StationName", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("MachineName", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("DNSName", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("HostPIN", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("IpAddress", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("LastKNownIpAddress", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("Protocol", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("SerialNumber", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("HostCRC", SqlDbType.Int));
-          cmd.Parameters.Add(new SqlParameter("HostVersion", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("OperatingSystem", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("MacAddress", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("HostCaps", SqlDbType.Int));
-          cmd.Parameters.Add(new SqlParameter("SharedSecret", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("GpxFlags", SqlDbType.Int));
-          cmd.Parameters.Add(new SqlParameter("TrialExp", SqlDbType.Int));
-          cmd.Parameters.Add(new SqlParameter("SessionId", SqlDbType.Int));
-          cmd.Parameters.Add(new SqlParameter("IsKnownGateway", SqlDbType.Bit));
-          cmd.Parameters.Add(new SqlParameter("IsManaged", SqlDbType.Bit));
-          cmd.Parameters.Add(new SqlParameter("IsRunning", SqlDbType.Bit));
-          cmd.Parameters.Add(new SqlParameter("IsSharedSecret", SqlDbType.Bit));
-          cmd.Parameters.Add(new SqlParameter("Transience", SqlDbType.Int));
-          cmd.Parameters.Add(new SqlParameter("TransientRecordingId", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("TSClientIpAddress", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("TSClientName", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("LastStatusIsControlConnection", SqlDbType.Bit));
-          cmd.Parameters.Add(new SqlParameter("LoggedInUser", SqlDbType.NVarChar));
-          cmd.Parameters.Add(new SqlParameter("InheritPermissions", SqlDbType.Bit));
-          cmd.Parameters.Add(new SqlParameter("GroupId", SqlDbType.UniqueIdentifier));
+          cmd.Parameters.Add(new MySqlParameter("WorkstationId", MySqlDbType.Guid));
+          cmd.Parameters.Add(new MySqlParameter("LastConnect", MySqlDbType.DateTime));
+          cmd.Parameters.Add(new MySqlParameter("LastStatus", MySqlDbType.Int64));
+          cmd.Parameters.Add(new MySqlParameter("LastUpdate", MySqlDbType.DateTime));
+          cmd.Parameters.Add(new MySqlParameter("StationName", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("MachineName", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("DNSName", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("HostPIN", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("IpAddress", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("LastKNownIpAddress", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("Protocol", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("SerialNumber", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("HostCRC", MySqlDbType.Int32));
+          cmd.Parameters.Add(new MySqlParameter("HostVersion", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("OperatingSystem", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("MacAddress", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("HostCaps", MySqlDbType.Int32));
+          cmd.Parameters.Add(new MySqlParameter("SharedSecret", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("GpxFlags", MySqlDbType.Int32));
+          cmd.Parameters.Add(new MySqlParameter("TrialExp", MySqlDbType.Int32));
+          cmd.Parameters.Add(new MySqlParameter("SessionId", MySqlDbType.Int32));
+          cmd.Parameters.Add(new MySqlParameter("IsKnownGateway", MySqlDbType.Bit));
+          cmd.Parameters.Add(new MySqlParameter("IsManaged", MySqlDbType.Bit));
+          cmd.Parameters.Add(new MySqlParameter("IsRunning", MySqlDbType.Bit));
+          cmd.Parameters.Add(new MySqlParameter("IsSharedSecret", MySqlDbType.Bit));
+          cmd.Parameters.Add(new MySqlParameter("Transience", MySqlDbType.Int32));
+          cmd.Parameters.Add(new MySqlParameter("TransientRecordingId", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("TSClientIpAddress", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("TSClientName", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("LastStatusIsControlConnection", MySqlDbType.Bit));
+          cmd.Parameters.Add(new MySqlParameter("LoggedInUser", MySqlDbType.VarChar));
+          cmd.Parameters.Add(new MySqlParameter("InheritPermissions", MySqlDbType.Bit));
+          cmd.Parameters.Add(new MySqlParameter("GroupId", MySqlDbType.Guid));
 
           cmd.Parameters[0].Value = workstationid;
           cmd.Parameters[1].Value = new DateTime(0L);
