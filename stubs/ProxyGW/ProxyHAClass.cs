@@ -14,7 +14,7 @@ using ProxyGWLib;
 
 namespace PRXHALib
 {
-    public class ProxyHAClass : ProxyHA
+    public partial class ProxyHAClass : ProxyHA
     {
         private const int HResultNotFound = unchecked((int)0x80070490), HResultRefused = unchecked((int)0x800704C9),
             HResultAccessDenied = unchecked((int)0x80070005), HResultHostNotFound = unchecked((int)0x80072AF9);

@@ -18,7 +18,10 @@ namespace Proxy.Common.Enums
         // The console's names: a new entry is one to add, a removed one is deleted.
         New = Add,
         Removed = Deleted,
-        Delete = Deleted, Modify = Modified, Updated = Modified
+        Delete = Deleted, Modify = Modified, Updated = Modified,
+        // The host settings' names: rows read unchanged are clean/original/active, a cancelled new gateway entry is CANCELNEW.
+        UNKNOWN = None, Clean = None, Original = None, Dirty = Modified, ACTIVE = Normal, NEW = Add, MODIFIED = Modified, DELETE = Deleted, DELETED = Deleted,
+        CANCELNEW = 7
     }
 
     /// <summary>How far an ACE applies down the group/host tree.</summary>
@@ -28,7 +31,8 @@ namespace Proxy.Common.Enums
         ChildObjects,
         CurrentAndChildObjects,
         ThisOnly = CurrentObject,
-        InheritToSubItems = CurrentAndChildObjects
+        InheritToSubItems = CurrentAndChildObjects,
+        None = CurrentObject, enNoPropagation = CurrentObject, Let_Children_Decide = ChildObjects
     }
 
     /// <summary>Kind of account an identity is.</summary>
@@ -38,7 +42,8 @@ namespace Proxy.Common.Enums
         User,
         Group,
         Computer,
-        WellKnownGroup
+        WellKnownGroup,
+        enUserType = User, Account = User
     }
 
     /// <summary>Address restriction mode of a protocol; an entry's RestrictionIdentifier holds it.</summary>
@@ -46,7 +51,8 @@ namespace Proxy.Common.Enums
     {
         Granted = 0,
         Denied = 1,
-        RestrictedAccessDeny = Denied
+        RestrictedAccessDeny = Denied,
+        GRANT = Granted, DENY = Denied
     }
 
     public enum NetworkTarget
@@ -54,7 +60,9 @@ namespace Proxy.Common.Enums
         All = 0,
         IPv4,
         IPv6,
-        Dual
+        Dual,
+        // Address restriction lists of the host's protocols.
+        TCP, UDP, OTHER
     }
 
     /// <summary>Form of an address list entry; Unknown is the default, for text of no known form.</summary>
@@ -71,7 +79,8 @@ namespace Proxy.Common.Enums
         IPv4Subnet = IPV4Mask,
         IPv4Range = IPV4Count,
         IPv6Single = IPV6,
-        IPv6Subnet = IPV6Count
+        IPv6Subnet = IPV6Count,
+        IPV4_RESTR_UI_TYPE_SINGLE = StandardAddress
     }
 
     /// <summary>Poll address kind: broadcast or scan over IPv4, IPv6 link/site broadcast, one IPv6 host.</summary>
@@ -237,7 +246,9 @@ namespace Proxy.Common.Enums
         Diagnostics,
         ExtensionTags,
         Licenses,
-        Host
+        Host,
+        GENERAL = Settings, SECURITY = Security, OPTIONS = Options, HOST_ACCESS = Access, VisualEffects = Effects,
+        AdvancedProtocols = Network, TERMINAL_SERVICES = TSServices
     }
 
     /// <summary>Groups of the console settings page.</summary>
@@ -276,7 +287,9 @@ namespace Proxy.Common.Enums
         VE_WINDOWEFFECTS = 0x0020,
         VE_SCREENSAVE = 0x0040,
         VE_AEROGLASS = 0x0080,
-        VE_ALLEFFECTS = 0x00FF
+        VE_ALLEFFECTS = 0x00FF,
+        AERO_GLASS = VE_AEROGLASS, WALLPAPER = VE_WALLPAPER, MOUSE_EFFECT = VE_MOUSEEFFECTS, FONT_SMOOTHING = VE_FONTSMOOTHING,
+        WINDOW_EFFECTS = VE_WINDOWEFFECTS, FULL_WINDOW_DRAG = VE_FULLDRAG, SCREENSAVER = VE_SCREENSAVE
     }
 
     public enum ManageVisualEffectsMode
@@ -297,7 +310,10 @@ namespace Proxy.Common.Enums
     public enum RequiredAdminPassword
     {
         RAP_SAME = 0,
-        RAP_DIFF
+        RAP_DIFF,
+        // No admin password at all.
+        RAP_NEVER,
+        USE_SPECIFIC_PASSWORD = RAP_DIFF, NEVER_REQUIRED = RAP_NEVER
     }
 
     /// <summary>Permission to connect a host asks for.</summary>
@@ -305,7 +321,8 @@ namespace Proxy.Common.Enums
     {
         None = 0,
         Granted,
-        PromptAdmin
+        PromptAdmin,
+        SHOW_NO_PROMPTS = None, REQUEST_BEFORE_CONNECTION = Granted, REQUEST_UPON_CONNECTION = PromptAdmin
     }
 
     public enum HostAccess
@@ -444,6 +461,9 @@ namespace Proxy.Common.Enums
         REMOTE_HOST_SERVICE,
         REMOTE_HOST_SETTINGS,
         TSUSERS,
+        // The host settings' names of the remote-host and TS users descriptors.
+        HostAdmin = REMOTE_HOST_ADMIN, HostService = REMOTE_HOST_SERVICE, HostSetting = REMOTE_HOST_SETTINGS, RemoteHostSecurity = REMOTE_HOST_ADMIN,
+        RemoteHostServiceSecurity = REMOTE_HOST_SERVICE, RemoteHostSettingsSecurity = REMOTE_HOST_SETTINGS, TSUsersSecurity = TSUSERS, SP_TSUSERS = TSUSERS,
         // The console's names of the gateway, group and host descriptors.
         Data = GATEWAY_DATA, Settings = GATEWAY_SETTINGS, Operation = GATEWAY_OPERATION,
         WinNTGroup = GROUP_GROUP, Host = GROUP_HOST, Session = GROUP_SESSION,
@@ -461,6 +481,10 @@ namespace Proxy.Common.Enums
         RemotePrinting = 0x10,
         Chat = 0x20,
         TransferInitiate = 0x40, ConnectionTracking = 0x80, FormDesignerReadWriteFormat = 0x100, ReadWorkstationProperties = 0x200,
-        FormDesignerClearScreen = 0x400, SaveWorkstationProperties = 0x800, SaveEmulationParameter = 0x1000, ScriptDispatching = 0x2000
+        FormDesignerClearScreen = 0x400, SaveWorkstationProperties = 0x800, SaveEmulationParameter = 0x1000, ScriptDispatching = 0x2000,
+        // The host access page's check boxes, in its order (input control ... chat, then two more services).
+        INTERACTIVE_CHAT_ENABLED_DEFAULT_VALUE = RemoteControl, FILE_TRANSFER_ENABLED_DEFAULT_VALUE = FileTransfer, CLIPBOARD_TRANSFER_ENABLED_DEFAULT_VALUE = Clipboard,
+        REMOTE_MEDIA_ENABLED_DEFAULT_VALUE = RemoteManagement, RUN_PROGRAM_ENABLED_DEFAULT_VALUE = RemotePrinting, CLIPBOARD_ENABLED_DEFAULT_VALUE = Chat,
+        SHARE_POINT_ENABLED_DEFAULT_VALUE = 0x4000, THRALL_MODE_ENABLED_DEFAULT_VALUE = 0x8000
     }
 }

@@ -23,7 +23,7 @@ namespace Proxy.Entity.Web
         public ProxyNamedValueCollection Value { get; set; }
     }
 
-    public class GatewayConfigsItem : HostSettingItemBase
+    public partial class GatewayConfigsItem : HostSettingItemBase
     {
         public GatewayConfigCollection Value { get; set; }
     }

@@ -276,7 +276,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// Encapsulates the host window appearance setting.
     /// </summary>
-    public class WindowAppearanceSettingItem : HostSettingItemBase
+    public partial class WindowAppearanceSettingItem : HostSettingItemBase
     {
         private SortListItemCollection _ddlValues;
 

@@ -5,7 +5,7 @@ namespace Proxy.Entity.Web
     /// (Support* capabilities, *Editable policy locks); the host settings page shows and offers
     /// its rows from these.
     /// </summary>
-    public class ProxyHostPermission : BrineLioBase
+    public partial class ProxyHostPermission : BrineLioBase
     {
         public bool CitrixDesktopOnlyEditable { get; set; }
         public bool ConnectByGatewayEditable { get; set; }

@@ -11,7 +11,7 @@ namespace Proxy.SDK
     /// A console user's connection, through a gateway, to one host's administration (PRXHALib's
     /// ProxyHA), and the gateway connection tests run from it. Results arrive as events.
     /// </summary>
-    public class HostManager
+    public partial class HostManager
     {
         public delegate void ProxyConnectSucceededHandler(object sender, EventArgs e);
         public delegate void ProxyConnectFailedHandler(object sender, ProxyEventArgs e);
@@ -50,7 +50,7 @@ namespace Proxy.SDK
             {
                 var list = new ProxyRightsList();
                 var rights = Host.hostSecurity;
-                string[] keys = { "HostSpecificAdminRights", "HostSpecificServiceRights", "HostSpecificSettingsRights", "TSUsersRights" };
+                string[] keys = { "HostSpecificAdminRights", "HostSpecificServiceRights", "HostSpecificSettingsRights", "SessionSpecificViewRights" };
                 for (int i = 0; i < keys.Length; i++)
                     foreach (var item in GatewayManager.RightsOf(typeof(ProxyGWLib.HostRights), keys[i], i))
                         list.Add(item);
@@ -113,10 +113,17 @@ namespace Proxy.SDK
             Host.resendHostStatus();
         }
 
-        /// <summary>Host system information goes through the host's gateway: its report completes this event.</summary>
+        /// <summary>The host writes its report in the background; SysInfoCompleteEvent carries the ProxySysInfo.</summary>
         public void BeginSysInfoGeneration()
         {
-            throw new NotSupportedException("Host system information is not available through the stand-in host administration.");
+            var admin = (IProxyHAAdmin)Host;
+            System.Threading.ThreadPool.QueueUserWorkItem(_ =>
+            {
+                var info = new ProxySysInfo { Created = DateTime.UtcNow };
+                try { info.FileName = admin.generateSysInfo(); }
+                catch (Exception ex) { info.Status = ex.HResult; }
+                SysInfoCompleteEvent?.Invoke(info, EventArgs.Empty);
+            });
         }
 
         public void ClearCache()

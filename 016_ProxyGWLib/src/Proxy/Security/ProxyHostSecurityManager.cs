@@ -7,7 +7,7 @@ using Proxy.SDK;
 namespace Proxy.Security
 {
     /// <summary>Rights of the signed-in user on the host a HostManager is connected to, and that host's rights lists.</summary>
-    public class ProxyHostSecurityManager : ProxySecurityManager
+    public partial class ProxyHostSecurityManager : ProxySecurityManager
     {
         private readonly HostManager m_Host;
 
