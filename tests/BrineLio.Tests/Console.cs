@@ -42,7 +42,6 @@ namespace BrineLio.Tests
             context.User = m_User;
             Thread.CurrentPrincipal = m_User;
             HttpContext.Current = context;
-            UseTestDatabase();
             context.Application["OPERATIONMODE"] = "Normal";
             var route = new RouteData();
             route.Values["controller"] = controller;
@@ -52,17 +51,6 @@ namespace BrineLio.Tests
             c.ControllerContext = new ControllerContext(new RequestContext(wrapper, route), c);
             c.Url = new UrlHelper(new RequestContext(wrapper, route), RouteTable.Routes);
             return c;
-        }
-
-        /// <summary>With a request running, settings come from System.Web's configuration, which finds no application folder here: the test database is added to it.</summary>
-        private static void UseTestDatabase()
-        {
-            var strings = System.Configuration.ConfigurationManager.ConnectionStrings;
-            if (strings["RemoteControlGatewayDb"] != null)
-                return;
-            foreach (string name in new[] { "readOnly", "bReadOnly", "_bReadOnly" })
-                typeof(System.Configuration.ConfigurationElementCollection).BaseType.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.SetValue(strings, false);
-            strings.Add(new System.Configuration.ConnectionStringSettings("RemoteControlGatewayDb", Database.Connection));
         }
 
         /// <summary>The log-on page's first visit makes the gateway context; the user's token connects it and the session starts (as CompleteLogOn does).</summary>

@@ -12,6 +12,8 @@ namespace BrineLio.Tests
             // The console reads its settings through System.Web: the test folder is the application's folder (Web.config).
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            // As ApplicationHost marks a hosted domain: without it Mono's System.Web reads the entry program's .config there, not Web.config.
+            AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
         }
 
         private const string Name = "brinelio_test";
