@@ -43,7 +43,9 @@ namespace Proxy.Common.Enums
         Group,
         Computer,
         WellKnownGroup,
-        enUserType = User, Account = User
+        enUserType = User, Account = User,
+        PROXY_ACCOUNT_TYPE_WINDOWS_USER = User,
+        ProxyGroup = Group
     }
 
     /// <summary>Address restriction mode of a protocol; an entry's RestrictionIdentifier holds it.</summary>

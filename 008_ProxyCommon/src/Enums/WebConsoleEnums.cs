@@ -50,13 +50,15 @@ namespace Proxy.Common.Enums
         Concurrent,
         BillingAdmin,
         Auditor,
-        USER_CATEGORY_IMPORTED,
-        USER_CATEGORY_ALL_GROUPS,
-        USER_CATEGORY_ADMIN,
-        USER_CATEGORY_TENANT_ADMIN,
-        USER_CATEGORY_SVR_ADMIN,
+        // The accounts page's categories: the stored ones line up with ProxyUserCategory (sign-in reads them);
+        // a group user is a master, a personal user owns a station. All-groups and subscription server admins follow.
+        USER_CATEGORY_SVR_ADMIN = SystemAdministrator,
+        USER_CATEGORY_ADMIN = Administrator,
+        USER_CATEGORY_IMPORTED = Master,
+        USER_CATEGORY_STANDARD = PersonalUser,
+        USER_CATEGORY_TENANT_ADMIN = LimitedAdministrator,
+        USER_CATEGORY_ALL_GROUPS = Auditor + 1,
         USER_CATEGORY_SRV_ADMIN,
-        USER_CATEGORY_STANDARD,
     }
 
     /// <summary>Status word of the console's JSON answers ("ok", "error", "fatal", ...).</summary>

@@ -19,7 +19,8 @@ namespace Proxy.Data
             string orderBy, int? identityId, out int totalRows, TimeSpan localTimeOffset, string accountAuthority, byte? accountType, string dateTimeFormat)
         {
             var result = new UserCategoryDataCollection();
-            result.AddRange(m_Db.Page("a.AccountFullName, a.AccountSid, a.AccountType, a.LastLogin, a.DateCreated, a.DateModified, a.WorkstationId, w.StationName, a.UserCategory",
+            result.AddRange(m_Db.Page("a.AccountFullName, a.AccountSid, a.AccountType, a.LastLogin, a.DateCreated, a.DateModified, a.WorkstationId, w.StationName, a.UserCategory, " +
+                "a.TokenId AS IdentityId, a.EmailAddress, a.DisplayName, a.AccountAuthority, a.AccountFullName AS AccountName, (SELECT GROUP_CONCAT(g.GroupId) FROM PrxAccountGroup g WHERE g.TokenId = a.TokenId) AS GroupIds",
                 "FROM PrxAccount a LEFT JOIN PrxWorkstation w ON w.HostId = a.WorkstationId WHERE (@name IS NULL OR a.AccountFullName LIKE @name) " +
                 "AND (@sid IS NULL OR a.AccountSid = @sid) AND (@display IS NULL OR a.DisplayName LIKE @display) AND (@category IS NULL OR a.UserCategory = @category) " +
                 "AND (@token IS NULL OR a.TokenId = @token) AND (@authority IS NULL OR a.AccountAuthority LIKE @authority) AND (@type IS NULL OR a.AccountType = @type)",
@@ -28,7 +29,9 @@ namespace Proxy.Data
                     ObjectName = r.GetString(0), ObjectSID = r.GetString(1), ObjectType = ((ProxyAccountType)r.GetByte(2)).ToString(),
                     LastLogin = r.IsDBNull(3) ? (DateTime?)null : r.GetDateTime(3).Add(localTimeOffset), DateCreated = r.GetDateTime(4), DateModified = r.GetDateTime(5),
                     WorkstationId = r.IsDBNull(6) ? (Guid?)null : DataManagerDb.Id(r, "WorkstationId"), StationName = DataManagerDb.Text(r, "StationName"),
-                    ProxyUserCategory = (ProxyUserCategory)r.GetInt32(8), DateTimeFormat = dateTimeFormat
+                    ProxyUserCategory = (ProxyUserCategory)r.GetInt32(8), DateTimeFormat = dateTimeFormat,
+                    IdentityId = r.GetInt32(9), EmailAddress = DataManagerDb.Text(r, "EmailAddress"), DisplayName = DataManagerDb.Text(r, "DisplayName"),
+                    AccountAuthority = DataManagerDb.Text(r, "AccountAuthority"), GroupIds = GroupIds(r), SavedGroupIds = GroupIds(r)
                 }, out totalRows,
                 "@name", accountName, "@sid", accountId, "@display", displayName, "@category", userCategory, "@token", identityId, "@authority", accountAuthority, "@type", accountType));
             return result;

@@ -7,9 +7,9 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// An account tied to a gateway, optionally bound to one host.
     /// </summary>
-    public class GatewayAccount : BrineLioBase
+    public partial class GatewayAccount : BrineLioBase
     {
-        public int AccountId { get; set; }
+        public string AccountId { get; set; }
         public string AccountSid { get; set; }
         public string AccountName { get; set; }
         /// <summary>

@@ -233,7 +233,7 @@ namespace Proxy.Entity.Web
     {
     }
 
-    public class GroupsList : BrineLioBase
+    public partial class GroupsList : BrineLioBase
     {
         public Proxy.Common.Enums.GroupListDisplayMode DisplayMode { get; set; }
 

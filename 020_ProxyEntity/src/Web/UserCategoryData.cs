@@ -11,7 +11,7 @@ namespace Proxy.Entity.Web
     /// <summary>
     /// One user or group assignment row, plus the state used by the multi-step edit flow.
     /// </summary>
-    public class UserCategoryData : BrineLioBase
+    public partial class UserCategoryData : BrineLioBase
     {
         public Guid UserCategoryId { get; set; }
         public string ObjectName { get; set; }
