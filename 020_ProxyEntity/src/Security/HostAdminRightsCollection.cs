@@ -3,7 +3,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Collection of Rights on "host advanced" object
     /// </summary>
-    public class HostAdminRightsCollection : ProxyCollectionBase<HostAdminRights>
+    public partial class HostAdminRightsCollection : ProxyCollectionBase<HostAdminRights>
     {
         /// <summary>
         /// Starts empty; only HostAdminRights items may be added.

@@ -3,7 +3,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Collection of Rights on "host services" object
     /// </summary>
-    public class HostServiceRightsCollection : ProxyCollectionBase<HostServiceRights>
+    public partial class HostServiceRightsCollection : ProxyCollectionBase<HostServiceRights>
     {
         /// <summary>
         /// Starts empty; it holds only HostServiceRights.

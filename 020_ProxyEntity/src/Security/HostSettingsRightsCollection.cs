@@ -3,7 +3,7 @@ namespace Proxy.Entity.Security
     /// <summary>
     /// Collection of Rights on "host settings" object
     /// </summary>
-    public class HostSettingsRightsCollection : ProxyCollectionBase<HostSettingsRights>
+    public partial class HostSettingsRightsCollection : ProxyCollectionBase<HostSettingsRights>
     {
         /// <summary>
         /// Starts empty; it holds only HostSettingsRights.

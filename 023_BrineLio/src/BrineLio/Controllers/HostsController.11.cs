@@ -10,6 +10,7 @@ using System.Data;
 using Proxy.Entity.Web;
 using Proxy.Entity.Security;
 using BrineLio.Core;
+using static BrineLio.Core.LogManager;
 
 using Proxy.Entity.Common;
 using Proxy.Common.Enums;

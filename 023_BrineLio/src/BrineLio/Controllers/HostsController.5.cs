@@ -12,6 +12,7 @@ using BrineLio.Helpers;
 using BrineLio.Models.Misc;
 
 using BrineLio.Controllers;
+using Entity = Proxy.Entity;
 
 namespace BrineLio.Controllers
 {

@@ -5,6 +5,7 @@ namespace BrineLio.Controllers
     using Proxy.Common;
     using Proxy.Common.Enums;
     using static Proxy.Common.Resources.LocalizeManager;
+    using Proxy.Common.Resources;
     using Proxy.Common.Utils;
     using Proxy.Entity.Security;
     using Proxy.Entity.Web;

@@ -6,6 +6,7 @@ using Proxy.Entity.Security;
 using Proxy.Entity.Web;
 using BrineLio.Core;
 using static BrineLio.Core.LogManager;
+using Log = Proxy.Log;
 using BrineLio.Models.Misc;
 using System;
 using System.Collections.Generic;

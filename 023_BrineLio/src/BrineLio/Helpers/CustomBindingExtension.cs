@@ -295,7 +295,7 @@ namespace BrineLio.Helpers
         /// Groups host settings in the same shape as the gateway settings. It is a plain static
         /// method.
         /// </summary>
-        public static IEnumerable ApplyHostSettingsGrouping(IQueryable<SettingItem> data, IList<GroupDescriptor> groupDescriptors)
+        public static IEnumerable ApplyHostSettingsGrouping(this IQueryable<SettingItem> data, IList<GroupDescriptor> groupDescriptors)
         {
             Func<IEnumerable<SettingItem>, IEnumerable<AggregateFunctionsGroup>> selector = null;
 
