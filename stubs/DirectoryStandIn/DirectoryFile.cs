@@ -22,7 +22,7 @@ namespace DirectoryStandIn
         public List<string> Groups = new List<string>();
     }
 
-    public class DirectoryFile
+    public partial class DirectoryFile
     {
         public List<KeyValuePair<string, string>> Domains = new List<KeyValuePair<string, string>>();
         public string EntraTenant = "";

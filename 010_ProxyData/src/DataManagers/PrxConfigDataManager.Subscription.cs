@@ -7,8 +7,8 @@ namespace Proxy.Data
     public partial class PrxConfigDataManager
     {
         public HostedSubscription GetHostedSubscriptionByName(string subscriptionName) =>
-            m_Db.Query("SELECT SubscriptionName FROM PrxHostedSubscription WHERE SubscriptionName = @name",
-                r => new HostedSubscription { SubscriptionName = r.GetString(0) }, "@name", subscriptionName).FirstOrDefault();
+            m_Db.Query("SELECT SubscriptionName, Licenses FROM PrxHostedSubscription WHERE SubscriptionName = @name",
+                r => new HostedSubscription { SubscriptionName = r.GetString(0), Licenses = DataManagerDb.Text(r, "Licenses") ?? string.Empty }, "@name", subscriptionName).FirstOrDefault();
 
         /// <summary>Null when the subscription is unknown or has no logo.</summary>
         public HostedSubscriptionLogo GetHostedSubscriptionLogoByName(string subscriptionName) =>

@@ -1,7 +1,7 @@
 namespace Proxy.Entity.Web
 {
     /// <summary>A subscription of a hosted (multi-tenant) gateway, reached at /Service/{SubscriptionName}.</summary>
-    public class HostedSubscription
+    public partial class HostedSubscription
     {
         public string SubscriptionName { get; set; }
     }

@@ -786,8 +786,8 @@ namespace BrineLio.Controllers
                   if (userCategoryData.UserCategory == UserCategoryEnum.SubscriptionUser || userCategoryData.UserCategory == UserCategoryEnum.SubscriptionAdmin)
                   {
                     Guid parsedGuid;
-                    if (!string.IsNullOrEmpty(userCategoryData.GroupIds) &&
-                        Guid.TryParse(userCategoryData.GroupIds, out parsedGuid) &&
+                    if (!string.IsNullOrEmpty(userCategoryData.GroupIdString) &&
+                        Guid.TryParse(userCategoryData.GroupIdString, out parsedGuid) &&
                         parsedGuid == group.GroupId)
                     {
                       pDataMgr.RemoveUserCategory(userCategoryData.IdentityId);

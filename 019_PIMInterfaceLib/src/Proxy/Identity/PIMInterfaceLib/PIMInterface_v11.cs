@@ -14,7 +14,7 @@ namespace Proxy.Identity.PIMInterfaceLib
     /// The .NET PIM interface: with a serverURL it asks the identity manager's web API, without one
     /// the local directory. The choice is made on first use, so serverURL must be set before.
     /// </summary>
-    public class PIMInterface_v11
+    public partial class PIMInterface_v11
     {
         private IPIMInterfaceImpl impl_;
         private readonly object syncImpl_ = new object();
