@@ -90,7 +90,7 @@ namespace BrineLio.Controllers
             }
             catch (Exception ex)
             {
-                Log.LogManager.PrxLog.WriteWarning("AccountController::SearchAccountByName");
+                LogManager.PrxLog.WriteWarning("AccountController::SearchAccountByName");
                 LogManager.PrxLog.WriteException(ex);
                 LogOffRedirectError = IsSqlException(ex) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
                 return RedirectPermanent(LogOffUrl);
@@ -184,7 +184,7 @@ namespace BrineLio.Controllers
         {
             try
             {
-                if (CheckInitialization(fMustConnect: true))
+                if (CheckInitialization(true))
                 {
                     accountName = ProxyUtils.DecodeInput(accountName);
                     accountAuthority = ProxyUtils.DecodeInput(accountAuthority);
@@ -284,7 +284,7 @@ namespace BrineLio.Controllers
                                 // parsed for the lookup.
                                 if (UserCategory.GroupIdsHash?.Count == 1)
                                 {
-                                    var found = grps.Where(p => p.GroupId == Guid.Parse(UserCategory.GroupIds)).FirstOrDefault();
+                                    var found = grps.Where(p => p.GroupId == Guid.Parse(UserCategory.GroupIdString)).FirstOrDefault();
                                     UserCategory.GroupName = found?.GroupName ?? "";
                                 }
                                 else
@@ -584,7 +584,7 @@ namespace BrineLio.Controllers
                 {
                     if (UserCategory.GroupIdsHash?.Count == 1)
                     {
-                        var found = grps.Where(p => p.GroupId == Guid.Parse(UserCategory.GroupIds)).FirstOrDefault();
+                        var found = grps.Where(p => p.GroupId == Guid.Parse(UserCategory.GroupIdString)).FirstOrDefault();
                         UserCategory.GroupName = found?.GroupName ?? "";
                     }
                     else
@@ -627,8 +627,8 @@ namespace BrineLio.Controllers
                                 expTo));
                                 expCellList.Add(new ExpCell((UserCategory.GroupIds == null)
                                     ? string.Empty
-                                    : string.Join(",", new[] { UserCategory.GroupIds }), typeof(string), expTo));
-                                expCellList.Add(new ExpCell(!string.IsNullOrEmpty(UserCategory.WorkstationId) ? UserCategory.WorkstationId : string.Empty, typeof(string), expTo));
+                                    : string.Join(",", UserCategory.GroupIds), typeof(string), expTo));
+                                expCellList.Add(new ExpCell(UserCategory.WorkstationId?.ToString() ?? string.Empty, typeof(string), expTo));
 
                             }
 
@@ -653,7 +653,7 @@ namespace BrineLio.Controllers
         {
             try
             {
-                if (CheckInitialization(fMustConnect: true))
+                if (CheckInitialization(true))
                 {
                     int totalRows = 0;
 
@@ -687,7 +687,7 @@ namespace BrineLio.Controllers
                                 {
                                     var found = 
                                         SessionUserGroupRepository.GetGroupsForUser(GenerateGroupSearchParams(), IsOperationModeHosted)
-                                        .Where(p => p.GroupId == Guid.Parse(uaDetail.GroupIds)).FirstOrDefault();
+                                        .Where(p => p.GroupId == Guid.Parse(uaDetail.GroupIdString)).FirstOrDefault();
                                     uaDetail.GroupName = found?.GroupName ?? "";
                                 }
                                 else
@@ -931,7 +931,7 @@ namespace BrineLio.Controllers
                         // refused here, and none is refused in the else branch.
                         if (!string.IsNullOrEmpty(selectedGroups))
                         {
-                            uaEdit.GroupIds = selectedGroups;
+                            uaEdit.GroupIds = selectedGroups.Split(',');
                             if (IsOperationModeHosted)
                             {
                                 if (uaEdit.GroupIdsHash?.Count > 1)
@@ -944,7 +944,7 @@ namespace BrineLio.Controllers
                             // "Group(s)".
                             if (uaEdit.GroupIdsHash?.Count == 1)
                             {
-                                var found = AllUserGroupsForLoggedInUser().Where(p => p.GroupId == Guid.Parse(uaEdit.GroupIds)).FirstOrDefault();
+                                var found = AllUserGroupsForLoggedInUser().Where(p => p.GroupId == Guid.Parse(uaEdit.GroupIdString)).FirstOrDefault();
                                 uaEdit.GroupName = found?.GroupName ?? selectedGroups;
                             }
                             else
@@ -985,7 +985,7 @@ namespace BrineLio.Controllers
                             {
                                 if (hst.Transience == TransienceValues.PERSISTENT)
                                 {
-                                    uaEdit.WorkstationId = hst.HostId.ToString();
+                                    uaEdit.WorkstationId = hst.HostId;
                                 }
                                 else
                                 {
@@ -1369,7 +1369,7 @@ namespace BrineLio.Controllers
                         if (uaCol.WorkstationId != null)
                         {
                             ProcessPrivilegeCheckResult(
-                                CheckUserPrivileges(userCategory, null, uaCol.WorkstationId), userCategory, false);
+                                CheckUserPrivileges(userCategory, null, uaCol.WorkstationId.ToString()), userCategory, false);
                         }
 
                         pDM.RemoveUserCategory(IdentityId);
@@ -1394,7 +1394,7 @@ namespace BrineLio.Controllers
         {
             try
             {
-                if (CheckInitialization(fMustConnect: true))
+                if (CheckInitialization(true))
                 {
                     GroupsList gl = new GroupsList((GroupListDisplayMode)2, string.Empty, true);
 
@@ -1510,7 +1510,7 @@ namespace BrineLio.Controllers
         {
             try
             {
-                if (CheckInitialization(fMustConnect: true))
+                if (CheckInitialization(true))
                 {
                     //Form order by clause
                     var orderByClause = new StringBuilder();
@@ -1597,7 +1597,7 @@ namespace BrineLio.Controllers
                                 {
                                     if (uaObj?.GroupIdsHash?.Count == 1)
                                     {
-                                        var found = grps.Where(p => p.GroupId == Guid.Parse(uaObj.GroupIds)).FirstOrDefault();
+                                        var found = grps.Where(p => p.GroupId == Guid.Parse(uaObj.GroupIdString)).FirstOrDefault();
                                         acc.Subscription = found?.GroupName ?? "<deleted>";
                                     }
                                     else
@@ -1850,7 +1850,7 @@ namespace BrineLio.Controllers
                     {
                         if (uaObj?.GroupIdsHash?.Count == 1)
                         {
-                            var found = grps.Where(p => p.GroupId == Guid.Parse(uaObj.GroupIds)).FirstOrDefault();
+                            var found = grps.Where(p => p.GroupId == Guid.Parse(uaObj.GroupIdString)).FirstOrDefault();
                             userAccount.Subscription = found?.GroupName ?? "<deleted>";
                         }
                         else
@@ -1911,7 +1911,7 @@ namespace BrineLio.Controllers
         {
             try
             {
-                if (CheckInitialization(fMustConnect: true))
+                if (CheckInitialization(true))
                 {
                     int totalRows = 0;
 
@@ -2110,7 +2110,7 @@ namespace BrineLio.Controllers
         {
             try
             {
-                if (CheckInitialization(fMustConnect: true))
+                if (CheckInitialization(true))
                 {
                     //Form order by clause
                     var orderByClause = new StringBuilder();

@@ -24,7 +24,7 @@ namespace BrineLio.Models.Home
     }
 
     /// <summary>The quick search box of a list page.</summary>
-    public class QuickSearch
+    public partial class QuickSearch
     {
         public string LabelClass { get; set; }
         public int Width { get; set; }
