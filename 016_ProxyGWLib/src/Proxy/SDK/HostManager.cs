@@ -126,10 +126,13 @@ namespace Proxy.SDK
             });
         }
 
+        /// <summary>Clears the last error; a host not connected is then ready to be connected (as after a failed attempt).</summary>
         public void ClearCache()
         {
             HostConnectError = string.Empty;
             HostConnectErrorCode = 0;
+            if (ConnectedState == HostConnectedState.NotConnected)
+                ConnectedState = HostConnectedState.ConnectFailed;
         }
 
         /// <summary>Drops the event handlers so the session's objects can go.</summary>

@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Web;
+using System.Web.Mvc;
+using BrineLio.Controllers;
+using BrineLio.Core;
+using Kendo.Mvc.UI;
+using Proxy.Common.Enums;
+using Proxy.Entity.Web;
+using Proxy.SDK;
+using Xunit;
+
+namespace BrineLio.Tests
+{
+    /// <summary>The host settings dialogs on host H1 of a copy of the stand-in gateway's data, where alice may administer the host.</summary>
+    [Collection("Console")]
+    public class HostSettingsTests : IDisposable
+    {
+        private const string Bob = "S-1-5-21-100-1002";
+        private readonly string m_Original = ProxyGWLib.ProxyGWClass.DataFile;
+        private readonly string m_Copy = Path.Combine(Path.GetTempPath(), "ProxyGW-hostsettings-" + Guid.NewGuid() + ".xml");
+        private readonly Console m_Console = new Console("alice@corp.example.com");
+
+        public HostSettingsTests()
+        {
+            File.WriteAllText(m_Copy, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"))
+                .Replace("security=\"O:BAG:BAD:(A;;0xF003F;;;BA)", "security=\"O:BAG:BAD:(A;;0xF003F;;;BA)(A;;0x60FFF;;;S-1-5-21-100-1001)"));
+            ProxyGWLib.ProxyGWClass.DataFile = m_Copy;
+        }
+
+        public void Dispose()
+        {
+            ProxyGWLib.ProxyGWClass.DataFile = m_Original;
+            File.Delete(m_Copy);
+        }
+
+        private HostsController Hosts => m_Console.Request<HostsController>("Hosts");
+
+        /// <summary>
+        /// Signs in and connects to H1's administration with the user's gateway credentials (as HostSettings does once the
+        /// identity service has refreshed them); the settings the dialog then shows.
+        /// </summary>
+        private HostSetting Open()
+        {
+            GatewayContext gateway = m_Console.SignIn();
+            if (HttpContext.Current.Session["HOSTCONTEXT"] == null)
+                HttpContext.Current.Session["HOSTCONTEXT"] = new HostContext();
+            var context = (HostContext)HttpContext.Current.Session["HOSTCONTEXT"];
+            Hosts.HostSettingsPopup("H1");
+            context.ConnectToHost(gateway.Protocol, gateway.GatewaySpecifier, "H1", "alice@corp.example.com", "a=token", null, null, false);
+            for (int i = 0; i < 100 && context.ConnectedState != HostConnectedState.Connected; i++)
+                Thread.Sleep(50);
+            return (HostSetting)((PartialViewResult)Hosts.HostSettings("H1", null, null, null, 0)).Model;
+        }
+
+        [Fact]
+        public void GeneralSettingsAreReadAndSavedThroughTheHostAdministration()
+        {
+            HostSetting settings = Open();
+            Assert.Equal("RECEPTION", settings.StationName.Value);
+
+            Hosts.UpdateGeneralSettings("FRONT DESK", "1", "1", true, "30", true, false, false, "0", false, false, false, null, null);
+
+            Assert.Equal("FRONT DESK", ((HostSetting)HttpContext.Current.Session["HOSTSETTINGS"]).StationName.Value);
+            string data = File.ReadAllText(m_Copy);
+            Assert.Contains("stationName=\"FRONT DESK\"", data);
+            Assert.Contains("<setting name=\"BeepInterval\" value=\"30\" />", data);
+        }
+
+        [Fact]
+        public void SystemInformationReportIsGeneratedListedReadAndDeleted()
+        {
+            Open();
+            Hosts.GenerateSysInfoReport();
+            for (int i = 0; i < 100 && Hosts.SysInfoReportStatus() is JsonResult r && r.Data.ToString().Contains("WAIT"); i++)
+                Thread.Sleep(50);
+
+            var reports = ((DataSourceResult)((JsonResult)Hosts.GetHostSysInfo()).Data).Data.Cast<SysInfoReport>().ToList();
+            string name = reports.OrderByDescending(r => r.Generated).First().FileName;
+            Assert.Contains("RECEPTION", (string)((JsonResult)Hosts.GetSysInfoReport(name)).Data);
+
+            Hosts.DeleteSysInfoReport(name);
+            Assert.DoesNotContain(((DataSourceResult)((JsonResult)Hosts.GetHostSysInfo()).Data).Data.Cast<SysInfoReport>(), r => r.FileName == name);
+        }
+
+        [Fact]
+        public void RemoteHostAcePopupShowsTheEntrysGeneralRights()
+        {
+            Open();
+            string uniqueId = "False|S-1-5-21-100-1001|Allow";
+
+            var popup = (PartialViewResult)Hosts.RemoteHostSecurityACEPopup(uniqueId, "H1", ProxyAccountType.User, false);
+            var rights = (JsonResult)Hosts.RemoteHostACECheckboxes("general", (int)ProxySecurityType.HostAdmin, null);
+
+            Assert.Equal("S-1-5-21-100-1001", ((ProxyRemoteHostSecurity)popup.Model).AccountId);
+            Assert.NotEmpty(((System.Collections.IEnumerable)rights.Data).Cast<object>());
+        }
+
+        [Fact]
+        public void TcpAddressRestrictionIsAddedAndWrittenWithTheProtocols()
+        {
+            Open();
+            Hosts.UpdateNetworkItem(0, "", (int)NetworkTarget.TCP, ((int)NetworkItemType.StandardAddress).ToString(), "", "127.0.0.5", null, null);
+            Hosts.UpdateProtocolSettings(false, "2303", true, "2303", true, "0", false, "2303");
+
+            Assert.Contains("<setting name=\"TCPProtocolRestrictions\" value=\"127.0.0.5\" />", File.ReadAllText(m_Copy));
+        }
+
+        [Fact]
+        public void NewGatewayConfigIsPendingAndListed()
+        {
+            Open();
+            var popup = (PartialViewResult)Hosts.GatewayConnectionPropertiesPopUp("0");
+            string key = ((GatewayConfig)popup.Model).GatewayKey;
+
+            Assert.Contains("\"1\"", Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)Hosts.GatewayConfigsApply()).Data));
+            var grid = ((DataSourceResult)((JsonResult)Hosts.SelectGatewayConfigs()).Data).Data.Cast<GatewayConfig>();
+            Assert.Equal(DataState.NEW, grid.Single(g => g.GatewayKey == key).DataState);
+        }
+
+        [Fact]
+        public void TSUserAddedIsListedWithNoRights()
+        {
+            Open();
+            Hosts.AddTSUsersACE("H1", Bob, "Allow", ProxyAccountType.User, "CORP\\bob");
+
+            var rows = ((DataSourceResult)((JsonResult)Hosts.GetTSUsers(new DataSourceRequest(), "H1")).Data).Data.Cast<TSUsersView>();
+
+            Assert.Contains(rows, r => r.AccountId == Bob && r.RemoveAttribute);
+        }
+
+        [Fact]
+        public void RemovingTheLastEditorOfTheHostsSecurityIsRefused()
+        {
+            Open();
+            var grid = ((DataSourceResult)((JsonResult)Hosts.GetRemoteHostSecurity(new DataSourceRequest(), "H1")).Data).Data.Cast<RemoteHostSecurityView>();
+            Assert.Contains(grid, r => r.AccountId == "S-1-5-21-100-1001");
+
+            var result = (JsonResult)Hosts.RemoveRemoteHostAce("x~False|S-1-5-21-100-1001|Allow");
+
+            Assert.Contains("Warning", Newtonsoft.Json.JsonConvert.SerializeObject(result.Data));
+        }
+    }
+}
