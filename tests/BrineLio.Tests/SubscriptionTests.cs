@@ -113,5 +113,25 @@ namespace BrineLio.Tests
                 Assert.DoesNotContain("dave@example.com", File.ReadAllText(directory));
             });
         }
+        [Fact]
+        public void PromotedUserMovesToTheSubscriptionAdmins()
+        {
+            Hosted("user|tenant.example|dave@example.com|Pass1|Dave|dave@example.com|u-4|Acme_Users\n", (console, directory) =>
+            {
+                Page(console).PromoteDemoteSubscriptionUser("dave@example.com", "Acme", true);
+                Assert.Contains("|u-4|Acme_Admins", File.ReadAllText(directory));
+            });
+        }
+
+        [Fact]
+        public void SubscriptionLicenceRefusedByTheGatewayIsNotRecorded()
+        {
+            Hosted("", (console, _) =>
+            {
+                var gateway = (BrineLio.Core.GatewayContext)console.Session["GATEWAYCONTEXT"];
+                Assert.Throws<NotSupportedException>(() => gateway.ProxyGatewayManager.AddSubscriptionLicense("SUB-KEY-1"));
+                Assert.DoesNotContain(SessionConfigurationRepository.GetHostedSubscriptions(0, 100, null, null, out int total), s => s.Licenses.Contains("SUB-KEY-1"));
+            });
+        }
     }
 }
