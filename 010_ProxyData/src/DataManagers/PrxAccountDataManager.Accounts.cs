@@ -72,14 +72,14 @@ namespace Proxy.Data
             "EmailAddress, AccountType, LastLogin, UserCategory FROM PrxAccount) x ";
 
         /// <summary>
-        /// A page of the gateway's identities matching every filter given (null: any): name and authority as LIKE patterns, SID, logged in
+        /// A page of the gateway's identities matching every filter given (null: any): name and authority as a part of the text, SID, logged in
         /// since lastLogin, token. LastLogin is shifted by localTimeOffset. orderBy names the row's members.
         /// </summary>
         public GatewayAccountCollection GetGatewayAccounts(string accountName, string accountAuthority, string accountId, int offset, int rows, string orderBy,
             DateTime? lastLogin, int? identityId, out int totalRows, TimeSpan localTimeOffset, string dateTimeFormat)
         {
             var result = new GatewayAccountCollection();
-            result.AddRange(m_Db.Page("*", GatewayAccountRows + "WHERE (@name IS NULL OR AccountName LIKE @name) AND (@authority IS NULL OR AccountAuthority LIKE @authority) " +
+            result.AddRange(m_Db.Page("*", GatewayAccountRows + "WHERE (@name IS NULL OR AccountName LIKE CONCAT('%', @name, '%')) AND (@authority IS NULL OR AccountAuthority LIKE CONCAT('%', @authority, '%')) " +
                 "AND (@sid IS NULL OR AccountId = @sid) AND (@since IS NULL OR LastLogin >= @since) AND (@token IS NULL OR IdentityId = @token)",
                 !string.IsNullOrEmpty(orderBy) && s_OrderBy.IsMatch(orderBy) ? orderBy : "AccountName", offset, rows, r => GatewayAccount(r, localTimeOffset, dateTimeFormat), out totalRows,
                 "@name", accountName, "@authority", accountAuthority, "@sid", accountId, "@since", lastLogin, "@token", identityId));

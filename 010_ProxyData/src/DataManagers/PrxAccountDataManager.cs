@@ -21,9 +21,9 @@ namespace Proxy.Data
             var result = new UserCategoryDataCollection();
             result.AddRange(m_Db.Page("a.AccountFullName, a.AccountSid, a.AccountType, a.LastLogin, a.DateCreated, a.DateModified, a.WorkstationId, w.StationName, a.UserCategory, " +
                 "a.TokenId AS IdentityId, a.EmailAddress, a.DisplayName, a.AccountAuthority, a.AccountFullName AS AccountName, (SELECT GROUP_CONCAT(g.GroupId) FROM PrxAccountGroup g WHERE g.TokenId = a.TokenId) AS GroupIds",
-                "FROM PrxAccount a LEFT JOIN PrxWorkstation w ON w.HostId = a.WorkstationId WHERE (@name IS NULL OR a.AccountFullName LIKE @name) " +
+                "FROM PrxAccount a LEFT JOIN PrxWorkstation w ON w.HostId = a.WorkstationId WHERE (@name IS NULL OR a.AccountFullName LIKE CONCAT('%', @name, '%')) " +
                 "AND (@sid IS NULL OR a.AccountSid = @sid) AND (@display IS NULL OR a.DisplayName LIKE @display) AND (@category IS NULL OR a.UserCategory = @category) " +
-                "AND (@token IS NULL OR a.TokenId = @token) AND (@authority IS NULL OR a.AccountAuthority LIKE @authority) AND (@type IS NULL OR a.AccountType = @type)",
+                "AND (@token IS NULL OR a.TokenId = @token) AND (@authority IS NULL OR a.AccountAuthority LIKE CONCAT('%', @authority, '%')) AND (@type IS NULL OR a.AccountType = @type)",
                 orderBy != null && s_OrderBy.IsMatch(orderBy) ? orderBy : "a.AccountFullName", offset, rows, r => new UserCategoryData
                 {
                     ObjectName = r.GetString(0), ObjectSID = r.GetString(1), ObjectType = ((ProxyAccountType)r.GetByte(2)).ToString(),

@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using System.Web.Mvc;
+using BrineLio.Controllers;
+using Kendo.Mvc.UI;
+using Proxy.Common.Enums;
+using Proxy.Data;
+using Proxy.Entity.Web;
+using Xunit;
+
+namespace BrineLio.Tests
+{
+    [Collection("Console")]
+    public class AccountsTests
+    {
+        private readonly Database m_Db;
+
+        public AccountsTests(Database db)
+        {
+            m_Db = db;
+        }
+
+        private Guid Group(string name)
+        {
+            Guid g = Guid.NewGuid();
+            m_Db.Sql("INSERT INTO PrxGroup (GroupId, Name, Ordinal, GroupType) VALUES (@id, @name, 1, 0)", "@id", g.ToString(), "@name", name);
+            return g;
+        }
+
+        private static UserCategoryData Row(string sid)
+        {
+            using (var dm = new PrxAccountDataManager())
+                return dm.GetUserCategoryData(null, sid, null, null, 0, 10, null, null, out _, TimeSpan.Zero, null, null, null).SingleOrDefault();
+        }
+
+        private static void Save(string sid, string name, UserCategoryEnum category, params string[] groups)
+        {
+            using (var dm = new PrxAccountDataManager())
+                dm.UpdateUserCategory(-1, sid, name, category, true, "CORP", ProxyAccountType.User, groups, null, null, null, null, 1, 0, 0, 1, 1081343, 3);
+        }
+
+        [Fact]
+        public void ImportWizardTakesANewAccountThroughCategoryAndGroupToTheSaveStep()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            BrineLio.Models.GlobalState.StartupConfiguration = BrineLio.Models.GlobalState.StartupConfiguration ?? new BrineLio.Models.RootUrlSettings();
+            string group = Group("Import group").ToString();
+
+            console.Request<AccountsController>("Accounts").GetUserAccountPopup(-1);
+            foreach (var (step, category) in new[] { (1, UserCategoryEnum.USER_CATEGORY_UNKNOWN), (2, UserCategoryEnum.USER_CATEGORY_IMPORTED), (3, UserCategoryEnum.USER_CATEGORY_IMPORTED) })
+            {
+                var json = (JsonResult)console.Request<AccountsController>("Accounts").ProcessImportWizardStep("next", -1, "S-1-5-21-100-3001", step, "CORP\\carol", category,
+                    group, group, null, "CORP", ProxyAccountType.User, "carol@corp.example.com", "Carol");
+                Assert.Equal("{ status = ok, firstparam =  }", json.Data.ToString());
+            }
+
+            var record = (UserCategoryData)System.Web.HttpContext.Current.Session["USERCATEGORYEDIT"];
+            Assert.Equal((5, "Save", UserCategoryEnum.USER_CATEGORY_IMPORTED), (record.StepNumber, record.NextButtonText, record.UserCategory));
+            Assert.Equal(new[] { group }, record.GroupIds);
+            Assert.Equal("carol@corp.example.com", record.EmailAddress);
+        }
+
+        [Fact]
+        public void AccountsGridFiltersByNameAndCategoryAndShowsSeveralGroupsAsGroups()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Save("S-1-5-21-100-3002", "CORP\\dave", UserCategoryEnum.USER_CATEGORY_IMPORTED, Group("Grid group A").ToString(), Group("Grid group B").ToString());
+            Save("S-1-5-21-100-3004", "CORP\\davey", UserCategoryEnum.USER_CATEGORY_ADMIN);
+
+            var json = (JsonResult)console.Request<AccountsController>("Accounts").GetGatewayAccounts(new DataSourceRequest { Page = 1, PageSize = 50 },
+                "dave", null, ((int)UserCategoryEnum.USER_CATEGORY_IMPORTED).ToString(), null, null);
+
+            var row = ((DataSourceResult)json.Data).Data.Cast<UserCategoryData>().Single();
+            Assert.Equal("CORP\\dave", row.AccountName);
+            Assert.Equal("Group(s)", row.GroupName);
+        }
+    }
+}
