@@ -76,5 +76,53 @@ namespace BrineLio.Tests
             Assert.Equal("CORP\\dave", row.AccountName);
             Assert.Equal("Group(s)", row.GroupName);
         }
+
+        private static JsonResult Step(Console console, int step, string sid, string name, UserCategoryEnum category, string group) =>
+            (JsonResult)console.Request<AccountsController>("Accounts").ProcessImportWizardStep("next", -1, sid, step, name, category,
+                group, group, null, "CORP", ProxyAccountType.User, null, null);
+
+        [Fact]
+        public void ImportSaveStepChecksTheAllHostsGroupRightsAndStoresTheAccount()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            BrineLio.Models.GlobalState.StartupConfiguration = BrineLio.Models.GlobalState.StartupConfiguration ?? new BrineLio.Models.RootUrlSettings();
+            string group = Group("Saved group").ToString();
+            console.Request<AccountsController>("Accounts").GetUserAccountPopup(-1);
+            foreach (int step in new[] { 1, 2, 3, 5 })
+                Assert.Equal("{ status = ok, firstparam =  }", Step(console, step, "S-1-5-21-100-3005", "CORP\\erin", UserCategoryEnum.USER_CATEGORY_IMPORTED, group).Data.ToString());
+
+            var row = Row("S-1-5-21-100-3005");
+            Assert.Equal((UserCategoryEnum.USER_CATEGORY_IMPORTED, "CORP\\erin"), (row.UserCategory, row.AccountName));
+        }
+
+        [Fact]
+        public void ImportSaveStepRefusesAUserWithoutTheGatewayDataSecurityRight()
+        {
+            var console = new Console("bob@corp.example.com");
+            console.SignIn();
+            BrineLio.Models.GlobalState.StartupConfiguration = BrineLio.Models.GlobalState.StartupConfiguration ?? new BrineLio.Models.RootUrlSettings();
+            string group = Group("Refused group").ToString();
+            console.Request<AccountsController>("Accounts").GetUserAccountPopup(-1);
+            foreach (int step in new[] { 1, 2, 3 })
+                Step(console, step, "S-1-5-21-100-3006", "CORP\\frank", UserCategoryEnum.USER_CATEGORY_IMPORTED, group);
+
+            string json = Step(console, 5, "S-1-5-21-100-3006", "CORP\\frank", UserCategoryEnum.USER_CATEGORY_IMPORTED, group).Data.ToString();
+            Assert.Contains("must have security access rights to change the gateway security settings", json);
+            Assert.Null(Row("S-1-5-21-100-3006"));
+        }
+
+        [Fact]
+        public void RemovingAnAccountChecksItsGroupsAgainstTheAllHostsGroupAndDeletesIt()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Save("S-1-5-21-100-3007", "CORP\\gina", UserCategoryEnum.USER_CATEGORY_IMPORTED, Group("Removed group").ToString());
+
+            var json = (JsonResult)console.Request<AccountsController>("Accounts").RemoveUserAccount(Row("S-1-5-21-100-3007").IdentityId);
+
+            Assert.Equal("{ status = ok, firstparam =  }", json.Data.ToString());
+            Assert.Null(Row("S-1-5-21-100-3007"));
+        }
     }
 }

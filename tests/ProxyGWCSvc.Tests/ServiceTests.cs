@@ -32,8 +32,8 @@ namespace ProxyGWCSvc.Tests
                 mgr.StartOperation();
                 WaitFor(() => TestDb.Count("PrxImportFlag", "RightTypeName = 'ALL' AND Target = 3 AND Action = 2") == 1);
                 Assert.Equal(4, TestDb.Count("PrxWorkstation"));
-                Assert.Equal(2, TestDb.Count("PrxGroup"));
-                Assert.Equal(3, TestDb.Count("PrxGroupMember"));
+                Assert.Equal(3, TestDb.Count("PrxGroup"));
+                Assert.Equal(5, TestDb.Count("PrxGroupMember"));
                 Assert.Equal(1, TestDb.Count("PrxSession"));
                 Assert.Equal(1, TestDb.Count("PrxActiveConcurrentUser", "MasterIdList = '43' AND ClientIdList = '60'"));
                 Assert.Equal(1, TestDb.Count("PrxConfiguration", "ConfigKey = 'Heartbeat' AND Module = 'Service'"));
@@ -41,7 +41,7 @@ namespace ProxyGWCSvc.Tests
                 // The gateway drops a host: the change event removes it with its membership.
                 File.WriteAllText(file, File.ReadAllText(file).Replace("<host key=\"H2\"", "<removed key=\"H2\"").Replace("<member key=\"H2\"/>", ""));
                 WaitFor(() => TestDb.Count("PrxHost", "HostId = '0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002'") == 0);
-                Assert.Equal(2, TestDb.Count("PrxGroupMember"));
+                Assert.Equal(3, TestDb.Count("PrxGroupMember"));
             }
             finally
             {

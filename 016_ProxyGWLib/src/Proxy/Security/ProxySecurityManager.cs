@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Proxy.Common.Enums;
 using Proxy.Entity.Security;
 using Proxy.Entity.Web;
 using Proxy.SDK;
@@ -96,6 +97,9 @@ namespace Proxy.Security
                 GroupMaxAccess = group.security.maxAccess,
                 HostMaxAccess = group.hostSecurity.maxAccess,
                 SessionMaxAccess = group.sessionSecurity.maxAccess,
+                GroupRights = new GroupRights(group.security.maxAccess, identityId, m_Gateway.AccountName, m_Gateway.AccountId, authority, ProxyAccountType.User, false, groupId, group.groupName, PropagationType.CurrentObject),
+                HostRights = new HostRights(group.hostSecurity.maxAccess, identityId, m_Gateway.AccountName, m_Gateway.AccountId, authority, ProxyAccountType.User, false, groupId, group.groupName, PropagationType.CurrentObject),
+                SessionRights = new SessionRights(group.sessionSecurity.maxAccess, identityId, m_Gateway.AccountName, m_Gateway.AccountId, authority, ProxyAccountType.User, false, groupId, group.groupName, PropagationType.CurrentObject),
             };
         }
 
@@ -109,6 +113,8 @@ namespace Proxy.Security
                 UserName = m_Gateway.AccountName,
                 HostMaxAccess = host.security.maxAccess,
                 SessionMaxAccess = host.sessionSecurity.maxAccess,
+                HostRights = new HostRights(host.security.maxAccess, identityId, m_Gateway.AccountName, m_Gateway.AccountId, authority, ProxyAccountType.User, false, Guid.Empty, null, PropagationType.CurrentObject),
+                SessionRights = new SessionRights(host.sessionSecurity.maxAccess, identityId, m_Gateway.AccountName, m_Gateway.AccountId, authority, ProxyAccountType.User, false, Guid.Empty, null, PropagationType.CurrentObject),
             };
         }
 
