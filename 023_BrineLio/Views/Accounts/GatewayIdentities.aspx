@@ -1,0 +1,22 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title><%: SiteManager.ProductName() %> - Gateway Identities</title>
+    <link href="/Content/site.css" rel="stylesheet" />
+</head>
+<body>
+    <header>
+        <h1><%: SiteManager.ProductName() %></h1>
+        <div class="user"><%: User.Identity.Name %> | <a id="signout" href="/Logon/LogOut">Sign out</a></div>
+    </header>
+    <nav id="menu"><% Html.RenderAction("MainMenu"); %></nav>
+    <%= Html.AntiForgeryToken() %>
+    <main>
+        <h2>Gateway Identities</h2>
+        <table id="identities" data-read="/Accounts/GetGatewayIdentities" data-args="" data-columns="AccountName,AccountAuthority,DisplayName,EmailAddress,LastLoginDisplay,Subscription"></table>
+    </main>
+    <script src="/Scripts/proxy.grids.js"></script>
+</body>
+</html>

@@ -1,0 +1,23 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title><%: SiteManager.ProductName() %> - Gateway Security</title>
+    <link href="/Content/site.css" rel="stylesheet" />
+</head>
+<body>
+    <header>
+        <h1><%: SiteManager.ProductName() %></h1>
+        <div class="user"><%: User.Identity.Name %> | <a id="signout" href="/Logon/LogOut">Sign out</a></div>
+    </header>
+    <nav id="menu"><% Html.RenderAction("MainMenu"); %></nav>
+    <%= Html.AntiForgeryToken() %>
+    <main>
+        <h2>Gateway Security</h2>
+        <table id="gatewaysecurity" data-read="/Accounts/GetGatewaySecurity" data-args="" data-columns="AccountName,AccountAuthority,AccountTypeDisplay,AceTypeText,DataRightsDisplay,SettingRightsDisplay,OperationRightsDisplay"></table>
+        <a href="#" class="<%: ViewData["AddGatewayAcePermission"] %>" data-action="/Security/AddNewGatewayACEPopup">Add...</a>
+    </main>
+    <script src="/Scripts/proxy.grids.js"></script>
+</body>
+</html>

@@ -1,0 +1,24 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.ProxyGatewaySecurity>" %>
+<script runat="server">
+    string Rights(Proxy.Entity.Security.SecurityRights rights, string t)
+    {
+        var sb = new System.Text.StringBuilder();
+        if (rights != null)
+            foreach (var list in new[] { rights.GeneralRights, rights.SpecificRights })
+                if (list != null)
+                    foreach (var r in list)
+                        sb.AppendFormat("<label><input type=\"checkbox\" data-t=\"{0}\" value=\"{1}\" {2}/> {3}</label> ", t + (list == rights.GeneralRights ? "g" : "s"),
+                            r.BitMask, r.IsSelected ? "checked" : "", HttpUtility.HtmlEncode(r.RightNameDisplay));
+        return sb.ToString();
+    }
+</script>
+<form class="popup ace" method="post" action="/Security/UpdateGatewayAce" onchange="var e=event.target;if(!e.dataset.t)return;var d=new FormData(this);d.set('target',e.dataset.t);d.set('accessMask',e.value);d.set('isChecked',e.checked);fetch(this.action,{method:'POST',credentials:'same-origin',body:new URLSearchParams(d)})">
+    <%= Html.AntiForgeryToken() %>
+    <input type="hidden" name="uniqueId" value="<%: Model.UniqueId %>" />
+    <input type="hidden" name="isChecked" value="false" /><input type="hidden" name="accessMask" value="0" />
+    <h3><%: Model.AccountName %></h3>
+    <fieldset><legend>Gateway data</legend><%= Rights(Model.DataRights, "d") %></fieldset>
+    <fieldset><legend>Gateway settings</legend><%= Rights(Model.SettingsRights, "s") %></fieldset>
+    <fieldset><legend>Gateway operations</legend><%= Rights(Model.OperationRights, "o") %></fieldset>
+    <button type="submit" name="target" value="apply">OK</button> <button type="submit" name="target" value="cancel">Cancel</button>
+</form>

@@ -1,0 +1,48 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.UserCategoryData>" %>
+<form class="popup wizard" id="importUserWizard" onsubmit="return false">
+    <%= Html.AntiForgeryToken() %>
+    <input type="hidden" name="src" value="next" />
+    <input type="hidden" name="identityId" value="<%= Model.IdentityId %>" />
+    <input type="hidden" name="step" value="<%= Model.StepNumber %>" />
+    <input type="hidden" name="accountType" value="<%= Model.AccountType %>" />
+    <h3>Account - step <%= Model.StepNumber %></h3>
+    <fieldset <%= Model.StepNumber == 1 ? "" : "hidden" %>>
+        <label>Account name <input name="accountName" value="<%: Model.AccountName %>" /></label>
+        <label>Account SID <input name="accountId" value="<%: Model.AccountId %>" /></label>
+        <label>Authority <input name="accountAuthority" value="<%: Model.AccountAuthority %>" /></label>
+        <label>Email <input name="emailAddress" value="<%: Model.EmailAddress %>" /></label>
+        <label>Display name <input name="displayName" value="<%: Model.DisplayName %>" /></label>
+    </fieldset>
+    <fieldset <%= Model.StepNumber == 2 ? "" : "hidden" %>>
+        <label>Category <select name="accountCategory">
+            <% foreach (var c in new[] { Proxy.Common.Enums.UserCategoryEnum.USER_CATEGORY_SVR_ADMIN, Proxy.Common.Enums.UserCategoryEnum.USER_CATEGORY_ADMIN, Proxy.Common.Enums.UserCategoryEnum.USER_CATEGORY_TENANT_ADMIN,
+                   Proxy.Common.Enums.UserCategoryEnum.USER_CATEGORY_ALL_GROUPS, Proxy.Common.Enums.UserCategoryEnum.USER_CATEGORY_IMPORTED, Proxy.Common.Enums.UserCategoryEnum.USER_CATEGORY_STANDARD }) { %>
+            <option value="<%= (int)c %>" <%= Model.UserCategory == c ? "selected" : "" %>><%: c %></option>
+            <% } %>
+        </select></label>
+    </fieldset>
+    <fieldset <%= Model.StepNumber == 3 ? "" : "hidden" %>>
+        <label>Groups (ids, comma-separated) <input name="groupList" value="<%: Model.GroupIdString %>" /></label>
+        <input type="hidden" name="selectedGroups" value="<%: Model.GroupIdString %>" />
+    </fieldset>
+    <fieldset <%= Model.StepNumber == 4 ? "" : "hidden" %>>
+        <label>Host id <input name="hostId" value="<%: Model.WorkstationId %>" /></label>
+    </fieldset>
+    <% if (Model.StepNumber == 5) { %><p>Save <%: Model.AccountName %> as <%: Model.UserCategoryDisplay %>.</p><% } %>
+    <button type="button" class="<%: Model.Previous %>" <%= Model.Previous == "k-state-disabled" ? "disabled" : "" %>
+        onclick="var f=this.form;f.src.value='previous';importWizardStep(f)">Previous</button>
+    <button type="button" onclick="var f=this.form;f.src.value='next';importWizardStep(f)"><%: Model.NextButtonText %></button>
+    <button type="button" onclick="var f=this.form;fetch('/Accounts/CancelImportWizardStep',{method:'POST',credentials:'same-origin',body:new URLSearchParams({__RequestVerificationToken:f.__RequestVerificationToken.value})});f.remove()">Cancel</button>
+    <script>
+        window.importWizardStep = window.importWizardStep || function (f) {
+            var saving = f.step.value === '5' && f.src.value === 'next';
+            fetch('/Accounts/ProcessImportWizardStep', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams(new FormData(f)) })
+                .then(function (r) { return r.json(); }).then(function (j) {
+                    if (j.status !== 'ok') { alert(j.firstparam); return; }
+                    if (saving) { f.remove(); location.reload(); return; }
+                    return fetch('/Accounts/LoadImportWizardStep', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams({ __RequestVerificationToken: f.__RequestVerificationToken.value }) })
+                        .then(function (r) { return r.text(); }).then(function (h) { f.outerHTML = h; });
+                });
+        };
+    </script>
+</form>
