@@ -1,0 +1,10 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.HostGroupingRule>" %>
+<form class="popup grouping-rule" method="post" action="/Configuration/ApplyIPGroupingRule">
+    <%= Html.AntiForgeryToken() %>
+    <input type="hidden" name="key" value="<%: Model.Key %>" />
+    <h3><%: Model.EditRuleTitle %></h3>
+    <label>IPv4 address <input name="txtIpAddress" value="<%: Model.TextOne %>" /></label>
+    <label>Prefix length <input type="number" name="ipv4CountVal" min="0" max="32" value="<%: Model.TextTwo %>" /></label>
+    <label>Group id <input name="ddlSpecificGroup" value="<%: Model.Group %>" /></label>
+    <button type="submit">OK</button> <button type="button" onclick="this.form.remove()">Cancel</button>
+</form>

@@ -1,0 +1,10 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.HostGroupingRule>" %>
+<form class="popup grouping-rule" method="post" action="/Configuration/ApplyTagGroupingRule">
+    <%= Html.AntiForgeryToken() %>
+    <input type="hidden" name="key" value="<%: Model.Key %>" />
+    <h3><%: Model.EditRuleTitle %></h3>
+    <label>Tag name <input name="txtTagName" value="<%: Model.TextOne %>" /></label>
+    <label>Tag value <input name="txtTagValue" value="<%= Model.TextTwo %>" /></label>
+    <label>Group id <input name="ddlSpecificGroup" value="<%: Model.Group %>" /></label>
+    <button type="submit">OK</button> <button type="button" onclick="this.form.remove()">Cancel</button>
+</form>
