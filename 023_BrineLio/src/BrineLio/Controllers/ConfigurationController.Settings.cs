@@ -1,0 +1,56 @@
+using System;
+using System.Web.Mvc;
+using BrineLio.Core;
+
+namespace BrineLio.Controllers
+{
+    // The Gateway Settings and Network pages, named by the menu and by Index: the same checks as
+    // the other gateway pages, then the settings read into the session, where their popups read them.
+    public partial class ConfigurationController
+    {
+        [AcceptVerbs(HttpVerbs.Get | HttpVerbs.Head)]
+        public ActionResult GatewaySettings()
+        {
+            return SettingsPage("GatewaySettings", "Section.Gateway.GatewaySettings", () => DisplaySettingsSubMenu);
+        }
+
+        [AcceptVerbs(HttpVerbs.Get | HttpVerbs.Head)]
+        public ActionResult NetworkSettings()
+        {
+            return SettingsPage("NetworkSettings", "Section.Gateway.Network", () => DisplayNetworkSubMenu);
+        }
+
+        private ActionResult SettingsPage(string view, string section, Func<bool> subMenu)
+        {
+            try
+            {
+                if (!CheckGatewayContext())
+                {
+                    return View("~/Views/Account/LogOn.aspx");
+                }
+                if (!SetTopLevelAccess())
+                {
+                    LogManager.PrxLog.WriteWarning("ConfigurationController::" + view + "::GatewayDisconnect");
+                    LogOffRedirectError = CheckInitializationFailedError();
+                    return RedirectPermanent(LogOffUrl);
+                }
+                ProcessDisabledLinks();
+                if (!CheckUserAccessByRole(section) || !subMenu())
+                {
+                    LogOffRedirectError = ACCESSDENIED;
+                    return RedirectPermanent(LogOffUrl);
+                }
+                PrxContext.Current.HttpContext.Session["SECONDARYNAVIGATIONSECTIONID"] = section;
+                ReadGatewaySettings();
+                return View(view, PrxContext.Current.HttpContext.Session["GATEWAYSETTINGS"]);
+            }
+            catch (Exception ex)
+            {
+                LogManager.PrxLog.WriteWarning("ConfigurationController::" + view);
+                LogManager.PrxLog.WriteException(ex);
+                LogOffRedirectError = IsSqlException(ex) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
+                return RedirectPermanent(LogOffUrl);
+            }
+        }
+    }
+}
