@@ -1,6 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.ProxyRemoteHostSecurity>" %>
-<script runat="server">
-    string Rights(Proxy.Entity.Security.SecurityRights rights, string t)
+<% Func<Proxy.Entity.Security.SecurityRights, string, string> Rights = (rights, t) =>
     {
         var sb = new System.Text.StringBuilder();
         if (rights != null)
@@ -10,8 +9,7 @@
                         sb.AppendFormat("<label><input type=\"checkbox\" data-t=\"{0}\" value=\"{1}\" {2}/> {3}</label> ", t + (list == rights.GeneralRights ? "g" : "s"),
                             r.BitMask, r.IsSelected ? "checked" : "", HttpUtility.HtmlEncode(r.RightNameDisplay));
         return sb.ToString();
-    }
-</script>
+    }; %>
 <form class="popup ace" method="post" action="/Hosts/UpdateRemoteHostAce" onchange="var e=event.target;if(!e.dataset.t)return;var d=new FormData(this);d.set('target',e.dataset.t);d.set('accessMask',e.value);d.set('isChecked',e.checked);fetch(this.action,{method:'POST',credentials:'same-origin',body:new URLSearchParams(d)})">
     <%= Html.AntiForgeryToken() %>
     <input type="hidden" name="uniqueId" value="<%: Model.UniqueId %>" />
