@@ -2,7 +2,7 @@
 <ul class="menu <%: Model.MenuClass %>">
 <% foreach (var link in Model.MenuLinks) { if (!link.IsEnabled && link.HideWhenDisabled) continue; %>
     <li class="<%: link.Class %>">
-        <% if (link.IsEnabled) { %><a href="<%: Url.Action(link.LinkAction, link.LinkController) %>"><%: link.LinkText %></a><% } else { %><span class="disabled"><%: link.LinkText %></span><% } %>
+        <% if (link.LinkAction == "Toggle") { %><button type="button" class="toggle" onclick="this.closest('ul').classList.toggle('collapsed')"><%: link.LinkText %></button><% } else if (link.IsEnabled) { %><a href="<%: Url.Action(link.LinkAction, link.LinkController) %>"><%: link.LinkText %></a><% } else { %><span class="disabled"><%: link.LinkText %></span><% } %>
         <% if (link.SubMenuLinks != null) { %>
         <ul class="submenu">
             <% foreach (var sub in link.SubMenuLinks) { if (!sub.IsEnabled && sub.HideWhenDisabled) continue; %>
