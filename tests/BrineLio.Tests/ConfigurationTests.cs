@@ -69,6 +69,18 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void GatewaySettingsPageLeavesTheSettingsForItsPopups()
+        {
+            var console = SignedIn();
+            var page = (ViewResult)Page(console).GatewaySettings();
+
+            Assert.Equal("GatewaySettings", page.ViewName);
+            var popup = (PartialViewResult)Page(console).WebConsoleSettingsPopup();
+            Assert.Same(page.Model, popup.Model);
+            Assert.True(((ProxySetting)popup.Model).ViewWebConsoleSettingPermission);
+        }
+
+        [Fact]
         public void LicenseKeyTheGatewayRefusesIsReportedAndNotAdded()
         {
             var console = SignedIn();
