@@ -1,3 +1,3 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
 <h2>Audits</h2>
-<table class="grid" data-read="/Home/SelectAudits" data-columns="AuditTime,EventDescription,UserName"></table>
+<table class="grid" data-read="/Home/SelectAudits" data-columns="StartTimeDisplay,EventTypeDisplay,UserDisplay"></table>

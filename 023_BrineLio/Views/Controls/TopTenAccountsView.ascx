@@ -1,3 +1,3 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
 <h2>Accounts</h2>
-<table class="grid" data-read="/Home/SelectAccounts" data-columns="AccountName,UserCategoryDisplay,StartTime"></table>
+<table class="grid" data-read="/Home/SelectAccounts" data-columns="AuthenticatedUser,UserCategoryDisplay,StartTimeDisplay"></table>
