@@ -51,7 +51,8 @@ namespace ProxyIdentityManager
                 GlobalState._clients = new List<Client>
                 {
                     new Client { ClientId = WebConsoleClientId, ClientName = "Web Console", ClientSecrets = { new Secret(apiKey.Sha256()) },
-                        RedirectUris = redirectURIs, PostLogoutRedirectUris = postLogoutRedirectURIs, AllowedScopes = scopes, AllowClientCredentials = true },
+                        RedirectUris = redirectURIs, PostLogoutRedirectUris = postLogoutRedirectURIs, AllowedScopes = scopes, AllowClientCredentials = true,
+                        RefreshTokenUsage = TokenUsage.ReUse },
                     new Client { ClientId = LogonClientId, ClientName = "Identity Manager", ClientSecrets = { new Secret(apiKey.Sha256()) },
                         RedirectUris = { root + "signin-oidc" }, PostLogoutRedirectUris = { root + "logon/logoutsuccess" }, AllowedScopes = scopes },
                 };

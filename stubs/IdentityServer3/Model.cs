@@ -36,6 +36,8 @@ namespace IdentityServer3.Core.Logging
 namespace IdentityServer3.Core.Models
 {
     public enum Flows { AuthorizationCode, AuthorizationCodeWithProofKey, ClientCredentials }
+    /// <summary>ReUse: a refresh token stays valid after use; OneTimeOnly: each refresh replaces it.</summary>
+    public enum TokenUsage { ReUse, OneTimeOnly }
 
     public class Secret
     {
@@ -66,6 +68,7 @@ namespace IdentityServer3.Core.Models
         public List<string> AllowedScopes { get; set; } = new List<string>();
         public int AccessTokenLifetime { get; set; } = 3600;
         public int AbsoluteRefreshTokenLifetime { get; set; } = 2592000;
+        public TokenUsage RefreshTokenUsage { get; set; } = TokenUsage.OneTimeOnly;
 
         public bool HasSecret(string secret) => ClientSecrets.Any(s => s.Value == secret.Sha256());
     }

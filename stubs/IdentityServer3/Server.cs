@@ -277,6 +277,7 @@ namespace IdentityServer3.Core
                 return;
             }
             Grant grant;
+            string reused = null;
             switch (F("grant_type"))
             {
                 case "authorization_code":
@@ -288,7 +289,9 @@ namespace IdentityServer3.Core
                     }
                     break;
                 case "refresh_token":
-                    if (!TokenStore.RefreshTokens.TryRemove(F("refresh_token") ?? "", out grant) || grant.Expires < DateTime.UtcNow || grant.ClientId != client.ClientId)
+                    reused = client.RefreshTokenUsage == TokenUsage.ReUse ? F("refresh_token") : null;
+                    if (!(reused != null ? TokenStore.RefreshTokens.TryGetValue(reused, out grant) : TokenStore.RefreshTokens.TryRemove(F("refresh_token") ?? "", out grant))
+                        || grant.Expires < DateTime.UtcNow || grant.ClientId != client.ClientId)
                     {
                         Error(c, 400, "invalid_grant");
                         return;
@@ -320,8 +323,9 @@ namespace IdentityServer3.Core
             response["access_token"] = access;
             if (grant.Subject != null && grant.Scopes.Contains("offline_access"))
             {
-                string refresh = TokenStore.NewHandle();
-                TokenStore.RefreshTokens[refresh] = new Grant { ClientId = client.ClientId, Scopes = grant.Scopes, Subject = grant.Subject, Expires = DateTime.UtcNow.AddSeconds(client.AbsoluteRefreshTokenLifetime) };
+                string refresh = reused ?? TokenStore.NewHandle();
+                if (reused == null)
+                    TokenStore.RefreshTokens[refresh] = new Grant { ClientId = client.ClientId, Scopes = grant.Scopes, Subject = grant.Subject, Expires = DateTime.UtcNow.AddSeconds(client.AbsoluteRefreshTokenLifetime) };
                 response["refresh_token"] = refresh;
             }
             if (grant.Subject != null && grant.Scopes.Contains("openid"))
