@@ -26,11 +26,16 @@ namespace Microsoft.Owin.Host.SystemWeb
                 if (pipeline_ == null)
                     pipeline_ = BuildPipeline();
             }
-            var helper = new EventHandlerTaskAsyncHelper(RunPipeline);
-            application.AddOnAuthenticateRequestAsync(helper.BeginEventHandler, helper.EndEventHandler);
-            application.PostAuthenticateRequest += (s, e) => SyncPrincipal(((HttpApplication)s).Context);
+            AddPipelineStage(application, new EventHandlerTaskAsyncHelper(RunPipeline));
             application.PreRequestHandlerExecute += (s, e) => SyncPrincipal(((HttpApplication)s).Context);
             application.EndRequest += (s, e) => Challenge(((HttpApplication)s).Context);
+        }
+
+        /// <summary>Runs the pipeline at authentication, before MVC.</summary>
+        protected virtual void AddPipelineStage(HttpApplication application, EventHandlerTaskAsyncHelper helper)
+        {
+            application.AddOnAuthenticateRequestAsync(helper.BeginEventHandler, helper.EndEventHandler);
+            application.PostAuthenticateRequest += (s, e) => SyncPrincipal(((HttpApplication)s).Context);
         }
 
         private static OwinMiddleware BuildPipeline()
