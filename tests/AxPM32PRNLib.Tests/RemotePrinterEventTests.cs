@@ -9,7 +9,7 @@ namespace AxPM32PRNLib.Tests
         [Fact]
         public void AnEventRaisedThroughTheMulticasterReachesTheControlsHandler()
         {
-            var control = new AxProxyRemotePrinter();
+            using var control = new AxProxyRemotePrinter();
             object sender = null;
             _ProxyRemotePrinterEvents_onTransportErrorEvent received = null;
             control.onTransportError += (s, e) => { sender = s; received = e; };
