@@ -17,8 +17,12 @@ namespace ProxyDbInstallerCmd.Tests
         public DbInstallerCmdTests()
         {
             // The Visual C++ runtime marker the installer checks for (README: how a machine gets it).
-            RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32)
-                .CreateSubKey(@"SOFTWARE\Wow6432Node\Microsoft\VisualStudio\12.0\VC\Runtimes\x86").SetValue("Bld", 40664);
+            // Closed at once: Mono writes a key to its registry files only when it is closed, and the installer runs as another process.
+            using (RegistryKey machine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+            using (RegistryKey runtime = machine.CreateSubKey(@"SOFTWARE\Wow6432Node\Microsoft\VisualStudio\12.0\VC\Runtimes\x86"))
+            {
+                runtime.SetValue("Bld", 40664);
+            }
         }
 
         public void Dispose()
