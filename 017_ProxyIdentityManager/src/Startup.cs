@@ -74,19 +74,7 @@ namespace ProxyIdentityManager
                 entries["PIMPreferUPNname"] = settings.PreferUPNname.ToString();
                 entries["PIMRequireLDAPS"] = settings.RequireLDAPS.ToString();
 
-                app.Use<ProxyRedirectIfExternalAccessDenied>();
-                app.Use<ProxyRedirectToCannonicalURLClass>();
-                app.Map("/core", core => core.UseIdentityServer(options));
-                // The PIM interface library addresses the protocol endpoints from the site root (/pim/connect/token), and the
-                // web console signs in through the discovery document there (/pim/.well-known/openid-configuration).
-                app.UseIdentityServer(options);
-                app.UseCookieAuthentication(new CookieAuthenticationOptions { AuthenticationType = "Cookies", CookieName = ".PIM.Session", ExpireTimeSpan = TimeSpan.FromMinutes(30) });
-                app.UseOpenIdConnectAuthentication(new OpenIdConnectAuthenticationOptions
-                {
-                    Authority = root + "core", ClientId = LogonClientId, ClientSecret = apiKey, RedirectUri = root + "signin-oidc",
-                    PostLogoutRedirectUri = root + "logon/logoutsuccess", Scope = "openid profile email offline_access", SignInAsAuthenticationType = "Cookies"
-                });
-                app.Use<ProxyAutoLogoutOnPostHandler>();
+                Join(app, options, root, apiKey);
                 if (MvcApplication.State != null)
                     SiteManager.RecordSettingsHash(MvcApplication.State, SiteManager.ComputeSettingsHash());
                 LogManager.PrxLog.WriteInfo("Startup: identity manager ready at {0}", root);
@@ -98,6 +86,27 @@ namespace ProxyIdentityManager
                 LogManager.PrxLog.WriteException(e);
                 app.Use<ProxyRedirectToRootOnly>();
             }
+        }
+
+        /// <summary>
+        /// The request pipeline: the request filters, IdentityServer (whose protocol endpoints answer for themselves), then
+        /// this site's own sign-in at IdentityServer for the pages behind it.
+        /// </summary>
+        public static void Join(IAppBuilder app, IdentityServerOptions options, string root, string apiKey)
+        {
+            app.Use<ProxyRedirectIfExternalAccessDenied>();
+            app.Use<ProxyRedirectToCannonicalURLClass>();
+            app.Map("/core", core => core.UseIdentityServer(options));
+            // The PIM interface library addresses the protocol endpoints from the site root (/pim/connect/token), and the
+            // web console signs in through the discovery document there (/pim/.well-known/openid-configuration).
+            app.UseIdentityServer(options);
+            app.UseCookieAuthentication(new CookieAuthenticationOptions { AuthenticationType = "Cookies", CookieName = ".PIM.Session", ExpireTimeSpan = TimeSpan.FromMinutes(30) });
+            app.UseOpenIdConnectAuthentication(new OpenIdConnectAuthenticationOptions
+            {
+                Authority = root + "core", ClientId = LogonClientId, ClientSecret = apiKey, RedirectUri = root + "signin-oidc",
+                PostLogoutRedirectUri = root + "logon/logoutsuccess", Scope = "openid profile email offline_access", SignInAsAuthenticationType = "Cookies"
+            });
+            app.Use<ProxyAutoLogoutOnPostHandler>();
         }
 
         /// <summary>The PKCS#12 file named by the app setting SigningCertificateFile, made first when missing.</summary>

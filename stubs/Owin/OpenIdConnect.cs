@@ -55,6 +55,7 @@ namespace Microsoft.Owin.Security.OpenIdConnect
 
         public override async Task Invoke(IOwinContext context)
         {
+            AuthenticationHandlers.Reached(context, this);
             var redirect = new Uri(options_.RedirectUri);
             if (!context.Request.Uri.AbsolutePath.Equals(redirect.AbsolutePath, StringComparison.OrdinalIgnoreCase))
             {

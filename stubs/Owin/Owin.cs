@@ -233,6 +233,25 @@ namespace Microsoft.Owin.Security
     public static class AuthenticationHandlers
     {
         public static readonly List<IAuthenticationHandler> All = new List<IAuthenticationHandler>();
+        private const string ReachedKey = "owin.AuthenticationHandlers";
+
+        /// <summary>A handler's middleware calls this when the request reaches it: as in Katana, only those may challenge.</summary>
+        public static void Reached(IOwinContext context, IAuthenticationHandler handler)
+        {
+            if (!context.Environment.ContainsKey(ReachedKey))
+                context.Environment[ReachedKey] = new List<IAuthenticationHandler>();
+            ((List<IAuthenticationHandler>)context.Environment[ReachedKey]).Add(handler);
+        }
+
+        /// <summary>At the end of a request: the handlers the request reached may turn a 401 or a sign-out into a redirect; a
+        /// request answered before them (a protocol endpoint's own 401) keeps its status.</summary>
+        public static void Challenge(IOwinContext context)
+        {
+            if (context.Environment.TryGetValue(ReachedKey, out object reached))
+                foreach (var handler in (List<IAuthenticationHandler>)reached)
+                    if (handler.Challenge(context))
+                        return;
+        }
     }
 
     public class AuthenticationManager : IAuthenticationManager

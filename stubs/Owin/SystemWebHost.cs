@@ -1,6 +1,6 @@
 // Stand-in for Microsoft.Owin.Host.SystemWeb: runs the [assembly: OwinStartup] class once and the
 // OWIN pipeline on every request, before MVC; a request the pipeline answers goes no further.
-// At the end of each request the sign-in handlers may turn a 401 or a sign-out into a redirect.
+// At the end of each request the sign-in handlers it reached may turn a 401 or a sign-out into a redirect.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -66,13 +66,7 @@ namespace Microsoft.Owin.Host.SystemWeb
                 application.CompleteRequest();
         }
 
-        private static void Challenge(HttpContext context)
-        {
-            var owin = OwinContext.For(new HttpContextWrapper(context));
-            foreach (var handler in AuthenticationHandlers.All)
-                if (handler.Challenge(owin))
-                    return;
-        }
+        private static void Challenge(HttpContext context) => AuthenticationHandlers.Challenge(OwinContext.For(new HttpContextWrapper(context)));
 
         public void Dispose() { }
 

@@ -103,6 +103,19 @@ public class IdentityManagerTests
     }
 
     [Fact]
+    public async Task ProtocolEndpointsInTheSitePipelineAnswerTheirOwn401()
+    {
+        var app = new Owin.AppBuilder();
+        Startup.Join(app, new IdentityServerOptions { SigningCertificate = Certificate.Value, Factory = new IdentityServerServiceFactory().UseInMemoryClients(GlobalState._clients) }, "https://localhost/pim/", "key");
+        var token = new TestContext("POST", Base + "/connect/token", new Dictionary<string, string> { ["grant_type"] = "client_credentials" }) { PathBase = "/pim", Path = "/core/connect/token" };
+        token.RequestHeaders["Authorization"] = Basic("proxy.gatewaysystem", "wrong");
+        await app.Build(null).Invoke(token);
+        Microsoft.Owin.Security.AuthenticationHandlers.Challenge(token);
+        Assert.Equal(401, token.StatusCode);
+        Assert.Contains("invalid_client", token.Body.ToString());
+    }
+
+    [Fact]
     public async Task ApiAnswersWithTheSecretAndRefusesAWrongOne()
     {
         var api = new PIMAPIController { Request = new HttpRequestMessage() };
