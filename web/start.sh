@@ -1,7 +1,8 @@
 #!/bin/bash
 # Serves the web applications over HTTPS on 127.0.0.1: nginx in front of fastcgi-mono-server4.
 # / is the web console (023), /pim/ the identity manager (017). More applications go in WEB_APPS ("/vpath:folder,...").
-# The root site (024) has its own server: https://localhost:WEB_ROOT_SITE_PORT/ (8444), its own fastcgi-mono-server4.
+# The root site (024) has its own server: https://localhost:WEB_ROOT_SITE_PORT/ (8444), its own fastcgi-mono-server4; its
+# launch links (/wc) open the console.
 # Env: WEB_HTTPS_PORT (8443), WEB_FASTCGI_PORT (9010), WEB_ROOT_SITE_PORT (8444), WEB_ROOT_FASTCGI_PORT (9011),
 # WEB_RUN_DIR (web/run), PROXY_DIRECTORY_FILE
 # (the directory stand-in's accounts; default web/directory.sample.txt). "web/start.sh stop" stops both.
@@ -63,6 +64,6 @@ fastcgi-mono-server4 --applications="$APPS" --socket=tcp:127.0.0.1:$FASTCGI --pr
 echo $! >"$RUN/fastcgi.pid"
 fastcgi-mono-server4 --applications="/:$ROOT/024_BrineLioRoot" --socket=tcp:127.0.0.1:$ROOTSITE_FASTCGI --printlog=false >"$RUN/fastcgi-root.log" 2>&1 &
 echo $! >"$RUN/fastcgi-root.pid"
-sed -e "s|@RUN@|$RUN|g" -e "s|@PORT@|$PORT|g" -e "s|@FASTCGI@|$FASTCGI|g" -e "s|@ROOTSITE_PORT@|$ROOTSITE_PORT|g" -e "s|@ROOTSITE_FASTCGI@|$ROOTSITE_FASTCGI|g" "$ROOT/web/nginx.conf.template" >"$RUN/nginx.conf"
+sed -e "s|@RUN@|$RUN|g" -e "s|@PORT@|$PORT|g" -e "s|@FASTCGI@|$FASTCGI|g" -e "s|@ROOTSITE_PORT@|$ROOTSITE_PORT|g" -e "s|@ROOTSITE_FASTCGI@|$ROOTSITE_FASTCGI|g" -e "s|@ROOTURL@|$ROOTURL|g" "$ROOT/web/nginx.conf.template" >"$RUN/nginx.conf"
 nginx -c "$RUN/nginx.conf" -p "$RUN"
 echo "Serving $APPS at $ROOTURL, the root site at https://localhost:$ROOTSITE_PORT/ (PIM API key: mysql $DB -e 'SELECT PIMAPIKey FROM PrxComponent WHERE ComponentType=2')"
