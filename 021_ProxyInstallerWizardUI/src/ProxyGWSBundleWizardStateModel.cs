@@ -111,6 +111,8 @@ namespace ProxyInstallerWizardUI
                 // in case of exception
 
                 lastDbPreLoadInfo = "";
+                // the mode follows the database named now: only a readable database below joins
+                FarmDbInstallationMode = FarmDbInstallationModeEnum.Create;
                 Version instVersion;
                 SqlVersionDescription = dbmaster.GetSqlVersionString(out instVersion);
                 SqlVersionNumber = instVersion;

@@ -71,9 +71,11 @@ namespace ProxyInstallerWizardUI.Tests
         }
 
         [Fact]
-        public void MissingDatabaseMeansANewFarm()
+        public void MissingDatabaseMeansANewFarmAlsoAfterTheFarmWasRead()
         {
-            var model = Model("localhost", "wiz_test_absent");
+            var model = Model("localhost", FarmDatabase.Name);
+            Assert.NotNull(model.PreLoadDbData(false));
+            model.SqlAdmin.SqlDatabaseName = "wiz_test_absent";
             Assert.Null(model.PreLoadDbData(false));
             Assert.Equal(FarmDbInstallationModeEnum.Create, model.FarmDbInstallationMode);
             Assert.Contains("MariaDB", model.SqlVersionDescription);

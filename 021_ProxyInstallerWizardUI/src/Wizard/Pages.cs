@@ -168,7 +168,7 @@ namespace ProxyInstallerWizardUI
         public ReadyToInstallPagePresenter(IGWSystemInstallationModel Model, Func<IList<KeyValuePair<string, RequestState>>> Plan)
         {
             var view = new WizardPageView();
-            var list = view.AddRow(null, new ListBox { Height = 300, IntegralHeight = false });
+            var list = view.AddRow(null, new ListBox { Height = 300, IntegralHeight = false, ItemHeight = Control.DefaultFont.Height + 4 });
             foreach (var package in Plan())
                 list.Items.Add(Model.GetBestPackageDescription(package.Key) + ": " + package.Value);
             View = view;

@@ -9,7 +9,8 @@ namespace ProxyInstallerWizardUI
     /// <summary>Popup list for the SQL Server and database pickers. The presenters fill it from a worker thread.</summary>
     public class PickerForm : Form, IPickerView, IWizardPopupView
     {
-        private readonly ListBox list = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
+        // Mono's rows are one pixel over the font's height and cut off underscores: the rows get room below the text.
+        private readonly ListBox list = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false, ItemHeight = DefaultFont.Height + 4 };
         private readonly Label status = new Label { Dock = DockStyle.Top, Height = 24 };
         private readonly Button okButton = new Button { Text = "OK", DialogResult = DialogResult.None, Enabled = false };
         private readonly Button cancelButton = new Button { Text = "Cancel" };
