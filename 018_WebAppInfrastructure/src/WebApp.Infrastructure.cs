@@ -90,7 +90,11 @@ namespace WebApp.Infrastructure
           // Application Name tags these sessions as AuthenticationMgr on the server side.
           // MultipleActiveResultSets is off, so a connection can have only one open reader at a
           // time.
-          _connectionString = $"Server={serverName};Database={databaseString};{credentialsString};Encrypt=yes;TrustServerCertificate=yes;MultipleActiveResultSets=false;Application Name=AuthenticationMgr";
+          // On MariaDB the connection follows ProxyDbHelper's rules (a local server on the socket;
+          // Windows credentials are the OS user's own login, explicit ones a MariaDB login).
+          bool explicitLogin = authenticationType == SqlAuthenticationType.SqlAccountExplicitCredentials || authenticationType == SqlAuthenticationType.AzureADExplicitCredentials;
+          _connectionString = new ProxyDbHelper.PrxDbConnectionInfo(serverName, databaseString, explicitLogin ? ProxyDbHelper.SqlAuthenticationType.Sql : ProxyDbHelper.SqlAuthenticationType.Windows,
+            auxAccount, auxPasswordInClear).ConnectionString(databaseString) + ";Application Name=AuthenticationMgr";
         }
       }
       return _connectionString;
