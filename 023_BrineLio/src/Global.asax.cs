@@ -4,12 +4,13 @@ using System.Web.Mvc;
 using System.Web.Optimization;
 using System.Web.Routing;
 using BrineLio.Core;
+using ConnectionWindow.RCConnectionSessions;
 
 namespace BrineLio
 {
     /// <summary>
     /// The web console application: routes ("wc" is the signed-in console, "Administration" and
-    /// "Service/{subscriptionName}" the hosted portal roots), bundles, the global exception filter,
+    /// "Service/{subscriptionName}" the hosted portal roots), bundles, the RC connection window, the global exception filter,
     /// the PIM configuration hash check and the session registry used by back-channel logout.
     /// </summary>
     public class MvcApplication : HttpApplication
@@ -32,6 +33,10 @@ namespace BrineLio
             GlobalFilters.Filters.Add(new ProxyExceptionHandler());
             RegisterRoutes(RouteTable.Routes);
             BundleConfig.RegisterBundles(BundleTable.Bundles);
+            RCConfig.RegisterAll();
+            RCConfig.SetConnectionWindowSite(new WebRCContext());
+            RCConfig.SetLogging(new WebRCLogger(), LogManager.GetDebugLogFiterFlags("WebRC", 0));
+            RCConfig.Initialize(); // logging is set before Initialize
             Application["OPERATIONMODE"] = SiteManager.GetOperationMode();
 
             pimConfigHashCheck_ = new PIMConfigHashCheckManager { CurrentApplication = Application };

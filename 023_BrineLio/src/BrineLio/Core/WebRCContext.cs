@@ -8,7 +8,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Web;
 using BrineLio.Models;
-using static ConnectionWindow.RCConnectionSessions;
+using ConnectionWindow.RCConnectionSessions;
 using static System.String;
 using System.Text.Json;
 using Proxy.Entity.Common;
@@ -42,7 +42,7 @@ namespace BrineLio.Core
             }
             finally
             {
-                if (gwObj != null)
+                if (gwObj != null && Marshal.IsComObject(gwObj))
                 {
                     // This runs in finally so the COM wrapper is released even when reading
                     // workstationID throws.

@@ -11,7 +11,7 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Script.Serialization;
 using System.Web.Security;
-using System.Web.Security.AntiXss;
+using AntiXssEncoder = Microsoft.Security.Application.Encoder; // Mono's System.Web has no AntiXssEncoder: the Anti-XSS library it takes in
 using System.Configuration;
 using System.IO;
 using System.Web.Configuration;

@@ -10,8 +10,6 @@ using System.Diagnostics;
 
 using Newtonsoft.Json;
 
-using Proxy.Mono.Common.Library;
-using Proxy.Mono.Desktop.Port_Settings;
 using System.Security.Policy;
 using System.Web.UI.WebControls;
 
