@@ -1,15 +1,60 @@
-// Buttons with data-popup: POST the popup action (with the anti-forgery token) and show the partial view it returns in #popup.
+// Buttons and links with data-popup or data-action: POST the action (with the anti-forgery token and the
+// element's data-args and other data-* values as fields; data-method="get" for GET actions) and show the
+// partial view it returns in #popup. A form with data-action posts its fields there and shows the result
+// (a partial view, or the JSON status and message). Also works for elements inside a loaded popup.
 (function () {
-    var token = document.querySelector('input[name="__RequestVerificationToken"]').value;
-    document.querySelectorAll('[data-popup]').forEach(function (button) {
-        button.addEventListener('click', function () {
-            fetch(button.getAttribute('data-popup'), { method: 'POST', credentials: 'same-origin',
-                headers: { 'Content-Type': 'application/x-www-form-urlencoded' },
-                body: (button.getAttribute('data-args') || '') + '&__RequestVerificationToken=' + encodeURIComponent(token)
-            }).then(function (r) { return r.text(); }).then(function (html) {
-                if (html === 'logoff') { location.href = '/Logon/LogOut'; return; }
-                document.getElementById('popup').innerHTML = html;
-            });
+    if (window.proxyPopups) return;
+    window.proxyPopups = true;
+    function token() {
+        var input = document.querySelector('input[name="__RequestVerificationToken"]');
+        return input ? input.value : '';
+    }
+    function popup() {
+        var div = document.getElementById('popup');
+        if (!div) { div = document.createElement('div'); div.id = 'popup'; (document.querySelector('main') || document.body).appendChild(div); }
+        return div;
+    }
+    function show(response) {
+        var json = (response.headers.get('Content-Type') || '').indexOf('json') >= 0;
+        return response.text().then(function (text) {
+            if (text === 'logoff') { location.href = '/Logon/LogOut'; return; }
+            if (!json) { popup().innerHTML = text; return; }
+            var data = JSON.parse(text), p = document.createElement('p');
+            if (data && (data.status === 'fatal' || data.status === 'fatalredirect')) { location.href = '/Logon/LogOut'; return; }
+            p.className = 'result ' + (data && data.status || '');
+            p.textContent = data && data.status !== undefined ? data.status + (data.firstparam ? ': ' + unescape(String(data.firstparam)) : '') : String(data);
+            popup().innerHTML = '';
+            popup().appendChild(p);
         });
+    }
+    function send(url, fields, method) {
+        if (!fields.has('__RequestVerificationToken')) fields.append('__RequestVerificationToken', token());
+        if (method === 'get') return fetch(url + (url.indexOf('?') < 0 ? '?' : '&') + fields, { credentials: 'same-origin' }).then(show);
+        return fetch(url, { method: 'POST', credentials: 'same-origin',
+            headers: { 'Content-Type': 'application/x-www-form-urlencoded' }, body: fields.toString() }).then(show);
+    }
+    document.addEventListener('click', function (e) {
+        var el = e.target.closest('[data-popup],[data-action]');
+        if (!el || el.tagName === 'FORM') return;
+        e.preventDefault();
+        if (el.classList.contains('disabled') || el.disabled) return;
+        var fields = new URLSearchParams(el.getAttribute('data-args') || '');
+        Object.keys(el.dataset).forEach(function (k) {
+            if (['popup', 'action', 'args', 'method'].indexOf(k) < 0) fields.append(k, el.dataset[k]);
+        });
+        send(el.getAttribute('data-popup') || el.getAttribute('data-action'), fields, el.getAttribute('data-method'));
+    });
+    document.addEventListener('submit', function (e) {
+        var form = e.target;
+        if (!form.hasAttribute('data-action')) return;
+        e.preventDefault();
+        var fields = new URLSearchParams();
+        Array.prototype.forEach.call(form.elements, function (input) {
+            if (!input.name || input.disabled || /^(submit|button|reset)$/.test(input.type) || (input.type === 'radio' && !input.checked)) return;
+            if (input.type === 'select-multiple') Array.prototype.forEach.call(input.selectedOptions, function (o) { fields.append(input.name, o.value); });
+            else if (input.type === 'checkbox' && !input.hasAttribute('value')) fields.append(input.name, input.checked ? 'true' : 'false');
+            else if (input.type !== 'checkbox' || input.checked) fields.append(input.name, input.value);
+        });
+        send(form.getAttribute('data-action'), fields, form.getAttribute('data-method'));
     });
 })();

@@ -13,3 +13,5 @@
     </li>
 <% } %>
 </ul>
+<a href="#" class="about" data-action="<%: Url.Action("About", "Home") %>" data-method="get">About</a>
+<script src="/Scripts/proxy.popups.js"></script>
