@@ -1,11 +1,12 @@
 // The console's home page: loads the dashboard widgets (partial views) and fills their grids
-// from the JSON the Select/Read actions return; every POST carries the anti-forgery token.
+// from the JSON the Select/Read actions return; a widget's form[data-grid] (group, sort, filter) sends its
+// fields to its grid's action when changed; every POST carries the anti-forgery token.
 (function () {
     var token = document.querySelector('input[name="__RequestVerificationToken"]').value;
-    function post(url) {
+    function post(url, args) {
         return fetch(url, { method: 'POST', credentials: 'same-origin',
             headers: { 'Content-Type': 'application/x-www-form-urlencoded' },
-            body: '__RequestVerificationToken=' + encodeURIComponent(token) });
+            body: (args ? args + '&' : '') + '__RequestVerificationToken=' + encodeURIComponent(token) });
     }
     function logoffIfAsked(text) {
         if (text === 'logoff') { location.href = '/Logon/LogOut'; return true; }
@@ -13,7 +14,7 @@
     }
     function fillGrid(table) {
         var columns = table.getAttribute('data-columns').split(',');
-        post(table.getAttribute('data-read')).then(function (r) { return r.text(); }).then(function (text) {
+        post(table.getAttribute('data-read'), table.getAttribute('data-args')).then(function (r) { return r.text(); }).then(function (text) {
             if (logoffIfAsked(text)) return;
             var json = JSON.parse(text), rows = json.Data || json;
             var head = '<tr>' + columns.map(function (c) { return '<th>' + c + '</th>'; }).join('') + '</tr>';
@@ -33,5 +34,12 @@
             element.querySelectorAll('table[data-read]').forEach(fillGrid);
         });
     }
+    document.addEventListener('change', function (e) {
+        var form = e.target.form;
+        if (!form || !form.hasAttribute('data-grid')) return;
+        var table = document.getElementById(form.getAttribute('data-grid'));
+        table.setAttribute('data-args', window.proxyPopups.fields(form).toString());
+        fillGrid(table);
+    });
     load(document.getElementById('dashboard'));
 })();

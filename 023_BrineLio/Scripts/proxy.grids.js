@@ -1,22 +1,64 @@
-// The list pages (recordings, reports): fills each table[data-read] with the first page its action
-// returns (grouped rows are listed group by group); every POST carries the anti-forgery token.
+// The list pages (recordings, reports): fills each table[data-read] with the page its action returns
+// (grouped rows are listed group by group), with previous/next buttons; a form[data-grid] sends its
+// fields as the search; the export popup's form posts them to the table's data-export action and
+// downloads the file it names. Every POST carries the anti-forgery token.
 (function () {
     var token = document.querySelector('input[name="__RequestVerificationToken"]').value;
-    document.querySelectorAll('table[data-read]').forEach(function (table) {
-        var columns = table.getAttribute('data-columns').split(',');
-        fetch(table.getAttribute('data-read'), { method: 'POST', credentials: 'same-origin',
+    function post(url, body) {
+        return fetch(url, { method: 'POST', credentials: 'same-origin',
             headers: { 'Content-Type': 'application/x-www-form-urlencoded' },
-            body: 'page=1&pageSize=50&' + (table.getAttribute('data-args') || '') + '&__RequestVerificationToken=' + encodeURIComponent(token)
+            body: body + '&__RequestVerificationToken=' + encodeURIComponent(token)
         }).then(function (r) { return r.text(); }).then(function (text) {
-            if (text === 'logoff') { location.href = '/Logon/LogOut'; return; }
+            if (text === 'logoff') { location.href = '/Logon/LogOut'; throw new Error('logoff'); }
+            return JSON.parse(text);
+        });
+    }
+    function read(table, page) {
+        var columns = table.getAttribute('data-columns').split(','), size = 50;
+        post(table.getAttribute('data-read'), 'page=' + page + '&pageSize=' + size + '&' + (table.getAttribute('data-args') || '')).then(function (json) {
             var rows = [];
-            (JSON.parse(text).Data || []).forEach(function (row) { rows = rows.concat(row.Items ? [{ group: row.Key }].concat(row.Items) : [row]); });
+            (json.Data || []).forEach(function (row) { rows = rows.concat(row.Items ? [{ group: row.Key }].concat(row.Items) : [row]); });
             table.innerHTML = '<tr>' + columns.map(function (c) { return '<th>' + c + '</th>'; }).join('') + '</tr>' + rows.map(function (row) {
                 var tr = document.createElement('tr');
                 if (row.group !== undefined) { tr.innerHTML = '<th colspan="' + columns.length + '"></th>'; tr.firstChild.textContent = row.group; return tr.outerHTML; }
                 columns.forEach(function (c) { var td = tr.insertCell(); td.textContent = row[c] == null ? '' : row[c]; });
                 return tr.outerHTML;
-            }).join('') + (rows.length ? '' : '<tr><td colspan="' + columns.length + '">No items</td></tr>');
+            }).join('') + (rows.length ? '' : '<tr><td colspan="' + columns.length + '">' + (json.Errors ? 'Error: ' + JSON.stringify(json.Errors) : 'No items') + '</td></tr>');
+            var pages = Math.max(1, Math.ceil((json.Total || 0) / size)), pager = table.nextElementSibling;
+            if (!pager || !pager.classList.contains('pager')) { pager = document.createElement('p'); pager.className = 'pager'; table.after(pager); }
+            pager.innerHTML = '<button type="button" class="prev">Previous</button> Page ' + page + ' of ' + pages + ' (' + (json.Total || 0) + ' items) <button type="button" class="next">Next</button>';
+            pager.querySelector('.prev').disabled = page <= 1;
+            pager.querySelector('.next').disabled = page >= pages;
+            pager.querySelector('.prev').onclick = function () { read(table, page - 1); };
+            pager.querySelector('.next').onclick = function () { read(table, page + 1); };
+            table.setAttribute('data-page', page);
         });
+    }
+    // The search form's fields; an empty field is left out, so the action reads it as not given.
+    function search(form) {
+        var fields = window.proxyPopups.fields(form), given = new URLSearchParams();
+        fields.forEach(function (v, k) { if (v !== '') given.append(k, v); });
+        return given.toString();
+    }
+    document.querySelectorAll('table[data-read]').forEach(function (table) {
+        var form = document.querySelector('form[data-grid="' + table.id + '"]');
+        if (form && table.id) table.setAttribute('data-args', search(form));
+        read(table, 1);
+    });
+    document.addEventListener('submit', function (e) {
+        var form = e.target, table;
+        if (form.hasAttribute('data-grid')) {
+            e.preventDefault();
+            table = document.getElementById(form.getAttribute('data-grid'));
+            table.setAttribute('data-args', search(form));
+            read(table, 1);
+        } else if (form.classList.contains('export') && (table = document.querySelector('table[data-export]'))) {
+            e.preventDefault();
+            post(table.getAttribute('data-export'), (table.getAttribute('data-args') || '') + '&pageNum=' + (table.getAttribute('data-page') || 1) +
+                '&pageSize=50&' + window.proxyPopups.fields(form)).then(function (json) {
+                if (json.status === 'ok') { location.href = json.firstparam; form.remove(); }
+                else form.insertAdjacentText('beforeend', ' ' + json.status + ': ' + unescape(String(json.firstparam)));
+            });
+        }
     });
 })();

@@ -4,7 +4,7 @@
 // (a partial view, or the JSON status and message). Also works for elements inside a loaded popup.
 (function () {
     if (window.proxyPopups) return;
-    window.proxyPopups = true;
+    window.proxyPopups = { fields: formFields, send: send };
     function token() {
         var input = document.querySelector('input[name="__RequestVerificationToken"]');
         return input ? input.value : '';
@@ -33,6 +33,17 @@
         return fetch(url, { method: 'POST', credentials: 'same-origin',
             headers: { 'Content-Type': 'application/x-www-form-urlencoded' }, body: fields.toString() }).then(show);
     }
+    // A form's fields as the actions bind them (a checkbox without a value as true/false).
+    function formFields(form) {
+        var fields = new URLSearchParams();
+        Array.prototype.forEach.call(form.elements, function (input) {
+            if (!input.name || input.disabled || /^(submit|button|reset)$/.test(input.type) || (input.type === 'radio' && !input.checked)) return;
+            if (input.type === 'select-multiple') Array.prototype.forEach.call(input.selectedOptions, function (o) { fields.append(input.name, o.value); });
+            else if (input.type === 'checkbox' && !input.hasAttribute('value')) fields.append(input.name, input.checked ? 'true' : 'false');
+            else if (input.type !== 'checkbox' || input.checked) fields.append(input.name, input.value);
+        });
+        return fields;
+    }
     document.addEventListener('click', function (e) {
         var el = e.target.closest('[data-popup],[data-action]');
         if (!el || el.tagName === 'FORM') return;
@@ -48,13 +59,6 @@
         var form = e.target;
         if (!form.hasAttribute('data-action')) return;
         e.preventDefault();
-        var fields = new URLSearchParams();
-        Array.prototype.forEach.call(form.elements, function (input) {
-            if (!input.name || input.disabled || /^(submit|button|reset)$/.test(input.type) || (input.type === 'radio' && !input.checked)) return;
-            if (input.type === 'select-multiple') Array.prototype.forEach.call(input.selectedOptions, function (o) { fields.append(input.name, o.value); });
-            else if (input.type === 'checkbox' && !input.hasAttribute('value')) fields.append(input.name, input.checked ? 'true' : 'false');
-            else if (input.type !== 'checkbox' || input.checked) fields.append(input.name, input.value);
-        });
-        send(form.getAttribute('data-action'), fields, form.getAttribute('data-method'));
+        send(form.getAttribute('data-action'), formFields(form), form.getAttribute('data-method'));
     });
 })();

@@ -14,6 +14,7 @@
     <nav id="menu"><% Html.RenderAction("MainMenu"); %></nav>
     <%= Html.AntiForgeryToken() %>
     <main id="dashboard" data-load="/Home/LoadGridWrappers"></main>
+    <p><a id="performance" href="<%: Url.Action("Index", "Performance") %>">Performance</a></p>
     <script src="/Scripts/proxy.console.js"></script>
 </body>
 </html>

@@ -15,7 +15,12 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>Connection Audit</h2>
-        <table data-read="/Reports/GetConnectionAudit" data-columns="BeginTimeDisplay,EndTimeDisplay,ClientUser,ClientAddress,ApplicationName,ConnectionStatus"></table>
+        <form class="search" data-grid="grid">
+            <label>Connection mode <input name="applicationName" /></label> <label>User <input name="clientUser" /></label> <label>Authority <input name="clientUserAuthority" /></label> <label>Address <input name="ipAddress" /></label> <% if ("Hosted".Equals(Application["OPERATIONMODE"])) { %><label>Subscription <input name="subscription" /></label><% } %> <label>From <input type="datetime-local" name="startTime" /></label> <label>To <input type="datetime-local" name="endTime" /></label> <label>Status <select name="connectionStatus"><option value="2">Any</option><option value="1">Succeeded</option><option value="0">Failed</option></select></label>
+            <button type="submit">Search</button> <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Analytics.ConnectionsAudit">Export...</button>
+        </form>
+        <table id="grid" data-read="/Reports/GetConnectionAudit" data-export="/Reports/ExportConnectionAudit" data-columns="BeginTimeDisplay,EndTimeDisplay,ClientUser,ClientAddress,ApplicationName,ConnectionStatus"></table>
+        <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>
 </body>

@@ -15,7 +15,13 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>Services Audit</h2>
-        <table data-read="/Reports/GetEventAudit" data-columns="StartTimeDisplay,UserDisplay,ClientAddress,StationName,EventTypeDisplay,ConnectionStatus"></table>
+        <form class="search" data-grid="grid">
+            <label>Host <input name="stationName" /></label> <label>Protocol <input name="connectionProtocol" /></label> <label>Port <input name="port" /></label> <label>User <input name="clientUser" /></label> <label>Authority <input name="clientUserAuthority" /></label> <label>Address <input name="ipAddress" /></label> <% if ("Hosted".Equals(Application["OPERATIONMODE"])) { %><label>Subscription <input name="subscription" /></label><% } %> <label>From <input type="datetime-local" name="startTime" /></label> <label>To <input type="datetime-local" name="endTime" /></label> <label>Status <select name="connectionStatus"><option value="2">Any</option><option value="1">Succeeded</option><option value="0">Failed</option></select></label>
+            <br />Services: <label><input type="checkbox" checked name="cbRC" /> Remote control</label> <label><input type="checkbox" checked name="cbCL" /> Clipboard</label> <label><input type="checkbox" checked name="cbFT" /> File transfer</label> <label><input type="checkbox" checked name="cbRP" /> Remote printing</label> <label><input type="checkbox" checked name="cbAD" /> Remote management</label> <label><input type="checkbox" checked name="cbCH" /> Chat</label> <label><input type="checkbox" checked name="cbSP" /> Remote speaker</label> <label><input type="checkbox" checked name="cbTM" /> Remote terminal</label>
+            <button type="submit">Search</button> <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Analytics.ServicesAudit">Export...</button>
+        </form>
+        <table id="grid" data-read="/Reports/GetEventAudit" data-export="/Reports/ExportEventAudit" data-columns="StartTimeDisplay,UserDisplay,ClientAddress,StationName,EventTypeDisplay,ConnectionStatus"></table>
+        <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>
 </body>

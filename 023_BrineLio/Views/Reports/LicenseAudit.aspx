@@ -15,7 +15,12 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>License Audit</h2>
-        <table data-read="/Reports/GetLicenseAudit" data-args="eventId=0" data-columns="LicenseExceedTimeDisplay,EventIdDisplay,ClientUser,ClientAddress,UserCategoryDisplay,MaxLicenseCount"></table>
+        <form class="search" data-grid="grid">
+            <label>User <input name="clientUser" /></label> <label>Authority <input name="clientUserAuthority" /></label> <label>Address <input name="ipAddress" /></label> <% if ("Hosted".Equals(Application["OPERATIONMODE"])) { %><label>Subscription <input name="subscription" /></label><% } %> <label>From <input type="datetime-local" name="startTime" /></label> <label>To <input type="datetime-local" name="endTime" /></label> <label>Event <select name="eventId"><option value="0">All</option><option value="700">Gateway Admin</option><option value="701">Remote Desktop</option><option value="702">Limited Admin</option></select></label>
+            <button type="submit">Search</button> <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Analytics.LicensesAudit">Export...</button>
+        </form>
+        <table id="grid" data-read="/Reports/GetLicenseAudit" data-export="/Reports/ExportLicenseAudit" data-columns="LicenseExceedTimeDisplay,EventIdDisplay,ClientUser,ClientAddress,UserCategoryDisplay,MaxLicenseCount"></table>
+        <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>
 </body>

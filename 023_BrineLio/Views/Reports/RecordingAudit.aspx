@@ -15,7 +15,12 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>Recording Audit</h2>
-        <table data-read="/Reports/GetRecordingAudit" data-columns="AuditTimeDisplay,EventDescripton,ClientUser,ClientAddress,StationName,RecordingFile"></table>
+        <form class="search" data-grid="grid">
+            <label>Host <input name="stationName" /></label> <label>User <input name="clientUser" /></label> <label>Authority <input name="clientUserAuthority" /></label> <label>Address <input name="ipAddress" /></label> <% if ("Hosted".Equals(Application["OPERATIONMODE"])) { %><label>Subscription <input name="subscription" /></label><% } %> <label>From <input type="datetime-local" name="startTime" /></label> <label>To <input type="datetime-local" name="endTime" /></label>
+            <button type="submit">Search</button> <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Analytics.RecordingsAudit">Export...</button>
+        </form>
+        <table id="grid" data-read="/Reports/GetRecordingAudit" data-export="/Reports/ExportRecordingAudit" data-columns="AuditTimeDisplay,EventDescripton,ClientUser,ClientAddress,StationName,RecordingFile"></table>
+        <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>
 </body>

@@ -559,14 +559,14 @@ namespace BrineLio.Controllers
 						{
 							//CSV
 							var eKey = Guid.NewGuid().ToString();
-							fullFilePath = Url.Action("GetExportedFile", new { key = eKey, contentType = "text/csv", fileName = "ConnectionAudit.csv" });
+							fullFilePath = Url.Action("GetExportedFile", new { fileKey = eKey, fileType = "text/csv", fileName = "ConnectionAudit.csv" });
 							PrxContext.Current.HttpContext.Session[eKey] = GenerateCSV(exportData);
 						}
 						else
 						{
 							//Excel
 							var eKey = Guid.NewGuid().ToString();
-							fullFilePath = Url.Action("GetExportedFile", new { key = eKey, contentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "ConnectionAudit.xlsx" });
+							fullFilePath = Url.Action("GetExportedFile", new { fileKey = eKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "ConnectionAudit.xlsx" });
 							PrxContext.Current.HttpContext.Session[eKey] = GenerateExcel("ConnectionAudit", exportData);
 						}
 						return GenerateJsonFilePathResult(fullFilePath);
@@ -1243,14 +1243,14 @@ namespace BrineLio.Controllers
 						{
 							//CSV
 							var eKey = Guid.NewGuid().ToString();
-							fullFilePath = Url.Action("GetExportedFile", new { key = eKey, contentType = "text/csv", fileName = "ServicesAudit.csv" });
+							fullFilePath = Url.Action("GetExportedFile", new { fileKey = eKey, fileType = "text/csv", fileName = "ServicesAudit.csv" });
 							PrxContext.Current.HttpContext.Session[eKey] = GenerateCSV(exportData);
 						}
 						else
 						{
 							//Excel
 							var eKey = Guid.NewGuid().ToString();
-							fullFilePath = Url.Action("GetExportedFile", new { key = eKey, contentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "ServicesAudit.xlsx" });
+							fullFilePath = Url.Action("GetExportedFile", new { fileKey = eKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "ServicesAudit.xlsx" });
 							PrxContext.Current.HttpContext.Session[eKey] = GenerateExcel("EventAudit", exportData);
 						}
 						return GenerateJsonFilePathResult(fullFilePath);
@@ -1858,14 +1858,14 @@ namespace BrineLio.Controllers
 						{
 							//CSV
 							var eKey = Guid.NewGuid().ToString();
-							fullFilePath = Url.Action("GetExportedFile", new { key = eKey, contentType = "text/csv", fileName = "RecordingAudit.csv" });
+							fullFilePath = Url.Action("GetExportedFile", new { fileKey = eKey, fileType = "text/csv", fileName = "RecordingAudit.csv" });
 							PrxContext.Current.HttpContext.Session[eKey] = GenerateCSV(exportData);
 						}
 						else
 						{
 							//Excel
 							var eKey = Guid.NewGuid().ToString();
-							fullFilePath = Url.Action("GetExportedFile", new { key = eKey, contentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "RecordingAudit.xlsx" });
+							fullFilePath = Url.Action("GetExportedFile", new { fileKey = eKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "RecordingAudit.xlsx" });
 							PrxContext.Current.HttpContext.Session[eKey] = GenerateExcel("RecordingAudit", exportData);
 						}
 						return GenerateJsonFilePathResult(fullFilePath);
@@ -2365,7 +2365,7 @@ namespace BrineLio.Controllers
 						{
 							//CSV
 							var eKey = Guid.NewGuid().ToString();
-							fullFilePath = Url.Action("GetExportedFile", new { key = eKey, contentType = "text/csv", fileName = "LicenseAudit.csv" });
+							fullFilePath = Url.Action("GetExportedFile", new { fileKey = eKey, fileType = "text/csv", fileName = "LicenseAudit.csv" });
 							// The license rows are already scoped before this point, so they are
 							// built straight into the file without any header-preserving slice.
 							PrxContext.Current.HttpContext.Session[eKey] = GenerateCSV(CreateLicenseExportRows(licenseData, (ExportMode)exportMode, (ExportTo)exportType));
@@ -2374,7 +2374,7 @@ namespace BrineLio.Controllers
 						{
 							//Excel
 							var eKey = Guid.NewGuid().ToString();
-							fullFilePath = Url.Action("GetExportedFile", new { key = eKey, contentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "LicenseAudit.xlsx" });
+							fullFilePath = Url.Action("GetExportedFile", new { fileKey = eKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "LicenseAudit.xlsx" });
 							PrxContext.Current.HttpContext.Session[eKey] = GenerateExcel("LicenseAudit", CreateLicenseExportRows(licenseData, (ExportMode)exportMode, (ExportTo)exportType));
 						}
 						return GenerateJsonFilePathResult(fullFilePath);
