@@ -20,7 +20,7 @@ namespace BrineLio.Tests
             string original = ProxyGWLib.ProxyGWClass.DataFile;
             string copy = Path.Combine(Path.GetTempPath(), "ProxyGW-security-" + Guid.NewGuid() + ".xml");
             File.WriteAllText(copy, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"))
-                .Replace("operationSecurity=\"O:BAG:BAD:(A;;0xE000F;;;BA)\"", "operationSecurity=\"O:BAG:BAD:(A;;0xE000F;;;BA)(A;;0xE000F;;;S-1-5-21-100-2001)\""));
+                .Replace("operationSecurity=\"O:BAG:BAD:(A;;0xE000F;;;BA)", "operationSecurity=\"O:BAG:BAD:(A;;0xE000F;;;BA)(A;;0xE000F;;;S-1-5-21-100-2001)"));
             ProxyGWLib.ProxyGWClass.DataFile = copy;
             try
             {
