@@ -15,8 +15,9 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>Gateway Identities</h2>
-        <table id="identities" data-read="/Accounts/GetGatewayIdentities" data-args="" data-columns="AccountName,AccountAuthority,DisplayName,EmailAddress,LastLoginDisplay,Subscription"></table>
+        <table id="identities" data-read="/Accounts/GetGatewayIdentities" data-args="" data-columns="AccountName,AccountAuthority,DisplayName,EmailAddress,LastLoginDisplay,Subscription"
+            data-edit="/Accounts/AccountDetails" data-edit-args="identityId={IdentityId}"></table>
     </main>
-    <script src="/Scripts/proxy.grids.js"></script>
+    <script src="/Scripts/proxy.security.js"></script>
 </body>
 </html>

@@ -15,8 +15,10 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>Gateway Accounts</h2>
-        <table id="accounts" data-read="/Accounts/GetGatewayAccounts" data-args="" data-columns="AccountName,AccountAuthority,UserCategoryDisplay,AssignedTo,LastLoginDisplay"></table>
+        <table id="accounts" data-read="/Accounts/GetGatewayAccounts" data-args="" data-columns="AccountName,AccountAuthority,UserCategoryDisplay,AssignedTo,LastLoginDisplay"
+            data-edit="/Accounts/GetUserAccountPopup" data-edit-args="identityId={IdentityId}" data-remove="/Accounts/RemoveUserAccount" data-remove-args="IdentityId={IdentityId}"></table>
+        <a href="#" class="<%: ViewData["AddGatewayAccount"] %>" data-action="/Accounts/GetUserAccountPopup" data-args="identityId=0">Import...</a>
     </main>
-    <script src="/Scripts/proxy.grids.js"></script>
+    <script src="/Scripts/proxy.security.js"></script>
 </body>
 </html>

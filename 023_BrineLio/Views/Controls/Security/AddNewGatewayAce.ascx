@@ -1,6 +1,9 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.NewAce>" %>
-<form class="popup add-ace" method="post" action="/Security/AddGatewayACE">
+<form class="popup add-ace" method="post" action="/Security/AddGatewayACE" data-prefix="<%: Model.PrefixForUniqueId %>" data-next="/Security/GatewaySecurityACEPopup" data-next-args="uniqueId">
     <%= Html.AntiForgeryToken() %>
+    <label>Domain <select name="searchDomain"><% foreach (var d in Model.SearchDomains) { %><option><%: d.DomainSearchName %></option><% } %></select></label>
+    <label>Find <input name="searchText" /></label> <button type="button" onclick="proxySearchAccount(this.form)">Search</button>
+    <div class="search-results"></div>
     <label>Account SID <input name="uniqueId" /></label>
     <label>Authority <input name="accountAuthority" value="<%: Model.GatewayDomain %>" /></label>
     <label>Account name <input name="accountName" /></label>

@@ -18,5 +18,5 @@
     <fieldset><legend>Gateway data</legend><%= Rights(Model.DataRights, "d") %></fieldset>
     <fieldset><legend>Gateway settings</legend><%= Rights(Model.SettingsRights, "s") %></fieldset>
     <fieldset><legend>Gateway operations</legend><%= Rights(Model.OperationRights, "o") %></fieldset>
-    <button type="submit" name="target" value="apply">OK</button> <button type="submit" name="target" value="cancel">Cancel</button>
+    <button type="submit" formaction="/Security/ApplyGatewaySecurity">OK</button> <button type="submit" formaction="/Security/CancelGatewaySecurity">Cancel</button>
 </form>

@@ -3,8 +3,9 @@
     <%= Html.AntiForgeryToken() %>
     <h3><%= ViewData["CurrentStationName"] %></h3>
     <input type="hidden" name="hostKey" value="<%: ViewData["CurrentHostKey"] %>" />
-    <table data-read="/Security/GetHostSecurity" data-args="hostKey=<%: ViewData["CurrentHostKey"] %>" data-columns="AccountName,AceTypeText,HostRightsDisplay,SessionRightsDisplay"></table>
-    <a href="#" class="<%: ViewData["AddHostAcePermission"] %>" data-action="/Security/AddNewHostACEPopup">Add...</a>
-    <label><input type="checkbox" name="inheritPermissions" value="true" <%= true.Equals(ViewData["HostInheritPermissions"]) ? "checked" : "" %> <%: ViewData["InheritPermissionsDisable"] %> /> Inherit permissions from the groups</label>
+    <table data-read="/Security/GetHostSecurity" data-args="hostKey=<%: ViewData["CurrentHostKey"] %>" data-columns="AccountName,AceTypeText,HostRightsDisplay,SessionRightsDisplay"
+        data-edit="/Security/HostSecurityACEPopup" data-edit-args="hostKey=<%: ViewData["CurrentHostKey"] %>&uniqueId={UniqueId}" data-remove="/Security/RemoveHostAce" data-remove-args="val=<%: ViewData["CurrentHostKey"] %>~{UniqueId}"></table>
+    <a href="#" class="<%: ViewData["AddHostAcePermission"] %>" data-action="/Security/AddNewHostACEPopup" data-args="hostKey=<%: ViewData["CurrentHostKey"] %>">Add...</a>
+    <label><input type="hidden" name="inheritPermissions" value="<%= true.Equals(ViewData["HostInheritPermissions"]) ? "true" : "false" %>" /><input type="checkbox" onchange="this.form.inheritPermissions.value=this.checked" <%= true.Equals(ViewData["HostInheritPermissions"]) ? "checked" : "" %> <%: ViewData["InheritPermissionsDisable"] %> /> Inherit permissions from the groups</label>
     <button type="submit">Apply</button> <button type="submit" formaction="/Security/CancelHostSecurity">Cancel</button>
 </form>

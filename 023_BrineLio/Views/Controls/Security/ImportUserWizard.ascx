@@ -7,6 +7,11 @@
     <input type="hidden" name="accountType" value="<%= Model.AccountType %>" />
     <h3>Account - step <%= Model.StepNumber %></h3>
     <fieldset <%= Model.StepNumber == 1 ? "" : "hidden" %>>
+        <% if (Model.NewAceObject != null) { %>
+        <label>Domain <select name="searchDomain"><% foreach (var d in Model.NewAceObject.SearchDomains) { %><option><%: d.DomainSearchName %></option><% } %></select></label>
+        <label>Find <input name="searchText" /></label> <button type="button" onclick="proxySearchAccount(this.form)">Search</button>
+        <div class="search-results"></div>
+        <% } %>
         <label>Account name <input name="accountName" value="<%: Model.AccountName %>" /></label>
         <label>Account SID <input name="accountId" value="<%: Model.AccountId %>" /></label>
         <label>Authority <input name="accountAuthority" value="<%: Model.AccountAuthority %>" /></label>

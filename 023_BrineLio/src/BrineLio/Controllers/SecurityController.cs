@@ -400,9 +400,9 @@ namespace BrineLio.Controllers
                     if (psec != null)
                     {
                         //verify if user has write_dac permission only when permission is set to deny
-                        bool verifyWrite_dac = psec.DataRights.CurrentState == DataState.Modified && ((psec.DataRights.ComputedAccessMask & WRITE_DAC) != WRITE_DAC) ||
-                                               psec.SettingsRights.CurrentState == DataState.Modified && ((psec.SettingsRights.ComputedAccessMask & WRITE_DAC) != WRITE_DAC) ||
-                                               psec.OperationRights.CurrentState == DataState.Modified && ((psec.OperationRights.ComputedAccessMask & WRITE_DAC) != WRITE_DAC);
+                        bool verifyWrite_dac = psec.DataRights?.CurrentState == DataState.Modified && ((psec.DataRights.ComputedAccessMask & WRITE_DAC) != WRITE_DAC) ||
+                                               psec.SettingsRights?.CurrentState == DataState.Modified && ((psec.SettingsRights.ComputedAccessMask & WRITE_DAC) != WRITE_DAC) ||
+                                               psec.OperationRights?.CurrentState == DataState.Modified && ((psec.OperationRights.ComputedAccessMask & WRITE_DAC) != WRITE_DAC);
 
                         if (verifyWrite_dac)
                         {
@@ -522,6 +522,7 @@ namespace BrineLio.Controllers
                         // of reloading from the gateway.
                         psec = new ProxyGatewaySecurity();
                         psec.IdentityId = -1;
+                        psec.UniqueId = uniqueId;
                         psec.AccountId = ParseUniqueId(uniqueId);
                         psec.AccountAuthority = accountAuthority;
                         psec.AccountName = accountName;
@@ -697,9 +698,9 @@ namespace BrineLio.Controllers
                 // Unlike the group and host versions, this test does not check edit rights or
                 // CurrentState. Only a difference between the stored and the computed mask on any
                 // of the three kinds reports "1".
-                bool updateMainMenu = psec.DataRights.AccessMask != psec.DataRights.ComputedAccessMask ||
-                                      psec.SettingsRights.AccessMask != psec.SettingsRights.ComputedAccessMask ||
-                                      psec.OperationRights.AccessMask != psec.OperationRights.ComputedAccessMask;
+                bool updateMainMenu = psec.DataRights?.AccessMask != psec.DataRights?.ComputedAccessMask ||
+                                      psec.SettingsRights?.AccessMask != psec.SettingsRights?.ComputedAccessMask ||
+                                      psec.OperationRights?.AccessMask != psec.OperationRights?.ComputedAccessMask;
 
                 return GenerateJsonResult(updateMainMenu ? "1" : "0");
             }
