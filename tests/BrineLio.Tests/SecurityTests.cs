@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Web.Mvc;
 using BrineLio.Controllers;
 using BrineLio.Models;
 using Proxy.Common.Enums;
+using Proxy.Entity.Web;
 using Xunit;
 
 namespace BrineLio.Tests
@@ -19,8 +21,7 @@ namespace BrineLio.Tests
             var console = new Console("alice@corp.example.com");
             string original = ProxyGWLib.ProxyGWClass.DataFile;
             string copy = Path.Combine(Path.GetTempPath(), "ProxyGW-security-" + Guid.NewGuid() + ".xml");
-            File.WriteAllText(copy, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"))
-                .Replace("operationSecurity=\"O:BAG:BAD:(A;;0xE000F;;;BA)", "operationSecurity=\"O:BAG:BAD:(A;;0xE000F;;;BA)(A;;0xE000F;;;S-1-5-21-100-2001)"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), copy);
             ProxyGWLib.ProxyGWClass.DataFile = copy;
             try
             {
@@ -28,6 +29,9 @@ namespace BrineLio.Tests
                 Assert.Null(SessionConfigurationRepository.GetGatewaySecurity(Bob, "en-US"));
 
                 console.Request<SecurityController>("Security").AddGatewayACE("False|" + Bob, ProxyAccountType.User, "CORP\\bob", "CORP");
+                // alice cannot read the operation rights: the entry has no such kind, and the popup shows the staged entry.
+                var popup = (PartialViewResult)console.Request<SecurityController>("Security").GatewaySecurityACEPopup("False|" + Bob, null);
+                Assert.Equal(Bob, ((ProxyGatewaySecurity)popup.Model).AccountId);
                 console.Request<SecurityController>("Security").UpdateGatewayAce("False|" + Bob, "ds", true, 0x1);
                 console.Request<SecurityController>("Security").ApplyGatewaySecurity();
 
@@ -41,6 +45,30 @@ namespace BrineLio.Tests
                 ProxyGWLib.ProxyGWClass.DataFile = original;
                 File.Delete(copy);
             }
+        }
+    
+
+        [Fact]
+        public void GatewaySecurityNamesTheDirectorysAccountsBySid()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+
+            var json = (JsonResult)console.Request<AccountsController>("Accounts").GetGatewaySecurity(new Kendo.Mvc.UI.DataSourceRequest { Page = 1, PageSize = 50 });
+
+            Assert.Contains(((Kendo.Mvc.UI.DataSourceResult)json.Data).Data.Cast<GatewaySecurityView>(), r => r.AccountName == "CORP\\GatewayAdmins");
+        }
+
+        [Fact]
+        public void AccountSearchFindsTheOneUserInTheChosenDomain()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            BrineLio.Models.GlobalState.StartupConfiguration = BrineLio.Models.GlobalState.StartupConfiguration ?? new BrineLio.Models.RootUrlSettings();
+
+            var json = (JsonResult)console.Request<SecurityController>("Security").SearchADByName("CORP (corp.example.com)", "bob", ProxyAccountType.User);
+
+            Assert.Contains("AccountId = " + Bob + ",", json.Data.ToString());
         }
     }
 }

@@ -46,7 +46,7 @@ namespace ProxyEntity.Tests
             right.SetAce(AccessControlType.Deny, Everyone);
 
             Assert.Equal(0, right.CurrentMask);
-            Assert.Equal("DenyS-1-1-0", right.UniqueId);
+            Assert.Equal("False|S-1-1-0", right.UniqueId);
             Assert.False(string.IsNullOrEmpty(right.UserName));
         }
 

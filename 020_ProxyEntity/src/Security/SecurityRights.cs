@@ -61,11 +61,11 @@ namespace Proxy.Entity.Security
         #region Properties
         
         /// <summary>
-        /// Key such as "Allow" plus the SID, so allow and deny entries for one account stay
-        /// distinct. Excluded from serialization because it is derived.
+        /// Key of the inherited flag and the SID ("False|S-1-..."), as the console's editors name an
+        /// entry (UniqueIdExt adds the parent). Excluded from serialization because it is derived.
         /// </summary>
         [IgnoreDataMember]
-        public string UniqueId { get { return AceTypeText + UserSID; } }
+        public string UniqueId { get { return IsInherited.ToString() + "|" + UserSID; } }
 
         public DataState DataState { get; set; }
 

@@ -24,6 +24,7 @@ namespace BrineLio.Models
             if (r.IsInherited)
                 r.ParentId = parentId;
             r.AccountName = r.AccountName ?? Proxy.Common.Utils.TransformUtils.UserSIDToName(r.ACE.SecurityIdentifier);
+            r.UserSID = r.AccountId;   // the entry's SID names it (UniqueId, UniqueIdExt)
             r.SpecificRights = sm.ParseAccessRights(r.SpecificRightsKey, mask, null, locale);
             r.GeneralRights = sm.ParseAccessRights(r.GeneralRightsKey, mask, r.SpecificRightsKey, locale);
             r.PermissionString = mask == 0 ? string.Empty : sm.GetPermissionText(mask, r.GeneralRightsKey, locale);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Proxy.Common.Enums;
 using Proxy.Data;
 using Proxy.Entity.Security;
@@ -23,7 +24,8 @@ namespace BrineLio.Models
             List<ProxyHost> hosts;
             using (var dm = new PrxHostDataManager())
                 hosts = dm.GetUserHosts(0, true, null, null, null, null, null, null, null, null, null, null, false, 0, 0, TimeSpan.Zero, null, out _);
-            foreach (ProxyHost host in hosts)
+            // An unmanaged host has no security on the gateway.
+            foreach (ProxyHost host in hosts.Where(x => x.IsManaged))
             {
                 HostSecurity hs = GetHostSecurity(host.HostKey, locale);
                 var h = SessionUserGroupRepository.Of(hs.HostRights, sid, inherited);
