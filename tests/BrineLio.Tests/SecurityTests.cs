@@ -70,5 +70,39 @@ namespace BrineLio.Tests
 
             Assert.Contains("AccountId = " + Bob + ",", json.Data.ToString());
         }
+    
+
+        [Fact]
+        public void GroupEntryAddedEditedFromItsGridRowAndAppliedReachesTheGroupDescriptor()
+        {
+            var console = new Console("alice@corp.example.com");
+            string original = ProxyGWLib.ProxyGWClass.DataFile;
+            string copy = Path.Combine(Path.GetTempPath(), "ProxyGW-groupsecurity-" + Guid.NewGuid() + ".xml");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), copy);
+            ProxyGWLib.ProxyGWClass.DataFile = copy;
+            var allHosts = new Guid("5c11bd82-cfaa-11de-847b-005056c00008");
+            try
+            {
+                console.SignIn();
+                console.Request<SecurityController>("Security").GroupSecurity(allHosts);
+                console.Request<SecurityController>("Security").AddGroupACE(allHosts.ToString(), "False|" + Bob, ProxyAccountType.User, "CORP\\bob", "CORP");
+                var rows = ((Kendo.Mvc.UI.DataSourceResult)((JsonResult)console.Request<SecurityController>("Security").GetGroupSecurity(new Kendo.Mvc.UI.DataSourceRequest(), allHosts, null)).Data).Data.Cast<GroupSecurityView>();
+                Assert.Contains(rows, r => r.AccountName == "CORP\\GatewayAdmins");
+                string uniqueId = rows.Single(r => r.AccountId == Bob).UniqueId;
+
+                var popup = (PartialViewResult)console.Request<SecurityController>("Security").GroupSecurityACEPopup(uniqueId, allHosts, null);
+                Assert.Equal(Bob, ((ProxyGroupSecurity)popup.Model).AccountId);
+                console.Request<SecurityController>("Security").UpdateGroupAce(allHosts, uniqueId, "ds", true, 0x1, null);
+                console.Request<SecurityController>("Security").UpdateGroupAce(allHosts, uniqueId, "apply", false, 0, null);
+                Assert.Contains("status = ok", ((JsonResult)console.Request<SecurityController>("Security").ApplyGroupSecurity(allHosts, "true")).Data.ToString());
+
+                Assert.Contains(";;;" + Bob + ")", File.ReadAllText(copy));
+            }
+            finally
+            {
+                ProxyGWLib.ProxyGWClass.DataFile = original;
+                File.Delete(copy);
+            }
+        }
     }
 }
