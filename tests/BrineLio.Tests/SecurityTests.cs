@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Web.Mvc;
 using BrineLio.Controllers;
 using BrineLio.Models;
 using Proxy.Common.Enums;
+using Proxy.Entity.Web;
 using Xunit;
 
 namespace BrineLio.Tests
@@ -19,8 +21,7 @@ namespace BrineLio.Tests
             var console = new Console("alice@corp.example.com");
             string original = ProxyGWLib.ProxyGWClass.DataFile;
             string copy = Path.Combine(Path.GetTempPath(), "ProxyGW-security-" + Guid.NewGuid() + ".xml");
-            File.WriteAllText(copy, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"))
-                .Replace("operationSecurity=\"O:BAG:BAD:(A;;0xE000F;;;BA)\"", "operationSecurity=\"O:BAG:BAD:(A;;0xE000F;;;BA)(A;;0xE000F;;;S-1-5-21-100-2001)\""));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), copy);
             ProxyGWLib.ProxyGWClass.DataFile = copy;
             try
             {
@@ -28,12 +29,73 @@ namespace BrineLio.Tests
                 Assert.Null(SessionConfigurationRepository.GetGatewaySecurity(Bob, "en-US"));
 
                 console.Request<SecurityController>("Security").AddGatewayACE("False|" + Bob, ProxyAccountType.User, "CORP\\bob", "CORP");
+                // alice cannot read the operation rights: the entry has no such kind, and the popup shows the staged entry.
+                var popup = (PartialViewResult)console.Request<SecurityController>("Security").GatewaySecurityACEPopup("False|" + Bob, null);
+                Assert.Equal(Bob, ((ProxyGatewaySecurity)popup.Model).AccountId);
                 console.Request<SecurityController>("Security").UpdateGatewayAce("False|" + Bob, "ds", true, 0x1);
                 console.Request<SecurityController>("Security").ApplyGatewaySecurity();
 
                 var entry = SessionConfigurationRepository.GetGatewaySecurity(Bob, "en-US");
                 Assert.Equal(0x1, entry.DataMaxAccess);
                 Assert.Equal(0, entry.SettingMaxAccess);
+                Assert.Contains(";;;" + Bob + ")", File.ReadAllText(copy));
+            }
+            finally
+            {
+                ProxyGWLib.ProxyGWClass.DataFile = original;
+                File.Delete(copy);
+            }
+        }
+    
+
+        [Fact]
+        public void GatewaySecurityNamesTheDirectorysAccountsBySid()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+
+            var json = (JsonResult)console.Request<AccountsController>("Accounts").GetGatewaySecurity(new Kendo.Mvc.UI.DataSourceRequest { Page = 1, PageSize = 50 });
+
+            Assert.Contains(((Kendo.Mvc.UI.DataSourceResult)json.Data).Data.Cast<GatewaySecurityView>(), r => r.AccountName == "CORP\\GatewayAdmins");
+        }
+
+        [Fact]
+        public void AccountSearchFindsTheOneUserInTheChosenDomain()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            BrineLio.Models.GlobalState.StartupConfiguration = BrineLio.Models.GlobalState.StartupConfiguration ?? new BrineLio.Models.RootUrlSettings();
+
+            var json = (JsonResult)console.Request<SecurityController>("Security").SearchADByName("CORP (corp.example.com)", "bob", ProxyAccountType.User);
+
+            Assert.Contains("AccountId = " + Bob + ",", json.Data.ToString());
+        }
+    
+
+        [Fact]
+        public void GroupEntryAddedEditedFromItsGridRowAndAppliedReachesTheGroupDescriptor()
+        {
+            var console = new Console("alice@corp.example.com");
+            string original = ProxyGWLib.ProxyGWClass.DataFile;
+            string copy = Path.Combine(Path.GetTempPath(), "ProxyGW-groupsecurity-" + Guid.NewGuid() + ".xml");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), copy);
+            ProxyGWLib.ProxyGWClass.DataFile = copy;
+            var allHosts = new Guid("5c11bd82-cfaa-11de-847b-005056c00008");
+            try
+            {
+                console.SignIn();
+                console.Request<SecurityController>("Security").GroupSecurity(allHosts);
+                console.Request<SecurityController>("Security").AddGroupACE(allHosts.ToString(), "False|" + Bob, ProxyAccountType.User, "CORP\\bob", "CORP");
+                var rows = ((Kendo.Mvc.UI.DataSourceResult)((JsonResult)console.Request<SecurityController>("Security").GetGroupSecurity(new Kendo.Mvc.UI.DataSourceRequest(), allHosts, null)).Data).Data.Cast<GroupSecurityView>();
+                Assert.Contains(rows, r => r.AccountName == "CORP\\GatewayAdmins");
+                string uniqueId = rows.Single(r => r.AccountId == Bob).UniqueId;
+
+                var popup = (PartialViewResult)console.Request<SecurityController>("Security").GroupSecurityACEPopup(uniqueId, allHosts, null);
+                Assert.Equal(Bob, ((ProxyGroupSecurity)popup.Model).AccountId);
+                console.Request<SecurityController>("Security").UpdateGroupAce(allHosts, uniqueId, "ds", true, 0x1, null);
+                console.Request<SecurityController>("Security").UpdateGroupAce(allHosts, uniqueId, "apply", false, 0, null);
+                Assert.Contains("status = ok", ((JsonResult)console.Request<SecurityController>("Security").ApplyGroupSecurity(allHosts, "true")).Data.ToString());
+
                 Assert.Contains(";;;" + Bob + ")", File.ReadAllText(copy));
             }
             finally
