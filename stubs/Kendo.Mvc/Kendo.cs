@@ -89,11 +89,12 @@ namespace Kendo.Mvc.UI
         public IList<GroupDescriptor> Groups { get; set; } = new List<GroupDescriptor>();
     }
 
-    /// <summary>What a grid data action answers: the rows (or groups) of the page and the row count.</summary>
+    /// <summary>What a grid data action answers: the rows (or groups) of the page and the row count (unless set, the rows in Data).</summary>
     public class DataSourceResult
     {
+        private int? total;
         public IEnumerable Data { get; set; }
-        public int Total { get; set; }
+        public int Total { get { return total ?? Data?.Cast<object>().Count() ?? 0; } set { total = value; } }
         public object AggregateResults { get; set; }
         public object Errors { get; set; }
     }

@@ -170,7 +170,9 @@ namespace ProxyGWLib
             var pair = Tuple.Create(old, now);
             int settingsFlags = Changed(pair, "security", (int)SettingsProperty.settingspropGatewaySecurity)
                 | Changed(pair, "settingsSecurity", (int)SettingsProperty.settingspropSettingsSecurity)
-                | Changed(pair, "operationSecurity", (int)SettingsProperty.settingspropOperationSecurity);
+                | Changed(pair, "operationSecurity", (int)SettingsProperty.settingspropOperationSecurity)
+                | Changed(pair, "globalHostGroupingPolicy", (int)SettingsProperty.settingspropHostGroupingPolicy)
+                | new[] { "autoRecordingEnabled", "autoRecordingGroups", "autoRecordingSecurity" }.Aggregate(0, (f, a) => f | Changed(pair, a, (int)SettingsProperty.settingspropAutoRecording));
             if (settingsFlags != 0)
                 onSettingsDataChanged?.Invoke((SettingsProperty)settingsFlags, this);
         }
@@ -234,7 +236,7 @@ namespace ProxyGWLib
         /// <summary>The stand-in supports the features its data file can hold.</summary>
         int IProxyGWSettings.this[SupportedGWSettings dispid]
         {
-            get { return dispid == SupportedGWSettings.gwsupportActiveConcurrentUsers || dispid == SupportedGWSettings.gwsupportRecording ? 1 : 0; }
+            get { return dispid == SupportedGWSettings.gwsupportActiveConcurrentUsers || dispid == SupportedGWSettings.gwsupportRecording || dispid == SupportedGWSettings.gwsupportAutoRecording ? 1 : 0; }
         }
     }
 }

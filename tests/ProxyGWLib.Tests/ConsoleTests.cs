@@ -12,7 +12,7 @@ using Xunit;
 
 namespace ProxyGWLib.Tests
 {
-    public class ConsoleTests
+    public partial class ConsoleTests
     {
         private const string Admins = "S-1-5-21-100-2001", Alice = "S-1-5-21-100-1001", Bob = "S-1-5-21-100-1002";
 

@@ -60,7 +60,8 @@ namespace Proxy.SDK
 
         /// <summary>
         /// Saves one settings group. The console's own groups (network access, on-demand apps,
-        /// Host on Demand, web console) are the gateway's configuration rows in its database.
+        /// Host on Demand, web console) are the gateway's configuration rows in its database; the
+        /// gateway-held groups (auto recording, host grouping) go to the gateway's settings.
         /// </summary>
         public void SetGatewaysettings(ProxySetting settings, SettingGroup group)
         {
@@ -98,10 +99,44 @@ namespace Proxy.SDK
                         dm.UpdateConfiguration("WebConsole", "WebConsoleGatewayMessage", settings.WebConsoleGatewayMessage.Value ?? string.Empty);
                         dm.UpdateConfiguration("WebConsole", "WebConsoleShowQuickConnect", settings.WebConsoleShowQuickConnect.Value ? "1" : "0");
                         break;
+                    case SettingGroup.AutoRecording:
+                        GatewaySettings.autoRecordingEnabled = settings.AutoRecordingEnabled.Value ? 1 : 0;
+                        GatewaySettings.autoRecordingGroups = settings.AutoRecordingGroups.Value ?? string.Empty;
+                        break;
+                    case SettingGroup.Grouping:
+                        HostGroupingRuleItem rules = settings.HostGroupingRules;
+                        GatewaySettings.globalHostGroupingPolicy = (ProxyGWLib.HostGroupingPolicy)(int)rules.GlobalHostGroupingPolicy;
+                        GatewaySettings.useGlobalHostGroupingGroup = rules.UseGlobalHostGroupingGroup ? 1 : 0;
+                        GatewaySettings.globalHostGroupingGroup = rules.GlobalHostGroupingGroup ?? string.Empty;
+                        // An edited rule is replaced: the gateway's rules have no setters.
+                        foreach (HostGroupingRule rule in rules.Value.Where(r => r.DataState == DataState.Deleted || r.DataState == DataState.Modified))
+                            GatewaySettings.getHostGroupingRules().Item(rule.Key)?.deleteRule();
+                        foreach (HostGroupingRule rule in rules.Value.Where(r => r.DataState == DataState.Add || r.DataState == DataState.Modified))
+                            GatewaySettings.addHostGroupingRule((ProxyGWLib.HostGroupingRuleType)(int)rule.RuleType, rule.Content, rule.Group);
+                        break;
                     default:
-                        throw new NotSupportedException("The stand-in gateway keeps its " + group + " settings in its data file; they are not changed from the console.");
+                        throw new ArgumentException("No settings group " + group + " is saved from the console.");
                 }
             }
+        }
+
+        private IProxyGWSettings11 GatewaySettings => (IProxyGWSettings11)Gateway.settings;
+
+        /// <summary>Reads the gateway-held settings groups (auto recording, host grouping rules) into the settings pages' model.</summary>
+        public void ReadGatewaySettings(ProxySetting settings, string locale)
+        {
+            IProxyGWSettings11 gw = GatewaySettings;
+            settings.AutoRecordingEnabled = new BoolSettingItem("AutoRecordingEnabled", SettingGroup.AutoRecording, gw.autoRecordingEnabled != 0, locale);
+            settings.AutoRecordingGroups = new AutoRecordingGroupsList { Name = "AutoRecordingGroups", Group = SettingGroup.AutoRecording, Value = gw.autoRecordingGroups, GroupsList = new GroupsListItemCollection() };
+            var rules = new HostGroupingRuleCollection();
+            foreach (IProxyGWHostGroupingRule r in gw.getHostGroupingRules())
+                rules.Add(new HostGroupingRule { Key = r.key, RuleType = (Proxy.Common.Enums.HostGroupingRuleType)(int)r.ruleType, Content = r.content, Group = r.group, BrowserLocale = locale, DataState = DataState.Unchanged });
+            settings.HostGroupingRules = new HostGroupingRuleItem
+            {
+                Name = "HostGroupingRules", Group = SettingGroup.Grouping, Value = rules,
+                GlobalHostGroupingPolicy = (Proxy.Common.Enums.HostGroupingPolicy)(int)gw.globalHostGroupingPolicy,
+                UseGlobalHostGroupingGroup = gw.useGlobalHostGroupingGroup != 0, GlobalHostGroupingGroup = gw.globalHostGroupingGroup,
+            };
         }
     }
 }

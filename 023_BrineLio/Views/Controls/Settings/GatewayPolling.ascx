@@ -8,7 +8,17 @@
     <label><input type="radio" name="netType" value="<%= Model.BroadcastIPV6LinkLocalValue %>" <%= Model.BroadcastIPV6LinkLocal ? "checked" : "" %> /> IPv6 link-local</label>
     <label><input type="radio" name="netType" value="<%= Model.BraodcastIPV6SiteLocalValue %>" <%= Model.BraodcastIPV6SiteLocal ? "checked" : "" %> /> IPv6 site-local</label>
     <label><input type="radio" name="netType" value="<%= Model.IPV6SingleValue %>" <%= Model.IPV6Single ? "checked" : "" %> /> IPv6 address <input name="txtipv6Add" value="<%: Model.IPV6Single ? Model.IPAddress : "" %>" /></label>
-    <input type="hidden" name="rbScheduleOption" value="<%= (int)Model.PollSchedule.TaskScheduleType %>" />
+    <% var sch = Model.PollSchedule; %>
+    <label><input type="radio" name="rbScheduleOption" value="<%= sch.ScheduleOnceDailyValue %>" <%= sch.OnceDailySchedule ? "checked" : "" %> /> Daily</label>
+    <label><input type="radio" name="rbScheduleOption" value="<%= sch.SchedulePeriodicValue %>" <%= sch.PeriodicSchedule ? "checked" : "" %> /> Interval</label>
+    <label><input type="radio" name="rbScheduleOption" value="<%= sch.ScheduleAdvancedValue %>" <%= sch.AdvancedSchedule ? "checked" : "" %> /> Advanced</label>
+    <label>Start time <input name="startSchTime" value="<%: sch.TimeOfDay.TrimEnd(':') %>" /></label>
+    <% foreach (var d in new[] { Tuple.Create("Sunday", sch.Sunday), Tuple.Create("Monday", sch.Monday), Tuple.Create("Tuesday", sch.Tuesday), Tuple.Create("Wednesday", sch.Wednesday),
+           Tuple.Create("Thursday", sch.Thursday), Tuple.Create("Friday", sch.Friday), Tuple.Create("Saturday", sch.Saturday) }) { %>
+    <label><input type="checkbox" name="cb<%= d.Item1 %>" value="true" <%= d.Item2 ? "checked" : "" %> /><input type="hidden" name="cb<%= d.Item1 %>" value="false" /> <%= d.Item1 %></label>
+    <% } %>
+    <label>Repeat every (hours) <input name="txtRepeatInt" value="<%: sch.RepeatInterval %>" /></label>
+    <label>Repeat count <input name="txtRepeatCount" value="<%: sch.RepeatCount %>" /></label>
     <label>Months <input name="txtSetMonths" value="<%: Model.PollSchedule.Months %>" /></label>
     <label>Days <input name="txtSetDays" value="<%: Model.PollSchedule.DaysOfMonth %>" /></label>
     <label>Weekdays <input name="txtDayofWeek" value="<%: Model.PollSchedule.DaysOfWeek %>" /></label>

@@ -9,7 +9,7 @@ namespace BrineLio.Models
 {
     public static partial class SessionConfigurationRepository
     {
-        /// <summary>The settings pages' model: the console's own settings from the gateway database's configuration rows.</summary>
+        /// <summary>The settings pages' model: the console's own settings from the gateway database's configuration rows, the gateway-held ones from the gateway.</summary>
         public static ProxySetting GetGatewaySetting(string locale, string brandName)
         {
             ProxyConfigCollection rows;
@@ -21,7 +21,7 @@ namespace BrineLio.Models
             T E<T>(string key, T dflt) where T : struct { T v; return Enum.TryParse(V(key), true, out v) ? v : dflt; }
             StringSettingItem S(string key, SettingGroup g) => new StringSettingItem(key, g, V(key));
 
-            return new ProxySetting(locale, brandName)
+            var settings = new ProxySetting(locale, brandName)
             {
                 GatewaySpecifierInternal = S("GatewaySpecifierInternal", SettingGroup.AccessInternal),
                 GatewayProtocolInternal = S("GatewayProtocolInternal", SettingGroup.AccessInternal),
@@ -45,11 +45,11 @@ namespace BrineLio.Models
                 WebConsoleHideInactiveTab = new BoolSettingItem("WebConsoleHideInactiveTab", SettingGroup.WebConsole, B("WebConsoleHideInactiveTab"), locale),
                 WebConsoleGatewayMessage = S("WebConsoleGatewayMessage", SettingGroup.WebConsole),
                 WebConsoleShowQuickConnect = new BoolSettingItem("WebConsoleShowQuickConnect", SettingGroup.WebConsole, B("WebConsoleShowQuickConnect"), locale),
-                AutoRecordingEnabled = new BoolSettingItem("AutoRecordingEnabled", SettingGroup.AutoRecording, B("AutoRecordingEnabled"), locale),
-                AutoRecordingGroups = new AutoRecordingGroupsList { Name = "AutoRecordingGroups", Group = SettingGroup.AutoRecording, Value = V("AutoRecordingGroups"), GroupsList = new GroupsListItemCollection() },
                 DefaultManagedGroupId = S("DefaultManagedGroupId", SettingGroup.General),
                 DefaultManagedGroupName = S("DefaultManagedGroupName", SettingGroup.General),
             };
+            Gateway.ReadGatewaySettings(settings, locale);
+            return settings;
         }
     }
 }

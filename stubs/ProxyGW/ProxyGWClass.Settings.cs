@@ -1,0 +1,116 @@
+// Part of the gateway stand-in (see ProxyGWClass.cs): the settings-write side of the gateway's
+// settings object. Each setting is the gateway's data-file attribute of the property's name (a
+// missing one reads as 0 or empty), host grouping rules are <groupingRule key ruleType content
+// group/> children; what is set is written to the data file, so the companion service's stand-in
+// sees the change (RaiseChanges) and a new connection reads it again.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using PRXCMNLib;
+
+namespace ProxyGWLib
+{
+    public partial class ProxyGWClass : IProxyGWSettings11
+    {
+        private string Text(string name) => (string)Data.Attribute(name) ?? string.Empty;
+        private int Number(string name, int dflt = 0) => (int?)Data.Attribute(name) ?? dflt;
+        private void Set(string name, object value) => Edit(data => data.SetAttributeValue(name, value));
+
+        private class Rule : IProxyGWHostGroupingRule
+        {
+            private readonly ProxyGWClass m_Gateway;
+            private readonly XElement m_Element;
+            public Rule(ProxyGWClass gateway, XElement element) { m_Gateway = gateway; m_Element = element; }
+            public string key => (string)m_Element.Attribute("key");
+            public HostGroupingRuleType ruleType => (HostGroupingRuleType)(int)m_Element.Attribute("ruleType");
+            public string content => (string)m_Element.Attribute("content");
+            public string group => (string)m_Element.Attribute("group");
+            public void deleteRule() => m_Gateway.Edit(data => data.Elements("groupingRule").FirstOrDefault(r => (string)r.Attribute("key") == key)?.Remove());
+        }
+
+        private class Rules : GwList, IProxyGWHostGroupingRules
+        {
+            public Rules(IEnumerable<object> rules) : base(rules) { }
+            public IProxyGWHostGroupingRule Item(object varIndex) =>
+                varIndex is int i ? this.Cast<IProxyGWHostGroupingRule>().ElementAt(i) : this.Cast<IProxyGWHostGroupingRule>().FirstOrDefault(r => r.key == (string)varIndex);
+        }
+
+        IProxyGWHostGroupingRule IProxyGWSettings11.addHostGroupingRule(HostGroupingRuleType ruleType, string bstrContent, string bstrGroup)
+        {
+            var rule = new XElement("groupingRule", new XAttribute("key", Guid.NewGuid().ToString("B").ToUpper()), new XAttribute("ruleType", (int)ruleType),
+                new XAttribute("content", bstrContent ?? string.Empty), new XAttribute("group", bstrGroup ?? string.Empty));
+            Edit(data => data.Add(new XElement(rule)));
+            return new Rule(this, rule);
+        }
+
+        IProxyGWHostGroupingRules IProxyGWSettings11.getHostGroupingRules() => new Rules(Data.Elements("groupingRule").Select(r => (object)new Rule(this, r)));
+
+        HostGroupingPolicy IProxyGWSettings11.globalHostGroupingPolicy { get => (HostGroupingPolicy)Number("globalHostGroupingPolicy"); set => Set("globalHostGroupingPolicy", (int)value); }
+        int IProxyGWSettings11.useGlobalHostGroupingGroup { get => Number("useGlobalHostGroupingGroup"); set => Set("useGlobalHostGroupingGroup", value); }
+        string IProxyGWSettings11.globalHostGroupingGroup { get => Text("globalHostGroupingGroup"); set => Set("globalHostGroupingGroup", value); }
+        int IProxyGWSettings11.autoRecordingEnabled { get => Number("autoRecordingEnabled"); set => Set("autoRecordingEnabled", value); }
+        string IProxyGWSettings11.autoRecordingGroups { get => Text("autoRecordingGroups"); set => Set("autoRecordingGroups", value); }
+        IProxySecurity IProxyGWSettings11.autoRecordingSecurity =>
+            new GwSecurity((string)Data.Attribute("autoRecordingSecurity"), typeof(AutoRecordingRights), Caller, s => SaveSecurity(Data, "autoRecordingSecurity", s));
+
+        string IProxyGWSettings11.gatewayName { get => gatewayName; set => Set("gatewayName", value); }
+        HostManagementPolicy IProxyGWSettings11.HostManagementPolicy { get => (HostManagementPolicy)Number("HostManagementPolicy"); set => Set("HostManagementPolicy", (int)value); }
+        int IProxyGWSettings11.maxRecordedSessionSize { get => Number("maxRecordedSessionSize"); set => Set("maxRecordedSessionSize", value); }
+        int IProxyGWSettings11.maxRecordedSessionDuration { get => Number("maxRecordedSessionDuration"); set => Set("maxRecordedSessionDuration", value); }
+        int IProxyGWSettings11.maxRecordedSessionAge { get => Number("maxRecordedSessionAge"); set => Set("maxRecordedSessionAge", value); }
+        int IProxyGWSettings11.checkpointBytes { get => Number("checkpointBytes"); set => Set("checkpointBytes", value); }
+        int IProxyGWSettings11.checkpointSeconds { get => Number("checkpointSeconds"); set => Set("checkpointSeconds", value); }
+        int IProxyGWSettings11.minCheckpointBytes { get => Number("minCheckpointBytes"); set => Set("minCheckpointBytes", value); }
+        int IProxyGWSettings11.maxHostStatusAge { get => Number("maxHostStatusAge"); set => Set("maxHostStatusAge", value); }
+        int IProxyGWSettings11.maxHostAge { get => Number("maxHostAge"); set => Set("maxHostAge", value); }
+        int IProxyGWSettings11.auditLogToEventLog { get => Number("auditLogToEventLog"); set => Set("auditLogToEventLog", value); }
+        int IProxyGWSettings11.auditLogToTextFile { get => Number("auditLogToTextFile"); set => Set("auditLogToTextFile", value); }
+        int IProxyGWSettings11.auditOnlyLogFailures { get => Number("auditOnlyLogFailures"); set => Set("auditOnlyLogFailures", value); }
+        string IProxyGWSettings11.auditOutputFileName { get => Text("auditOutputFileName"); set => Set("auditOutputFileName", value); }
+        int IProxyGWSettings11.auditMaxFileAge { get => Number("auditMaxFileAge"); set => Set("auditMaxFileAge", value); }
+        AuditRollover IProxyGWSettings11.auditFileRollover { get => (AuditRollover)Number("auditFileRollover"); set => Set("auditFileRollover", (int)value); }
+        string IProxyGWSettings11.auditDataSource { get => Text("auditDataSource"); set => Set("auditDataSource", value); }
+        string IProxyGWSettings11.auditDataProvider => Text("auditDataProvider");
+        string IProxyGWSettings11.auditDatabase => Text("auditDatabase");
+        int IProxyGWSettings11.auditIsOpen => Number("auditIsOpen");
+        int IProxyGWSettings11.encryptServerConnection { get => Number("encryptServerConnection"); set => Set("encryptServerConnection", value); }
+        int IProxyGWSettings11.reportUserAuthority { get => Number("reportUserAuthority"); set => Set("reportUserAuthority", value); }
+        int IProxyGWSettings11.manageUsers { get => Number("manageUsers"); set => Set("manageUsers", value); }
+        string IProxyGWSettings11.recordingDirectory { get => Text("recordingDirectory"); set => Set("recordingDirectory", value); }
+        string IProxyGWSettings11.supportedCiphers => Text("supportedCiphers");
+        string IProxyGWSettings11.preferredCiphersDataServices { get => Text("preferredCiphersDataServices"); set => Set("preferredCiphersDataServices", value); }
+        string IProxyGWSettings11.preferredCiphersConnectionServices { get => Text("preferredCiphersConnectionServices"); set => Set("preferredCiphersConnectionServices", value); }
+        int IProxyGWSettings11.overrideHostScrCapSettings { get => Number("overrideHostScrCapSettings"); set => Set("overrideHostScrCapSettings", value); }
+        int IProxyGWSettings11.preferUserModeScrCap { get => Number("preferUserModeScrCap"); set => Set("preferUserModeScrCap", value); }
+        int IProxyGWSettings11.autoInputTimeoutSeconds { get => Number("autoInputTimeoutSeconds"); set => Set("autoInputTimeoutSeconds", value); }
+        string IProxyGWSettings11.allLocalNetworkAddresses => Text("localNetworkAddresses");
+
+        string IProxyGWSettings11.localNetworkAddresses { get => Text("localNetworkAddresses"); set => Set("localNetworkAddresses", value); }
+        string IProxyGWSettings10.localNetworkAddresses { get => Text("localNetworkAddresses"); set => Set("localNetworkAddresses", value); }
+        int IProxyGWSettings11.autoLogoutWarningSeconds { get => autoLogoutWarningSeconds; set => Set("autoLogoutWarningSeconds", value); }
+        int IProxyGWSettings10.autoLogoutWarningSeconds { get => autoLogoutWarningSeconds; set => Set("autoLogoutWarningSeconds", value); }
+        int IProxyGWSettings11.autoLogoutAdditionalSeconds { get => Number("autoLogoutAdditionalSeconds"); set => Set("autoLogoutAdditionalSeconds", value); }
+        int IProxyGWSettings10.autoLogoutAdditionalSeconds { get => Number("autoLogoutAdditionalSeconds"); set => Set("autoLogoutAdditionalSeconds", value); }
+        int IProxyGWSettings11.useLDAPS { get => Number("useLDAPS"); set => Set("useLDAPS", value); }
+        int IProxyGWSettings10.useLDAPS { get => Number("useLDAPS"); set => Set("useLDAPS", value); }
+        string IProxyGWSettings11.localNetworkAddressExceptions { get => Text("localNetworkAddressExceptions"); set => Set("localNetworkAddressExceptions", value); }
+        string IProxyGWSettings10.localNetworkAddressExceptions { get => Text("localNetworkAddressExceptions"); set => Set("localNetworkAddressExceptions", value); }
+        string IProxyGWSettings11.trustedDeviceList { get => Text("trustedDeviceList"); set => Set("trustedDeviceList", value); }
+        string IProxyGWSettings10.trustedDeviceList { get => Text("trustedDeviceList"); set => Set("trustedDeviceList", value); }
+
+        IProxyVersion IProxyGWSettings11.gatewayVersion => ((IProxyGWSettings)this).gatewayVersion;
+        IProxySecurity IProxyGWSettings11.security => ((IProxyGWSettings)this).security;
+
+        // Not held by the stand-in: certificates, protocols, screen profiles, schedules and the local-network check.
+        IProxyGWSchedule IProxyGWSettings11.cleanupSchedule => throw new NotSupportedException();
+        IProxyProtocolDescriptors IProxyGWSettings11.getProtocols() => throw new NotSupportedException();
+        IProxyUserModeProfiles IProxyGWSettings11.getUserModeProfiles() => throw new NotSupportedException();
+        IProxyUserModeProfile IProxyGWSettings11.currentUserModeProfile { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        IProxyEncodedCert IProxyGWSettings11.gatewayCertificate { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        IProxyEncodedCert IProxyGWSettings7.gatewayCertificate { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        IProxyGWPollSchedules IProxyGWSettings7.getPollSchedules() => throw new NotSupportedException();
+        string IProxyGWSettings7.addPollSchedule(string bstrProtocol, string bstrAddress, string bstrMonths, string bstrDaysOfMonth, string bstrDaysOfWeek, string bstrHours, string bstrMinutes) => throw new NotSupportedException();
+        int IProxyGWSettings10.EvaluateLocalNetworkAddress(string bstrInputIPAddress) => throw new NotSupportedException();
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Web.Mvc;
+using BrineLio.Controllers;
+using BrineLio.Core;
+using BrineLio.Models;
+using Kendo.Mvc.UI;
+using Proxy.Common.Enums;
+using Proxy.Entity.Web;
+using Xunit;
+
+namespace BrineLio.Tests
+{
+    /// <summary>The settings popups' saves: the polling popup's daily schedule, and the gateway-held groups on a copy of the stand-in gateway's data.</summary>
+    [Collection("Console")]
+    public class GatewaySettingsTests : IDisposable
+    {
+        private readonly string m_Original = ProxyGWLib.ProxyGWClass.DataFile;
+        private readonly string m_Copy = Path.Combine(Path.GetTempPath(), "ProxyGW-settings-" + Guid.NewGuid() + ".xml");
+        private readonly Console m_Console = new Console("alice@corp.example.com");
+
+        public GatewaySettingsTests()
+        {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), m_Copy);
+            ProxyGWLib.ProxyGWClass.DataFile = m_Copy;
+            m_Console.SignIn();
+        }
+
+        public void Dispose()
+        {
+            ProxyGWLib.ProxyGWClass.DataFile = m_Original;
+            File.Delete(m_Copy);
+        }
+
+        private ConfigurationController Page => m_Console.Request<ConfigurationController>("Configuration");
+
+        [Fact]
+        public void DailyPollingScheduleTakesTheTickedDaysAndStartTimeAndTheGridCountsIt()
+        {
+            Page.UpdatePollingSchedule("", "IP", "", (int)NetworkOption.SpecificV4, "127.0.0.1", null, null, null, (int)ScheduleType.Daily, "09:30",
+                false, true, false, true, false, false, false, null, null, null, null, null, null, null);
+
+            var grid = (DataSourceResult)((JsonResult)Page.GetGatewayPollingSchedule()).Data;
+            GatewayPollSchedule range = ((GatewayPollScheduleCollection)grid.Data).Single();
+            Assert.Equal(1, grid.Total);
+            Assert.Equal(new[] { "2,4", "9", "30" }, new[] { range.PollSchedule.DaysOfWeek, range.PollSchedule.Hours, range.PollSchedule.Minutes });
+            Page.RemovePollingSchedule(range.Key);
+        }
+
+        [Fact]
+        public void AutoRecordingSavedGoesToTheGatewayAndIsReadBack()
+        {
+            Page.CancelUpdateSettings();
+            Page.UpdateAutoRecordingSettings(true, "5c11bd82-cfaa-11de-847b-005056c00008");
+
+            Assert.Contains("autoRecordingEnabled=\"1\"", File.ReadAllText(m_Copy));
+            ProxySetting read = SessionConfigurationRepository.GetGatewaySetting("en-US", "Proxy");
+            Assert.True(read.AutoRecordingEnabled.Value);
+            Assert.Equal("{5C11BD82-CFAA-11DE-847B-005056C00008}", read.AutoRecordingGroups.Value);
+        }
+
+        [Fact]
+        public void HostGroupingRuleAddedInThePopupIsSavedWithThePolicy()
+        {
+            Page.CancelUpdateSettings();
+            Page.ApplyTagGroupingRule(null, "Site", "North", "5c11bd82-cfaa-11de-847b-005056c00008");
+            Page.UpdateHostGroupingRules((int)HostGroupingPolicy.AdditiveOnly);
+
+            HostGroupingRuleItem read = SessionConfigurationRepository.GetGatewaySetting("en-US", "Proxy").HostGroupingRules;
+            Assert.Equal(HostGroupingPolicy.AdditiveOnly, read.GlobalHostGroupingPolicy);
+            HostGroupingRule rule = read.Value.Single();
+            Assert.Equal(new[] { "Site,North", "{5C11BD82-CFAA-11DE-847B-005056C00008}" }, new[] { rule.Content, rule.Group });
+        }
+    }
+}
