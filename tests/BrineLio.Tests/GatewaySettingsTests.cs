@@ -49,6 +49,17 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void SystemInformationReportWrittenIsReportedDone()
+        {
+            Page.GenerateSysInfoReport();
+            var gateway = (GatewayContext)m_Console.Session["GATEWAYCONTEXT"];
+            for (int i = 0; i < 100 && gateway.SysInfoInProgress(); i++)
+                System.Threading.Thread.Sleep(50);
+
+            Assert.Contains("DONE", Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)Page.SysInfoReportStatus()).Data));
+        }
+
+        [Fact]
         public void AutoRecordingSavedGoesToTheGatewayAndIsReadBack()
         {
             Page.CancelUpdateSettings();

@@ -15,8 +15,10 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>Integrity</h2>
-        <p id="integrity" data-read="/Configuration/GetGatewayIntegrity"></p>
+        <button type="button" id="integrity" data-action="/Configuration/GetGatewayIntegrity">Check Integrity</button>
+        <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>
+    <script src="/Scripts/proxy.popups.js"></script>
 </body>
 </html>

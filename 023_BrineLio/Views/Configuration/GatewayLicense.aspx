@@ -16,8 +16,11 @@
     <main>
         <h2>Licenses</h2>
         <table data-read="/Configuration/GetGatewayLicense" data-columns="ProxyKey,Description"></table>
-        <button type="button" id="addLicense" <%: ViewData["AddLicensePermission"] %>>Add License...</button>
+        <button type="button" id="addLicense" data-popup="/Configuration/AddGatewayLicensePopup" <%: ViewData["AddLicensePermission"] %>>Add License...</button>
+        <button type="button" data-popup="/Configuration/LoadLicenseCountGrid">License Summary...</button>
+        <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>
+    <script src="/Scripts/proxy.popups.js"></script>
 </body>
 </html>

@@ -15,9 +15,12 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>Polling</h2>
-        <table data-read="/Configuration/GetGatewayPollingSchedule" data-columns="Key,Address,ProtocolDisplay,PortDisplay,PollScheduleDisplay"></table>
-        <button type="button" id="addPolling" <%: ViewData["AddPollingSchedule"] %>>Add...</button>
+        <table data-read="/Configuration/GetGatewayPollingSchedule" data-columns="Address,ProtocolDisplay,PortDisplay,PollScheduleDisplay"
+            data-row-actions="Edit...|/Configuration/SelectPollSchedulePopup|pId=Key;Remove|/Configuration/RemovePollingSchedule|pId=Key;Poll now|/Configuration/PollNow|pId=Key"></table>
+        <button type="button" id="addPolling" data-popup="/Configuration/SelectPollSchedulePopup" <%: ViewData["AddPollingSchedule"] %>>Add...</button>
+        <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>
+    <script src="/Scripts/proxy.popups.js"></script>
 </body>
 </html>

@@ -49,6 +49,7 @@
         <% } %>
         <div id="popup"></div>
     </main>
+    <script src="/Scripts/proxy.grids.js"></script>
     <script src="/Scripts/proxy.popups.js"></script>
 </body>
 </html>

@@ -16,15 +16,15 @@
         <h2>Hosted Subscriptions</h2>
         <p class="error"><%: TempData["SUBSCRIPTIONLOGOERROR"] %></p>
         <%= Html.AntiForgeryToken() %>
-        <table data-read="/Subscription/GetHostedSubscription" data-columns="SubscriptionName,Licenses"></table>
-        <form method="post" action="/Subscription/AddLicense"><%= Html.AntiForgeryToken() %>
-            <label>License key <input name="txtLicenseKey" /></label> <button type="submit">Add License</button></form>
+        <table data-read="/Subscription/GetHostedSubscription" data-columns="SubscriptionName,Licenses"
+            data-row-actions="Licenses...|/Subscription/HostedSubscriptionPopup|subscriptionName=SubscriptionName;Logo...|/Subscription/HostedSubscriptionLogoPopup|subscriptionName=SubscriptionName;Remove|/Subscription/RemoveHostedSubscription|subscriptionName=SubscriptionName"></table>
+        <button type="button" data-popup="/Subscription/HostedSubscriptionAddPopup">Add Subscription...</button>
         <form method="post" action="/Subscription/UpdateHostedSubscriptionLogo" enctype="multipart/form-data"><%= Html.AntiForgeryToken() %>
             <label>Subscription <input name="subscriptionName" /></label> <input type="file" name="logoFile" />
             <label><input type="checkbox" name="removeLogo" value="true" /> Remove logo</label> <button type="submit">Update Logo</button></form>
-        <form method="post" action="/Subscription/RemoveHostedSubscription"><%= Html.AntiForgeryToken() %>
-            <label>Subscription <input name="subscriptionName" /></label> <button type="submit">Remove Subscription</button></form>
+        <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>
+    <script src="/Scripts/proxy.popups.js"></script>
 </body>
 </html>

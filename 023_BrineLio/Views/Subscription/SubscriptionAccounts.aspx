@@ -15,11 +15,12 @@
     <main>
         <h2>Subscription Accounts</h2>
         <%= Html.AntiForgeryToken() %>
-        <table data-read="/Subscription/GetSubscriptionAccounts" data-columns="AccountName,GroupName,UserCategoryDisplay,AccountStatus"></table>
-        <% Html.RenderAction("GetInviteUserPopup"); %>
-        <form method="post" action="/Subscription/RemoveSubscriptionUser"><%= Html.AntiForgeryToken() %>
-            <label>Account <input name="accountName" /></label> <label>Subscription <input name="groupName" /></label> <button type="submit">Remove</button></form>
+        <table data-read="/Subscription/GetSubscriptionAccounts" data-columns="AccountName,GroupName,UserCategoryDisplay,AccountStatus"
+            data-row-actions="Details...|/Subscription/AccountDetails|accountName=AccountName|groupName=GroupName|userCategory=UserCategory;Promote|/Subscription/PromoteDemoteSubscriptionUser|accountName=AccountName|groupName=GroupName|promote=true;Demote|/Subscription/PromoteDemoteSubscriptionUser|accountName=AccountName|groupName=GroupName|promote=false;Remove|/Subscription/RemoveSubscriptionUser|accountName=AccountName|groupName=GroupName"></table>
+        <button type="button" data-popup="/Subscription/GetInviteUserPopup">Invite User...</button>
+        <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>
+    <script src="/Scripts/proxy.popups.js"></script>
 </body>
 </html>

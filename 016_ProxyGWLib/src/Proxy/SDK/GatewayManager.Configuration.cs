@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Security.AccessControl;
+using System.Security.Principal;
 using ProxyGWLib;
 using PRXCMNLib;
 using Proxy.Common.Enums;
@@ -102,6 +104,17 @@ namespace Proxy.SDK
                     case SettingGroup.AutoRecording:
                         GatewaySettings.autoRecordingEnabled = settings.AutoRecordingEnabled.Value ? 1 : 0;
                         GatewaySettings.autoRecordingGroups = settings.AutoRecordingGroups.Value ?? string.Empty;
+                        if (settings.AutoRecordingUsers?.DataState == DataState.Modified)
+                        {
+                            // The users recorded on connect are the auto-recording descriptor's entries.
+                            var acl = new RawAcl(GenericAcl.AclRevision, 0);
+                            foreach (ProxyAccount user in settings.AutoRecordingUsers.Value)
+                                acl.InsertAce(acl.Count, new CommonAce(AceFlags.None, AceQualifier.AccessAllowed, (int)AutoRecordingRights.autoRecordingRecordOnConnect, new SecurityIdentifier(user.AccountId), false, null));
+                            var sd = new RawSecurityDescriptor(ControlFlags.DiscretionaryAclPresent, null, null, null, acl);
+                            var bytes = new byte[sd.BinaryLength];
+                            sd.GetBinaryForm(bytes, 0);
+                            ((IProxySecurity2)GatewaySettings.autoRecordingSecurity).sd = bytes;
+                        }
                         break;
                     case SettingGroup.Grouping:
                         HostGroupingRuleItem rules = settings.HostGroupingRules;
@@ -128,6 +141,11 @@ namespace Proxy.SDK
             IProxyGWSettings11 gw = GatewaySettings;
             settings.AutoRecordingEnabled = new BoolSettingItem("AutoRecordingEnabled", SettingGroup.AutoRecording, gw.autoRecordingEnabled != 0, locale);
             settings.AutoRecordingGroups = new AutoRecordingGroupsList { Name = "AutoRecordingGroups", Group = SettingGroup.AutoRecording, Value = gw.autoRecordingGroups, GroupsList = new GroupsListItemCollection() };
+            var users = new ProxyAccountCollection();
+            var recorded = new RawSecurityDescriptor((byte[])((IProxySecurity2)gw.autoRecordingSecurity).sd, 0);
+            foreach (CommonAce ace in recorded.DiscretionaryAcl?.OfType<CommonAce>().Where(a => a.AceQualifier == AceQualifier.AccessAllowed) ?? Enumerable.Empty<CommonAce>())
+                users.Add(new ProxyAccount { AccountId = ace.SecurityIdentifier.Value, AccountName = ace.SecurityIdentifier.Value, AccountType = ProxyAccountType.User });
+            settings.AutoRecordingUsers = new ValueSettingItem<ProxyAccountCollection>("AutoRecordingUsers", SettingGroup.AutoRecording, users);
             var rules = new HostGroupingRuleCollection();
             foreach (IProxyGWHostGroupingRule r in gw.getHostGroupingRules())
                 rules.Add(new HostGroupingRule { Key = r.key, RuleType = (Proxy.Common.Enums.HostGroupingRuleType)(int)r.ruleType, Content = r.content, Group = r.group, BrowserLocale = locale, DataState = DataState.Unchanged });

@@ -139,7 +139,7 @@ namespace Proxy.SDK
             return (code & 0xFFFF0000) == 0x80070000 ? new Win32Exception(code & 0xFFFF).Message : string.Empty;
         }
 
-        /// <summary>The gateway writes its report in the background; SysInfoCompleteEvent carries the ProxySysInfo.</summary>
+        /// <summary>The gateway writes its report in the background; SysInfoCompleteEvent carries the ProxySysInfo of a failed run (null when the report was written).</summary>
         public void BeginSysInfoGeneration()
         {
             IProxyGWUserConnection user = (IProxyGWUserConnection)Gateway;
@@ -155,7 +155,7 @@ namespace Proxy.SDK
                     Log.WriteException(ex);
                     info.Status = ex.HResult;
                 }
-                SysInfoCompleteEvent?.Invoke(info, EventArgs.Empty);
+                SysInfoCompleteEvent?.Invoke(info.Status != 0 ? info : null, EventArgs.Empty);
             });
         }
 

@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
-<form class="popup license" method="post" action="/Configuration/AddLicense">
+<form class="popup license" data-action="/Configuration/AddLicense">
     <%= Html.AntiForgeryToken() %>
     <label>Licence key <input name="txtLicenseKey" /></label>
     <button type="submit">Add</button> <button type="button" onclick="this.form.remove()">Cancel</button>

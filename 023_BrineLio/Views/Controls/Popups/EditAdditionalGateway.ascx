@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.GatewayConfig>" %>
-<form class="popup additional-gateway" method="post" action="/Configuration/UpdateAdditionalGateway">
+<form class="popup additional-gateway" data-action="/Configuration/UpdateAdditionalGateway">
     <%= Html.AntiForgeryToken() %>
     <input type="hidden" name="gatewayKey" value="<%: Model.GatewayKey %>" />
     <% var protocol = (Model.GatewayProtocol ?? "TCP").Split(':', '|'); %>

@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
-<form class="popup invite" method="post" action="/Subscription/InviteUser"><%= Html.AntiForgeryToken() %>
+<form class="popup invite" data-action="/Subscription/InviteUser"><%= Html.AntiForgeryToken() %>
     <label>Email address <input name="emailAddress" /></label>
     <label>Account type <select name="accountType"><option value="SubscriptionUser">Subscription User</option><option value="SubscriptionAdmin">Subscription Admin</option></select></label>
     <% if ((bool)ViewData["IsGlobalAdmin"]) { %>

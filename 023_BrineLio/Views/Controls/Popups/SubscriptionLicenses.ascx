@@ -2,7 +2,7 @@
 <div class="popup">
     <h3><%: Model.SubscriptionName %></h3>
     <% foreach (string key in (Model.Licenses ?? "").Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries)) { %>
-    <form method="post" action="/Subscription/RemoveSubscriptionLicense"><%= Html.AntiForgeryToken() %>
+    <form data-action="/Subscription/RemoveSubscriptionLicense"><%= Html.AntiForgeryToken() %>
         <input type="hidden" name="subscriptionName" value="<%: Model.SubscriptionName %>" /><input type="hidden" name="txtLicenseKey" value="<%: key %>" />
         <%: key %> <% if (Model.EditPermission) { %><button type="submit">Remove</button><% } %></form>
     <% } %>

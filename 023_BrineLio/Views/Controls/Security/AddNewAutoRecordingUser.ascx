@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.NewAce>" %>
-<form class="popup add-ace" method="post" action="/Configuration/AddAutoRecordingUser">
+<form class="popup add-ace" data-action="/Configuration/AddAutoRecordingUser">
     <%= Html.AntiForgeryToken() %>
     <label>Account SID <input name="accountId" /></label>
     <label>Authority <input name="accountAuthority" value="<%: Model.GatewayDomain %>" /></label>

@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.HostGroupingRule>" %>
-<form class="popup grouping-rule" method="post" action="/Configuration/ApplyADGroupingRule">
+<form class="popup grouping-rule" data-action="/Configuration/ApplyADGroupingRule">
     <%= Html.AntiForgeryToken() %>
     <input type="hidden" name="key" value="<%: Model.Key %>" /><label>Rule <select name="ruletype"><option value="hostgroupruleContainers">Directory containers</option><option value="hostgroupruleSecurityGroups" <%= Model.RuleType == Proxy.Common.Enums.HostGroupingRuleType.AD_Root ? "selected" : "" %>>Security groups</option></select></label>
     <h3><%: Model.EditRuleTitle %></h3>

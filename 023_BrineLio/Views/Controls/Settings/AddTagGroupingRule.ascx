@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.HostGroupingRule>" %>
-<form class="popup grouping-rule" method="post" action="/Configuration/ApplyTagGroupingRule">
+<form class="popup grouping-rule" data-action="/Configuration/ApplyTagGroupingRule">
     <%= Html.AntiForgeryToken() %>
     <input type="hidden" name="key" value="<%: Model.Key %>" />
     <h3><%: Model.EditRuleTitle %></h3>

@@ -1,10 +1,10 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.ProxySetting>" %>
-<form class="popup settings" method="post" action="/Configuration/UpdateAutoRecordingSettings">
+<form class="popup settings" data-action="/Configuration/UpdateAutoRecordingSettings">
     <%= Html.AntiForgeryToken() %>
     <label><input type="checkbox" name="cbAutoRecording" value="true" <%= Model.AutoRecordingEnabled.Value ? "checked" : "" %> /><input type="hidden" name="cbAutoRecording" value="false" /> Record connections automatically</label>
     <p>Groups: <%: Model.AutoRecordingGroups.GroupsDisplayList %></p>
     <label>Groups (ids, comma-separated) <input name="selectedGroups" /></label>
-    <table data-read="/Configuration/GetAutoRecordingUsers" data-args="" data-columns="AccountName,AccountAuthority"></table>
+    <table data-read="/Configuration/GetAutoRecordingUsers" data-args="" data-columns="AccountName,AccountAuthority" data-row-actions="Remove|/Configuration/RemoveAutoRecordingUser|accountId=AccountId"></table>
     <a href="#" data-action="/Configuration/AddNewAutoRecordingAcePopup">Add user...</a>
-    <button type="submit">OK</button> <button type="submit" formaction="/Configuration/CancelUpdateSettings">Cancel</button>
+    <button type="submit">OK</button> <button type="button" data-action="/Configuration/CancelUpdateSettings">Cancel</button>
 </form>

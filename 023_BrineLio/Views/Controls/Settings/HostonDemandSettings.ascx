@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.ProxySetting>" %>
-<form class="popup settings" method="post" action="/Configuration/UpdateHostonDemandSettings">
+<form class="popup settings" data-action="/Configuration/UpdateHostonDemandSettings">
     <%= Html.AntiForgeryToken() %>
     <% var tag = (Model.HodExtensionTag.Value ?? "").Split(new[] { '=' }, 2); %>
     <fieldset><legend>Configuration delivery</legend>
@@ -33,5 +33,5 @@
     <label><input type="checkbox" name="cbTM" value="true" <%= (Model.HodHostServicesEnabled.Value & Proxy.Common.Enums.HostServicesEnabled.SaveEmulationParameter) != 0 ? "checked" : "" %> /><input type="hidden" name="cbTM" value="false" /> Save emulation parameters</label>
     <label><input type="checkbox" name="cbSD" value="true" <%= (Model.HodHostServicesEnabled.Value & Proxy.Common.Enums.HostServicesEnabled.ScriptDispatching) != 0 ? "checked" : "" %> /><input type="hidden" name="cbSD" value="false" /> Script dispatching</label>
     </fieldset>
-    <button type="submit">OK</button> <button type="submit" formaction="/Configuration/CancelUpdateSettings">Cancel</button>
+    <button type="submit">OK</button> <button type="button" data-action="/Configuration/CancelUpdateSettings">Cancel</button>
 </form>
