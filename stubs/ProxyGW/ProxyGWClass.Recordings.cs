@@ -47,7 +47,7 @@ namespace ProxyGWLib
         private static XElement SameItem(XElement data, XElement element) =>
             data.Descendants(element.Name).FirstOrDefault(e => (string)e.Attribute("key") == (string)element.Attribute("key"));
 
-        /// <summary>Applies a change to the data in memory and to the data file.</summary>
+        /// <summary>Applies a change to the data in memory and to the data file (replaced whole, so a reader never sees it half written).</summary>
         private void Edit(Action<XElement> change)
         {
             lock (m_Lock)
@@ -55,7 +55,8 @@ namespace ProxyGWLib
                 change(Data);
                 XElement file = XElement.Load(DataPath);
                 change(file);
-                file.Save(DataPath);
+                file.Save(DataPath + ".new");
+                System.IO.File.Replace(DataPath + ".new", DataPath, null);
             }
         }
     }

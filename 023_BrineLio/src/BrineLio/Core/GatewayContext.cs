@@ -344,21 +344,22 @@ namespace BrineLio.Core
         }
 
         /// <summary>
-        /// The flag is set only after the gateway call returns without throwing, so a failed start
-        /// never shows as in progress.
+        /// The flag is set before the gateway call, whose completion event may come first, and
+        /// cleared when the call throws, so a failed start never shows as in progress.
         /// </summary>
         public void BeginSysInfoGeneration()
         {
             try
             {
-                m_GatewayManager.BeginSysInfoGeneration();
                 lock (syncObjSys)
                 {
                     _sysInfoProgress = true;
                 }
+                m_GatewayManager.BeginSysInfoGeneration();
             }
             catch (Exception exp)
             {
+                ClearSysInfoGenerationState();
                 throw new BrineLioException("Error starting  Gateway System Information report.", exp);
             }
         }
