@@ -504,13 +504,13 @@ namespace BrineLio.Controllers
                         { 
                             // GetExportedFile serves the file from this session key.
                             string guidKey = Guid.NewGuid().ToString();
-                            link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "text/csv", fName = "Accounts.csv" });
+                            link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "text/csv", fileName = "Accounts.csv" });
                             PrxContext.Current.HttpContext.Session[guidKey] = GenerateCSV(expRowList);
                         }
                         else
                         {
                             string guidKey = Guid.NewGuid().ToString();
-                            link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fName = "Accounts.xlsx" });
+                            link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "Accounts.xlsx" });
                             PrxContext.Current.HttpContext.Session[guidKey] = GenerateExcel("accounts", expRowList);
                         }
                         return GenerateJsonFilePathResult(link);
@@ -1756,13 +1756,13 @@ namespace BrineLio.Controllers
                         if (evalue == (int)ExportTo.CSV)
                         {
                             string guidKey = Guid.NewGuid().ToString();
-                            link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "text/csv", fName = "GatewayAccounts.csv" });
+                            link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "text/csv", fileName = "GatewayAccounts.csv" });
                             PrxContext.Current.HttpContext.Session[guidKey] = GenerateCSV(expRowList);
                         }
                         else
                         {
                             string guidKey = Guid.NewGuid().ToString();
-                            link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fName = "GatewayAccounts.xlsx" });
+                            link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "GatewayAccounts.xlsx" });
                             PrxContext.Current.HttpContext.Session[guidKey] = GenerateExcel("gatewayaccounts", expRowList);
                         }
                         return GenerateJsonFilePathResult(link);
@@ -2286,13 +2286,13 @@ namespace BrineLio.Controllers
                     if ( evalue == (int)ExportTo.CSV)
                     {
                         string guidKey = Guid.NewGuid().ToString();
-                        link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "text/csv", fName = "GatewaySecurity.csv" });
+                        link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "text/csv", fileName = "GatewaySecurity.csv" });
                         PrxContext.Current.HttpContext.Session[guidKey] = GenerateCSV(CreateGatewaySecurityExportRows(gsCol, (ExportMode)emvalue, (ExportTo)evalue));
                     }
                     else
                     {
                         string guidKey = Guid.NewGuid().ToString();
-                        link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fName = "GatewaySecurity.xlsx" });
+                        link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "GatewaySecurity.xlsx" });
                         PrxContext.Current.HttpContext.Session[guidKey] = GenerateExcel("gatewaysecurity", CreateGatewaySecurityExportRows(gsCol, (ExportMode)emvalue, (ExportTo)evalue));
                     }
 
@@ -2798,13 +2798,13 @@ namespace BrineLio.Controllers
                     if (evalue == (int)ExportTo.CSV)
                     {
                         string guidKey = Guid.NewGuid().ToString();
-                        link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "text/csv", fName = "GatewayPermissions.csv" });
+                        link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "text/csv", fileName = "GatewayPermissions.csv" });
                         PrxContext.Current.HttpContext.Session[guidKey] = GenerateCSV(CreateGatewayPermissionExportRows(gpColList, (ExportMode)emvalue, (ExportTo)evalue));
                     }
                     else
                     {
                         string guidKey = Guid.NewGuid().ToString();
-                        link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fName = "GatewayPermissions.xlsx" });
+                        link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "GatewayPermissions.xlsx" });
                         PrxContext.Current.HttpContext.Session[guidKey] = GenerateExcel("gatewaypermissions", CreateGatewayPermissionExportRows(gpColList, (ExportMode)emvalue, (ExportTo)evalue));
                     }
 
@@ -2920,13 +2920,13 @@ namespace BrineLio.Controllers
                     if (evalue == (int)ExportTo.CSV)
                     {
                         string guidKey = Guid.NewGuid().ToString();
-                        link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "text/csv", fName = "GroupPermissions.csv" });
+                        link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "text/csv", fileName = "GroupPermissions.csv" });
                         PrxContext.Current.HttpContext.Session[guidKey] = GenerateCSV(CreateGroupPermissionExportRows(gpColList, (ExportMode)emvalue, (ExportTo)evalue));
                     }
                     else
                     {
                         string guidKey = Guid.NewGuid().ToString();
-                        link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fName = "GroupPermissions.xlsx" });
+                        link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "GroupPermissions.xlsx" });
                         PrxContext.Current.HttpContext.Session[guidKey] = GenerateExcel("grouppermissions", CreateGroupPermissionExportRows(gpColList, (ExportMode)emvalue, (ExportTo)evalue));
                     }
 
@@ -3045,13 +3045,13 @@ namespace BrineLio.Controllers
                     if (evalue == (int)ExportTo.CSV)
                     {
                         string guidKey = Guid.NewGuid().ToString();
-                        link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "text/csv", fName = "HostPermissions.csv" });
+                        link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "text/csv", fileName = "HostPermissions.csv" });
                         PrxContext.Current.HttpContext.Session[guidKey] = GenerateCSV(CreateHostPermissionExportRows(gpColList, (ExportMode)emvalue, (ExportTo)evalue));
                     }
                     else
                     {
                         string guidKey = Guid.NewGuid().ToString();
-                        link = Url.Action("GetExportedFile", new { fId = guidKey, cType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fName = "HostPermissions.xlsx" });
+                        link = Url.Action("GetExportedFile", new { fileKey = guidKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "HostPermissions.xlsx" });
                         PrxContext.Current.HttpContext.Session[guidKey] = GenerateExcel("hostpermissions", CreateHostPermissionExportRows(gpColList, (ExportMode)emvalue, (ExportTo)evalue));
                     }
 

@@ -31,7 +31,7 @@ namespace BrineLio.Controllers
                     string[] fileNameSplit = fileName.Split('\\');
                     string fileNameOnly = fileNameSplit[fileNameSplit.Length - 1];
                     string guid = System.Guid.NewGuid().ToString();
-                    string url = Url.Action("GetExportedFile", new { fileGuid = guid, mimetype = "text/plain", filename = fileNameOnly });
+                    string url = Url.Action("GetExportedFile", new { fileKey = guid, fileType = "text/plain", fileName = fileNameOnly });
                     // The session entry under a fresh GUID is the hand-off to GetExportedFile: the
                     // returned URL carries only the GUID, so the bytes must be stored before the
                     // URL is sent back.

@@ -194,14 +194,14 @@ namespace BrineLio.Controllers
                         // The generated file is held in session under a fresh Guid, and the
                         // returned URL passes the same id to GetExportedFile.
                         var id = Guid.NewGuid().ToString();
-                        filepath = Url.Action("GetExportedFile", new { id = id, mimeType = "text/csv", fileName = "Groups.csv" });
+                        filepath = Url.Action("GetExportedFile", new { fileKey = id, fileType = "text/csv", fileName = "Groups.csv" });
                         PrxContext.Current.HttpContext.Session[id] = this.GenerateCSV(CreateGroupExportRows(
                             userGroups, (ExportMode)exportMode, (ExportTo)exportType));
                     }
                     else
                     {
                         var id = Guid.NewGuid().ToString();
-                        filepath = Url.Action("GetExportedFile", new { id = id, mimeType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "Groups.xlsx" });
+                        filepath = Url.Action("GetExportedFile", new { fileKey = id, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "Groups.xlsx" });
                         PrxContext.Current.HttpContext.Session[id] = this.GenerateExcel("Groups", CreateGroupExportRows(
                              userGroups, (ExportMode)exportMode, (ExportTo)exportType));
                     }

@@ -147,8 +147,8 @@ namespace BrineLio.Controllers
                     string fileActionPath = Url.Action("GetExportedFile", new
                     {
                         fileKey = guidKey,
-                        contentType = "text/plain",
-                        attachmentName = exportedFileName
+                        fileType = "text/plain",
+                        fileName = exportedFileName
                     });
                     // put byte format of TXT file in session, against guidKey.
                     PrxContext.Current.HttpContext.Session[guidKey] = GenerateTXT(fileContent);

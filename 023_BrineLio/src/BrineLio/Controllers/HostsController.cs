@@ -588,13 +588,13 @@ namespace BrineLio.Controllers
                         // client gets a URL that fetches it by that key, so each export has its
                         // own entry. Any type other than CSV gives Excel.
                         string timestampKey = Guid.NewGuid().ToString();
-                        url = Url.Action("GetExportedFile", new { timestampKey = timestampKey, formatType = "text/csv", fileType = "Hosts.csv" });
+                        url = Url.Action("GetExportedFile", new { fileKey = timestampKey, fileType = "text/csv", fileName = "Hosts.csv" });
                         PrxContext.Current.HttpContext.Session[timestampKey] = this.GenerateCSV(this.CreateHostExportRows(records, (ExportMode)m, (ExportTo)t));
                     }
                     else
                     {
                         string timestampKey = Guid.NewGuid().ToString();
-                        url = Url.Action("GetExportedFile", new { timestampKey = timestampKey, formatType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileType = "Hosts.xlsx" });
+                        url = Url.Action("GetExportedFile", new { fileKey = timestampKey, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "Hosts.xlsx" });
                         PrxContext.Current.HttpContext.Session[timestampKey] = this.GenerateExcel("hosts", this.CreateHostExportRows(records, (ExportMode)m, (ExportTo)t));
                     }
 

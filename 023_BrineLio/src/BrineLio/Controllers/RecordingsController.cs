@@ -623,7 +623,7 @@ namespace BrineLio.Controllers
                             // another entry to the session.
                             string tempGuid = Guid.NewGuid().ToString();
 
-                            downloadLink = Url.Action("GetExportedFile", new { filename = tempGuid, fileType = "text/csv", fileDownloadName = "Recordings.csv" });
+                            downloadLink = Url.Action("GetExportedFile", new { fileKey = tempGuid, fileType = "text/csv", fileName = "Recordings.csv" });
 
                             PrxContext.Current.HttpContext.Session[tempGuid] = GenerateCSV(CreateSessionExportRows(sessions, (ExportMode)intExpMode, (ExportTo)intExpType));
                         }
@@ -631,7 +631,7 @@ namespace BrineLio.Controllers
                         {
                             string tempGuid = Guid.NewGuid().ToString();
 
-                            downloadLink = Url.Action("GetExportedFile", new { filename = tempGuid, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileDownloadName = "Recordings.xlsx" });
+                            downloadLink = Url.Action("GetExportedFile", new { fileKey = tempGuid, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "Recordings.xlsx" });
 
                             PrxContext.Current.HttpContext.Session[tempGuid] = GenerateExcel("hosts", CreateSessionExportRows(sessions, (ExportMode)intExpMode, (ExportTo)intExpType));
                         }
