@@ -1,5 +1,6 @@
 // Part of the gateway stand-in (see ProxyGWClass.cs): a host's own descriptors, as its host
-// administration (ProxyHAClass) reads them. Until one is set it is the host's gateway descriptor.
+// administration (ProxyHAClass) reads them. Until one is set it is the host's gateway descriptor
+// (with what the host's groups hand down).
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml.Linq;
@@ -17,7 +18,8 @@ namespace ProxyGWLib
         public IProxySecurity tsUsersSecurity => Own();
 
         private IProxySecurity Own([CallerMemberName] string name = null) =>
-            new GwSecurity(S(name) ?? S("security"), typeof(HostRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s));
+            new GwSecurity(S(name) ?? S("security"), typeof(HostRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s),
+                S(name) == null ? GroupSecurity("hostSecurity") : null);
     }
 
     public partial class ProxyGWClass

@@ -30,7 +30,12 @@ namespace ProxyGWLib
             return value == null ? null : (object)DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
         }
         private string[] Ids([CallerMemberName] string name = null) => (S(name) ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        private IProxySecurity Sec(Type rights, [CallerMemberName] string name = null) => new GwSecurity(S(name), rights, m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s));
+        private IProxySecurity Sec(Type rights, string[] inherited = null, [CallerMemberName] string name = null) =>
+            new GwSecurity(S(name), rights, m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s), inherited);
+
+        /// <summary>A host's groups hand their host or session security down to it (the descriptors of the groups it is a member of).</summary>
+        private string[] GroupSecurity(string attribute) => m_Element.Parent == null ? null : m_Element.Parent.Elements("group")
+            .Where(g => g.Elements("member").Any(m => (string)m.Attribute("key") == key)).Select(g => (string)g.Attribute(attribute)).ToArray();
 
         public string key => S();
         public string name => S();
@@ -76,8 +81,8 @@ namespace ProxyGWLib
         public int isKnownGateway => I();
         public int isSharedSecret => I();
         public int lastStatusIsControlConnection => I();
-        public IProxySecurity security => Sec(typeof(HostRights));
-        public IProxySecurity sessionSecurity => Sec(typeof(SessionRights));
+        public IProxySecurity security => Sec(typeof(HostRights), GroupSecurity("hostSecurity"));
+        public IProxySecurity sessionSecurity => Sec(typeof(SessionRights), GroupSecurity("sessionSecurity"));
         public IProxySecurity effectiveSecurity => Sec(typeof(SessionRights));
         public IProxyGWSessions getRecordedSessions() => new GwList(m_Element.Elements("session").Select(s => (object)new GwItem(s, m_Gateway)));
 
@@ -93,7 +98,7 @@ namespace ProxyGWLib
         public int hasInputControl => I();
         public UserCategory UserCategory => (UserCategory)I();
         public UserCategory category => (UserCategory)I();
-        public double relativeStopTime { get => (double?)m_Element.Attribute("relativeStopTime") ?? 0; set => m_Element.SetAttributeValue("relativeStopTime", value); }
+        public double relativeStopTime { get => (double?)m_Element.Attribute("relativeStopTime") ?? 0; set => m_Gateway.AdjustRecording(m_Element, value); }
         public int isConnected => I();
         public int isControlConnection => I();
         public int isInbound => I();

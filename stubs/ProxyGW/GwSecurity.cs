@@ -14,11 +14,16 @@ namespace ProxyGWLib
         private readonly ICollection<string> m_Caller;
         private RawSecurityDescriptor m_Descriptor;
         private readonly Action<string> m_Save;
+        private readonly string[] m_Inherited;
 
-        /// <summary>caller: the SIDs of a console user's connection (null for the gateway's own service connection).</summary>
-        public GwSecurity(string sddl, Type rights, ICollection<string> caller = null, Action<string> save = null)
+        /// <summary>
+        /// caller: the SIDs of a console user's connection (null for the gateway's own service connection);
+        /// inherited: the descriptors of the parents (a host's groups), whose entries count unless this DACL is protected.
+        /// </summary>
+        public GwSecurity(string sddl, Type rights, ICollection<string> caller = null, Action<string> save = null, string[] inherited = null)
         {
             m_Save = save;
+            m_Inherited = inherited;
             m_Caller = caller;
             m_Descriptor = string.IsNullOrEmpty(sddl)
                 ? new RawSecurityDescriptor(ControlFlags.DiscretionaryAclPresent, null, null, null, new RawAcl(GenericAcl.AclRevision, 0))
@@ -27,8 +32,8 @@ namespace ProxyGWLib
         }
 
         /// <summary>
-        /// The union of the rights the descriptor allows; on a user's connection only the ACEs of
-        /// the user's SIDs count, and the rights they deny are taken away.
+        /// The union of the rights the descriptor (and, unless it is protected, its parents') allows; on a
+        /// user's connection only the ACEs of the user's SIDs count, and the rights they deny are taken away.
         /// </summary>
         public int maxAccess
         {
@@ -36,7 +41,10 @@ namespace ProxyGWLib
             {
                 if (m_Descriptor.DiscretionaryAcl == null)
                     return 0;
-                var aces = m_Descriptor.DiscretionaryAcl.OfType<CommonAce>().Where(a => m_Caller == null || m_Caller.Contains(a.SecurityIdentifier.Value)).ToList();
+                var acl = m_Descriptor.DiscretionaryAcl.OfType<CommonAce>();
+                if (m_Inherited != null && (m_Descriptor.ControlFlags & ControlFlags.DiscretionaryAclProtected) == 0)
+                    acl = acl.Concat(m_Inherited.Where(s => !string.IsNullOrEmpty(s)).SelectMany(s => new RawSecurityDescriptor(s).DiscretionaryAcl?.OfType<CommonAce>() ?? Enumerable.Empty<CommonAce>()));
+                var aces = acl.Where(a => m_Caller == null || m_Caller.Contains(a.SecurityIdentifier.Value)).ToList();
                 int allowed = aces.Where(a => a.AceType == AceType.AccessAllowed).Aggregate(0, (m, a) => m | a.AccessMask);
                 int denied = m_Caller == null ? 0 : aces.Where(a => a.AceType == AceType.AccessDenied).Aggregate(0, (m, a) => m | a.AccessMask);
                 return allowed & ~denied;

@@ -39,6 +39,12 @@ namespace ProxyGWLib
             });
         }
 
+        /// <summary>An active recording's new stop time (minutes after its start).</summary>
+        internal void AdjustRecording(XElement recording, double minutes)
+        {
+            Edit(data => SameItem(data, recording)?.SetAttributeValue("relativeStopTime", minutes));
+        }
+
         internal void Remove(XElement element)
         {
             Edit(data => SameItem(data, element)?.Remove());

@@ -18,7 +18,7 @@ namespace BrineLio.Tests
     [Collection("Console")]
     public class HostSettingsTests : IDisposable
     {
-        private const string Bob = "S-1-5-21-100-1002";
+        private const string Bob = "S-1-5-21-100-1002", H1 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}";
         private readonly string m_Original = ProxyGWLib.ProxyGWClass.DataFile;
         private readonly string m_Copy = Path.Combine(Path.GetTempPath(), "ProxyGW-hostsettings-" + Guid.NewGuid() + ".xml");
         private readonly Console m_Console = new Console("alice@corp.example.com");
@@ -48,11 +48,11 @@ namespace BrineLio.Tests
             if (HttpContext.Current.Session["HOSTCONTEXT"] == null)
                 HttpContext.Current.Session["HOSTCONTEXT"] = new HostContext();
             var context = (HostContext)HttpContext.Current.Session["HOSTCONTEXT"];
-            Hosts.HostSettingsPopup("H1");
-            context.ConnectToHost(gateway.Protocol, gateway.GatewaySpecifier, "H1", "alice@corp.example.com", "a=token", null, null, false);
+            Hosts.HostSettingsPopup(H1);
+            context.ConnectToHost(gateway.Protocol, gateway.GatewaySpecifier, H1, "alice@corp.example.com", "a=token", null, null, false);
             for (int i = 0; i < 100 && context.ConnectedState != HostConnectedState.Connected; i++)
                 Thread.Sleep(50);
-            return (HostSetting)((PartialViewResult)Hosts.HostSettings("H1", null, null, null, 0)).Model;
+            return (HostSetting)((PartialViewResult)Hosts.HostSettings(H1, null, null, null, 0)).Model;
         }
 
         [Fact]
@@ -91,7 +91,7 @@ namespace BrineLio.Tests
             Open();
             string uniqueId = "False|S-1-5-21-100-1001|Allow";
 
-            var popup = (PartialViewResult)Hosts.RemoteHostSecurityACEPopup(uniqueId, "H1", ProxyAccountType.User, false);
+            var popup = (PartialViewResult)Hosts.RemoteHostSecurityACEPopup(uniqueId, H1, ProxyAccountType.User, false);
             var rights = (JsonResult)Hosts.RemoteHostACECheckboxes("general", (int)ProxySecurityType.HostAdmin, null);
 
             Assert.Equal("S-1-5-21-100-1001", ((ProxyRemoteHostSecurity)popup.Model).AccountId);
@@ -124,9 +124,9 @@ namespace BrineLio.Tests
         public void TSUserAddedIsListedWithNoRights()
         {
             Open();
-            Hosts.AddTSUsersACE("H1", Bob, "Allow", ProxyAccountType.User, "CORP\\bob");
+            Hosts.AddTSUsersACE(H1, Bob, "Allow", ProxyAccountType.User, "CORP\\bob");
 
-            var rows = ((DataSourceResult)((JsonResult)Hosts.GetTSUsers(new DataSourceRequest(), "H1")).Data).Data.Cast<TSUsersView>();
+            var rows = ((DataSourceResult)((JsonResult)Hosts.GetTSUsers(new DataSourceRequest(), H1)).Data).Data.Cast<TSUsersView>();
 
             Assert.Contains(rows, r => r.AccountId == Bob && r.RemoveAttribute);
         }
@@ -135,7 +135,7 @@ namespace BrineLio.Tests
         public void RemovingTheLastEditorOfTheHostsSecurityIsRefused()
         {
             Open();
-            var grid = ((DataSourceResult)((JsonResult)Hosts.GetRemoteHostSecurity(new DataSourceRequest(), "H1")).Data).Data.Cast<RemoteHostSecurityView>();
+            var grid = ((DataSourceResult)((JsonResult)Hosts.GetRemoteHostSecurity(new DataSourceRequest(), H1)).Data).Data.Cast<RemoteHostSecurityView>();
             Assert.Contains(grid, r => r.AccountId == "S-1-5-21-100-1001");
 
             var result = (JsonResult)Hosts.RemoveRemoteHostAce("x~False|S-1-5-21-100-1001|Allow");

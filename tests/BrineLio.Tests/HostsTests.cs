@@ -76,11 +76,11 @@ namespace BrineLio.Tests
             var hosts = console.Request<HostsController>("Hosts");
 
             int before = Members(FrontOffice);
-            hosts.AddHostToGroup("H2", FrontOffice);
+            hosts.AddHostToGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}", FrontOffice);
             Assert.Equal(before + 1, Members(FrontOffice));
 
-            // H2's only membership in the database now: it is kept (the console offers to unmanage it instead).
-            var last = (JsonResult)console.Request<HostsController>("Hosts").RemoveHostFromGroup("WS{0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}", FrontOffice);
+            // LAB01's only membership in the database now: it is kept (the console offers to unmanage it instead).
+            var last = (JsonResult)console.Request<HostsController>("Hosts").RemoveHostFromGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}", FrontOffice);
             Assert.Contains("UNMANAGE", Newtonsoft.Json.JsonConvert.SerializeObject(last.Data));
             Assert.Equal(before + 1, Members(FrontOffice));
         }

@@ -14,22 +14,22 @@ namespace Proxy.Data
         private static readonly Regex s_OrderBy = new Regex(@"^[\w\., ]*$");
 
         /// <summary>
-        /// A page (0-based PageNumber) of the sessions matching the criteria (null or empty: any; texts match a part, LIKE-escaped; recording spans in seconds). An account whose
-        /// token is not a system or administrator account sees only the hosts listed for the criteria's user.
+        /// A page (0-based PageNumber) of the sessions matching the criteria (null or empty: any; texts match a part, LIKE-escaped; recording spans in seconds). A user who is
+        /// neither signed in as nor imported as a system or administrator account (criteria's category, token's account) sees only the hosts listed for its token's account.
         /// </summary>
         public UserSessionCollection GetSessionForCriteria(UserSessionSearchCriteria sc, int tokenId, out int totalCount)
         {
             var result = new UserSessionCollection();
-            bool admin = IsAdministrator(tokenId);
+            bool admin = IsAdministrator(tokenId, sc.UserCategory);
             result.AddRange(m_Db.Page(SessionColumns, "FROM PrxSession s LEFT JOIN PrxWorkstation w ON w.HostId = s.WorkstationId " +
                 "WHERE (NULLIF(@station, '') IS NULL OR w.StationName LIKE CONCAT('%', @station, '%')) AND (NULLIF(@machine, '') IS NULL OR w.MachineName LIKE CONCAT('%', @machine, '%')) AND (@ws IS NULL OR s.WorkstationId = @ws) AND (@from IS NULL OR s.StartTime >= @from) AND (@to IS NULL OR s.StartTime <= @to) " +
                 "AND (NULLIF(@startedBy, '') IS NULL OR s.StartedBy LIKE CONCAT('%', @startedBy, '%')) AND (@minSpan IS NULL OR s.Duration >= @minSpan) AND (@maxSpan IS NULL OR s.Duration <= @maxSpan) " +
-                "AND (NULLIF(@wsUser, '') IS NULL OR s.WorkstationUser LIKE CONCAT('%', @wsUser, '%')) AND (EXISTS (SELECT 1 FROM PrxAccount a WHERE a.TokenId = @token AND a.UserCategory IN (0, 1)) " +
-                "OR s.WorkstationId IN (SELECT u.HostId FROM PrxUserHost u WHERE u.UserName = @user AND u.UserCategory = @category))",
+                "AND (NULLIF(@wsUser, '') IS NULL OR s.WorkstationUser LIKE CONCAT('%', @wsUser, '%')) AND (@admin = 1 " +
+                "OR s.WorkstationId IN (SELECT u.HostId FROM PrxUserHost u JOIN PrxAccount a ON a.AccountFullName = u.UserName AND a.UserCategory = u.UserCategory WHERE a.TokenId = @token))",
                 !string.IsNullOrEmpty(sc.SortExpression) && s_OrderBy.IsMatch(sc.SortExpression) ? sc.SortExpression : "StartTime DESC",
                 sc.PageNumber * sc.RowsPerPage, sc.RowsPerPage, r => With(ReadSession(r, sc.LocalTimeOffset, sc.DateTimeFormat), admin), out totalCount,
                 "@station", sc.StationName, "@from", sc.StartTime, "@to", sc.EndTime, "@startedBy", sc.StartedBy, "@minSpan", sc.StartRecSpan, "@maxSpan", sc.EndRecSpan,
-                "@wsUser", sc.WorkstationUser, "@machine", sc.MachineName, "@ws", sc.WorkstationId, "@token", tokenId, "@user", sc.UserName, "@category", sc.UserCategory));
+                "@wsUser", sc.WorkstationUser, "@machine", sc.MachineName, "@ws", sc.WorkstationId, "@token", tokenId, "@admin", admin));
             return result;
         }
 

@@ -235,12 +235,13 @@ namespace Proxy.SDK
             };
         }
 
-        /// <summary>The user's view of a group / host of the gateway (KeyNotFoundException when it has none of that id).</summary>
+        /// <summary>The user's view of a group / host (managed or not) of the gateway (KeyNotFoundException when it has none of that id).</summary>
         internal IProxyGWGroup FindGroup(Guid groupId) =>
             Gateway.getGroups().Cast<IProxyGWGroup>().FirstOrDefault(g => Guid.Parse(g.groupID) == groupId) ?? throw new KeyNotFoundException("No group " + groupId);
 
         internal IProxyGWHost8 FindHost(string hostKey) =>
-            Gateway.getHosts().Cast<IProxyGWHost8>().FirstOrDefault(h => h.key == hostKey) ?? throw new KeyNotFoundException("No host " + hostKey);
+            Gateway.getHosts().Cast<IProxyGWHost8>().Concat(Gateway.settings.getUnmanagedHosts().Cast<IProxyGWHost8>()).FirstOrDefault(h => h.key == hostKey)
+            ?? throw new KeyNotFoundException("No host " + hostKey);
 
         private static GatewayRightsList BuildRightsList(GatewayManager owner)
         {

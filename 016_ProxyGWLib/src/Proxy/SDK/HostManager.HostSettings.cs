@@ -162,7 +162,7 @@ namespace Proxy.SDK
                 ConfigByGatewayOnly = B("ConfigByGatewayOnly", G.Gateways),
                 NormalizePerformance = B("NormalizePerformance", G.Screen),
                 PreferUserMode = B("PreferUserMode", G.Screen, true),
-                CurrentUserModeProfile = E(new HostProfileSettingItem { Value = new HostUserModeProfile() }, "CurrentUserModeProfile", G.Screen),
+                CurrentUserModeProfile = E(new HostProfileSettingItem { Value = new HostUserModeProfile { ProfileId = Str("CurrentUserModeProfile", "0") } }, "CurrentUserModeProfile", G.Screen),
                 UserModeProfiles = new HostUserModeProfileCollection(),
                 AllowKernelMode = B("AllowKernelMode", G.Screen),
                 AttachAtStartup = B("AttachAtStartup", G.Screen),
