@@ -1,4 +1,6 @@
-// The hosts page: the group tree (SelectGroups) and the selected group's hosts (SelectHostForGroup).
+// The hosts page: the group tree (SelectGroups), the selected group's hosts (SelectHostForGroup) with a link
+// per host action (popups and actions go through proxy.popups.js: data-popup/data-action, data-* as fields),
+// the group buttons following the selected group, and the connection window launch (GetConnectionWindowUrl).
 (function () {
     var token = document.querySelector('input[name="__RequestVerificationToken"]').value;
     function post(url, data) {
@@ -10,15 +12,52 @@
             .then(function (t) { if (t === 'logoff') { location.href = '/Logon/LogOut'; } return JSON.parse(t); });
     }
     function text(tag, value) { var e = document.createElement(tag); e.textContent = value == null ? '' : value; return e; }
+    // [label, attribute, action, fields from the row's host key / id / the group, or '=' a value, GET]
+    var actions = [
+        ['Details', 'data-popup', '/Popups/StationDetailsPopup', { hostKey: 'key', groupId: 'group' }],
+        ['Host Settings', 'data-popup', '/Hosts/HostSettingsPopup', { hostKey: 'key' }],
+        ['Remote Control', 'data-launch', '0'], ['View Only', 'data-launch', '1'],
+        ['Connection URLs', 'data-popup', '/Hosts/ViewConnectionWindowUrl', { hKey: 'key' }, 'get'],
+        ['Groups...', 'data-popup', '/Popups/GroupForHostPopup', { hostKey: 'key' }],
+        ['Remove from Group', 'data-action', '/Hosts/RemoveHostFromGroup', { hostKey: 'key', groupId: 'group' }],
+        ['Record...', 'data-popup', '/Popups/StartRecordingPopup', { hostKey: 'key' }],
+        ['Adjust Recording...', 'data-popup', '/Popups/ModifyRecordingPopup', { hostKey: 'key', mode: '=MOD' }],
+        ['Stop Recording...', 'data-popup', '/Popups/ModifyRecordingPopup', { hostKey: 'key', mode: '=STOP' }],
+        ['View Recordings', 'href', '/Recordings/Index?hostId=', 'id'],
+        ['Wake-On-LAN', 'data-action', '/Hosts/SendWakeOnLAN', { hostKey: 'key' }],
+        ['Status Update', 'data-action', '/Hosts/QueueStatusUpdate', { hostKey: 'key' }],
+        ['To Default Group', 'data-action', '/Hosts/MoveToManagedGroup', { hostKey: 'key' }],
+        ['To Unmanaged', 'data-action', '/Hosts/MoveToUnManagedGroup', { hostKey: 'key' }],
+        ['Delete', 'data-action', '/Hosts/DeleteHost', { hostKey: 'key' }]
+    ];
+    function links(row, groupId) {
+        var td = document.createElement('td'), values = { key: row.HostKey, id: row.HostId, group: groupId };
+        actions.forEach(function (a) {
+            var link = text('a', a[0]);
+            link.href = a[1] === 'href' ? a[2] + encodeURIComponent(values[a[3]]) : '#';
+            if (a[1] === 'data-launch') { link.setAttribute('data-launch', a[2]); link.setAttribute('data-key', row.HostKey); }
+            else if (a[1] !== 'href') {
+                link.setAttribute(a[1], a[2]);
+                link.setAttribute('data-args', Object.keys(a[3]).map(function (f) { return f + '=' + encodeURIComponent(a[3][f][0] === '=' ? a[3][f].substring(1) : values[a[3][f]]); }).join('&'));
+                if (a[4]) link.setAttribute('data-method', a[4]);
+            }
+            td.appendChild(link);
+            td.appendChild(document.createTextNode(' '));
+        });
+        return td;
+    }
     function hosts(groupId) {
         var table = document.getElementById('hostGrid'), columns = table.getAttribute('data-columns').split(',');
+        document.querySelectorAll('#groupActions [data-group-id]').forEach(function (b) { b.setAttribute('data-group-id', groupId); });
+        document.querySelectorAll('#groupActions [data-parent-group-id]').forEach(function (b) { b.setAttribute('data-parent-group-id', groupId); });
         post('/Hosts/SelectHostForGroup', { groupId: groupId, page: 1, pageSize: 50 }).then(function (json) {
             table.innerHTML = '';
             var head = table.insertRow();
-            columns.forEach(function (c) { head.appendChild(text('th', c)); });
+            columns.concat(['']).forEach(function (c) { head.appendChild(text('th', c)); });
             (json.Data || []).forEach(function (row) {
                 var tr = table.insertRow();
                 columns.forEach(function (c) { tr.appendChild(text('td', row[c])); });
+                tr.appendChild(links(row, groupId));
             });
         });
     }
@@ -30,6 +69,55 @@
             if (n.Items && n.Items.length) { var ul = document.createElement('ul'); li.appendChild(ul); tree(ul, n.Items); }
         });
     }
+    // The launch link the console builds for the host (remote control or view only), shown to be opened.
+    function launch(hostKey, viewOnly) {
+        fetch('/Hosts/GetConnectionWindowUrl?hKey=' + encodeURIComponent(hostKey) + '&viewOnly=' + viewOnly, { credentials: 'same-origin' })
+            .then(function (r) { return r.json(); }).then(function (data) {
+                var popup = document.getElementById('popup'), a = text('a', typeof data === 'string' ? data : JSON.stringify(data));
+                if (typeof data === 'string') a.href = data;
+                popup.innerHTML = '';
+                popup.appendChild(text('p', viewOnly === '1' ? 'View only:' : 'Remote control:'));
+                popup.appendChild(a);
+            });
+    }
+    // The links of the connection URLs popup call Connect(hostKey, viewOnly, mode).
+    window.Connect = function (hostKey, viewOnly) { launch(hostKey, String(viewOnly)); };
+    document.addEventListener('click', function (e) {
+        var el = e.target.closest('[data-launch]');
+        if (!el) return;
+        e.preventDefault();
+        launch(el.getAttribute('data-key'), el.getAttribute('data-launch'));
+    });
+    // The host settings popup connects to the host's administration (HostSettings answers "2" while it connects,
+    // "4" when the host wants a user and password, "5" for a terminal services template) and shows its settings.
+    function postText(url, body) {
+        return fetch(url, { method: 'POST', credentials: 'same-origin', headers: { 'Content-Type': 'application/x-www-form-urlencoded' }, body: body })
+            .then(function (r) { return r.text(); });
+    }
+    function settings(box, fields) {
+        postText('/Hosts/HostSettings', fields.toString()).then(function (t) {
+            var out = box.querySelector('.hostsettings-data');
+            if (t === 'logoff') location.href = '/Logon/LogOut';
+            else if (t === '2') setTimeout(function () { settings(box, fields); }, 1000);
+            else if (t === '4') out.textContent = 'The host refused the sign-in: enter a host user and password and connect.';
+            else if (t === '5') postText('/Hosts/TSRootPopup', '__RequestVerificationToken=' + encodeURIComponent(token)).then(function (html) { out.innerHTML = html; });
+            else out.innerHTML = t;
+        });
+    }
+    function settingsForm(form) { return new URLSearchParams(new FormData(form)); }
+    document.addEventListener('submit', function (e) {
+        var box = e.target.closest('.hostsettings');
+        if (!box || e.target.getAttribute('data-action') !== '/Hosts/HostSettings') return;
+        e.preventDefault();
+        e.stopPropagation();
+        settings(box, settingsForm(e.target));
+    }, true);
+    new MutationObserver(function () {
+        var box = document.querySelector('#popup .hostsettings:not([data-connecting])');
+        if (!box) return;
+        box.setAttribute('data-connecting', '1');
+        settings(box, settingsForm(box.querySelector('form')));
+    }).observe(document.getElementById('popup'), { childList: true, subtree: true });
     var group = document.getElementById('hosts').getAttribute('data-group');
     post('/Hosts/SelectGroups', { groupId: group, clearCache: false }).then(function (json) { tree(document.getElementById('groups'), json.Data || json); });
     hosts(group);

@@ -70,6 +70,21 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void GatewayAdminsEditTheSettingsAndSeeTheSavedNameOnReopening()
+        {
+            // The sample as it is: alice's host rights are those the All Hosts group grants its members.
+            File.WriteAllText(m_Copy, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml")));
+            Open();
+            Assert.IsType<PartialViewResult>(Hosts.GeneralSettingsPopup());
+            Hosts.UpdateGeneralSettings("FRONT DESK", "1", "1", false, "0", false, false, false, "0", false, false, false, null, null);
+
+            Hosts.HostSettingsPopup(H1);
+            var reopened = (HostSetting)((PartialViewResult)Hosts.HostSettings(H1, null, null, null, 0)).Model;
+
+            Assert.Equal("FRONT DESK", reopened.StationName.Value);
+        }
+
+        [Fact]
         public void SystemInformationReportIsGeneratedListedReadAndDeleted()
         {
             Open();

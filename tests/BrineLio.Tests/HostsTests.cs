@@ -84,5 +84,45 @@ namespace BrineLio.Tests
             Assert.Contains("UNMANAGE", Newtonsoft.Json.JsonConvert.SerializeObject(last.Data));
             Assert.Equal(before + 1, Members(FrontOffice));
         }
+
+        [Fact]
+        public void GroupTreeListsPlainFoldersOfGroupTypeZero()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Group("Plain folder");
+
+            var tree = console.Request<HostsController>("Hosts").SelectGroups(Guid.Empty, true);
+
+            Assert.Contains("Plain folder", Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)tree).Data));
+        }
+
+        [Fact]
+        public void UnmanagedHostIsAddedToAGatewayGroup()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Group("Front office", FrontOffice);
+            int before = Members(FrontOffice);
+
+            var result = console.Request<HostsController>("Hosts").AddHostToGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a003}", FrontOffice);
+
+            Assert.DoesNotContain("error", Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)result).Data));
+            Assert.Equal(before + 1, Members(FrontOffice));
+        }
+
+        [Fact]
+        public void StationDetailsReadTheHostOfItsKey()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Guid host = m_Db.Host("PC-DETAIL", "HD1");
+            string key = "w=" + host.ToString("B");
+            m_Db.Sql("UPDATE PrxWorkstation SET HostKey = @key WHERE HostId = @id", "@key", key, "@id", host.ToString());
+
+            var popup = console.Request<PopupsController>("Popups").StationDetailsPopup(key, null);
+
+            Assert.Equal("PC-DETAIL", ((Proxy.Entity.Web.DetailDisplay)((PartialViewResult)popup).Model).Header);
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Web.Mvc;
+using System.Xml.Linq;
 using BrineLio.Controllers;
 using Kendo.Mvc.UI;
 using Proxy.Entity.Web;
@@ -83,6 +84,31 @@ namespace BrineLio.Tests
         private sealed class Browser : RecordingsController
         {
             public void Init() => InitBrowserInfo(false);
+        }
+
+        [Fact]
+        public void RecordingStartedAdjustedAndStoppedBecomesASessionOfItsHost()
+        {
+            string data = Path.GetTempFileName(), before = ProxyGWLib.ProxyGWClass.DataFile;
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, before), data, true);
+            ProxyGWLib.ProxyGWClass.DataFile = data;
+            try
+            {
+                var console = Admin();
+                console.Request<RecordingsController>("Recordings").BeginRecording("5", "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}", "t17");
+                string key = (string)XElement.Load(data).Elements("recording").Single(r => (string)r.Attribute("extensiontag") == "t17").Attribute("sessionKey");
+
+                console.Request<RecordingsController>("Recordings").AdjustRecording("9", key);
+                Assert.Equal("9", (string)XElement.Load(data).Elements("recording").Single(r => (string)r.Attribute("sessionKey") == key).Attribute("relativeStopTime"));
+                console.Request<RecordingsController>("Recordings").EndRecording(key);
+
+                Assert.Contains(XElement.Load(data).Elements("host").Elements("session"), s => (string)s.Attribute("key") == key);
+            }
+            finally
+            {
+                ProxyGWLib.ProxyGWClass.DataFile = before;
+                File.Delete(data);
+            }
         }
 
         [Fact]

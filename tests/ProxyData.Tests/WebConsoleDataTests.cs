@@ -50,6 +50,22 @@ namespace ProxyData.Tests
         }
 
         [Fact]
+        public void SessionsOfEveryHostForASignedInAdministratorOfTheListedHostsForOthers()
+        {
+            Sql("INSERT INTO PrxSession (SessionId, GatewayId, HostKey, WorkstationId, WorkstationUser, RecordingFile, SizeBytes, StartTime, Duration, StartedBy, FileTypeVersion, ExtensionTag) " +
+                "VALUES (UUID(), UUID(), 'w=alpha', @p0, 'ann', 'a.rec', 1, NOW(), 5, 'ann', 1, ''), (UUID(), UUID(), 'w=beta', @p1, 'ann', 'b.rec', 1, NOW(), 5, 'ann', 1, '')", true, HostA, HostB);
+
+            using (var sessions = new PrxSessionDataManager())
+            {
+                // Token 0: an administrator the gateway signed in, with no account row.
+                sessions.GetSessionForCriteria(new Proxy.Entity.Web.UserSessionSearchCriteria { UserCategory = ProxyUserCategory.usercatAdministrator, RowsPerPage = 10 }, 0, out int all);
+                var listed = sessions.GetSessionForCriteria(new Proxy.Entity.Web.UserSessionSearchCriteria { UserCategory = ProxyUserCategory.usercatMaster, RowsPerPage = 10 }, 2, out int own);
+                Assert.Equal(new[] { 2, 1 }, new[] { all, own });
+                Assert.Equal("w=beta", listed.Single().HostKey);
+            }
+        }
+
+        [Fact]
         public void DashboardStatisticsCountTheDatabaseAndShowRecordingRowsOnlyWhereRecorded()
         {
             Sql("INSERT INTO PrxGroup (GroupId, Name, Ordinal, GroupType) VALUES (UUID(), 'Sales', 1, 0); " +

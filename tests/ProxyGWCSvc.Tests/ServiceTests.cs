@@ -39,7 +39,7 @@ namespace ProxyGWCSvc.Tests
                 Assert.Equal(1, TestDb.Count("PrxConfiguration", "ConfigKey = 'Heartbeat' AND Module = 'Service'"));
 
                 // The gateway drops a host: the change event removes it with its membership.
-                File.WriteAllText(file, File.ReadAllText(file).Replace("<host key=\"H2\"", "<removed key=\"H2\"").Replace("<member key=\"H2\"/>", ""));
+                File.WriteAllText(file, File.ReadAllText(file).Replace("<host key=\"w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}\"", "<removed key=\"w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}\"").Replace("<member key=\"w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}\"/>", ""));
                 WaitFor(() => TestDb.Count("PrxHost", "HostId = '0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002'") == 0);
                 Assert.Equal(3, TestDb.Count("PrxGroupMember"));
             }

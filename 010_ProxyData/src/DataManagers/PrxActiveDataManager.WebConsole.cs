@@ -87,8 +87,8 @@ namespace Proxy.Data
         }
 
         /// <summary>
-        /// The recordings in progress (of one host when hostKey is given). Without displayAll only those identityId's account
-        /// started. sessionBasedOnly keeps session-based recordings.
+        /// The recordings in progress (of one host when hostKey is given). displayAll (the gateway's right to see every active
+        /// recording) shows all; else only those identityId's account started on the hosts the token sees. sessionBasedOnly keeps session-based recordings.
         /// </summary>
         public ActiveRecordingCollection GetActiveRecordings(int identityId, bool displayAll, int page, int pageSize, string sortClause, out int totalCount,
             TimeSpan localTimeOffset, int tokenId, string hostKey, string dateTimeFormat, bool sessionBasedOnly)
@@ -97,8 +97,8 @@ namespace Proxy.Data
             result.AddRange(m_Db.Page("PAR.Id, PAR.HostKey, IFNULL(PW.StationName, PAR.HostKey) AS StationName, PW.IpAddress AS HostIpAddress, PAR.WorkstationUser, PAR.StartedBy, " +
                 "PAR.SessionKey, PAR.RecordingFile, PAR.RelativeStopTime, PAR.RecordingStatus, PAR.ExtensionTag, IFNULL((SELECT MIN(a.TokenId) FROM PrxAccount a WHERE a.AccountFullName = PAR.StartedBy), 0) AS IdentityId, " + string.Format(Shifted, "PAR.StartTime", "StartTime"),
                 "FROM PrxActiveRecording PAR LEFT JOIN PrxWorkstation PW ON PW.HostId = PAR.WorkstationId WHERE (@hostKey IS NULL OR PAR.HostKey = @hostKey) " +
-                "AND (@all OR PAR.StartedBy IN (SELECT a.AccountFullName FROM PrxAccount a WHERE a.TokenId = @identity)) AND (NOT @sessionBased OR PAR.IsSessionBased = 1) AND " +
-                string.Format(Visible, "PAR.WorkstationId"), Order(sortClause, "PAR.StartTime DESC"), page * pageSize, pageSize,
+                "AND (NOT @sessionBased OR PAR.IsSessionBased = 1) AND (@all OR (PAR.StartedBy IN (SELECT a.AccountFullName FROM PrxAccount a WHERE a.TokenId = @identity) AND " +
+                string.Format(Visible, "PAR.WorkstationId") + "))", Order(sortClause, "PAR.StartTime DESC"), page * pageSize, pageSize,
                 r => With(DataManagerDb.Map<ActiveRecording>(r), a => { a.DateTimeFormat = dateTimeFormat; a.NewRelativeStopTime = a.RelativeStopTime; }), out totalCount,
                 "@hostKey", hostKey, "@all", displayAll, "@identity", identityId, "@sessionBased", sessionBasedOnly, "@token", tokenId, "@offset", localTimeOffset.TotalSeconds));
             return result;

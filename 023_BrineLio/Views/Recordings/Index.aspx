@@ -15,8 +15,9 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>Recordings</h2>
-        <table id="recordings" data-read="/Recordings/SelectUserSession" data-args="hostId=<%: ViewData["WorkstationId"] %>&amp;stationName=<%: ((BrineLio.Models.Home.QuickSearch)ViewData["QuickSearchModel"]).DefaultValue %>" data-columns="StationName,StartTimeDisplay,DurationDisplay,SizeBytesDisplay,WorkstationUser,StartedBy,ExtensionTag"></table>
+        <table id="recordings" class="grid" data-args="hostId=<%: ViewData["WorkstationId"] %>&amp;stationName=<%: ((BrineLio.Models.Home.QuickSearch)ViewData["QuickSearchModel"]).DefaultValue %>" data-columns="StationName,StartTimeDisplay,DurationDisplay,SizeBytesDisplay,WorkstationUser,StartedBy,ExtensionTag"></table>
+        <div id="popup"></div>
     </main>
-    <script src="/Scripts/proxy.grids.js"></script>
+    <script src="/Scripts/proxy.recordings.js"></script>
 </body>
 </html>

@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<BrineLio.Models.Users.UserGroupNode>" %>
-<form class="popup user-group" method="post" action="<%= Model.GroupId == Guid.Empty ? "/Hosts/InsertGroup" : "/Hosts/UpdateGroup" %>">
+<form class="popup user-group" data-action="<%= Model.GroupId == Guid.Empty ? "/Hosts/InsertGroup" : "/Hosts/UpdateGroup" %>">
     <%= Html.AntiForgeryToken() %>
     <% if (Model.GroupId != Guid.Empty) { %><input type="hidden" name="groupId" value="<%= Model.GroupId %>" /><p>Group id <%: Model.DisplayGroupId %></p><% } %>
     <input type="hidden" name="parentGroupId" value="<%: Model.ParentGroupId %>" />

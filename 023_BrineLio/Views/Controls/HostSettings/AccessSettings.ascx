@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.HostSetting>" %>
-<form class="popup" method="post" action="/Hosts/UpdateHostAccessSettings"><%= Html.AntiForgeryToken() %>
+<form class="popup" data-action="/Hosts/UpdateHostAccessSettings"><%= Html.AntiForgeryToken() %>
     <input type="hidden" name="hostSettingsMode" value="<%= Model.IsHostSettingsModeAdvanced ? "1" : "0" %>" />
     <fieldset><legend>Access</legend>
         <label><input type="radio" name="rbAccessRestrictions" value="0" <%= Convert.ToInt32(Model.HostAccess.Value) == 0 ? "checked" : "" %> /> Always</label>

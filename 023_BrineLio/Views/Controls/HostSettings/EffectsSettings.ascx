@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.HostSetting>" %>
-<form class="popup" method="post" action="/Hosts/UpdateHostEffectSettings"><%= Html.AntiForgeryToken() %>
+<form class="popup" data-action="/Hosts/UpdateHostEffectSettings"><%= Html.AntiForgeryToken() %>
     <input type="hidden" name="hostSettingsMode" value="<%= Model.IsHostSettingsModeAdvanced ? "1" : "0" %>" />
     <fieldset><legend>Visual effects</legend>
         <label><input type="radio" name="rbManageVEffects" value="0" <%= Convert.ToInt32(Model.ManageVisualEffects.Value) == 0 ? "checked" : "" %> /> Never yield</label>

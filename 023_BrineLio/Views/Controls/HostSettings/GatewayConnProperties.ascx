@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.GatewayConfig>" %>
-<form class="popup gateway-connection" method="post" action="/Hosts/CheckGatewayTest"><%= Html.AntiForgeryToken() %>
+<form class="popup gateway-connection" data-action="/Hosts/CheckGatewayTest"><%= Html.AntiForgeryToken() %>
     <input type="hidden" name="key" value="<%: Model.GatewayKey %>" />
     <p>Gateway <%: Model.GatewayDisplayName %><%: Model.GatewayNetworkAddressDisplay %></p>
     <p>Address <%: Model.GatewayStationSpecifier %>, protocol <%: Model.GatewayProtocolDisplay %> <%: Model.GatewayLastStatusDisplay %></p>

@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.HostSetting>" %>
-<form class="popup" method="post" action="/Hosts/UpdateOptionsSettings"><%= Html.AntiForgeryToken() %>
+<form class="popup" data-action="/Hosts/UpdateOptionsSettings"><%= Html.AntiForgeryToken() %>
     <input type="hidden" name="hostSettingsMode" value="<%= Model.IsHostSettingsModeAdvanced ? "1" : "0" %>" />
     <fieldset><legend>On disconnect</legend>
         <label><input type="radio" name="rbActionOnDisconnect" value="0" <%= Convert.ToInt32(Model.LockWorkstationOnDisconnect.Value ? 1 : Model.RebootComputerOnDisconnect.Value ? 2 : 0) == 0 ? "checked" : "" %> /> Nothing</label>

@@ -6,7 +6,7 @@
     <label>Port <input name="txt<%= p.Name %>Port" value="<%: p.P.Port == 0 ? p.P.PortDisplay : p.P.Port.ToString() %>" /></label>
     <% if (p.T != 0) { %><span><%: p.P.HostRestrictionsList %></span> <a href="#" data-action="/Hosts/AddressRestrictionPopup" data-target="<%= (int)(p.T == 1 ? Proxy.Common.Enums.NetworkTarget.UDP : Proxy.Common.Enums.NetworkTarget.TCP) %>">Restrictions...</a><% } %>
     <% } %>
-    <label><input type="checkbox" name="cbUseEncryption" value="true" <%= Model.UseEncryption.Value ? "checked" : "" %> /> Use encryption</label>
+    <label><input type="checkbox" name="cbUseEncryption" <%= Model.UseEncryption.Value ? "checked" : "" %> /> Use encryption</label>
     <a href="#" data-action="/Hosts/SelectCipherPopUp" data-target="Host">Ciphers...</a>
     <button type="submit">OK</button> <button type="button" onclick="this.parentNode.remove()">Cancel</button>
 </form>

@@ -3,5 +3,5 @@
     <%= Html.AntiForgeryToken() %>
     <h3><%: Model.Protocol %></h3>
     <% Html.RenderPartial("~/Views/Controls/HostSettings/RestrictionsForm.ascx", Model); %>
-    <form method="post" action="/Hosts/CancelAddressRestriction"><%= Html.AntiForgeryToken() %><input type="hidden" name="target" value="<%= (int)Model.NetworkTarget %>" /><button type="submit">Cancel</button></form>
+    <form data-action="/Hosts/CancelAddressRestriction"><%= Html.AntiForgeryToken() %><input type="hidden" name="target" value="<%= (int)Model.NetworkTarget %>" /><button type="submit">Cancel</button></form>
 </div>

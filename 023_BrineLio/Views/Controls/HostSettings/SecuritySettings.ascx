@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.HostSetting>" %>
-<form class="popup" method="post" action="/Hosts/UpdateHostSecuritySettings"><%= Html.AntiForgeryToken() %>
+<form class="popup" data-action="/Hosts/UpdateHostSecuritySettings"><%= Html.AntiForgeryToken() %>
     <input type="hidden" name="hostSettingsMode" value="<%= Model.IsHostSettingsModeAdvanced ? "1" : "0" %>" />
     <fieldset><legend>Security</legend>
         <label><input type="radio" name="rbWindowSecurity" value="1" <%= Convert.ToInt32(Model.UseWindowsSecurity.Value ? 1 : 0) == 1 ? "checked" : "" %> /> Windows security</label>

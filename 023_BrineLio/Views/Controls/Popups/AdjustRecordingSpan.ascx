@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl" %>
-<form class="popup recording" method="post" action="/Popups/IncrementRecordingSpan">
+<form class="popup recording" data-action="/Popups/IncrementRecordingSpan">
     <%= Html.AntiForgeryToken() %>
     <input type="hidden" name="recordingId" value="<%= ViewData["ActiveSessionKey"] %>" />
     <label>Record for (minutes) <input type="number" name="recordingSpan" min="1" max="44640" value="<%: ViewData["ActiveRecordingSpan"] %>" /></label>

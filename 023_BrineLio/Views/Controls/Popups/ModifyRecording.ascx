@@ -5,7 +5,7 @@
         <tr><th>Started by</th><th>Started</th><th>Stops at</th><th>Extension tag</th><th></th></tr>
         <% foreach (var r in Model) { %>
         <tr><td><%: r.StartedBy %></td><td><%: r.StartTimeDisplay %></td><td><%: r.RelativeStopTimeDisplay %></td><td><%: r.ExtensionTag %></td><td>
-            <form method="post" action="<%= "MOD".Equals(ViewData["ModifyRecordingMode"]) ? "/Recordings/AdjustRecording" : "/Recordings/EndRecording" %>">
+            <form data-action="<%= "MOD".Equals(ViewData["ModifyRecordingMode"]) ? "/Recordings/AdjustRecording" : "/Recordings/EndRecording" %>">
                 <%= Html.AntiForgeryToken() %>
                 <input type="hidden" name="recordingId" value="<%= r.SessionKey %>" />
                 <% if ("MOD".Equals(ViewData["ModifyRecordingMode"])) { %><input type="number" name="recordingSpan" min="1" max="44640" value="<%= r.NewRelativeStopTime %>" <%= r.AdjustRecording == "1" ? "" : "disabled" %> /><% } %>
