@@ -144,7 +144,12 @@ namespace Proxy.SDK
             var users = new ProxyAccountCollection();
             var recorded = new RawSecurityDescriptor((byte[])((IProxySecurity2)gw.autoRecordingSecurity).sd, 0);
             foreach (CommonAce ace in recorded.DiscretionaryAcl?.OfType<CommonAce>().Where(a => a.AceQualifier == AceQualifier.AccessAllowed) ?? Enumerable.Empty<CommonAce>())
-                users.Add(new ProxyAccount { AccountId = ace.SecurityIdentifier.Value, AccountName = ace.SecurityIdentifier.Value, AccountType = ProxyAccountType.User });
+            {
+                // Named as the console adds them (authority and name apart), from the SID's account name.
+                string name = Proxy.Common.Utils.TransformUtils.UserSIDToName(ace.SecurityIdentifier);
+                int slash = name.IndexOf('\\');
+                users.Add(new ProxyAccount { AccountId = ace.SecurityIdentifier.Value, AccountName = name.Substring(slash + 1), AccountAuthority = slash < 0 ? null : name.Substring(0, slash), AccountType = ProxyAccountType.User });
+            }
             settings.AutoRecordingUsers = new ValueSettingItem<ProxyAccountCollection>("AutoRecordingUsers", SettingGroup.AutoRecording, users);
             var rules = new HostGroupingRuleCollection();
             foreach (IProxyGWHostGroupingRule r in gw.getHostGroupingRules())

@@ -1239,55 +1239,9 @@ namespace BrineLio.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult MoreAuditData (string eventId)
         {
-            string system = "false";
-            string connection = "false";
-            string fileTransfer = "false";
-            string chat = "false";
-            string remotePrinter = "false";
-            string annotation = "false";
-
-            // Each category becomes a "true"/"false" query flag for the audit report. "0" turns on
-            // every flag, and an unknown or null id leaves all of them false.
-            switch (eventId) {
-                case "0":   // All
-                    {
-                        system = "true";
-                        connection = "true";
-                        fileTransfer = "true";
-                        chat = "true";
-                        remotePrinter = "true";
-                        annotation = "true";
-                    }
-                    break;
-
-                case "1":   // System
-                    system = "true";
-                    break;
-
-                case "2":   // Connection
-                    connection = "true";
-                    break;
-
-                case "3":   // File Transfer
-                    fileTransfer = "true";
-                    break;
-
-                case "4":   // Chat
-                    chat = "true";
-                    break;
-
-                case "5":	// Remote Printing
-                    remotePrinter = "true";
-                    break;
-
-                case "6":   // Annotation
-                    annotation = "true";
-                    break;
-            }
-
-            return Redirect (Url.Action ("EventAudit", "Reports", new {
-                system = system, connection = connection, filetransfer = fileTransfer, chat = chat, remoteprinter = remotePrinter, annotation = annotation
-            }));
+            // The Services Audit page takes no query string (it answers 403 to one) and searches
+            // by services, not by the dashboard's event categories: it opens unfiltered.
+            return Redirect (Url.Action ("EventAudit", "Reports"));
         }
     }
 }
