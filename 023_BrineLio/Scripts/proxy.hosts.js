@@ -1,6 +1,7 @@
 // The hosts page: the group tree (SelectGroups), the selected group's hosts (SelectHostForGroup) with a link
 // per host action (popups and actions go through proxy.popups.js: data-popup/data-action, data-* as fields),
 // the group buttons following the selected group, and the connection window launch (GetConnectionWindowUrl).
+// The group and host Permissions... open their editors through proxy.security.js.
 (function () {
     var token = document.querySelector('input[name="__RequestVerificationToken"]').value;
     function post(url, data) {
@@ -19,6 +20,7 @@
         ['Remote Control', 'data-launch', '0'], ['View Only', 'data-launch', '1'],
         ['Connection URLs', 'data-popup', '/Hosts/ViewConnectionWindowUrl', { hKey: 'key' }, 'get'],
         ['Groups...', 'data-popup', '/Popups/GroupForHostPopup', { hostKey: 'key' }],
+        ['Permissions...', 'data-action', '/Security/HostSecurity', { hostKey: 'key' }],
         ['Remove from Group', 'data-action', '/Hosts/RemoveHostFromGroup', { hostKey: 'key', groupId: 'group' }],
         ['Record...', 'data-popup', '/Popups/StartRecordingPopup', { hostKey: 'key' }],
         ['Adjust Recording...', 'data-popup', '/Popups/ModifyRecordingPopup', { hostKey: 'key', mode: '=MOD' }],
@@ -50,6 +52,7 @@
         var table = document.getElementById('hostGrid'), columns = table.getAttribute('data-columns').split(',');
         document.querySelectorAll('#groupActions [data-group-id]').forEach(function (b) { b.setAttribute('data-group-id', groupId); });
         document.querySelectorAll('#groupActions [data-parent-group-id]').forEach(function (b) { b.setAttribute('data-parent-group-id', groupId); });
+        document.querySelectorAll('#groupActions [data-args^="groupId="]').forEach(function (b) { b.setAttribute('data-args', 'groupId=' + groupId); });
         post('/Hosts/SelectHostForGroup', { groupId: groupId, page: 1, pageSize: 50 }).then(function (json) {
             table.innerHTML = '';
             var head = table.insertRow();

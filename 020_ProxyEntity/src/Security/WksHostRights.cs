@@ -21,6 +21,15 @@ namespace Proxy.Entity.Security
         }
 
         /// <summary>
+        /// Construct with an entry of the host's descriptor
+        /// </summary>
+        public WksHostRights(CommonAce ca)
+            : base(ca)
+        {
+            SpecificRightsKey = ProxySecurityType.WksHostSpecificRights.ToString();
+        }
+
+        /// <summary>
         /// Construct with Ace 
         /// </summary>
         public WksHostRights(SecurityAce secAce)

@@ -20,6 +20,15 @@ namespace Proxy.Entity.Security
         }
 
         /// <summary>
+        /// Construct with an entry of the host's descriptor
+        /// </summary>
+        public WksSessionRights(CommonAce ca)
+            : base(ca)
+        {
+            SpecificRightsKey = ProxySecurityType.WksSessionSpecificRights.ToString();
+        }
+
+        /// <summary>
         /// Construct with Ace 
         /// </summary>
         public WksSessionRights(SecurityAce secAce)

@@ -20,10 +20,12 @@
             <button type="button" data-popup="/Popups/AddUserGroupPopup" data-parent-group-id="00000000-0000-0000-0000-000000000000">New group...</button>
             <button type="button" data-popup="/Popups/EditUserGroupPopup" data-group-id="<%: ViewData["SelectedGroupId"] %>" data-read-only="false">Edit group...</button>
             <button type="button" data-action="/Hosts/DeleteGroup" data-group-id="<%: ViewData["SelectedGroupId"] %>">Delete group</button>
+            <button type="button" data-action="/Security/GroupSecurity" data-args="groupId=<%: ViewData["SelectedGroupId"] %>">Permissions...</button>
         </p>
         <table id="hostGrid" class="grid" data-columns="StationName,IpAddress,HostVersion,LastStatusDisplay,LoggedInUser"></table>
         <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.hosts.js"></script>
+    <script src="/Scripts/proxy.security.js"></script>
 </body>
 </html>

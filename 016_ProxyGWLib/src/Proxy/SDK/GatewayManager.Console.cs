@@ -239,6 +239,9 @@ namespace Proxy.SDK
         internal IProxyGWGroup FindGroup(Guid groupId) =>
             Gateway.getGroups().Cast<IProxyGWGroup>().FirstOrDefault(g => Guid.Parse(g.groupID) == groupId) ?? throw new KeyNotFoundException("No group " + groupId);
 
+        /// <summary>Whether the gateway holds a group of that id (groups made in the console are the console's own folders).</summary>
+        public bool HasGroup(Guid groupId) => Gateway.getGroups().Cast<IProxyGWGroup>().Any(g => Guid.Parse(g.groupID) == groupId);
+
         internal IProxyGWHost8 FindHost(string hostKey) =>
             Gateway.getHosts().Cast<IProxyGWHost8>().Concat(Gateway.settings.getUnmanagedHosts().Cast<IProxyGWHost8>()).FirstOrDefault(h => h.key == hostKey)
             ?? throw new KeyNotFoundException("No host " + hostKey);

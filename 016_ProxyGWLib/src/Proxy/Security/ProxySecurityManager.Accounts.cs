@@ -38,8 +38,8 @@ namespace Proxy.Security
         {
             var host = Gateway(null).FindHost(hostKey);
             var result = new HostSecurity(Sd(host.security), Sd(host.sessionSecurity));
-            Fill(result.HostSecurityDescriptor, a => result.HostRights.Add(new HostRights(a)));
-            Fill(result.SessionSecurityDescriptor, a => result.SessionRights.Add(new SessionRights(a)));
+            Fill(result.HostSecurityDescriptor, a => result.HostRights.Add(new WksHostRights(a)));
+            Fill(result.SessionSecurityDescriptor, a => result.SessionRights.Add(new WksSessionRights(a)));
             return result;
         }
 

@@ -38,7 +38,8 @@ namespace Proxy.Security
         public AccessRightCollecton ParseAccessRights(string rightsKey, int accessMask, string specificKey, string locale)
         {
             bool general = rightsKey.EndsWith("General");
-            string kind = general ? rightsKey.Substring(0, rightsKey.Length - "General".Length) : rightsKey;
+            string kind = Kind(general ? rightsKey.Substring(0, rightsKey.Length - "General".Length) : rightsKey);
+            specificKey = specificKey == null ? null : Kind(specificKey);
             var result = new AccessRightCollecton();
             foreach (var item in m_Rights.Where(r => r.RightTypeName == kind && r.IsSpecific != general && r.BitMask != 0))
             {
@@ -59,12 +60,15 @@ namespace Proxy.Security
         {
             if (accessMask == 0)
                 return "None";
-            string kind = generalRightsKey.EndsWith("General") ? generalRightsKey.Substring(0, generalRightsKey.Length - "General".Length) : generalRightsKey;
+            string kind = Kind(generalRightsKey.EndsWith("General") ? generalRightsKey.Substring(0, generalRightsKey.Length - "General".Length) : generalRightsKey);
             var whole = m_Rights.Where(r => r.RightTypeName == kind && !r.IsSpecific && r.BitMask != 0 && CheckPermission(r.BitMask, accessMask))
                 .OrderByDescending(r => r.BitMask).ToList();
             var exact = whole.FirstOrDefault(r => r.BitMask == accessMask);
             return exact != null ? Display(exact.RightName) : whole.Count > 0 ? Display(whole[0].RightName) + ", Special" : "Special";
         }
+
+        /// <summary>A host's own entries (WksHostSpecificRights, WksSessionSpecificRights) are named from the host and session rights.</summary>
+        private static string Kind(string key) => Regex.Replace(key, "^Wks(Host|Session)SpecificRights$", "$1Rights");
 
         /// <summary>"gatewayViewInformationGeneral" reads "View Information".</summary>
         protected static string Display(string rightName)

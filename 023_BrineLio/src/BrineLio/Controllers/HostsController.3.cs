@@ -512,6 +512,9 @@ namespace BrineLio.Controllers
 
                 if (CheckInitialization(true))
                 {
+                    // A group made in the console is the console's own folder: the gateway has no such group to take the host.
+                    if (!GatewayContext.ProxyGatewayManager.HasGroup(groupId))
+                        return GenerateJsonResultError(Localize.LocalizeString("IDS_INVALID_GROUP", BrowserLocale()));
                     GatewayContext.ProxyGatewayManager.AddGroupMember(hostKey, groupId);
                     return JsonEmptyResult();
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BrineLio.Core;
 using Proxy.Common.Enums;
 using Proxy.Data;
 using Proxy.Entity.Web;
@@ -19,6 +20,31 @@ namespace BrineLio.Models
             {
                 g.ParentGroupId = parents.TryGetValue(g.GroupId, out Guid? p) ? p : null;
                 g.ParentGroupName = g.ParentGroupId.HasValue && names.TryGetValue(g.ParentGroupId.Value, out string n) ? n : null;
+                g.HasChildren = parents.Values.Contains(g.GroupId);
+            }
+            SetMaxAccess(groups, parents);
+        }
+
+        /// <summary>
+        /// The signed-in user's rights on each group, from the session's gateway connection; a group the
+        /// gateway does not hold (a console folder) has those of its nearest parent the gateway holds, else All Hosts'.
+        /// </summary>
+        private static void SetMaxAccess(UserGroupCollection groups, Dictionary<Guid, Guid?> parents)
+        {
+            var context = System.Web.HttpContext.Current?.Session?["GATEWAYCONTEXT"] as GatewayContext;
+            if (context == null)
+                return;
+            foreach (var g in groups)
+            {
+                Guid? id = g.GroupId;
+                while (id.HasValue && !context.ProxyGatewayManager.HasGroup(id.Value))
+                    id = parents.TryGetValue(id.Value, out Guid? p) ? p : null;
+                if (!id.HasValue && !context.ProxyGatewayManager.HasGroup(SessionRepository.AllHostId))
+                    continue;
+                var rights = context.SecurityManager.GetGroupPermissionForUser(id ?? SessionRepository.AllHostId, null, null, 0, null, 0, null);
+                g.GroupMaxAccess = rights.GroupMaxAccess;
+                g.HostMaxAccess = rights.HostMaxAccess;
+                g.SessionMaxAccess = rights.SessionMaxAccess;
             }
         }
 

@@ -1,0 +1,84 @@
+using System;
+using System.Linq;
+using System.Web.Mvc;
+using BrineLio.Controllers;
+using BrineLio.Models.Users;
+using Newtonsoft.Json;
+using Proxy.Common.Enums;
+using Proxy.Entity.Web;
+using Xunit;
+
+namespace BrineLio.Tests
+{
+    /// <summary>The hosts page's group and host permissions, group edit rights, console folders and the nested tree.</summary>
+    [Collection("Console")]
+    public class HostsPageTests
+    {
+        private static readonly Guid Lab = new Guid("a1000000-0000-4000-8000-000000000002");
+        private const string Reception = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}";
+        private readonly Database m_Db;
+
+        public HostsPageTests(Database db)
+        {
+            m_Db = db;
+            m_Db.Sql("INSERT IGNORE INTO PrxGroup (GroupId, Name, Ordinal, GroupType) VALUES (@id, 'Lab', 2, 0)", "@id", Lab.ToString());
+        }
+
+        private static string Json(ActionResult result) => JsonConvert.SerializeObject(((JsonResult)result).Data);
+
+        [Fact]
+        public void EditGroupOpensEditableWithTheUsersRightsFromTheGateway()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+
+            var popup = (PartialViewResult)console.Request<PopupsController>("Popups").EditUserGroupPopup(Lab, null);
+
+            Assert.True(((UserGroupNode)popup.Model).ModifyPermission);
+        }
+
+        [Fact]
+        public void AConsoleFolderRefusesHostsWithTheInvalidGroupMessage()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            var hosts = console.Request<HostsController>("Hosts");
+            hosts.InsertGroup("Folder for hosts", "", Lab.ToString(), false, false, false);
+            Guid folder = Models.SessionUserGroupRepository.GetGroupsForUser(0, UserCategoryEnum.SystemAdministrator, true, false).Single(g => g.GroupName == "Folder for hosts").GroupId;
+
+            string answer = Json(console.Request<HostsController>("Hosts").AddHostToGroup(Reception, folder));
+
+            Assert.Contains("IDS_INVALID_GROUP", answer);
+            Assert.DoesNotContain("unexpected", answer);
+        }
+
+        [Fact]
+        public void ASubgroupOfASubgroupIsDrawnUnderIt()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            var hosts = console.Request<HostsController>("Hosts");
+            hosts.InsertGroup("Nest one", "", Lab.ToString(), false, false, false);
+            Guid one = Models.SessionUserGroupRepository.GetGroupsForUser(0, UserCategoryEnum.SystemAdministrator, true, false).Single(g => g.GroupName == "Nest one").GroupId;
+            hosts.InsertGroup("Nest two", "", one.ToString(), false, false, false);
+
+            string tree = Json(console.Request<HostsController>("Hosts").SelectGroups(Guid.Empty, true));
+
+            var lab = Newtonsoft.Json.Linq.JArray.Parse(tree).Single(n => (string)n["Text"] == "Lab");
+            Assert.Equal("Nest two", (string)lab["Items"].Single(n => (string)n["Text"] == "Nest one")["Items"].Single()["Text"]);
+        }
+
+        [Fact]
+        public void HostPermissionsListTheHostsEntriesWithTheirRightsNamed()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            console.Request<SecurityController>("Security").HostSecurity(Reception);
+
+            string rows = Json(console.Request<SecurityController>("Security").GetHostSecurity(new Kendo.Mvc.UI.DataSourceRequest(), Reception));
+
+            Assert.Contains("BUILTIN", rows);
+            Assert.Contains("\"SessionRightsDisplay\":\"Full Control\"", rows);
+        }
+    }
+}
