@@ -35,6 +35,7 @@ namespace Proxy.Data
                 {
                     EventId = DataManagerDb.Id(r, "EventId"), ClientWksId = DataManagerDb.Text(r, "ClientWksId"), ClientAppId = DataManagerDb.Text(r, "ClientAppId"),
                     ClientAddress = DataManagerDb.Text(r, "ClientAddress") ?? string.Empty, ClientUser = DataManagerDb.Text(r, "ClientUser") ?? string.Empty,
+                    ClientUserAuthority = DataManagerDb.Text(r, "ClientUserAuthority"), Subscription = DataManagerDb.Text(r, "Subscription"),
                     MasterUser = DataManagerDb.Text(r, "MasterUser") ?? string.Empty, ProcessId = DataManagerDb.Id(r, "ProcessId"),
                     StartTime = DataManagerDb.Long(r, "StartTime"), ConnectTime = DataManagerDb.Long(r, "ConnectTime"), EndTime = DataManagerDb.Long(r, "EndTime"),
                     Duration = DataManagerDb.Long(r, "EndTime") == -1 ? 0 : (DataManagerDb.Long(r, "EndTime") - DataManagerDb.Long(r, "StartTime")) / TimeSpan.TicksPerSecond,
