@@ -27,8 +27,8 @@
         </select></label>
     </fieldset>
     <fieldset <%= Model.StepNumber == 3 ? "" : "hidden" %>>
-        <label>Groups (ids, comma-separated) <input name="groupList" value="<%: Model.GroupIdString %>" /></label>
-        <input type="hidden" name="selectedGroups" value="<%: Model.GroupIdString %>" />
+        <label>Groups (ids, comma-separated) <input name="selectedGroups" value="<%: Model.GroupIdString %>" /></label>
+        <input type="hidden" name="groupList" value="<%: Model.GroupIdString %>" />
     </fieldset>
     <fieldset <%= Model.StepNumber == 4 ? "" : "hidden" %>>
         <label>Host id <input name="hostId" value="<%: Model.WorkstationId %>" /></label>
