@@ -28,11 +28,11 @@ namespace BrineLio.Models
                 && string.Equals(r.AccountId, accountId, System.StringComparison.OrdinalIgnoreCase));
         }
 
-        /// <summary>Entries of other accounts holding the right on all three kinds (the last editor may not lock everyone out).</summary>
+        /// <summary>Entries of other accounts holding the right on all three kinds (the last editor may not lock everyone out); accounts not imported all have identity 0, so an id of 0 or below excludes no entry.</summary>
         public static ProxyGatewaySecurityCollection GetGatewaySecurityWithEditPermOnly(int right, string locale, int identityId)
         {
             var result = new ProxyGatewaySecurityCollection();
-            result.AddRange(GatewayRows(locale).Where(r => r.IdentityId != identityId && r.AceType == System.Security.AccessControl.AceType.AccessAllowed
+            result.AddRange(GatewayRows(locale).Where(r => (identityId <= 0 || r.IdentityId != identityId) && r.AceType == System.Security.AccessControl.AceType.AccessAllowed
                 && (r.DataMaxAccess & right) == right && (r.SettingMaxAccess & right) == right && (r.OperationMaxAccess & right) == right));
             return result;
         }

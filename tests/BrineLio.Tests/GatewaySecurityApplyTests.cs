@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using System.Web.Mvc;
+using BrineLio.Controllers;
+using Xunit;
+
+namespace BrineLio.Tests
+{
+    [Collection("Console")]
+    public class GatewaySecurityApplyTests
+    {
+        /// <summary>Entries of accounts not imported all have identity 0: editing one must still count the others that keep Edit Security.</summary>
+        [Fact]
+        public void EditedEntryOfAnAccountNotImportedIsAppliedWhileOthersKeepEditSecurity()
+        {
+            var console = new Console("sysadmin@corp.example.com");
+            string original = ProxyGWLib.ProxyGWClass.DataFile;
+            string copy = Path.Combine(Path.GetTempPath(), "ProxyGW-apply-" + Guid.NewGuid() + ".xml");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), copy);
+            ProxyGWLib.ProxyGWClass.DataFile = copy;
+            try
+            {
+                console.SignIn();
+                console.Request<SecurityController>("Security").GatewaySecurityACEPopup("False|S-1-1-0", null);
+                console.Request<SecurityController>("Security").UpdateGatewayAce("False|S-1-1-0", "ds", true, 4096);
+                var result = (JsonResult)console.Request<SecurityController>("Security").ApplyGatewaySecurity();
+
+                Assert.DoesNotContain("Warning", result.Data.ToString());
+                Assert.Contains("(A;;0x1001;;;WD)", File.ReadAllText(copy));
+            }
+            finally
+            {
+                ProxyGWLib.ProxyGWClass.DataFile = original;
+                File.Delete(copy);
+            }
+        }
+    }
+}
