@@ -38,22 +38,6 @@ namespace ProxyIdentityManager.Controllers
             return strAuthorities.Split(',');
         }
 
-        /// <summary>
-        /// The directory calls of the hosted console's subscription pages (PIMInterface_v11's directory methods, by
-        /// name), answered from this identity manager's own directory.
-        /// </summary>
-        [Route("Directory/{call}")]
-        public async Task<object> GetDirectory(string call, [FromUri] string[] args)
-        {
-            var result = await GlobalState._clientValidator.ValidateAsync(Request.Headers);
-            if (result.IsError || !(call.EndsWith("InDirectory") || call == "GetDirectoryAuthority"))
-            {
-                return null;
-            }
-            var method = typeof(Proxy.Identity.PIMInterfaceLib.PIMInterface_v11).GetMethod(call);
-            return method?.Invoke(new Proxy.Identity.PIMInterfaceLib.PIMInterface_v11(), (args ?? new string[0]).Cast<object>().ToArray());
-        }
-
         [Route("ComputerAuthorities")]
         public async Task<string[]> GetComputerAuthorities()
         {

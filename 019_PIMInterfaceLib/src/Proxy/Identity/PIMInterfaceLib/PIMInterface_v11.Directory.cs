@@ -7,17 +7,15 @@ namespace Proxy.Identity.PIMInterfaceLib
 {
     /// <summary>
     /// The directory's users, security groups and memberships (the hosted console's subscription accounts), in the
-    /// Entra tenant of the local directory; with a serverURL the identity manager answers them from its directory
-    /// (api/Directory/{call}). Invited users have no password until they accept: they are pending guests.
+    /// Entra tenant of the directory (the directory stand-in, which the console reaches as it would reach Entra ID,
+    /// also with a serverURL). Invited users have no password until they accept: they are pending guests.
     /// </summary>
     public partial class PIMInterface_v11
     {
         private static readonly object s_DirectoryLock = new object();
 
-        private ApiResult<T> InDirectory<T>(string call, string[] args, Func<DirectoryFile, ApiResult<T>> work, bool write = false)
+        private ApiResult<T> InDirectory<T>(string call, Func<DirectoryFile, ApiResult<T>> work, bool write = false)
         {
-            if (configuration.serverURL.Length > 0)
-                return Wait(() => ((PIMWebInterface)Impl).DirectoryCall<T>(call, args));
             lock (s_DirectoryLock)
             {
                 DirectoryFile directory = DirectoryFile.Load();
@@ -51,10 +49,10 @@ namespace Proxy.Identity.PIMInterfaceLib
 
         private static ApiResult<T> NotFound<T>(string what, string name) => ApiResult<T>.Fail("NOT_FOUND", what + " '" + name + "' was not found in the directory.");
 
-        public ApiResult<string> GetDirectoryAuthority() => InDirectory("GetDirectoryAuthority", new string[0], d => ApiResult<string>.Ok(d.EntraTenant));
+        public ApiResult<string> GetDirectoryAuthority() => InDirectory("GetDirectoryAuthority", d => ApiResult<string>.Ok(d.EntraTenant));
 
         /// <summary>The group's id; an existing group of the name is kept.</summary>
-        public ApiResult<string> CreateSecGroupInDirectory(string groupName) => InDirectory("CreateSecGroupInDirectory", new[] { groupName }, d =>
+        public ApiResult<string> CreateSecGroupInDirectory(string groupName) => InDirectory("CreateSecGroupInDirectory", d =>
         {
             DirectoryAccount group = Group(d, groupName);
             if (group == null)
@@ -62,7 +60,7 @@ namespace Proxy.Identity.PIMInterfaceLib
             return ApiResult<string>.Ok(group.Id);
         }, true);
 
-        public ApiResult<bool> DeleteSecGroupInDirectory(string groupName) => InDirectory("DeleteSecGroupInDirectory", new[] { groupName }, d =>
+        public ApiResult<bool> DeleteSecGroupInDirectory(string groupName) => InDirectory("DeleteSecGroupInDirectory", d =>
         {
             DirectoryAccount group = Group(d, groupName);
             if (group == null)
@@ -73,7 +71,7 @@ namespace Proxy.Identity.PIMInterfaceLib
             return ApiResult<bool>.Ok(true);
         }, true);
 
-        public ApiResult<DirectoryUserInfo[]> GetUsersExInDirectory(string groupName) => InDirectory("GetUsersExInDirectory", new[] { groupName }, d =>
+        public ApiResult<DirectoryUserInfo[]> GetUsersExInDirectory(string groupName) => InDirectory("GetUsersExInDirectory", d =>
             Group(d, groupName) == null ? NotFound<DirectoryUserInfo[]>("Group", groupName)
                 : ApiResult<DirectoryUserInfo[]>.Ok(d.Accounts.Where(a => !a.IsGroup && Same(a.Authority, d.EntraTenant) && a.Groups.Any(g => Same(g, groupName))).Select(Info).ToArray()));
 
@@ -83,14 +81,14 @@ namespace Proxy.Identity.PIMInterfaceLib
             return users.Success ? ApiResult<string[]>.Ok(users.Data.Select(u => u.UserName).ToArray()) : ApiResult<string[]>.Fail(users.ErrorCode, users.ErrorMessage);
         }
 
-        public ApiResult<DirectoryUserInfo> GetUserDetailsInDirectory(string userName) => InDirectory("GetUserDetailsInDirectory", new[] { userName }, d =>
+        public ApiResult<DirectoryUserInfo> GetUserDetailsInDirectory(string userName) => InDirectory("GetUserDetailsInDirectory", d =>
         {
             DirectoryAccount user = User(d, userName);
             return user == null ? NotFound<DirectoryUserInfo>("User", userName) : ApiResult<DirectoryUserInfo>.Ok(Info(user));
         });
 
         /// <summary>Invites the address as a guest (pending until it accepts); an existing user is invited again. Returns the user's id.</summary>
-        public ApiResult<string> CreateUserInDirectory(string emailAddress, string subscriptionName) => InDirectory("CreateUserInDirectory", new[] { emailAddress, subscriptionName }, d =>
+        public ApiResult<string> CreateUserInDirectory(string emailAddress, string subscriptionName) => InDirectory("CreateUserInDirectory", d =>
         {
             DirectoryAccount user = User(d, emailAddress);
             if (user == null)
@@ -99,13 +97,13 @@ namespace Proxy.Identity.PIMInterfaceLib
             return ApiResult<string>.Ok(user.Id);
         }, true);
 
-        public ApiResult<bool> DeleteUserInDirectory(string userName) => InDirectory("DeleteUserInDirectory", new[] { userName }, d =>
+        public ApiResult<bool> DeleteUserInDirectory(string userName) => InDirectory("DeleteUserInDirectory", d =>
         {
             DirectoryAccount user = User(d, userName);
             return user == null ? NotFound<bool>("User", userName) : ApiResult<bool>.Ok(d.Accounts.Remove(user));
         }, true);
 
-        public ApiResult<bool> AddSecGroupMembershipInDirectory(string groupName, string userName) => InDirectory("AddSecGroupMembershipInDirectory", new[] { groupName, userName }, d =>
+        public ApiResult<bool> AddSecGroupMembershipInDirectory(string groupName, string userName) => InDirectory("AddSecGroupMembershipInDirectory", d =>
         {
             DirectoryAccount group = Group(d, groupName), user = User(d, userName);
             if (group == null)
@@ -118,7 +116,7 @@ namespace Proxy.Identity.PIMInterfaceLib
         }, true);
 
         /// <summary>Data is false when the user was not a member.</summary>
-        public ApiResult<bool> RemoveSecGroupMembershipInDirectory(string groupName, string userName) => InDirectory("RemoveSecGroupMembershipInDirectory", new[] { groupName, userName }, d =>
+        public ApiResult<bool> RemoveSecGroupMembershipInDirectory(string groupName, string userName) => InDirectory("RemoveSecGroupMembershipInDirectory", d =>
         {
             DirectoryAccount user = User(d, userName);
             if (Group(d, groupName) == null)

@@ -233,10 +233,6 @@ namespace Proxy.Identity.PIMInterfaceLib
                                               urlSuffix, HttpStatusCode.Unauthorized));
         }
 
-        /// <summary>A directory call of PIMInterface_v11 (the hosted console's subscription accounts), answered by the identity manager from its directory.</summary>
-        public async Task<ApiResult<T>> DirectoryCall<T>(string call, string[] args) =>
-            JsonSerializer.Deserialize<ApiResult<T>>(await GetStringResultFromIdMgr("api/Directory/" + call + "?" + string.Join("&", Array.ConvertAll(args, a => "args=" + Uri.EscapeDataString(a ?? "")))));
-
         public async Task<String> GetAccountAuthorities()
         {
             String authorities = "";
