@@ -2,8 +2,8 @@
 <form class="popup station-group" data-action="/Hosts/AddHostToGroup">
     <%= Html.AntiForgeryToken() %>
     <input type="hidden" name="hostKey" value="<%: ViewData["HostKey"] %>" />
-    <label>Group <input name="groupText" list="stationGroups" oninput="var f=this.form;fetch('/Hosts/SearchGroupByName',{method:'POST',credentials:'same-origin',body:new URLSearchParams({text:this.value,__RequestVerificationToken:f.__RequestVerificationToken.value})}).then(function(r){return r.json();}).then(function(items){f.querySelector('datalist').innerHTML=items.map(function(i){return '<option value=&quot;'+i.GroupName+'&quot; data-id=&quot;'+i.GroupId+'&quot;></option>';}).join('');var m=items.filter(function(i){return i.GroupName===f.groupText.value;})[0];f.groupId.value=m?m.GroupId:'';});" /></label>
+    <label>Group <input name="groupText" list="stationGroups" oninput="var f=this.form;fetch('/Hosts/SearchGroupByName',{method:'POST',credentials:'same-origin',body:new URLSearchParams({text:this.value,__RequestVerificationToken:f.__RequestVerificationToken.value})}).then(function(r){return r.json();}).then(function(items){f.querySelector('datalist').innerHTML=items.map(function(i){return '<option value=&quot;'+i.GroupName+'&quot; data-id=&quot;'+i.GroupId+'&quot;></option>';}).join('');var m=items.filter(function(i){return i.GroupName===f.groupText.value;})[0];f.groupId.value=m?m.GroupId:'';f.add.disabled=!m;});" /></label>
     <datalist id="stationGroups"></datalist>
     <input type="hidden" name="groupId" />
-    <button type="submit">Add to group</button> <button type="button" onclick="this.form.remove()">Cancel</button>
+    <button type="submit" name="add" disabled>Add to group</button> <button type="button" onclick="this.form.remove()">Cancel</button>
 </form>
