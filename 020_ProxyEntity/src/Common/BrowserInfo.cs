@@ -102,7 +102,7 @@ namespace Proxy.Entity.Common
                 SetBrowser("opera", "Opera", m);
             else if ((m = Regex.Match(ua, @"\b(?:Firefox|FxiOS)/([\d.]+)")).Success)
                 SetBrowser("firefox", "Firefox", m);
-            else if ((m = Regex.Match(ua, @"\b(?:Chrome|CriOS|HeadlessChrome)/([\d.]+)")).Success)
+            else if ((m = Regex.Match(ua, @"\b(?:Chrome|CriOS)/([\d.]+)")).Success)
                 SetBrowser("chrome", "Chrome", m);
             else if ((m = Regex.Match(ua, @"\bMSIE ([\d.]+)|\bTrident/.*\brv:([\d.]+)")).Success)
                 SetBrowser("ie", "Internet Explorer", m);
