@@ -14,10 +14,15 @@ namespace ProxyGWLib
                 element.SetAttributeValue(attribute, sddl);
                 if (DataPath == null || !File.Exists(DataPath))
                     return;
-                XElement file = XElement.Load(DataPath);
-                XElement target = element.Parent == null ? file : Match(file, element);
-                target?.SetAttributeValue(attribute, sddl);
-                file.Save(DataPath);
+                lock (s_FileLock)
+                {
+                    XElement file = XElement.Load(DataPath);
+                    XElement target = element.Parent == null ? file : Match(file, element);
+                    target?.SetAttributeValue(attribute, sddl);
+                    // Replaced whole, as Edit does, so a reader (another connection's re-read) never sees it half written.
+                    file.Save(DataPath + ".new");
+                    File.Replace(DataPath + ".new", DataPath, null);
+                }
                 m_Stamp = File.GetLastWriteTimeUtc(DataPath);
             }
         }

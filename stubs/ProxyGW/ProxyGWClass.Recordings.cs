@@ -59,10 +59,13 @@ namespace ProxyGWLib
             lock (m_Lock)
             {
                 change(Data);
-                XElement file = XElement.Load(DataPath);
-                change(file);
-                file.Save(DataPath + ".new");
-                System.IO.File.Replace(DataPath + ".new", DataPath, null);
+                lock (s_FileLock)
+                {
+                    XElement file = XElement.Load(DataPath);
+                    change(file);
+                    file.Save(DataPath + ".new");
+                    System.IO.File.Replace(DataPath + ".new", DataPath, null);
+                }
             }
         }
     }

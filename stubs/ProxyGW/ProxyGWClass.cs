@@ -24,6 +24,8 @@ namespace ProxyGWLib
 
         private const int HResultFileNotFound = unchecked((int)0x80070002);
         private readonly object m_Lock = new object();
+        /// <summary>One writer of the data file at a time, across the connections of the process: each loads the file, changes its part and replaces it.</summary>
+        private static readonly object s_FileLock = new object();
         private XElement m_Data;
         private DateTime m_Stamp;
         private Timer m_Watch;
