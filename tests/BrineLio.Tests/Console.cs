@@ -12,6 +12,25 @@ using BrineLio.Core;
 
 namespace BrineLio.Tests
 {
+    /// <summary>The gateway stand-in on a copy of the sample data file (a test's saves go to the copy) until disposed.</summary>
+    public sealed class GatewayDataCopy : IDisposable
+    {
+        private readonly string m_Original = ProxyGWLib.ProxyGWClass.DataFile;
+        public readonly string File = Path.Combine(Path.GetTempPath(), "ProxyGW-" + Guid.NewGuid() + ".xml");
+
+        public GatewayDataCopy()
+        {
+            System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), File);
+            ProxyGWLib.ProxyGWClass.DataFile = File;
+        }
+
+        public void Dispose()
+        {
+            ProxyGWLib.ProxyGWClass.DataFile = m_Original;
+            System.IO.File.Delete(File);
+        }
+    }
+
     /// <summary>A browser session of the console: one HttpContext per request over the same session state, signed in as a directory user.</summary>
     public sealed class Console
     {

@@ -14,21 +14,17 @@ namespace BrineLio.Tests
     [Collection("Console")]
     public class ConsoleLinksTests : IDisposable
     {
-        private readonly string m_Original = ProxyGWLib.ProxyGWClass.DataFile;
-        private readonly string m_Copy = Path.Combine(Path.GetTempPath(), "ProxyGW-links-" + Guid.NewGuid() + ".xml");
+        private readonly GatewayDataCopy m_Gateway = new GatewayDataCopy();
         private readonly Console m_Console = new Console("alice@corp.example.com");
 
         public ConsoleLinksTests()
         {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), m_Copy);
-            ProxyGWLib.ProxyGWClass.DataFile = m_Copy;
             m_Console.SignIn();
         }
 
         public void Dispose()
         {
-            ProxyGWLib.ProxyGWClass.DataFile = m_Original;
-            File.Delete(m_Copy);
+            m_Gateway.Dispose();
         }
 
         [Fact]

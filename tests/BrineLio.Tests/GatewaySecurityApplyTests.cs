@@ -14,11 +14,7 @@ namespace BrineLio.Tests
         public void EditedEntryOfAnAccountNotImportedIsAppliedWhileOthersKeepEditSecurity()
         {
             var console = new Console("sysadmin@corp.example.com");
-            string original = ProxyGWLib.ProxyGWClass.DataFile;
-            string copy = Path.Combine(Path.GetTempPath(), "ProxyGW-apply-" + Guid.NewGuid() + ".xml");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), copy);
-            ProxyGWLib.ProxyGWClass.DataFile = copy;
-            try
+            using (var gateway = new GatewayDataCopy())
             {
                 console.SignIn();
                 console.Request<SecurityController>("Security").GatewaySecurityACEPopup("False|S-1-1-0", null);
@@ -26,12 +22,7 @@ namespace BrineLio.Tests
                 var result = (JsonResult)console.Request<SecurityController>("Security").ApplyGatewaySecurity();
 
                 Assert.DoesNotContain("Warning", result.Data.ToString());
-                Assert.Contains("(A;;0x1001;;;WD)", File.ReadAllText(copy));
-            }
-            finally
-            {
-                ProxyGWLib.ProxyGWClass.DataFile = original;
-                File.Delete(copy);
+                Assert.Contains("(A;;0x1001;;;WD)", File.ReadAllText(gateway.File));
             }
         }
     }

@@ -16,21 +16,17 @@ namespace BrineLio.Tests
     [Collection("Console")]
     public class GatewaySettingsTests : IDisposable
     {
-        private readonly string m_Original = ProxyGWLib.ProxyGWClass.DataFile;
-        private readonly string m_Copy = Path.Combine(Path.GetTempPath(), "ProxyGW-settings-" + Guid.NewGuid() + ".xml");
+        private readonly GatewayDataCopy m_Gateway = new GatewayDataCopy();
         private readonly Console m_Console = new Console("alice@corp.example.com");
 
         public GatewaySettingsTests()
         {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), m_Copy);
-            ProxyGWLib.ProxyGWClass.DataFile = m_Copy;
             m_Console.SignIn();
         }
 
         public void Dispose()
         {
-            ProxyGWLib.ProxyGWClass.DataFile = m_Original;
-            File.Delete(m_Copy);
+            m_Gateway.Dispose();
         }
 
         private ConfigurationController Page => m_Console.Request<ConfigurationController>("Configuration");
@@ -65,7 +61,7 @@ namespace BrineLio.Tests
             Page.CancelUpdateSettings();
             Page.UpdateAutoRecordingSettings(true, "5c11bd82-cfaa-11de-847b-005056c00008");
 
-            Assert.Contains("autoRecordingEnabled=\"1\"", File.ReadAllText(m_Copy));
+            Assert.Contains("autoRecordingEnabled=\"1\"", File.ReadAllText(m_Gateway.File));
             ProxySetting read = SessionConfigurationRepository.GetGatewaySetting("en-US", "Proxy");
             Assert.True(read.AutoRecordingEnabled.Value);
             Assert.Equal("{5C11BD82-CFAA-11DE-847B-005056C00008}", read.AutoRecordingGroups.Value);

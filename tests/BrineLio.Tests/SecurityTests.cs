@@ -19,11 +19,7 @@ namespace BrineLio.Tests
         public void GatewayEntryAddedEditedAndAppliedReachesTheGatewayDescriptor()
         {
             var console = new Console("alice@corp.example.com");
-            string original = ProxyGWLib.ProxyGWClass.DataFile;
-            string copy = Path.Combine(Path.GetTempPath(), "ProxyGW-security-" + Guid.NewGuid() + ".xml");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), copy);
-            ProxyGWLib.ProxyGWClass.DataFile = copy;
-            try
+            using (var gateway = new GatewayDataCopy())
             {
                 console.SignIn();
                 Assert.Null(SessionConfigurationRepository.GetGatewaySecurity(Bob, "en-US"));
@@ -38,12 +34,7 @@ namespace BrineLio.Tests
                 var entry = SessionConfigurationRepository.GetGatewaySecurity(Bob, "en-US");
                 Assert.Equal(0x1, entry.DataMaxAccess);
                 Assert.Equal(0, entry.SettingMaxAccess);
-                Assert.Contains(";;;" + Bob + ")", File.ReadAllText(copy));
-            }
-            finally
-            {
-                ProxyGWLib.ProxyGWClass.DataFile = original;
-                File.Delete(copy);
+                Assert.Contains(";;;" + Bob + ")", File.ReadAllText(gateway.File));
             }
         }
     
@@ -76,12 +67,8 @@ namespace BrineLio.Tests
         public void GroupEntryAddedEditedFromItsGridRowAndAppliedReachesTheGroupDescriptor()
         {
             var console = new Console("alice@corp.example.com");
-            string original = ProxyGWLib.ProxyGWClass.DataFile;
-            string copy = Path.Combine(Path.GetTempPath(), "ProxyGW-groupsecurity-" + Guid.NewGuid() + ".xml");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), copy);
-            ProxyGWLib.ProxyGWClass.DataFile = copy;
             var allHosts = new Guid("5c11bd82-cfaa-11de-847b-005056c00008");
-            try
+            using (var gateway = new GatewayDataCopy())
             {
                 console.SignIn();
                 console.Request<SecurityController>("Security").GroupSecurity(allHosts);
@@ -96,12 +83,7 @@ namespace BrineLio.Tests
                 console.Request<SecurityController>("Security").UpdateGroupAce(allHosts, uniqueId, "apply", false, 0, null);
                 Assert.Contains("status = ok", ((JsonResult)console.Request<SecurityController>("Security").ApplyGroupSecurity(allHosts, "true")).Data.ToString());
 
-                Assert.Contains(";;;" + Bob + ")", File.ReadAllText(copy));
-            }
-            finally
-            {
-                ProxyGWLib.ProxyGWClass.DataFile = original;
-                File.Delete(copy);
+                Assert.Contains(";;;" + Bob + ")", File.ReadAllText(gateway.File));
             }
         }
     }
