@@ -6,7 +6,10 @@ public static class Program
 {
     public static void Main()
     {
-        Console.WriteLine("Database accessible: " + DatabaseAccess.IsSQLDatabaseAccessible());
+        bool accessible = DatabaseAccess.IsSQLDatabaseAccessible();
+        Console.WriteLine("Database accessible: " + accessible);
+        if (!accessible)
+            Environment.Exit(1);
         foreach (var pair in DatabaseAccess.GetDatabaseSchemaInformation())
             Console.WriteLine("Configuration " + pair.Name + " = " + pair.Value);
         foreach (var pair in DatabaseAccess.GetAllPIMSettings())
