@@ -33,7 +33,12 @@ if [ ! -f "$RUN/server.crt" ]; then
     openssl req -x509 -newkey rsa:2048 -nodes -days 825 -subj /CN=localhost \
         -addext "subjectAltName=IP:127.0.0.1,DNS:localhost" -keyout "$RUN/server.key" -out "$RUN/server.crt" 2>/dev/null
 fi
-cert-sync --user "$RUN/server.crt" >/dev/null
+# It goes in place of an older localhost certificate, beside the others, in both of the user's Mono stores: the legacy
+# one (certmgr) and the TLS one (new-certs, files named by OpenSSL's subject hash, as cert-sync names them).
+certmgr -list -c Trust | awk '/Subject Name: *CN=localhost$/ {s=1} /Unique Hash:/ {if (s) print $3; s=0}' | xargs -rn1 certmgr -del -c Trust >/dev/null
+certmgr -add -c Trust "$RUN/server.crt" >/dev/null
+mkdir -p "$HOME/.config/.mono/new-certs/Trust"
+cp "$RUN/server.crt" "$HOME/.config/.mono/new-certs/Trust/$(openssl x509 -hash -noout -in "$RUN/server.crt").0"
 
 # The product database, made by the database installer, and the identity manager's settings.
 if ! mysql -e "USE \`$DB\`" 2>/dev/null; then
