@@ -32,9 +32,9 @@ namespace BrineLioRoot.Tests
 
         public string ConnectionString => "Server=/run/mysqld/mysqld.sock;Protocol=Unix;User ID=root;Database=" + m_Db;
 
-        public void Set(string key, string value)
+        public void Set(string key, string value, string table = "PrxConfiguration")
         {
-            Sql("INSERT INTO PrxConfiguration (ConfigKey, ConfigValue) VALUES (@k, @v) ON DUPLICATE KEY UPDATE ConfigValue = @v", key, value);
+            Sql("INSERT INTO " + table + " (ConfigKey, ConfigValue) VALUES (@k, @v) ON DUPLICATE KEY UPDATE ConfigValue = @v", key, value);
         }
 
         private void Sql(string sql, string key = null, string value = null)

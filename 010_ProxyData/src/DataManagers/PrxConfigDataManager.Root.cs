@@ -2,7 +2,7 @@ using Proxy.Entity.Common;
 
 namespace Proxy.Data
 {
-    /// <summary>The root site's use: every configuration row, on the site's own connection string.</summary>
+    /// <summary>The root site's use: every configuration row and the network lists, on the site's own connection string.</summary>
     public partial class PrxConfigDataManager
     {
         public PrxConfigDataManager()
@@ -14,9 +14,12 @@ namespace Proxy.Data
             m_Db = new DataManagerDb(connectionString);
         }
 
+        /// <summary>PrxConfiguration's rows, then PrxNetworkConfig's (LocalNetworkAddresses, LocalNetworkAddressExceptions, TrustedDeviceList).</summary>
         public ProxyConfigCollection GetAllConfiguration()
         {
-            return GetConfiguration(null, null, null);
+            ProxyConfigCollection result = GetConfiguration(null, null, null);
+            result.AddRange(Pairs("SELECT ConfigKey, ConfigValue FROM PrxNetworkConfig", null));
+            return result;
         }
     }
 }
