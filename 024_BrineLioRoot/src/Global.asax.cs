@@ -38,6 +38,7 @@ namespace BrineLioRoot
 
         protected void Application_Start()
         {
+            LogManager.InitializeDebugLogger("WebRoot", "PWR", true);
             System.Web.Mvc.AreaRegistration.RegisterAllAreas();
             // Removes the X-AspNetMvc-Version response header.
             System.Web.Mvc.MvcHandler.DisableMvcResponseHeader = true;
