@@ -18,10 +18,11 @@ namespace BrineLio.Tests
     [Collection("Console")]
     public class HostSettingsTests : IDisposable
     {
-        private const string Bob = "S-1-5-21-100-1002", H1 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}";
+        private const string Bob = "S-1-5-21-100-1002", H1 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}", Lab01 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}";
         private readonly string m_Original = ProxyGWLib.ProxyGWClass.DataFile;
         private readonly string m_Copy = Path.Combine(Path.GetTempPath(), "ProxyGW-hostsettings-" + Guid.NewGuid() + ".xml");
         private readonly Console m_Console = new Console("alice@corp.example.com");
+        private GatewayContext m_Gateway;
 
         public HostSettingsTests()
         {
@@ -44,15 +45,31 @@ namespace BrineLio.Tests
         /// </summary>
         private HostSetting Open()
         {
-            GatewayContext gateway = m_Console.SignIn();
+            m_Gateway = m_Console.SignIn();
             if (HttpContext.Current.Session["HOSTCONTEXT"] == null)
                 HttpContext.Current.Session["HOSTCONTEXT"] = new HostContext();
-            var context = (HostContext)HttpContext.Current.Session["HOSTCONTEXT"];
             Hosts.HostSettingsPopup(H1);
-            context.ConnectToHost(gateway.Protocol, gateway.GatewaySpecifier, H1, "alice@corp.example.com", "a=token", null, null, false);
-            for (int i = 0; i < 100 && context.ConnectedState != HostConnectedState.Connected; i++)
+            return (HostSetting)Connect(H1);
+        }
+
+        /// <summary>Connects the opened dialog to the host's administration; the settings, or the connect error, it then shows.</summary>
+        private object Connect(string hostKey)
+        {
+            var context = (HostContext)HttpContext.Current.Session["HOSTCONTEXT"];
+            context.ConnectToHost(m_Gateway.Protocol, m_Gateway.GatewaySpecifier, hostKey, "alice@corp.example.com", "a=token", null, null, false);
+            for (int i = 0; i < 100 && context.ConnectedState == HostConnectedState.Connecting; i++)
                 Thread.Sleep(50);
-            return (HostSetting)((PartialViewResult)Hosts.HostSettings(H1, null, null, null, 0)).Model;
+            return ((PartialViewResult)Hosts.HostSettings(hostKey, null, null, null, 0)).Model;
+        }
+
+        [Fact]
+        public void AnotherHostsDialogConnectsToThatHostAndShowsItsConnectError()
+        {
+            Open();
+            Hosts.HostSettingsPopup(Lab01);
+            Assert.IsNotType<PartialViewResult>(Hosts.HostSettings(Lab01, null, null, null, 0));
+
+            Assert.Equal("Connection refused", ((BrineLio.Models.Misc.ErrorData)Connect(Lab01)).Message);
         }
 
         [Fact]
@@ -79,7 +96,7 @@ namespace BrineLio.Tests
             Hosts.UpdateGeneralSettings("FRONT DESK", "1", "1", false, "0", false, false, false, "0", false, false, false, null, null);
 
             Hosts.HostSettingsPopup(H1);
-            var reopened = (HostSetting)((PartialViewResult)Hosts.HostSettings(H1, null, null, null, 0)).Model;
+            var reopened = (HostSetting)Connect(H1);
 
             Assert.Equal("FRONT DESK", reopened.StationName.Value);
         }

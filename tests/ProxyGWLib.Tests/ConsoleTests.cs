@@ -143,7 +143,7 @@ namespace ProxyGWLib.Tests
             Assert.Equal(HostConnectedState.Connected, Open("H1", out var connected));
             Assert.Equal(0x801, new ProxyHostSecurityManager(connected).GetRemoteHostPermission().HostAdminRights.AccessMask);
             Assert.Equal(Bob, connected.AccountId);
-            Assert.Equal(HostConnectedState.ConnectFailed, Open("H2", out _));
+            Assert.Equal(HostConnectedState.AuthenticationFailed, Open("H2", out _));
             Assert.Equal(HostConnectedState.AuthenticationFailed, Open("H3", out var refused));
             Assert.Equal(unchecked((int)0x80070005), refused.HostConnectErrorCode);
         }

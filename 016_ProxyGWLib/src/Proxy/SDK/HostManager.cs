@@ -25,7 +25,6 @@ namespace Proxy.SDK
         public event SysInfoCompleteHandler SysInfoCompleteEvent;
         public event ProxyGwyTestConnectiondHandler ProxyGwyTestConnectiondEvent;
 
-        private const int HResultLogonFailure = unchecked((int)0x8007052E), HResultAccessDenied = unchecked((int)0x80070005);
         private ProxyHA m_Host;
 
         public HostManager()
@@ -81,7 +80,7 @@ namespace Proxy.SDK
             {
                 HostConnectErrorCode = hr;
                 HostConnectError = GetProxyErrorInfo(hr);
-                ConnectedState = hr == HResultLogonFailure || hr == HResultAccessDenied ? HostConnectedState.AuthenticationFailed : HostConnectedState.ConnectFailed;
+                ConnectedState = HostConnectedState.AuthenticationFailed;
                 ProxyConnectFailedEvent?.Invoke(this, new ProxyEventArgs(hr, HostConnectError));
             };
             host.onDisconnect += () =>
@@ -126,13 +125,19 @@ namespace Proxy.SDK
             });
         }
 
-        /// <summary>Clears the last error; a host not connected is then ready to be connected (as after a failed attempt).</summary>
+        /// <summary>
+        /// Clears the last error and drops the host connection; unless a connect is under way, the host asked for next is
+        /// then ready to be connected (ConnectFailed, from which the console connects; a failed connect is AuthenticationFailed).
+        /// </summary>
         public void ClearCache()
         {
             HostConnectError = string.Empty;
             HostConnectErrorCode = 0;
-            if (ConnectedState == HostConnectedState.NotConnected)
+            if (ConnectedState != HostConnectedState.Connecting)
+            {
+                DisConnectFromHost();
                 ConnectedState = HostConnectedState.ConnectFailed;
+            }
         }
 
         /// <summary>Drops the event handlers so the session's objects can go.</summary>

@@ -7,5 +7,5 @@
         <button type="submit">Connect</button>
     </form>
     <div class="hostsettings-data"></div>
-    <button type="button" onclick="this.parentNode.remove()">Close</button>
+    <button type="button" data-action="/Hosts/CloseHostSetting">Close</button>
 </div>
