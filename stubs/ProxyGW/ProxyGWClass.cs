@@ -74,7 +74,7 @@ namespace ProxyGWLib
 
         internal GwItem Host(string key, XElement data = null)
         {
-            XElement host = (data ?? Data).Elements("host").FirstOrDefault(h => (string)h.Attribute("key") == key);
+            XElement host = (data ?? Data).Elements().FirstOrDefault(h => (h.Name == "host" || h.Name == "unmanagedHost") && (string)h.Attribute("key") == key);
             return host == null ? null : new GwItem(host, this);
         }
 

@@ -98,7 +98,7 @@ namespace BrineLio.Tests
         }
 
         [Fact]
-        public void UnmanagedHostIsAddedToAGatewayGroup()
+        public void UnmanagedHostIsAddedToAGatewayGroupAndLeavesItOnToUnmanaged()
         {
             var console = new Console("alice@corp.example.com");
             console.SignIn();
@@ -109,6 +109,8 @@ namespace BrineLio.Tests
 
             Assert.DoesNotContain("error", Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)result).Data));
             Assert.Equal(before + 1, Members(FrontOffice));
+            console.Request<HostsController>("Hosts").MoveToUnManagedGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a003}");
+            Assert.Equal(before, Members(FrontOffice));
         }
 
         [Fact]
