@@ -44,6 +44,7 @@
             <tr><th>Station name</th><td><%: Model.HodStationName.Value %></td></tr>
             <tr><th>File delivery</th><td><%: Model.HodJsonDeliveryMode.Value %></td></tr>
             <tr><th>Extension tag</th><td><%: Model.HodExtensionTag.Value %></td></tr>
+            <tr><th>Additional gateways</th><td><%: Model.HodAdditionalGateways.Value %></td></tr>
         </table>
         <button type="button" data-popup="/Configuration/HostonDemandSettingsPopup">Edit...</button>
         <% } %>

@@ -27,9 +27,6 @@
         <h3>On Demand Apps URL</h3>
         <table><tr><th>Mode</th><td><%: Model.OnDemandAppsUrlMode.Value %></td></tr><tr><th>Custom URL</th><td><%: Model.OnDemandAppsCustomURL.Value %></td></tr></table>
         <button type="button" data-popup="/Configuration/OnDemadAppsUrlSettingsPopup">Edit...</button>
-        <h3>Additional Gateways</h3>
-        <table><tr><th>Gateways</th><td><%: Model.HodAdditionalGateways.Value %></td></tr></table>
-        <button type="button" data-popup="/Configuration/AdditionalGatewaysPopup">Edit...</button>
         <% } %>
         <div id="popup"></div>
     </main>

@@ -12,6 +12,7 @@
     <label><input type="radio" name="rbHodContextMode" value="ask" <%= Model.HodContextMode.Value == Proxy.Common.Enums.HodContextMode.ask ? "checked" : "" %> /> ask</label>
     <label><input type="radio" name="rbHodContextMode" value="persist" <%= Model.HodContextMode.Value == Proxy.Common.Enums.HodContextMode.persist ? "checked" : "" %> /> persist</label>
     </fieldset>
+    <p>Additional gateways: <%: Model.HodAdditionalGateways.Value %> <button type="button" data-popup="/Configuration/AdditionalGatewaysPopup">Edit...</button></p>
     <label>Station name <input name="txtHodStationName" value="<%: Model.HodStationName.Value %>" /></label>
     <fieldset><legend>Permission to connect</legend>
     <label><input type="radio" name="rbHodPermToConnect" value="None" <%= Model.HodPermissionToConnect.Value == Proxy.Common.Enums.HostPermission.None ? "checked" : "" %> /> None</label>
