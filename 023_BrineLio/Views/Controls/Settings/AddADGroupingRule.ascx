@@ -3,8 +3,8 @@
     <%= Html.AntiForgeryToken() %>
     <input type="hidden" name="key" value="<%: Model.Key %>" /><label>Rule <select name="ruletype"><option value="hostgroupruleContainers">Directory containers</option><option value="hostgroupruleSecurityGroups" <%= Model.RuleType == Proxy.Common.Enums.HostGroupingRuleType.AD_Root ? "selected" : "" %>>Security groups</option></select></label>
     <h3><%: Model.EditRuleTitle %></h3>
-    <label>Directory container <input name="ddlSearchDomains" value="<%: Model.TextOne %>" /></label>
-    <label><input type="checkbox" name="cbKeepHierarchy" value="on" /> Keep the directory hierarchy</label>
+    <label>Directory container <input name="ddlSearchDomains" value="<%: Model.GatewayDomain %>" /></label>
+    <label><input type="checkbox" name="cbKeepHierarchy" value="on" <%= Model.ExtraInfo ? "checked" : "" %> /> Keep the directory hierarchy</label>
     <label>Group id <input name="ddlSpecificGroup" value="<%: Model.Group %>" /></label>
     <button type="submit">OK</button> <button type="button" onclick="this.form.remove()">Cancel</button>
 </form>
