@@ -4,7 +4,7 @@
     <input type="hidden" name="key" value="<%: Model.Key %>" />
     <h3><%: Model.EditRuleTitle %></h3>
     <label>IPv4 address <input name="txtIpAddress" value="<%: Model.TextOne %>" /></label>
-    <label>Prefix length <input type="number" name="ipv4CountVal" min="0" max="32" value="<%: Model.TextTwo %>" /></label>
+    <label>Address count <input type="number" name="ipv4CountVal" min="1" max="16777215" value="<%: Model.TextTwo %>" /></label>
     <label>Group id <input name="ddlSpecificGroup" value="<%: Model.Group %>" /></label>
     <button type="submit">OK</button> <button type="button" onclick="this.form.remove()">Cancel</button>
 </form>
