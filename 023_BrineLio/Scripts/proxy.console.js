@@ -1,4 +1,4 @@
-// The console's home page: loads the dashboard widgets (partial views) and fills their grids
+// The console's home page (and the Licenses page's summary popup): loads the dashboard widgets (partial views) and fills their grids
 // from the JSON the Select/Read actions return; a widget's form[data-grid] (group, sort, filter) sends its
 // fields to its grid's action when changed; every POST carries the anti-forgery token.
 (function () {
@@ -30,7 +30,6 @@
         post(element.getAttribute('data-load')).then(function (r) { return r.text(); }).then(function (html) {
             if (logoffIfAsked(html)) return;
             element.innerHTML = html;
-            element.querySelectorAll('[data-load]').forEach(load);
             element.querySelectorAll('table[data-read]').forEach(fillGrid);
         });
     }
@@ -41,5 +40,10 @@
         table.setAttribute('data-args', window.proxyPopups.fields(form).toString());
         fillGrid(table);
     });
-    load(document.getElementById('dashboard'));
+    // Every data-load element, the dashboard's and those a popup brings in later (License Summary), is loaded once.
+    function loadNew() {
+        document.querySelectorAll('[data-load]:not([data-loaded])').forEach(function (element) { element.setAttribute('data-loaded', ''); load(element); });
+    }
+    loadNew();
+    new MutationObserver(loadNew).observe(document.body, { childList: true, subtree: true });
 })();

@@ -22,5 +22,6 @@
     </main>
     <script src="/Scripts/proxy.grids.js"></script>
     <script src="/Scripts/proxy.popups.js"></script>
+    <script src="/Scripts/proxy.console.js"></script>
 </body>
 </html>
