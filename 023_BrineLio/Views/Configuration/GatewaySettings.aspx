@@ -26,7 +26,7 @@
         </table>
         <button type="button" data-popup="/Configuration/WebConsoleSettingsPopup">Edit...</button>
         <% } %>
-        <% if (Model.ViewAutoRecordingPermission) { %>
+        <% if (Model.ViewAutoRecordingPermission && Model.AutoRecordingSupported) { %>
         <h3>Auto Recording</h3>
         <table>
             <tr><th>Enabled</th><td><%: Model.AutoRecordingEnabled.Value %></td></tr>
