@@ -1,7 +1,8 @@
 // Buttons and links with data-popup or data-action: POST the action (with the anti-forgery token and the
 // element's data-args and other data-* values as fields; data-method="get" for GET actions) and show the
 // partial view it returns in #popup. A form with data-action posts its fields there and shows the result
-// (a partial view, or the JSON status and message). Also works for elements inside a loaded popup.
+// (a partial view, or the JSON status and message); a field marked data-encode goes URI-encoded, as the
+// actions' ProxyUtils.DecodeInput expects. Also works for elements inside a loaded popup.
 (function () {
     if (window.proxyPopups) return;
     window.proxyPopups = { fields: formFields, send: send };
@@ -40,7 +41,7 @@
             if (!input.name || input.disabled || /^(submit|button|reset)$/.test(input.type) || (input.type === 'radio' && !input.checked)) return;
             if (input.type === 'select-multiple') Array.prototype.forEach.call(input.selectedOptions, function (o) { fields.append(input.name, o.value); });
             else if (input.type === 'checkbox' && !input.hasAttribute('value')) fields.append(input.name, input.checked ? 'true' : 'false');
-            else if (input.type !== 'checkbox' || input.checked) fields.append(input.name, input.value);
+            else if (input.type !== 'checkbox' || input.checked) fields.append(input.name, input.hasAttribute('data-encode') ? encodeURIComponent(input.value) : input.value);
         });
         return fields;
     }
