@@ -1,6 +1,7 @@
 // The hosts page: the group tree (SelectGroups), the selected group's hosts (SelectHostForGroup) with a link
 // per host action (popups and actions go through proxy.popups.js: data-popup/data-action, data-* as fields),
-// the group buttons following the selected group, and the connection window launch (GetConnectionWindowUrl).
+// the group buttons following the selected group, and the connection window launch (GetConnectionWindowUrl; in the browser,
+// where the row's DisplayWebRCLink says, the RC page that opens the connection window).
 // The group and host Permissions... open their editors through proxy.security.js.
 (function () {
     var token = document.querySelector('input[name="__RequestVerificationToken"]').value;
@@ -46,6 +47,15 @@
             td.appendChild(link);
             td.appendChild(document.createTextNode(' '));
         });
+        if (row.DisplayWebRCLink) ['Remote Control In Browser', 'View Only In Browser'].forEach(function (label, viewOnly) {
+            var link = text('a', label);
+            link.href = '#';
+            link.setAttribute('data-launch', viewOnly);
+            link.setAttribute('data-mode', '2');
+            link.setAttribute('data-key', row.HostKey);
+            td.appendChild(link);
+            td.appendChild(document.createTextNode(' '));
+        });
         return td;
     }
     function hosts(groupId) {
@@ -83,13 +93,16 @@
                 popup.appendChild(a);
             });
     }
-    // The links of the connection URLs popup call Connect(hostKey, viewOnly, mode).
-    window.Connect = function (hostKey, viewOnly) { launch(hostKey, String(viewOnly)); };
+    // The links of the connection URLs popup call Connect(hostKey, viewOnly, mode); mode 2 opens the in-browser window.
+    window.Connect = function (hostKey, viewOnly, mode) {
+        if (String(mode) === '2') window.open('/Hosts/RC/' + encodeURIComponent(hostKey) + '/' + viewOnly);
+        else launch(hostKey, String(viewOnly));
+    };
     document.addEventListener('click', function (e) {
         var el = e.target.closest('[data-launch]');
         if (!el) return;
         e.preventDefault();
-        launch(el.getAttribute('data-key'), el.getAttribute('data-launch'));
+        window.Connect(el.getAttribute('data-key'), el.getAttribute('data-launch'), el.getAttribute('data-mode'));
     });
     // The host settings popup connects to the host's administration (HostSettings answers "2" while it connects,
     // "4" when the host wants a user and password, "5" for a terminal services template) and shows its settings.

@@ -1,5 +1,6 @@
 // The recordings page: the sessions grid (SelectUserSession, grouped by host, with the page's own arguments) and a
-// link per session: details, playback (the launch link of GetPlayRecordingUrl), delete through the confirmation
+// link per session: details, playback (the launch link of GetPlayRecordingUrl; in the browser, where the row's DisplayWebRPLink
+// says, the RP page that opens the player), delete through the confirmation
 // popup (ConfirmPopup, its OK posts DeleteRecording). Popups open through proxy.popups.js.
 (function () {
     var token = document.querySelector('input[name="__RequestVerificationToken"]').value;
@@ -34,6 +35,10 @@
                     td.appendChild(document.createTextNode(' '));
                     td.appendChild(link('Play', { 'data-play': row.SessionId }));
                     td.appendChild(document.createTextNode(' '));
+                    if (row.DisplayWebRPLink) {
+                        td.appendChild(link('Play In Browser', { href: '/Recordings/RP/' + encodeURIComponent(row.SessionKey), target: '_blank' }));
+                        td.appendChild(document.createTextNode(' '));
+                    }
                     td.appendChild(link('Delete...', { 'data-popup': '/Popups/ConfirmPopup', 'data-args': 'val=' + encodeURIComponent('{' + row.SessionId + '}') + '&mode=' + RemoveSelectedSession }));
                     tr.appendChild(td);
                 });

@@ -10,7 +10,8 @@ namespace BrineLio
 {
     /// <summary>
     /// The web console application: routes ("wc" is the signed-in console, "Administration" and
-    /// "Service/{subscriptionName}" the hosted portal roots), bundles, the RC connection window, the global exception filter,
+    /// "Service/{subscriptionName}" the hosted portal roots, "RC" the in-browser connection window's launch
+    /// "{controller}/RC/{hostKey}/{0|1}" that the connection URLs popup shows), bundles, the RC connection window, the global exception filter,
     /// the PIM configuration hash check and the session registry used by back-channel logout.
     /// </summary>
     public class MvcApplication : HttpApplication
@@ -23,6 +24,7 @@ namespace BrineLio
             routes.MapRoute("wc", "wc", new { controller = "Home", action = "Index" });
             routes.MapRoute("Administration", "Administration", new { controller = "Home", action = "Root", subscriptionName = "Administration" });
             routes.MapRoute("Service", "Service/{subscriptionName}", new { controller = "Home", action = "Root" });
+            routes.MapRoute("RC", "{controller}/RC/{id}/{vOnly}", new { action = "RC" });
             routes.MapRoute("Default", "{controller}/{action}/{id}", new { controller = "Home", action = "Root", id = UrlParameter.Optional });
         }
 

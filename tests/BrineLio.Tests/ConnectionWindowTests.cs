@@ -33,6 +33,18 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void ConnectInBrowserUrlReachesTheRcAction()
+        {
+            new Console("alice@corp.example.com");
+            var request = new System.Web.HttpContext(new System.Web.Hosting.SimpleWorkerRequest("/", System.AppDomain.CurrentDomain.BaseDirectory,
+                "Hosts/RC/w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}/1", "", new System.IO.StringWriter()));
+
+            var route = System.Web.Routing.RouteTable.Routes.GetRouteData(new System.Web.HttpContextWrapper(request));
+
+            Assert.Equal("Hosts RC w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001} 1", string.Join(" ", route.Values["controller"], route.Values["action"], route.Values["id"], route.Values["vOnly"]));
+        }
+
+        [Fact]
         public void CloseOfAnUnknownConnectionIsNotFound()
         {
             Assert.Equal(404, ((HttpStatusCodeResult)Window().Close("no-such-connection", "closed")).StatusCode);

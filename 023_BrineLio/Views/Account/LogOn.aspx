@@ -9,13 +9,14 @@
         <%= Html.AntiForgeryToken() %>
         <input type="hidden" name="ct" id="ct" />
         <input type="hidden" name="co" value="0" />
-        <input type="hidden" name="wrc" value="0" />
+        <input type="hidden" name="wrc" id="wrc" value="0" />
         <input type="hidden" name="uach" value="" />
         <p>Signing in...</p>
         <noscript><button type="submit">Continue</button></noscript>
     </form>
     <script>
         document.getElementById('ct').value = -new Date().getTimezoneOffset();
+        document.getElementById('wrc').value = window.WebSocket && document.createElement('canvas').getContext ? 1 : 0; // the in-browser connection window
         document.getElementById('logon').submit();
     </script>
 </body>
