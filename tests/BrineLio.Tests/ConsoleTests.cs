@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.Mvc;
 using BrineLio.Controllers;
 using BrineLio.Core;
+using BrineLio.Models.Home;
 using Proxy.Common.Enums;
 using Proxy.Entity.Web;
 using Xunit;
@@ -58,6 +59,32 @@ namespace BrineLio.Tests
             var result = (Kendo.Mvc.UI.DataSourceResult)((JsonResult)console.Request<HomeController>("Home").SelectAudits(null)).Data;
 
             Assert.Equal(new[] { "PC-AUDIT" }, result.Data.Cast<dynamic>().Select(a => (string)a.StationName));
+        }
+
+        [Fact]
+        public void HostsWidgetShowsForAUserWhoSeesGroups()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            m_Db.Sql("INSERT INTO PrxGroup (GroupId, Name, Ordinal, GroupType) VALUES (UUID(), 'Widget group', 1, 2)");
+
+            Assert.True(((HomeGrids)((PartialViewResult)console.Request<HomeController>("Home").LoadGridWrappers()).Model).DisplayHosts);
+        }
+
+        [Fact]
+        public void HostsWidgetSortsActiveRecordingsFirst()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            HttpContext.Current.Session["BROWSERINFO"] = new Proxy.Entity.Common.BrowserInfo(); // as the session bootstrap leaves it
+            m_Db.Host("AA-IDLE", "key-idle-" + Guid.NewGuid());
+            Guid recording = m_Db.Host("ZZ-RECORDING", "key-rec-" + Guid.NewGuid());
+            m_Db.Sql("INSERT INTO PrxActiveRecording (Id, WorkstationId, SessionKey, IsSessionBased, StartTime, RelativeStopTime, RecordingStatus, ProcessId) " +
+                "VALUES (FLOOR(RAND() * 1000000000), @host, UUID(), 0, '2199-01-01', 0, 1, UUID())", "@host", recording.ToString());
+
+            var result = (Kendo.Mvc.UI.DataSourceResult)((JsonResult)console.Request<HomeController>("Home").SelectHosts(null, "ActiveRecording DESC,RecordingStartTime DESC")).Data;
+
+            Assert.Equal("ZZ-RECORDING", result.Data.Cast<UserHost>().First().StationName);
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace BrineLio.Tests
             UserGroup seen = SessionUserGroupRepository.GetGroupById(user, UserCategoryEnum.Master, group, true);
             Assert.Equal(1, seen.HostCount);
             Assert.True(seen.IsGWAAccessAllowed);
-            Assert.Equal(1, SessionUserGroupRepository.GetUserGroupCount(user));
+            Assert.Equal(1, SessionUserGroupRepository.GetUserGroupCount(user, UserCategoryEnum.Master, false, false));
         }
     }
 }

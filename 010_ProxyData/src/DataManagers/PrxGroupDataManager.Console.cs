@@ -25,12 +25,6 @@ namespace Proxy.Data
             return groups;
         }
 
-        /// <summary>The number of groups listed for the account of the token.</summary>
-        public int GetUserGroupCount(int tokenId)
-        {
-            return m_Db.Query("SELECT COUNT(*) FROM (" + UserGroups + ") t", r => Convert.ToInt32(r.GetValue(0)), "@token", tokenId)[0];
-        }
-
         private static UserGroup ReadGroup(IDataRecord r)
         {
             return new UserGroup

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Proxy.Common.Enums;
 using Proxy.Entity.Web;
 
@@ -9,11 +10,21 @@ namespace Proxy.Data
     /// <summary>
     /// The web console's host lists. A user sees every host when allHosts is set, else the hosts
     /// listed for its account (PrxUserHost rows under the account name of its token). Null filters
-    /// are not applied; text filters match a part of the column.
+    /// are not applied; text filters match a part of the column. The sort is a list of "Member [ASC|DESC]" (the dashboard's
+    /// sorts: the host's latest master connection, its reverse connection, its recording in progress); an unknown member sorts by station name.
     /// </summary>
     public partial class PrxHostDataManager
     {
-        private static readonly string[] SortColumns = { "StationName", "MachineName", "IpAddress", "HostKey", "HostVersion", "LoggedInUser", "LastConnect", "LastUpdate" };
+        private const string ReverseConnection = "FROM PrxActiveHostConnection c WHERE c.WorkstationId = h.HostId AND c.IsControlConnection = 1)";
+        private const string Recording = "FROM PrxActiveRecording r WHERE r.WorkstationId = h.HostId)";
+        private static readonly Dictionary<string, string> SortColumns = new Dictionary<string, string>
+        {
+            ["StationName"] = "w.StationName", ["MachineName"] = "w.MachineName", ["IpAddress"] = "w.IpAddress", ["HostKey"] = "w.HostKey",
+            ["HostVersion"] = "w.HostVersion", ["LoggedInUser"] = "w.LoggedInUser", ["LastConnect"] = "h.LastConnect", ["LastUpdate"] = "h.LastUpdate",
+            ["StartTime"] = "(SELECT MAX(m.StartTime) FROM PrxActiveMaster m WHERE m.HostKey = w.HostKey)",
+            ["ReverseConnect"] = "EXISTS (SELECT 1 " + ReverseConnection, ["ReverseConnectTime"] = "(SELECT MAX(c.StartTime) " + ReverseConnection,
+            ["ActiveRecording"] = "EXISTS (SELECT 1 " + Recording, ["RecordingStartTime"] = "(SELECT MAX(r.StartTime) " + Recording
+        };
 
         public List<ProxyHost> GetUserHosts(int tokenId, bool allHosts, Guid? groupId, Guid? hostId, string hostKey, string hostPin,
             string stationName, string machineName, string ipAddress, string loggedInUser, string hostVersion,
@@ -31,8 +42,9 @@ namespace Proxy.Data
                 "@take", rowsPerPage > 0 ? rowsPerPage : int.MaxValue, "@skip", rowsPerPage > 0 ? Math.Max(pageNumber - 1, 0) * rowsPerPage : 0 };
 
             int total = totalCount = m_Db.Query("SELECT COUNT(*)" + where, r => Convert.ToInt32(r.GetValue(0)), values)[0];
-            string order = Array.IndexOf(SortColumns, sortMember) >= 0 ? sortMember : "StationName";
-            order = (order == "LastConnect" || order == "LastUpdate" ? "h." : "w.") + order + (descending ? " DESC" : " ASC");
+            string order = string.Join(", ", (sortMember ?? "").Split(',').Select(s => s.Trim().Split(' ')).Select(s =>
+                (SortColumns.TryGetValue(s[0], out string column) ? column : "w.StationName") +
+                (s.Length > 1 ? (s[1].Equals("DESC", StringComparison.OrdinalIgnoreCase) ? " DESC" : " ASC") : descending ? " DESC" : " ASC")));
             return m_Db.Query("SELECT h.HostId, h.HostType, h.LastConnect, h.LastStatus, h.LastUpdate, h.HostHash, w.HostKey, w.StationName, w.MachineName, w.DNSName, " +
                 "w.IpAddress, w.LastKnownIpAddress, w.Protocol, w.SerialNumber, w.HostCRC, w.HostVersion, w.OperatingSystem, w.MacAddress, w.HostCaps, w.GpxFlags, " +
                 "w.IsKnownGateway, w.IsManaged, w.IsRunning, w.IsSharedSecret, w.Transience, w.LoggedInUser" + where + " ORDER BY " + order + " LIMIT @take OFFSET @skip",

@@ -795,17 +795,17 @@ namespace BrineLio.Controllers
             {
                 if (PrxContext.Current.HttpContext.Session["LOGGEDINUSERGROUPSCOUNT"] == null)
                 {                   
-                    PrxContext.Current.HttpContext.Session["LOGGEDINUSERGROUPSCOUNT"] = SessionUserGroupRepository.GetUserGroupCount(ProxyTokenId);
+                    PrxContext.Current.HttpContext.Session["LOGGEDINUSERGROUPSCOUNT"] = SessionUserGroupRepository.GetUserGroupCount(ProxyTokenId, ProxyUserCategory, IsGWAAccessAllowed, IsOperationModeHosted);
                 }
                 else if (GatewayContextNoThrow != null && GatewayContextNoThrow.RefreshUserGroups())
                 {                   
-                    PrxContext.Current.HttpContext.Session["LOGGEDINUSERGROUPSCOUNT"] = SessionUserGroupRepository.GetUserGroupCount(ProxyTokenId);
+                    PrxContext.Current.HttpContext.Session["LOGGEDINUSERGROUPSCOUNT"] = SessionUserGroupRepository.GetUserGroupCount(ProxyTokenId, ProxyUserCategory, IsGWAAccessAllowed, IsOperationModeHosted);
                 }
 
                 return (Int32)PrxContext.Current.HttpContext.Session["LOGGEDINUSERGROUPSCOUNT"];
             }
 
-            return SessionUserGroupRepository.GetUserGroupCount(ProxyTokenId);
+            return SessionUserGroupRepository.GetUserGroupCount(ProxyTokenId, ProxyUserCategory, IsGWAAccessAllowed, IsOperationModeHosted);
             
         }
 

@@ -28,12 +28,10 @@ namespace BrineLio.Models
             return Read(tokenId, SeesAll(category), groupId, null, 0, isGWAAccessAllowed).FirstOrDefault();
         }
 
-        public static int GetUserGroupCount(int tokenId)
+        /// <summary>The number of groups the user sees (GetGroupsForUser).</summary>
+        public static int GetUserGroupCount(int tokenId, UserCategoryEnum category, bool isGWAAccessAllowed, bool isOperationModeHosted)
         {
-            using (var dm = new PrxGroupDataManager())
-            {
-                return dm.GetUserGroupCount(tokenId);
-            }
+            return GetGroupsForUser(tokenId, category, isGWAAccessAllowed, isOperationModeHosted).Count;
         }
 
         private static UserGroupCollection Read(int tokenId, bool all, Guid? groupId, string groupName, int groupType, bool isGWAAccessAllowed)

@@ -35,12 +35,11 @@ namespace BrineLio.Models
         public static IEnumerable<UserHost> GetHostForGroup(UserHostSearchCriteria sc, out int totalCount, bool isOperationModeHosted)
         {
             Guid? groupId = sc.GroupId == SessionRepository.AllHostId || sc.GroupId == SessionRepository.MyHostId || sc.GroupId == Guid.Empty ? (Guid?)null : sc.GroupId;
-            string[] sort = (sc.SortExpression ?? string.Empty).Split(' ');
             using (var dm = new PrxHostDataManager())
             {
                 var hosts = dm.GetUserHosts(sc.TokenId, SeesAll(sc.UserCategory), groupId, Workstation(sc.WorkstationId), null, Filter(sc.HostPIN),
                     Filter(sc.StationName), Filter(sc.MachineName), Filter(sc.IpAddress), Filter(sc.LoggedInUser), Filter(sc.HostVersion),
-                    sort[0], sort.Length > 1 && sort[1].Equals("DESC", StringComparison.OrdinalIgnoreCase), sc.PageNumber, sc.RowsPerPage,
+                    sc.SortExpression, false, sc.PageNumber, sc.RowsPerPage,
                     sc.LocalTimeOffset, sc.DateTimeFormat, out totalCount);
                 return Encode(hosts, sc.EncodeStationName);
             }
