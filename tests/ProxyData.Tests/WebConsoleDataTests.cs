@@ -145,6 +145,18 @@ namespace ProxyData.Tests
         }
 
         [Fact]
+        public void ConnectionReportFindsTheUsersThatContainTheSearchedText()
+        {
+            Sql("INSERT INTO PrxConnectionAudit (ConnectionKey, BeginTime, UserName) VALUES ('c1', @p0, 'CORP\\\\bob'), ('c2', @p0, 'CORP\\\\alice')", true, DateTime.UtcNow.ToFileTimeUtc());
+
+            using (var reports = new PrxReportDataManager())
+            {
+                var rows = reports.GetConnectionData(0, 10, null, "bob", null, null, null, null, null, null, null, out int total, TimeSpan.Zero, "yyyy-MM-dd");
+                Assert.Equal("CORP\\bob", rows.Single().ClientUser);
+            }
+        }
+
+        [Fact]
         public void ConsoleConfigurationComesFromItsTables()
         {
             Sql("INSERT INTO PrxNetworkConfig (ConfigKey, ConfigValue) VALUES ('LocalNetworkAddresses', '10.0.0.0/8'), ('TrustedDeviceList', '10.1.1.1');" +

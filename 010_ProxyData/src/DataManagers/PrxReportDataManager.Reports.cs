@@ -7,7 +7,7 @@ namespace Proxy.Data
 {
     /// <summary>
     /// The connection, recording and licence reports. Times are FILETIME (UTC); begin/end are the user's local times
-    /// (UTC + localTimeOffset); names and addresses are LIKE patterns; null filters are not applied.
+    /// (UTC + localTimeOffset); names and addresses match where they contain the text (LIKE-escaped); null filters are not applied.
     /// </summary>
     public partial class PrxReportDataManager
     {
@@ -21,10 +21,10 @@ namespace Proxy.Data
             string ipAddress, DateTime? begin, DateTime? end, byte? status, string userName, string subscription, out int totalCount, TimeSpan localTimeOffset, string dateTimeFormat)
         {
             var result = new ProxyConnectionDataCollection();
-            result.AddRange(m_Db.Page("c.*, c.Subscription AS Tenant", "FROM PrxConnectionAudit c WHERE (@user IS NULL OR c.UserName LIKE @user) " +
-                "AND (@authority IS NULL OR c.ClientUserAuthority LIKE @authority) AND (@ip IS NULL OR c.ClientAddress LIKE @ip) " +
+            result.AddRange(m_Db.Page("c.*, c.Subscription AS Tenant", "FROM PrxConnectionAudit c WHERE (@user IS NULL OR c.UserName LIKE CONCAT('%', @user, '%')) " +
+                "AND (@authority IS NULL OR c.ClientUserAuthority LIKE CONCAT('%', @authority, '%')) AND (@ip IS NULL OR c.ClientAddress LIKE CONCAT('%', @ip, '%')) " +
                 "AND (@begin IS NULL OR c.BeginTime >= @begin) AND (@end IS NULL OR c.BeginTime <= @end) AND (@status IS NULL OR (c.Status = 0) = @status) " +
-                "AND (@app IS NULL OR c.ApplicationName LIKE @app) AND (@subscription IS NULL OR c.Subscription LIKE @subscription)",
+                "AND (@app IS NULL OR c.ApplicationName LIKE CONCAT('%', @app, '%')) AND (@subscription IS NULL OR c.Subscription LIKE CONCAT('%', @subscription, '%'))",
                 Order(sortExpression, "BeginTime DESC"), lowerBound, upperBound - lowerBound, r => new ProxyConnectionData(localTimeOffset, dateTimeFormat)
                 {
                     ClientWksId = DataManagerDb.Text(r, "ClientWksId"), ClientAppId = DataManagerDb.Text(r, "ClientAppId"),
@@ -44,10 +44,10 @@ namespace Proxy.Data
             string ipAddress, string stationName, DateTime? begin, DateTime? end, string subscription, out int totalCount, TimeSpan localTimeOffset, string gatewayName, string dateTimeFormat)
         {
             var result = new ProxyRecordingEventCollection();
-            result.AddRange(m_Db.Page("a.*, a.Subscription AS Tenant", "FROM PrxRecordingAudit a WHERE (@user IS NULL OR a.ClientUser LIKE @user) " +
-                "AND (@authority IS NULL OR a.ClientUserAuthority LIKE @authority) AND (@ip IS NULL OR a.ClientAddress LIKE @ip) " +
-                "AND (@station IS NULL OR a.StationName LIKE @station OR a.MachineName LIKE @station) AND (@begin IS NULL OR a.AuditTime >= @begin) " +
-                "AND (@end IS NULL OR a.AuditTime <= @end) AND (@subscription IS NULL OR a.Subscription LIKE @subscription)",
+            result.AddRange(m_Db.Page("a.*, a.Subscription AS Tenant", "FROM PrxRecordingAudit a WHERE (@user IS NULL OR a.ClientUser LIKE CONCAT('%', @user, '%')) " +
+                "AND (@authority IS NULL OR a.ClientUserAuthority LIKE CONCAT('%', @authority, '%')) AND (@ip IS NULL OR a.ClientAddress LIKE CONCAT('%', @ip, '%')) " +
+                "AND (@station IS NULL OR a.StationName LIKE CONCAT('%', @station, '%') OR a.MachineName LIKE CONCAT('%', @station, '%')) AND (@begin IS NULL OR a.AuditTime >= @begin) " +
+                "AND (@end IS NULL OR a.AuditTime <= @end) AND (@subscription IS NULL OR a.Subscription LIKE CONCAT('%', @subscription, '%'))",
                 Order(sortExpression, "AuditTime DESC"), lowerBound, upperBound - lowerBound, r => new ProxyRecordingEvent(localTimeOffset, dateTimeFormat)
                 {
                     RecordingId = DataManagerDb.Long(r, "Id"), RecordingFile = DataManagerDb.Text(r, "RecordingFile") ?? string.Empty,
@@ -68,10 +68,10 @@ namespace Proxy.Data
             DateTime? begin, DateTime? end, int eventId, string subscription, out int totalCount, TimeSpan localTimeOffset, string dateTimeFormat)
         {
             var result = new ProxyLicenseEventCollection();
-            result.AddRange(m_Db.Page("l.*, l.Subscription AS Tenant", "FROM PrxLicenseEvent l WHERE (@user IS NULL OR l.ClientUser LIKE @user) " +
-                "AND (@authority IS NULL OR l.ClientUserAuthority LIKE @authority) AND (@ip IS NULL OR l.ClientAddress LIKE @ip) " +
+            result.AddRange(m_Db.Page("l.*, l.Subscription AS Tenant", "FROM PrxLicenseEvent l WHERE (@user IS NULL OR l.ClientUser LIKE CONCAT('%', @user, '%')) " +
+                "AND (@authority IS NULL OR l.ClientUserAuthority LIKE CONCAT('%', @authority, '%')) AND (@ip IS NULL OR l.ClientAddress LIKE CONCAT('%', @ip, '%')) " +
                 "AND (@begin IS NULL OR l.LicenseExceedTime >= @begin) AND (@end IS NULL OR l.LicenseExceedTime <= @end) " +
-                "AND (@event <= 0 OR l.EventId = @event) AND (@subscription IS NULL OR l.Subscription LIKE @subscription)",
+                "AND (@event <= 0 OR l.EventId = @event) AND (@subscription IS NULL OR l.Subscription LIKE CONCAT('%', @subscription, '%'))",
                 Order(sortExpression, "LicenseExceedTime DESC"), pageIndex * pageSize, pageSize, r => new ProxyLicenseEvent(localTimeOffset, dateTimeFormat)
                 {
                     LicenseEventId = DataManagerDb.Long(r, "LicenseEventId"), ClientWksId = DataManagerDb.Text(r, "ClientWksId"), ClientAppId = DataManagerDb.Text(r, "ClientAppId"),

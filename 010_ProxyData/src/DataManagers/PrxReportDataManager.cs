@@ -15,7 +15,7 @@ namespace Proxy.Data
         /// <summary>
         /// Events of rows [lowerBound, upperBound), newest first unless sortExpression says otherwise, matching every filter given
         /// (null: any). begin/end are the user's local times (UTC + localTimeOffset); status true keeps successful events;
-        /// serviceFlags lists HostService numbers ("1,2,3"); names and addresses are LIKE patterns.
+        /// serviceFlags lists HostService numbers ("1,2,3"); names and addresses match where they contain the text (LIKE-escaped).
         /// </summary>
         public ProxyEventDataCollection GetEventData(int lowerBound, int upperBound, string sortExpression, string clientUser, string clientUserAuthority, string ipAddress,
             DateTime? begin, DateTime? end, bool? status, string stationName, string serviceFlags, string protocol, string port, string subscription,
@@ -25,10 +25,10 @@ namespace Proxy.Data
                 string.Join(",", serviceFlags.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).Select(int.Parse));
             var result = new ProxyEventDataCollection();
             int total = 0;
-            result.AddRange(m_Db.Page("e.*", "FROM PrxEventAudit e WHERE (@user IS NULL OR e.ClientUser LIKE @user OR e.MasterUser LIKE @user) " +
-                "AND (@authority IS NULL OR e.ClientUserAuthority LIKE @authority) AND (@ip IS NULL OR e.ClientAddress LIKE @ip) " +
+            result.AddRange(m_Db.Page("e.*", "FROM PrxEventAudit e WHERE (@user IS NULL OR e.ClientUser LIKE CONCAT('%', @user, '%') OR e.MasterUser LIKE CONCAT('%', @user, '%')) " +
+                "AND (@authority IS NULL OR e.ClientUserAuthority LIKE CONCAT('%', @authority, '%')) AND (@ip IS NULL OR e.ClientAddress LIKE CONCAT('%', @ip, '%')) " +
                 "AND (@begin IS NULL OR e.StartTime >= @begin) AND (@end IS NULL OR e.StartTime <= @end) AND (@status IS NULL OR e.ConnectionStatus = @status) " +
-                "AND (@station IS NULL OR e.StationName LIKE @station OR e.MachineName LIKE @station) AND (@services IS NULL OR FIND_IN_SET(e.EventType, @services) > 0) " +
+                "AND (@station IS NULL OR e.StationName LIKE CONCAT('%', @station, '%') OR e.MachineName LIKE CONCAT('%', @station, '%')) AND (@services IS NULL OR FIND_IN_SET(e.EventType, @services) > 0) " +
                 "AND (@protocol IS NULL OR e.Protocol = @protocol) AND (@port IS NULL OR e.Port = @port) AND (@subscription IS NULL OR e.Subscription = @subscription)",
                 !string.IsNullOrEmpty(sortExpression) && s_OrderBy.IsMatch(sortExpression) ? sortExpression : "e.StartTime DESC",
                 lowerBound, upperBound - lowerBound, r => new ProxyEventData(localTimeOffset, dateTimeFormat)
