@@ -78,8 +78,8 @@ namespace ProxyGWCSvc.Tests
         public void AuditTransformThenCleanupOfOldRows()
         {
             long old = DateTime.UtcNow.AddMonths(-4).ToFileTimeUtc(), recent = DateTime.UtcNow.ToFileTimeUtc();
-            TestDb.Scalar("INSERT INTO PrxAuditLog (AuditTime, EventType, ConnectionKey, UserName, ClientAddress) VALUES " +
-                $"({old}, 1, 'old', 'a', '127.0.0.1'), ({old + 10}, 2, 'old', NULL, NULL), ({recent}, 1, 'new', 'b', '127.0.0.1')");
+            TestDb.Scalar("INSERT INTO PrxAuditLog (AuditTime, EventType, ConnectionKey, UserName, ClientAddress, ApplicationName, ClientUserAuthority, Subscription) VALUES " +
+                $"({old}, 1, 'old', 'a', '127.0.0.1', NULL, NULL, NULL), ({old + 10}, 2, 'old', NULL, NULL, NULL, NULL, NULL), ({recent}, 1, 'new', 'b', '127.0.0.1', 'Master', 'CORP', 'Contoso')");
             var transform = new AuditTransformManager();
             transform.InitializeAuditTransform();
             try
@@ -91,7 +91,7 @@ namespace ProxyGWCSvc.Tests
                 transform.ClearTimer();
             }
             Assert.Equal(1, TestDb.Count("PrxConnectionAudit", $"ConnectionKey = 'old' AND EndTime = {old + 10}"));
-            Assert.Equal(1, TestDb.Count("PrxConnectionAudit", "ConnectionKey = 'new' AND EndTime IS NULL"));
+            Assert.Equal(1, TestDb.Count("PrxConnectionAudit", "ConnectionKey = 'new' AND EndTime IS NULL AND ApplicationName = 'Master' AND ClientUserAuthority = 'CORP' AND Subscription = 'Contoso'"));
 
             var cleanup = new AuditCleanupManager();
             cleanup.InitializeAuditCleanup();

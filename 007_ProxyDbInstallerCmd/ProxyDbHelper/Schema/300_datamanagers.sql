@@ -52,11 +52,12 @@ CREATE OR REPLACE PROCEDURE PrxAuditTransform()
 BEGIN
   DECLARE lastId BIGINT;
   SELECT IFNULL(MAX(Id), 0) INTO lastId FROM PrxAuditLog WHERE IsTransformed = 0;
-  INSERT INTO PrxConnectionAudit (ConnectionKey, BeginTime, UserName, ClientAddress, ClientAddressSortable, HostKey, Status)
-    SELECT ConnectionKey, AuditTime, UserName, ClientAddress, IFNULL(HEX(INET6_ATON(ClientAddress)), ''), HostKey, Status
+  INSERT INTO PrxConnectionAudit (ConnectionKey, BeginTime, UserName, ClientAddress, ClientAddressSortable, HostKey, Status, ApplicationName, ClientUserAuthority, Subscription)
+    SELECT ConnectionKey, AuditTime, UserName, ClientAddress, IFNULL(HEX(INET6_ATON(ClientAddress)), ''), HostKey, Status, ApplicationName, ClientUserAuthority, Subscription
     FROM PrxAuditLog WHERE IsTransformed = 0 AND Id <= lastId AND EventType = 1 AND ConnectionKey IS NOT NULL
   ON DUPLICATE KEY UPDATE BeginTime = VALUES(BeginTime), UserName = VALUES(UserName), ClientAddress = VALUES(ClientAddress),
-    ClientAddressSortable = VALUES(ClientAddressSortable), HostKey = VALUES(HostKey), Status = VALUES(Status);
+    ClientAddressSortable = VALUES(ClientAddressSortable), HostKey = VALUES(HostKey), Status = VALUES(Status),
+    ApplicationName = VALUES(ApplicationName), ClientUserAuthority = VALUES(ClientUserAuthority), Subscription = VALUES(Subscription);
   UPDATE PrxConnectionAudit c JOIN PrxAuditLog l ON l.ConnectionKey = c.ConnectionKey
     SET c.EndTime = l.AuditTime, c.Status = l.Status
     WHERE l.IsTransformed = 0 AND l.Id <= lastId AND l.EventType = 2;
