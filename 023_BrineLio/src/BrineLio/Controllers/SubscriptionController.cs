@@ -1822,7 +1822,7 @@ namespace BrineLio.Controllers
     /// </summary>
     /// <param name="accountName">Account name</param>
     /// <param name="groupName">Subscription name</param>
-    /// <param name="userCategory">User category (6=Admin, 2=User)</param>
+    /// <param name="userCategory">User category (SubscriptionAdmin or SubscriptionUser)</param>
     /// <returns></returns>
     public ActionResult AccountDetails(string accountName, string groupName, int userCategory)
     {
@@ -1841,7 +1841,7 @@ namespace BrineLio.Controllers
           PIMInterface_v11 api = SiteManager.GetPIMInterface();
           ApiResult<DirectoryUserInfo> detailsResult = api.GetUserDetailsInDirectory(accountName);
 
-          string accountType = userCategory == 6 ? "Subscription Admin" : "Subscription User";
+          string accountType = userCategory == (int)UserCategoryEnum.SubscriptionAdmin ? "Subscription Admin" : "Subscription User";
 
           var detail = new DetailDisplay();
           detail.BtnDisplay = string.Empty;
