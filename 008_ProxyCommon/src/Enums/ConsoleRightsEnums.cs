@@ -7,7 +7,16 @@ namespace Proxy.Common.Enums
     {
         DELETE = 0x00010000,
         READ_DAC = 0x00020000,
-        WRITE_DAC = 0x00040000
+        WRITE_DAC = 0x00040000,
+        WRITE_OWNER = 0x00080000
+    }
+
+    /// <summary>The console's own rights on the gateway's settings (SettingsRights has none of them): the Accounts and Identities pages.</summary>
+    public enum GatewaySettingsRightsKey
+    {
+        ReadAccounts = 0x00100000,
+        WriteAccounts = 0x00200000,
+        ReadIdentities = 0x00400000
     }
 
     /// <summary>Rights on the gateway's data (GatewayRights); the gateway has one right for host groups.</summary>

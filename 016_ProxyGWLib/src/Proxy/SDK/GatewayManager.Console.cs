@@ -57,7 +57,7 @@ namespace Proxy.SDK
         public string Subscription => IsUp ? User.subscription : null;
         public string GatewayDisplayName => IsUp ? User.gatewayName : GatewayName;
 
-        /// <summary>The rights of every gateway security object, as the SDK's rights enums define them.</summary>
+        /// <summary>The rights of every gateway security object, as the SDK's rights enums define them, with the standard rights (and the console's own on the settings).</summary>
         public ProxyRightsList GatewayRightsList => m_RightsList ?? (m_RightsList = BuildRightsList(this));
 
         /// <summary>The gateway's security objects, for the signed-in user (maxAccess is the user's).</summary>
@@ -251,15 +251,17 @@ namespace Proxy.SDK
             var list = new GatewayRightsList(owner);
             Type[] kinds = { typeof(GatewayRights), typeof(SettingsRights), typeof(OperationRights), typeof(ProxyGWLib.GroupRights), typeof(ProxyGWLib.HostRights), typeof(ProxyGWLib.SessionRights), typeof(ProxyGWLib.AutoRecordingRights) };
             for (int i = 0; i < kinds.Length; i++)
-                foreach (var right in RightsOf(kinds[i], kinds[i].Name, i))
+                foreach (var right in RightsOf(kinds[i], kinds[i].Name, i).Concat(RightsOf(typeof(StandardRightsKey), kinds[i].Name, i)))
                     list.Add(right);
+            foreach (var right in RightsOf(typeof(GatewaySettingsRightsKey), typeof(SettingsRights).Name, 1))
+                list.Add(right);
             return list;
         }
 
         /// <summary>One item per value of a rights enum (older all-rights masks left out); one-bit values are the specific rights.</summary>
         internal static IEnumerable<ProxyRightsListItem> RightsOf(Type rights, string typeName, int typeId)
         {
-            return Enum.GetNames(rights).Where(n => !n.Contains("_") && !n.EndsWith("AllRights")).Select(n =>
+            return Enum.GetNames(rights).Where(n => !n.EndsWith("AllRights")).Select(n =>
             {
                 int mask = Convert.ToInt32(Enum.Parse(rights, n));
                 return new ProxyRightsListItem { RightName = n, RightTypeName = typeName, BitMask = mask, IsSpecific = (mask & (mask - 1)) == 0, RightTypeId = typeId };
