@@ -12,6 +12,8 @@
             .then(function (r) { return r.text(); })
             .then(function (t) { if (t === 'logoff') { location.href = '/Logon/LogOut'; } return JSON.parse(t); });
     }
+    // Each group's context menu (CM) as the tree gives it: Permissions... is offered where it holds Security.
+    var menus = {};
     function text(tag, value) { var e = document.createElement(tag); e.textContent = value == null ? '' : value; return e; }
     // [label, attribute, action, fields from the row's host key / id / the group, or '=' a value, GET]
     var actions = [
@@ -53,6 +55,7 @@
         document.querySelectorAll('#groupActions [data-group-id]').forEach(function (b) { b.setAttribute('data-group-id', groupId); });
         document.querySelectorAll('#groupActions [data-parent-group-id]').forEach(function (b) { b.setAttribute('data-parent-group-id', groupId); });
         document.querySelectorAll('#groupActions [data-args^="groupId="]').forEach(function (b) { b.setAttribute('data-args', 'groupId=' + groupId); });
+        document.querySelector('#groupActions [data-action="/Security/GroupSecurity"]').hidden = (menus[groupId] || '').indexOf('"Security"') < 0;
         post('/Hosts/SelectHostForGroup', { groupId: groupId, page: 1, pageSize: 50 }).then(function (json) {
             table.innerHTML = '';
             var head = table.insertRow();
@@ -66,6 +69,7 @@
     }
     function tree(list, nodes) {
         (nodes || []).forEach(function (n) {
+            menus[n.Id || n.id] = n.CM;
             var li = text('li', n.Text || n.text);
             li.onclick = function (e) { e.stopPropagation(); hosts(n.Id || n.id); };
             list.appendChild(li);
@@ -122,6 +126,5 @@
         settings(box, settingsForm(box.querySelector('form')));
     }).observe(document.getElementById('popup'), { childList: true, subtree: true });
     var group = document.getElementById('hosts').getAttribute('data-group');
-    post('/Hosts/SelectGroups', { groupId: group, clearCache: false }).then(function (json) { tree(document.getElementById('groups'), json.Data || json); });
-    hosts(group);
+    post('/Hosts/SelectGroups', { groupId: group, clearCache: false }).then(function (json) { tree(document.getElementById('groups'), json.Data || json); hosts(group); });
 })();

@@ -987,10 +987,10 @@ namespace BrineLio.Controllers
             group.ModifyPermission = (group.IsGroupTypeAllHosts || group.IsGroupTypeNormal || group.IsGroupTypeAD) && GatewayContext.SecurityManager.CheckPermission((int)GatewayDataRightsKey.ManageHostGroups, group.GroupMaxAccess);
             group.MovePermission = (group.IsGroupTypeNormal || group.IsGroupTypeAD) && GatewayContext.SecurityManager.CheckPermission((int)GatewayDataRightsKey.ManageHostGroups, group.GroupMaxAccess);
             group.DeletePermission = showDelete && GatewayContext.SecurityManager.CheckPermission((int)StandardRightsKey.DELETE, group.GroupMaxAccess);
-            group.SecurityPermission =
+            group.SecurityPermission = GatewayContext.ProxyGatewayManager.HasGroup(group.GroupId) && (
                 GatewayContext.SecurityManager.CheckPermission((int)StandardRightsKey.READ_DAC, group.GroupMaxAccess) ||
                 GatewayContext.SecurityManager.CheckPermission((int)StandardRightsKey.READ_DAC, group.SessionMaxAccess) ||
-                GatewayContext.SecurityManager.CheckPermission((int)StandardRightsKey.READ_DAC, group.HostMaxAccess);
+                GatewayContext.SecurityManager.CheckPermission((int)StandardRightsKey.READ_DAC, group.HostMaxAccess));
 
             StringBuilder sb = new StringBuilder();
             if (group.AddPermission)
