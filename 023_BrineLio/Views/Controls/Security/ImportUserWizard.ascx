@@ -27,7 +27,8 @@
         </select></label>
     </fieldset>
     <fieldset <%= Model.StepNumber == 3 ? "" : "hidden" %>>
-        <label>Groups (ids, comma-separated) <input name="selectedGroups" value="<%: Model.GroupIdString %>" /></label>
+        Groups: <span class="group-names"><%: Model.GroupsList != null && Model.GroupsList.DisplayList.Count > 0 ? Model.GroupName : "none" %></span>
+        <input type="hidden" name="selectedGroups" value="<%: Model.GroupsList != null ? Model.GroupsList.GroupIdString : "" %>" />
         <input type="hidden" name="groupList" value="<%: Model.GroupIdString %>" />
     </fieldset>
     <fieldset <%= Model.StepNumber == 4 ? "" : "hidden" %>>
@@ -37,7 +38,7 @@
     <button type="button" class="<%: Model.Previous %>" <%= Model.Previous == "k-state-disabled" ? "disabled" : "" %>
         onclick="var f=this.form;f.src.value='previous';importWizardStep(f)">Previous</button>
     <button type="button" onclick="var f=this.form;f.src.value='next';importWizardStep(f)"><%: Model.NextButtonText %></button>
-    <button type="button" onclick="var f=this.form;fetch('/Accounts/CancelImportWizardStep',{method:'POST',credentials:'same-origin',body:new URLSearchParams({__RequestVerificationToken:f.__RequestVerificationToken.value})});f.remove()">Cancel</button>
+    <button type="button" onclick="var f=this.form;fetch('/Accounts/CancelImportWizardStep',{method:'POST',credentials:'same-origin',body:new URLSearchParams({__RequestVerificationToken:f.__RequestVerificationToken.value})});f.parentNode.remove()">Cancel</button>
     <script>
         window.importWizardStep = window.importWizardStep || function (f) {
             var saving = f.step.value === '5' && f.src.value === 'next';
@@ -46,8 +47,15 @@
                     if (j.status !== 'ok') { alert(j.firstparam); return; }
                     if (saving) { f.remove(); location.reload(); return; }
                     return fetch('/Accounts/LoadImportWizardStep', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams({ __RequestVerificationToken: f.__RequestVerificationToken.value }) })
-                        .then(function (r) { return r.text(); }).then(function (h) { f.outerHTML = h; });
+                        .then(function (r) { return r.text(); }).then(function (h) { f.parentNode.innerHTML = h; });
                 });
         };
+        // The groups step's picker (UserCategoryGroup, on the step's GroupsList) tells the checked groups.
+        window.importWizardGroups = window.importWizardGroups || document.addEventListener('groupsselected', function (e) {
+            var f = document.getElementById('importUserWizard');
+            f.selectedGroups.value = e.detail;
+            f.querySelector('.group-names').textContent = Array.prototype.map.call(e.target.querySelectorAll('ul input:checked'), function (i) { return i.parentNode.textContent.trim(); }).join(', ') || 'none';
+        }) || true;
     </script>
 </form>
+<% if (Model.StepNumber == 3 && Model.GroupsList != null) Html.RenderPartial("~/Views/Controls/Popups/UserCategoryGroup.ascx", Model.GroupsList); %>
