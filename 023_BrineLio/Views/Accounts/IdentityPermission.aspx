@@ -23,11 +23,11 @@
         </form>
         <% if ((ViewData["IdentityId"] as int?) > 0) { %>
         <h3>Gateway</h3>
-        <table data-read="/Accounts/GetGatewayPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="AccountName,AceTypeText,DataRightsDisplay,SettingRightsDisplay,OperationRightsDisplay"></table>
+        <table data-read="/Accounts/GetGatewayPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="DataRightsDisplay,SettingRightsDisplay,OperationRightsDisplay"></table>
         <h3>Groups</h3>
-        <table data-read="/Accounts/GetGroupPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="GroupName,AccountName,AceTypeText,GroupRightsDisplay,HostRightsDisplay,SessionRightsDisplay"></table>
+        <table data-read="/Accounts/GetGroupPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="GroupName,ParentName,GroupRightsDisplay,HostRightsDisplay,SessionRightsDisplay"></table>
         <h3>Hosts</h3>
-        <table data-read="/Accounts/GetHostPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="StationName,AccountName,AceTypeText,HostRightsDisplay,SessionRightsDisplay"></table>
+        <table data-read="/Accounts/GetHostPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="HostName,ParentName,HostRightsDisplay,SessionRightsDisplay"></table>
         <% } %>
         <script>
             function findAccounts(text) {

@@ -20,7 +20,9 @@ namespace BrineLio.Models
             UserGroupCollection groups;
             using (var dm = new PrxGroupDataManager())
                 groups = dm.GetUserGroups(0, true, null, null, 0);
-            foreach (UserGroup group in groups)
+            var gateway = ((BrineLio.Core.GatewayContext)BrineLio.Core.PrxContext.Current.HttpContext.Session["GATEWAYCONTEXT"]).ProxyGatewayManager;
+            // A console folder has no security on the gateway.
+            foreach (UserGroup group in groups.Cast<UserGroup>().Where(g => gateway.HasGroup(g.GroupId)))
             {
                 GroupSecurity gs = GetGroupSecurity(group.GroupId, locale);
                 var g = Of(gs.GroupRights, sid, inherited);
