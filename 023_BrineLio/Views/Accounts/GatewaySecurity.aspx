@@ -15,7 +15,7 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>Gateway Security</h2>
-        <table id="gatewaysecurity" data-read="/Accounts/GetGatewaySecurity" data-args="" data-columns="AccountName,AccountAuthority,AccountTypeDisplay,AceTypeText,DataRightsDisplay,SettingRightsDisplay,OperationRightsDisplay"
+        <table id="gatewaysecurity" data-read="/Accounts/GetGatewaySecurity" data-args="" data-columns="AccountName,AccountImage,AceTypeText,DataRightsDisplay,SettingRightsDisplay,OperationRightsDisplay"
             data-edit="/Security/GatewaySecurityACEPopup" data-edit-args="uniqueId={UniqueId}" data-remove="/Security/RemoveGatewayAce" data-remove-args="identityId={IdentityId}"></table>
         <a href="#" class="<%: ViewData["AddGatewayAcePermission"] %>" data-action="/Security/AddNewGatewayACEPopup">Add...</a>
     </main>
