@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
 using BrineLio.Controllers;
@@ -33,6 +34,11 @@ namespace BrineLio.Tests
                 return dm.GetUserGroups(0, true, group, null, 0).Single().HostCount;
         }
 
+        /// <summary>The host grid's rows of the group, as the Hosts page asks for them.</summary>
+        private static IEnumerable<Proxy.Entity.Web.UserHost> Rows(Console console, Guid group) =>
+            ((DataSourceResult)((JsonResult)console.Request<HostsController>("Hosts").SelectHostForGroup(group, new DataSourceRequest { PageSize = 10 },
+                null, null, null, null, null, null, null, null, null, null)).Data).Data.Cast<Proxy.Entity.Web.UserHost>();
+
         [Fact]
         public void HostGridListsTheGroupsHostsFromTheDatabase()
         {
@@ -43,10 +49,21 @@ namespace BrineLio.Tests
             System.Web.HttpContext.Current.Session["BROWSERINFO"] = new Proxy.Entity.Common.BrowserInfo(); // as the session bootstrap leaves it
             m_Db.Sql("INSERT INTO PrxGroupMember (GroupId, HostId) VALUES (@g, @h)", "@g", group.ToString(), "@h", host.ToString());
 
-            var json = console.Request<HostsController>("Hosts").SelectHostForGroup(group, new DataSourceRequest { PageSize = 10 },
-                null, null, null, null, null, null, null, null, null, null);
+            Assert.Equal(new[] { "PC-GRID" }, Rows(console, group).Select(h => h.StationName));
+        }
 
-            Assert.Equal(new[] { "PC-GRID" }, ((DataSourceResult)((JsonResult)json).Data).Data.Cast<dynamic>().Select(h => (string)h.StationName));
+        [Fact]
+        public void AHeadlessHostRowOffersTheInBrowserLinksToAUserWithConnectRightsOnIt()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Guid group = Group("Headless group"), host = m_Db.Host("LAB01-HEADLESS", "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}");
+            m_Db.Sql("UPDATE PrxWorkstation SET HostCaps = @caps WHERE HostId = @h; INSERT INTO PrxGroupMember (GroupId, HostId) VALUES (@g, @h)",
+                "@caps", (int)HostCapabilityTypeEnum.Headless, "@g", group.ToString(), "@h", host.ToString());
+            System.Web.HttpContext.Current.Session["BROWSERINFO"] = new Proxy.Entity.Common.BrowserInfo();
+            System.Web.HttpContext.Current.Session["WEBRCREADY"] = true; // the sign-in posted wrc=1
+
+            Assert.True(Rows(console, group).Single().DisplayWebRCLink);
         }
 
         [Fact]

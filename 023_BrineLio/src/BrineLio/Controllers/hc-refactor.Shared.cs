@@ -1108,6 +1108,15 @@ namespace BrineLio.Controllers
 
         protected UserHost ApplyUserHostSecurity(UserHost host)
         {
+            // The signed-in user's rights on the host, from the gateway; a host the gateway no longer
+            // holds (the database lists it still) grants none.
+            try
+            {
+                ProxyHostSecurity rights = HostAccess(host.HostKey);
+                host.HostMaxAccess = rights.HostMaxAccess;
+                host.SessionMaxAccess = rights.SessionMaxAccess;
+            }
+            catch (KeyNotFoundException) { }
             if (IsLimitedAdministrator || IsLimitedSubAdmin)
             {
                 // Limited administrators never get security, connect or delete rights on a host.
