@@ -13,7 +13,7 @@
     <label><input type="radio" name="rbHodContextMode" value="persist" <%= Model.HodContextMode.Value == Proxy.Common.Enums.HodContextMode.persist ? "checked" : "" %> /> persist</label>
     </fieldset>
     <p>Additional gateways: <%: Model.HodAdditionalGateways.Value %> <button type="button" data-popup="/Configuration/AdditionalGatewaysPopup">Edit...</button></p>
-    <label>Station name <input name="txtHodStationName" value="<%: Model.HodStationName.Value %>" /></label>
+    <label>Station name <input name="txtHodStationName" value="<%: Model.HodStationName.Value %>" data-encode /></label>
     <fieldset><legend>Permission to connect</legend>
     <label><input type="radio" name="rbHodPermToConnect" value="None" <%= Model.HodPermissionToConnect.Value == Proxy.Common.Enums.HostPermission.None ? "checked" : "" %> /> None</label>
     <label><input type="radio" name="rbHodPermToConnect" value="Granted" <%= Model.HodPermissionToConnect.Value == Proxy.Common.Enums.HostPermission.Granted ? "checked" : "" %> /> Granted</label>
@@ -21,8 +21,8 @@
     </fieldset>
     <label>Permission timeout (seconds) <input name="ddlHodPermToConnectTimeout" value="<%= Model.HodPermissionToConnectTimeout.Value %>" /></label>
     <label><input type="checkbox" name="rbHodLockWorkstation" value="true" <%= Model.HodLockWorkstationOnDefault.Value ? "checked" : "" %> /><input type="hidden" name="rbHodLockWorkstation" value="false" /> Lock the workstation on disconnect</label>
-    <label>Tag name <input name="txtHodTagName" value="<%: tag[0] %>" /></label>
-    <label>Tag value <input name="txtHodTagValue" value="<%: tag.Length > 1 ? tag[1] : "" %>" /></label>
+    <label>Tag name <input name="txtHodTagName" value="<%: tag[0] %>" data-encode /></label>
+    <label>Tag value <input name="txtHodTagValue" value="<%: tag.Length > 1 ? tag[1] : "" %>" data-encode /></label>
     <fieldset><legend>Host services</legend>
     <label><input type="checkbox" name="cbIC" value="true" <%= (Model.HodHostServicesEnabled.Value & Proxy.Common.Enums.HostServicesEnabled.TransferInitiate) != 0 ? "checked" : "" %> /><input type="hidden" name="cbIC" value="false" /> Transfer initiate</label>
     <label><input type="checkbox" name="cbFT" value="true" <%= (Model.HodHostServicesEnabled.Value & Proxy.Common.Enums.HostServicesEnabled.FileTransfer) != 0 ? "checked" : "" %> /><input type="hidden" name="cbFT" value="false" /> File transfer</label>
