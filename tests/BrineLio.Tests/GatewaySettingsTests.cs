@@ -18,9 +18,11 @@ namespace BrineLio.Tests
     {
         private readonly GatewayDataCopy m_Gateway = new GatewayDataCopy();
         private readonly Console m_Console = new Console("alice@corp.example.com");
+        private readonly Database m_Db;
 
-        public GatewaySettingsTests()
+        public GatewaySettingsTests(Database db)
         {
+            m_Db = db;
             m_Console.SignIn();
         }
 
@@ -65,6 +67,22 @@ namespace BrineLio.Tests
             ProxySetting read = SessionConfigurationRepository.GetGatewaySetting("en-US", "Proxy");
             Assert.True(read.AutoRecordingEnabled.Value);
             Assert.Equal("{5C11BD82-CFAA-11DE-847B-005056C00008}", read.AutoRecordingGroups.Value);
+        }
+
+        [Fact]
+        public void AutoRecordingTurnedOnWithNoGroupIsReadBackWithTheGroupsToChoose()
+        {
+            m_Db.Sql("INSERT IGNORE INTO PrxGroup (GroupId, Name, Ordinal, GroupType) VALUES ('a1000000-0000-4000-8000-000000000002', 'Lab', 2, 0)");
+            var console = new Console("sysadmin@corp.example.com");
+            console.SignIn();
+            ConfigurationController Page() => console.Request<ConfigurationController>("Configuration");
+            Page().CancelUpdateSettings();
+            Page().UpdateAutoRecordingSettings(true, "");
+            Page().CancelUpdateSettings();
+
+            AutoRecordingGroupsList groups = ((ProxySetting)console.Session["GatewaySettings"]).AutoRecordingGroups;
+            Assert.Equal("", groups.GroupsDisplayList);
+            Assert.Contains(groups.GroupsList, g => g.GroupName == "Lab");
         }
 
         [Fact]

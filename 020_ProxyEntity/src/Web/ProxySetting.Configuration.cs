@@ -80,13 +80,13 @@ namespace Proxy.Entity.Web
     {
         private string displayList;
 
-        /// <summary>Lists the user's groups for the dialog and names the recorded ones; false when a recorded group is not among them.</summary>
+        /// <summary>Lists the user's groups for the dialog and names the recorded ones (none when no group is recorded); false when a recorded group is not among them.</summary>
         public bool TranslateGroupIdToNames(UserGroupCollection userGroups)
         {
             GroupsList = new GroupsListItemCollection();
             foreach (UserGroup g in userGroups)
                 GroupsList.Add(new GroupsListItem(g.GroupId, g.GroupNameWithParentPath ?? g.GroupName, g.GroupNameWithParentPath, (int)g.GroupType));
-            displayList = null;
+            displayList = string.Join(",", GroupsArray.Select(id => GroupsList.FirstOrDefault(i => System.Guid.TryParse(id, out var gid) && i.GroupId == gid)?.GroupName));
             return GroupsArray.All(id => { System.Guid gid; return System.Guid.TryParse(id, out gid) && GroupsList.Any(i => i.GroupId == gid); });
         }
     }
