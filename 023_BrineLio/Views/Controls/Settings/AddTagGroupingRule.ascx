@@ -5,6 +5,6 @@
     <h3><%: Model.EditRuleTitle %></h3>
     <label>Tag name <input name="txtTagName" value="<%: Model.TextOne %>" /></label>
     <label>Tag value <input name="txtTagValue" value="<%= Model.TextTwo %>" /></label>
-    <label>Group id <input name="ddlSpecificGroup" value="<%: Model.Group %>" /></label>
+    <label>Group <select name="ddlSpecificGroup"><% var i = 0; foreach (var g in (System.Collections.Generic.IEnumerable<Proxy.Entity.Web.GroupsListItem>)ViewData["GroupsList"]) { %><option value="<%: g.GroupId %>" <%= i++ == (int)ViewData["GroupsListSelectedIndex"] ? "selected" : "" %>><%: g.GroupNameWithParentPath %></option><% } %></select></label>
     <button type="submit">OK</button> <button type="button" onclick="this.form.remove()">Cancel</button>
 </form>
