@@ -32,7 +32,8 @@
         <input type="hidden" name="groupList" value="<%: Model.GroupIdString %>" />
     </fieldset>
     <fieldset <%= Model.StepNumber == 4 ? "" : "hidden" %>>
-        <label>Host id <input name="hostId" value="<%: Model.WorkstationId %>" /></label>
+        <label>Host <input value="<%: Model.StationName %>" list="wizardHosts" oninput="importWizardHosts(this)" /></label><datalist id="wizardHosts"></datalist>
+        <input type="hidden" name="hostId" value="<%: Model.WorkstationId %>" />
     </fieldset>
     <% if (Model.StepNumber == 5) { %><p>Save <%: Model.AccountName %> as <%: Model.UserCategoryDisplay %>.</p><% } %>
     <button type="button" class="<%: Model.Previous %>" <%= Model.Previous == "k-state-disabled" ? "disabled" : "" %>
@@ -48,6 +49,17 @@
                     if (saving) { f.remove(); location.reload(); return; }
                     return fetch('/Accounts/LoadImportWizardStep', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams({ __RequestVerificationToken: f.__RequestVerificationToken.value }) })
                         .then(function (r) { return r.text(); }).then(function (h) { f.parentNode.innerHTML = h; });
+                });
+        };
+        // The host step's station names come from the host search (SearchHostByName); a listed name sets hostId.
+        window.importWizardHosts = function (input) {
+            var f = input.form;
+            fetch('/Hosts/SearchHostByName', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams({ text: encodeURIComponent(input.value), managedOnly: 'true', __RequestVerificationToken: f.__RequestVerificationToken.value }) })
+                .then(function (r) { return r.json(); }).then(function (items) {
+                    var list = f.querySelector('datalist'), match = items.filter(function (i) { return i.Text === input.value; })[0];
+                    list.innerHTML = '';
+                    items.forEach(function (i) { list.appendChild(new Option(i.Text)); });
+                    f.hostId.value = match ? match.Value : '';
                 });
         };
         // The groups step's picker (UserCategoryGroup, on the step's GroupsList) tells the checked groups.
