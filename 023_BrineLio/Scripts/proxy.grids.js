@@ -4,7 +4,8 @@
 // downloads the file it names. Every POST carries the anti-forgery token. Tables that a popup brings
 // in are filled too. data-row-actions="Label|/action|field=Column;..." adds each row a link per action
 // (data-action, opened by proxy.popups.js) with the row's values as fields (a name the row does not
-// hold is the value itself).
+// hold is the value itself; a field written %name goes URI-encoded, as the actions'
+// ProxyUtils.DecodeInput expects).
 (function () {
     function post(url, body) {
         var token = document.querySelector('input[name="__RequestVerificationToken"]').value;
@@ -31,7 +32,10 @@
                     actions.forEach(function (a) {
                         var link = document.createElement('a');
                         link.href = '#'; link.textContent = a[0]; link.setAttribute('data-action', a[1]);
-                        link.setAttribute('data-args', a.slice(2).map(function (f) { var kv = f.split('='); return kv[0] + '=' + encodeURIComponent(!(kv[1] in row) ? kv[1] : row[kv[1]] == null ? '' : row[kv[1]]); }).join('&'));
+                        link.setAttribute('data-args', a.slice(2).map(function (f) {
+                            var kv = f.split('='), v = !(kv[1] in row) ? kv[1] : row[kv[1]] == null ? '' : row[kv[1]];
+                            return kv[0].replace(/^%/, '') + '=' + encodeURIComponent(kv[0][0] === '%' ? encodeURIComponent(v) : v);
+                        }).join('&'));
                         td.appendChild(link); td.appendChild(document.createTextNode(' '));
                     });
                 }

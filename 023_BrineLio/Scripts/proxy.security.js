@@ -1,7 +1,7 @@
 // The accounts and security pages: fills each table[data-read] (also those inside popups) with the
 // first page its action returns, with Edit.../Remove links where the table names data-edit /
 // data-remove ({Member} in their args is the row's value); [data-action] opens its popup (a layer
-// over the page, ahead of proxy.popups.js; on the hosts page only the /Security/ editors); a popup's form posts its fields (and the pressed button) to its action (or the
+// over the page, ahead of proxy.popups.js; on the hosts page only the /Security/ editors); a popup's form posts its fields (as proxy.popups.js reads them, data-encode too; and the pressed button) to its action (or the
 // button's formaction): an ok answer closes the layer (or opens data-next with the named fields)
 // and refills the tables, an HTML answer replaces the layer. Every POST carries the anti-forgery token.
 (function () {
@@ -71,7 +71,7 @@
         var form = e.target, layer = form.closest('.popup-layer');
         if (!layer || form.getAttribute('onsubmit')) return;
         e.preventDefault();
-        var body = new URLSearchParams(new FormData(form)), button = e.submitter;
+        var body = window.proxyPopups.fields(form), button = e.submitter;
         if (button && button.name) body.set(button.name, button.value);
         post(button && button.getAttribute('formaction') || form.getAttribute('action'), body).then(function (text) {
             var ok = answer(text);
@@ -86,7 +86,7 @@
     // fills the form's account fields from the one hit or the chosen one of several.
     window.proxySearchAccount = function (form) {
         var results = form.querySelector('.search-results');
-        post('/Security/SearchADByName', { domainName: form.searchDomain.value, text: form.searchText.value, accountType: form.accountType.value }).then(function (text) {
+        post('/Security/SearchADByName', { domainName: form.searchDomain.value, text: encodeURIComponent(form.searchText.value), accountType: form.accountType.value }).then(function (text) {
             var hit = JSON.parse(text);
             if (typeof hit !== 'string') { pick(form, hit); results.innerHTML = ''; return; }
             results.innerHTML = hit;

@@ -31,7 +31,7 @@
         <% } %>
         <script>
             function findAccounts(text) {
-                fetch("/Accounts/SearchAccountByName", { method: "POST", credentials: "same-origin", body: new URLSearchParams({ text: text, __RequestVerificationToken: document.querySelector("input[name=__RequestVerificationToken]").value }) }).then(function (r) { return r.json(); }).then(function (items) {
+                fetch("/Accounts/SearchAccountByName", { method: "POST", credentials: "same-origin", body: new URLSearchParams({ text: encodeURIComponent(text), __RequestVerificationToken: document.querySelector("input[name=__RequestVerificationToken]").value }) }).then(function (r) { return r.json(); }).then(function (items) {
                     document.getElementById("accounts").innerHTML = items.map(function (i) { return "<option data-id=\"" + i.Value + "\" value=\"" + i.Text.replace(/"/g, "&quot;") + "\"></option>"; }).join("");
                     var match = items.filter(function (i) { return i.Text === document.getElementById("accountName").value; })[0];
                     document.getElementById("identityId").value = match ? match.Value : "";

@@ -16,7 +16,7 @@
         <h2>Subscription Accounts</h2>
         <%= Html.AntiForgeryToken() %>
         <table data-read="/Subscription/GetSubscriptionAccounts" data-columns="AccountName,GroupName,UserCategoryDisplay,AccountStatus"
-            data-row-actions="Details...|/Subscription/AccountDetails|accountName=AccountName|groupName=GroupName|userCategory=UserCategory;Promote|/Subscription/PromoteDemoteSubscriptionUser|accountName=AccountName|groupName=GroupName|promote=true;Demote|/Subscription/PromoteDemoteSubscriptionUser|accountName=AccountName|groupName=GroupName|promote=false;Remove|/Subscription/RemoveSubscriptionUser|accountName=AccountName|groupName=GroupName"></table>
+            data-row-actions="Details...|/Subscription/AccountDetails|%accountName=AccountName|groupName=GroupName|userCategory=UserCategory;Promote|/Subscription/PromoteDemoteSubscriptionUser|%accountName=AccountName|%groupName=GroupName|promote=true;Demote|/Subscription/PromoteDemoteSubscriptionUser|%accountName=AccountName|%groupName=GroupName|promote=false;Remove|/Subscription/RemoveSubscriptionUser|%accountName=AccountName|%groupName=GroupName"></table>
         <button type="button" data-popup="/Subscription/GetInviteUserPopup">Invite User...</button>
         <div id="popup"></div>
     </main>

@@ -3,8 +3,8 @@
     <%= Html.AntiForgeryToken() %>
     <% if (Model.GroupId != Guid.Empty) { %><input type="hidden" name="groupId" value="<%= Model.GroupId %>" /><p>Group id <%: Model.DisplayGroupId %></p><% } %>
     <input type="hidden" name="parentGroupId" value="<%: Model.ParentGroupId %>" />
-    <label>Name <input name="groupName" value="<%: Model.GroupName %>" <%= Model.ModifyPermission ? "" : "readonly" %> /></label>
-    <label>Description <input name="groupDescription" value="<%: Model.GroupDescription %>" <%= Model.ModifyPermission ? "" : "readonly" %> /></label>
+    <label>Name <input name="groupName" value="<%: Model.GroupName %>" <%= Model.ModifyPermission ? "" : "readonly" %> data-encode /></label>
+    <label>Description <input name="groupDescription" value="<%: Model.GroupDescription %>" <%= Model.ModifyPermission ? "" : "readonly" %> data-encode /></label>
     <label><input type="checkbox" name="cbGrpSticky" value="true" <%= Model.GroupType == Proxy.Common.Enums.GroupType.FixedGroup ? "checked" : "" %> /> Fixed folder</label>
     <input type="hidden" name="cbGrpSticky" value="false" /><input type="hidden" name="cbGrpAD" value="<%= Model.GroupType == Proxy.Common.Enums.GroupType.GrpActiveDirectory ? "true" : "false" %>" />
     <input type="hidden" name="cbGrpSystem" value="<%= ((int)Model.GroupType & (int)Proxy.Common.Enums.GroupType.GrpSystem) != 0 ? "true" : "false" %>" />

@@ -1,7 +1,7 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.HostSetting>" %>
 <form class="popup" data-action="/Hosts/UpdateGeneralSettings"><%= Html.AntiForgeryToken() %>
     <input type="hidden" name="hostSettingsMode" value="<%= Model.IsHostSettingsModeAdvanced ? "1" : "0" %>" />
-    <label>Station name <input name="txtHostName" value="<%: Model.StationName.Value %>" /></label>
+    <label>Station name <input name="txtHostName" value="<%: Model.StationName.Value %>" data-encode /></label>
     <% if (ViewData["IdleAppearence"] != null) { %>
     <label>Not connected <%= Html.DropDownList("idleComboBox", (SelectList)ViewData["IdleAppearence"]) %></label>
     <label>Connected <%= Html.DropDownList("connComboBox", (SelectList)ViewData["ConnectedAppearence"]) %></label>

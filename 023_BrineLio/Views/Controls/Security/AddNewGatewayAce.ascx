@@ -6,7 +6,7 @@
     <div class="search-results"></div>
     <label>Account SID <input name="uniqueId" /></label>
     <label>Authority <input name="accountAuthority" value="<%: Model.GatewayDomain %>" /></label>
-    <label>Account name <input name="accountName" /></label>
+    <label>Account name <input name="accountName" data-encode /></label>
     <label>Account type <select name="accountType"><option value="<%= (int)Proxy.Common.Enums.ProxyAccountType.User %>">User</option><option value="<%= (int)Proxy.Common.Enums.ProxyAccountType.Group %>">Group</option></select></label>
     <button type="submit">Add</button> <button type="button" onclick="this.form.remove()">Cancel</button>
 </form>

@@ -4,7 +4,7 @@
     <input type="hidden" name="targetId" value="<%: Model.TargetId %>" />
     <label>Account SID <input name="accountId" /></label>
     <label>Entry <select name="aceType"><option>Allow</option><option>Deny</option></select></label>
-    <label>Account name <input name="accountName" /></label>
+    <label>Account name <input name="accountName" data-encode /></label>
     <label>Account type <select name="accountType"><option value="<%= (int)Proxy.Common.Enums.ProxyAccountType.User %>">User</option><option value="<%= (int)Proxy.Common.Enums.ProxyAccountType.Group %>">Group</option></select></label>
     <button type="submit">Add</button> <button type="button" onclick="this.form.remove()">Cancel</button>
 </form>

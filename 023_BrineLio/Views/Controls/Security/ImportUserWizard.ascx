@@ -12,11 +12,11 @@
         <label>Find <input name="searchText" /></label> <button type="button" onclick="proxySearchAccount(this.form)">Search</button>
         <div class="search-results"></div>
         <% } %>
-        <label>Account name <input name="accountName" value="<%: Model.AccountName %>" /></label>
+        <label>Account name <input name="accountName" value="<%: Model.AccountName %>" data-encode /></label>
         <label>Account SID <input name="accountId" value="<%: Model.AccountId %>" /></label>
-        <label>Authority <input name="accountAuthority" value="<%: Model.AccountAuthority %>" /></label>
+        <label>Authority <input name="accountAuthority" value="<%: Model.AccountAuthority %>" data-encode /></label>
         <label>Email <input name="emailAddress" value="<%: Model.EmailAddress %>" /></label>
-        <label>Display name <input name="displayName" value="<%: Model.DisplayName %>" /></label>
+        <label>Display name <input name="displayName" value="<%: Model.DisplayName %>" data-encode /></label>
     </fieldset>
     <fieldset <%= Model.StepNumber == 2 ? "" : "hidden" %>>
         <label>Category <select name="accountCategory">
@@ -32,7 +32,7 @@
         <input type="hidden" name="groupList" value="<%: Model.GroupIdString %>" />
     </fieldset>
     <fieldset <%= Model.StepNumber == 4 ? "" : "hidden" %>>
-        <label>Host id <input name="hostId" value="<%: Model.WorkstationId %>" /></label>
+        <label>Host id <input name="hostId" value="<%: Model.WorkstationId %>" data-encode /></label>
     </fieldset>
     <% if (Model.StepNumber == 5) { %><p>Save <%: Model.AccountName %> as <%: Model.UserCategoryDisplay %>.</p><% } %>
     <button type="button" class="<%: Model.Previous %>" <%= Model.Previous == "k-state-disabled" ? "disabled" : "" %>
@@ -42,7 +42,7 @@
     <script>
         window.importWizardStep = window.importWizardStep || function (f) {
             var saving = f.step.value === '5' && f.src.value === 'next';
-            fetch('/Accounts/ProcessImportWizardStep', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams(new FormData(f)) })
+            fetch('/Accounts/ProcessImportWizardStep', { method: 'POST', credentials: 'same-origin', body: window.proxyPopups.fields(f) })
                 .then(function (r) { return r.json(); }).then(function (j) {
                     if (j.status !== 'ok') { alert(j.firstparam); return; }
                     if (saving) { f.remove(); location.reload(); return; }

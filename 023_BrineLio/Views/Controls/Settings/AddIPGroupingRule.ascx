@@ -3,7 +3,7 @@
     <%= Html.AntiForgeryToken() %>
     <input type="hidden" name="key" value="<%: Model.Key %>" />
     <h3><%: Model.EditRuleTitle %></h3>
-    <label>IPv4 address <input name="txtIpAddress" value="<%: Model.TextOne %>" /></label>
+    <label>IPv4 address <input name="txtIpAddress" value="<%: Model.TextOne %>" data-encode /></label>
     <label>Address count <input type="number" name="ipv4CountVal" min="1" max="16777215" value="<%: Model.TextTwo %>" /></label>
     <label>Group id <input name="ddlSpecificGroup" value="<%: Model.Group %>" /></label>
     <button type="submit">OK</button> <button type="button" onclick="this.form.remove()">Cancel</button>

@@ -3,8 +3,8 @@
     <%= Html.AntiForgeryToken() %>
     <input type="hidden" name="key" value="<%: Model.Key %>" />
     <h3><%: Model.EditRuleTitle %></h3>
-    <label>Tag name <input name="txtTagName" value="<%: Model.TextOne %>" /></label>
-    <label>Tag value <input name="txtTagValue" value="<%= Model.TextTwo %>" /></label>
+    <label>Tag name <input name="txtTagName" value="<%: Model.TextOne %>" data-encode /></label>
+    <label>Tag value <input name="txtTagValue" value="<%= Model.TextTwo %>" data-encode /></label>
     <label>Group id <input name="ddlSpecificGroup" value="<%: Model.Group %>" /></label>
     <button type="submit">OK</button> <button type="button" onclick="this.form.remove()">Cancel</button>
 </form>
