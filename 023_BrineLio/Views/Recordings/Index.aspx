@@ -15,7 +15,7 @@
     <%= Html.AntiForgeryToken() %>
     <main>
         <h2>Recordings</h2>
-        <table id="recordings" class="grid" data-args="hostId=<%: ViewData["WorkstationId"] %>&amp;stationName=<%: Uri.EscapeDataString(Uri.EscapeDataString(((BrineLio.Models.Home.QuickSearch)ViewData["QuickSearchModel"]).DefaultValue ?? "")) %>" data-columns="StationName,StartTimeDisplay,DurationDisplay,SizeBytesDisplay,WorkstationUser,StartedBy,ExtensionTag"></table>
+        <table id="recordings" class="grid" data-args="hostId=<%: ViewData["WorkstationId"] %>&amp;stationName=<%: Uri.EscapeDataString(Uri.EscapeDataString(Proxy.Common.Utils.ProxyUtils.DecodeString(((BrineLio.Models.Home.QuickSearch)ViewData["QuickSearchModel"]).DefaultValue) ?? "")) %>" data-columns="StationName,StartTimeDisplay,DurationDisplay,SizeBytesDisplay,WorkstationUser,StartedBy,ExtensionTag"></table>
         <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.recordings.js"></script>
