@@ -48,6 +48,7 @@ namespace BrineLio.Tests
             var json = (JsonResult)console.Request<AccountsController>("Accounts").GetGatewaySecurity(new Kendo.Mvc.UI.DataSourceRequest { Page = 1, PageSize = 50 });
 
             Assert.Contains(((Kendo.Mvc.UI.DataSourceResult)json.Data).Data.Cast<GatewaySecurityView>(), r => r.AccountName == "CORP\\GatewayAdmins");
+            Assert.Contains(((Kendo.Mvc.UI.DataSourceResult)json.Data).Data.Cast<GatewaySecurityView>(), r => r.AccountName == "CORP\\sysadmin" && r.AccountImage == "windows-user");
         }
 
         [Fact]

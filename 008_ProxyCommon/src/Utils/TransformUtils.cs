@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Security.Principal;
+using Proxy.Common.Enums;
 
 namespace Proxy.Common.Utils
 {
@@ -22,5 +23,9 @@ namespace Proxy.Common.Utils
                 return account == null ? sid.Value : account.Authority + "\\" + account.Name;
             }
         }
+
+        /// <summary>A user of the directory (the directory stand-in's file) is a user account; any other SID (a directory or well-known group) a group.</summary>
+        public static ProxyAccountType SIDAccountType(SecurityIdentifier sid) =>
+            DirectoryStandIn.DirectoryFile.Load().Accounts.Any(a => !a.IsGroup && string.Equals(a.Id, sid.Value, StringComparison.OrdinalIgnoreCase)) ? ProxyAccountType.User : ProxyAccountType.Group;
     }
 }

@@ -54,7 +54,7 @@ namespace BrineLio.Models
                         UniqueId = "False|" + first.AccountId, AccountId = first.AccountId, AceType = first.AceType, AceTypeText = first.AceTypeText,
                         IdentityId = account?.IdentityId ?? 0, AccountAuthority = account?.AccountAuthority,
                         AccountName = account?.AccountName ?? Proxy.Common.Utils.TransformUtils.UserSIDToName(first.ACE.SecurityIdentifier),
-                        AccountType = account?.AccountType ?? ProxyAccountType.Group
+                        AccountType = account?.AccountType ?? Proxy.Common.Utils.TransformUtils.SIDAccountType(first.ACE.SecurityIdentifier)
                     };
                     row.DataRights = Rights(sm, entry.OfType<GatewayDataRights>().FirstOrDefault() ?? new GatewayDataRights(0, row.IdentityId, row.AccountName, row.AccountId, row.AccountAuthority, row.AccountType), row, locale);
                     row.SettingsRights = Rights(sm, entry.OfType<GatewaySettingsRights>().FirstOrDefault() ?? new GatewaySettingsRights(0, row.IdentityId, row.AccountName, row.AccountId, row.AccountAuthority, row.AccountType), row, locale);
