@@ -59,7 +59,7 @@ namespace ProxyGWLib
                 m_Descriptor.GetBinaryForm(bytes, 0);
                 return bytes;
             }
-            set { m_Descriptor = new RawSecurityDescriptor((byte[])value, 0); m_Save?.Invoke(m_Descriptor.GetSddlForm(AccessControlSections.Access)); }
+            set { m_Descriptor = new RawSecurityDescriptor((byte[])value, 0); m_Save?.Invoke(m_Descriptor.GetSddlForm(AccessControlSections.All)); }
         }
 
         /// <summary>The name of the rights value the mask equals, else the mask in hex.</summary>
