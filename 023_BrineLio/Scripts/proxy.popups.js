@@ -2,7 +2,8 @@
 // element's data-args and other data-* values as fields; data-method="get" for GET actions) and show the
 // partial view it returns in #popup. A form with data-action posts its fields there and shows the result
 // (a partial view, or the JSON status and message); a field marked data-encode goes URI-encoded, as the
-// actions' ProxyUtils.DecodeInput expects. Also works for elements inside a loaded popup.
+// actions' ProxyUtils.DecodeInput expects. Also works for elements inside a loaded popup; a popup's own
+// button (Close, Cancel) answered with a plain "ok" closes the popup.
 (function () {
     if (window.proxyPopups) return;
     window.proxyPopups = { fields: formFields, send: send };
@@ -15,24 +16,25 @@
         if (!div) { div = document.createElement('div'); div.id = 'popup'; (document.querySelector('main') || document.body).appendChild(div); }
         return div;
     }
-    function show(response) {
+    function show(close, response) {
         var json = (response.headers.get('Content-Type') || '').indexOf('json') >= 0;
         return response.text().then(function (text) {
             if (text === 'logoff') { location.href = '/Logon/LogOut'; return; }
             if (!json) { popup().innerHTML = text; return; }
             var data = JSON.parse(text), p = document.createElement('p');
             if (data && (data.status === 'fatal' || data.status === 'fatalredirect')) { location.href = '/Logon/LogOut'; return; }
+            if (close && data && data.status === 'ok' && !data.firstparam) { popup().innerHTML = ''; return; }
             p.className = 'result ' + (data && data.status || '');
             p.textContent = data && data.status !== undefined ? data.status + (data.firstparam ? ': ' + unescape(String(data.firstparam)) : '') : String(data);
             popup().innerHTML = '';
             popup().appendChild(p);
         });
     }
-    function send(url, fields, method) {
+    function send(url, fields, method, close) {
         if (!fields.has('__RequestVerificationToken')) fields.append('__RequestVerificationToken', token());
-        if (method === 'get') return fetch(url + (url.indexOf('?') < 0 ? '?' : '&') + fields, { credentials: 'same-origin' }).then(show);
+        if (method === 'get') return fetch(url + (url.indexOf('?') < 0 ? '?' : '&') + fields, { credentials: 'same-origin' }).then(show.bind(null, close));
         return fetch(url, { method: 'POST', credentials: 'same-origin',
-            headers: { 'Content-Type': 'application/x-www-form-urlencoded' }, body: fields.toString() }).then(show);
+            headers: { 'Content-Type': 'application/x-www-form-urlencoded' }, body: fields.toString() }).then(show.bind(null, close));
     }
     // A form's fields as the actions bind them (a checkbox without a value as true/false).
     function formFields(form) {
@@ -54,7 +56,7 @@
         Object.keys(el.dataset).forEach(function (k) {
             if (['popup', 'action', 'args', 'method'].indexOf(k) < 0) fields.append(k, el.dataset[k]);
         });
-        send(el.getAttribute('data-popup') || el.getAttribute('data-action'), fields, el.getAttribute('data-method'));
+        send(el.getAttribute('data-popup') || el.getAttribute('data-action'), fields, el.getAttribute('data-method'), el.tagName === 'BUTTON' && !!el.closest('#popup'));
     });
     document.addEventListener('submit', function (e) {
         var form = e.target;
