@@ -4,6 +4,5 @@
     <table data-read="/Configuration/SelectAdditionalGateways" data-args="" data-columns="GatewayDisplayName,GatewayStationSpecifier,GatewayProtocolDisplay"
         data-row-actions="Edit...|/Configuration/EditAdditionalGateway|key=GatewayKey;Up|/Configuration/MoveAdditionalGateway|key=GatewayKey|direction=up;Down|/Configuration/MoveAdditionalGateway|key=GatewayKey|direction=down;Remove|/Configuration/RemoveAdditionalGateway|key=GatewayKey"></table>
     <a href="#" data-action="/Configuration/EditAdditionalGateway" data-key="-1">Add gateway...</a>
-    <label>Additional gateways <input name="AdditionalGateways" value="<%: Model.HodAdditionalGateways.Value %>" /></label>
     <button type="submit">OK</button> <button type="button" data-action="/Configuration/RevertAdditionalGateways">Cancel</button>
 </form>
