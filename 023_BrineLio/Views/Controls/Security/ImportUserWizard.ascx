@@ -27,7 +27,7 @@
         </select></label>
     </fieldset>
     <fieldset <%= Model.StepNumber == 3 ? "" : "hidden" %>>
-        Groups: <span class="group-names"><%: Model.GroupsList != null && Model.GroupsList.DisplayList.Count > 0 ? Model.GroupName : "none" %></span>
+        Groups: <span class="group-names"><%: Model.GroupsList != null && Model.GroupsList.DisplayList.Count > 0 ? string.Join(", ", Model.GroupsList.DisplayList.Select(i => i.GroupName)) : "none" %></span>
         <input type="hidden" name="selectedGroups" value="<%: Model.GroupsList != null ? Model.GroupsList.GroupIdString : "" %>" />
         <input type="hidden" name="groupList" value="<%: Model.GroupIdString %>" />
     </fieldset>

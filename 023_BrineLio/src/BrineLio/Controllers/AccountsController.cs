@@ -1294,6 +1294,9 @@ namespace BrineLio.Controllers
             {
                 UserCategoryData uaEdit =
                     (UserCategoryData)PrxContext.Current.HttpContext.Session["USERCATEGORYEDIT"];
+                // The groups step names the record's groups.
+                foreach (GroupsListItem item in uaEdit?.GroupsList?.DisplayList ?? new GroupsListItemCollection())
+                    item.GroupName = AllUserGroupsForLoggedInUser().FirstOrDefault(g => g.GroupId == item.GroupId)?.GroupName;
 
                 return PartialView("~/Views/Controls/Security/ImportUserWizard.ascx", uaEdit);
             }
