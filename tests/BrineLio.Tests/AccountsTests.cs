@@ -77,6 +77,20 @@ namespace BrineLio.Tests
             Assert.Equal("Group(s)", row.GroupName);
         }
 
+        [Fact]
+        public void EditingAnAccountNamesItsGroupsOnTheGroupsStep()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Save("S-1-5-21-100-3005", "CORP\\erin", UserCategoryEnum.USER_CATEGORY_IMPORTED, Group("Edit group A").ToString(), Group("Edit group B").ToString());
+
+            console.Request<AccountsController>("Accounts").GetUserAccountPopup(Row("S-1-5-21-100-3005").IdentityId);
+            Step(console, 2, "S-1-5-21-100-3005", "CORP\\erin", UserCategoryEnum.USER_CATEGORY_IMPORTED, null);
+            var shown = (UserCategoryData)((PartialViewResult)console.Request<AccountsController>("Accounts").LoadImportWizardStep()).Model;
+
+            Assert.Equal(new[] { "Edit group A", "Edit group B" }, shown.GroupsList.DisplayList.Select(i => i.GroupName).OrderBy(n => n));
+        }
+
         private static JsonResult Step(Console console, int step, string sid, string name, UserCategoryEnum category, string group) =>
             (JsonResult)console.Request<AccountsController>("Accounts").ProcessImportWizardStep("next", -1, sid, step, name, category,
                 group, group, null, "CORP", ProxyAccountType.User, null, null);
