@@ -56,10 +56,11 @@ namespace BrineLio.Tests
             var grid = (JsonResult)console.Request<ReportsController>("Reports").GetConnectionAudit(new DataSourceRequest { PageSize = 10 }, null, null, null, null, null, null, null, null);
             Assert.Equal(new[] { "carol" }, ((DataSourceResult)grid.Data).Data.Cast<ProxyConnectionData>().Select(c => c.ClientUser));
 
-            console.Request<ReportsController>("Reports").ExportConnectionAudit(null, null, null, null, null, null, null, null, 1, 10, "1", "0", "1");
+            console.Request<ReportsController>("Reports").ExportConnectionAudit(null, null, null, null, null, null, null, null, 1, 10, "1", "1", "1");
             var session = console.Session;
             string csv = session.Keys.Cast<string>().Select(k => session[k]).OfType<byte[]>().Select(Encoding.UTF8.GetString).Single();
             Assert.Contains("carol", csv);
+            Assert.Contains("H1", csv);
             Assert.DoesNotContain("dave", csv);
         }
 

@@ -27,7 +27,7 @@ namespace Proxy.Data
                 "AND (@app IS NULL OR c.ApplicationName LIKE CONCAT('%', @app, '%')) AND (@subscription IS NULL OR c.Subscription LIKE CONCAT('%', @subscription, '%'))",
                 Order(sortExpression, "BeginTime DESC"), lowerBound, upperBound - lowerBound, r => new ProxyConnectionData(localTimeOffset, dateTimeFormat)
                 {
-                    ClientWksId = DataManagerDb.Text(r, "ClientWksId"), ClientAppId = DataManagerDb.Text(r, "ClientAppId"),
+                    ClientWksId = DataManagerDb.Text(r, "HostKey"), ClientAppId = DataManagerDb.Text(r, "ClientAppId"),
                     ClientAddress = DataManagerDb.Text(r, "ClientAddress") ?? string.Empty, ClientUser = DataManagerDb.Text(r, "UserName") ?? string.Empty,
                     ClientUserAuthority = DataManagerDb.Text(r, "ClientUserAuthority"), BeginTime = DataManagerDb.Long(r, "BeginTime"),
                     EndTime = DataManagerDb.Text(r, "EndTime") == null ? -1 : DataManagerDb.Long(r, "EndTime"), ConnectionStatus = DataManagerDb.Long(r, "Status") == 0,
