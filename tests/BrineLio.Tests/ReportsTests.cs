@@ -65,6 +65,19 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void LicenseAuditExportNamesTheAccountType()
+        {
+            var console = Admin();
+            m_Db.Sql("INSERT INTO PrxLicenseEvent (LicenseExceedTime, EventId, ClientUser, UserCategory, WorkstationId) VALUES (@now, 700, 'erin', 0, 'W1')",
+                "@now", DateTime.UtcNow.AddMinutes(-5).ToFileTimeUtc());
+
+            console.Request<ReportsController>("Reports").ExportLicenseAudit("erin", null, null, null, null, null, 0, 1, 10, "1", "1", "1");
+            var session = console.Session;
+            string csv = session.Keys.Cast<string>().Select(k => session[k]).OfType<byte[]>().Select(Encoding.UTF8.GetString).Single();
+            Assert.Contains(new ProxyLicenseEvent(TimeSpan.Zero, null) { UserCategory = 0 }.UserCategoryDisplay, csv);
+        }
+
+        [Fact]
         public void RecordingsOfAHostAreListedWithTheirDetails()
         {
             var console = Admin();

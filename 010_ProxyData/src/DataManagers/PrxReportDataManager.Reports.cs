@@ -83,7 +83,8 @@ namespace Proxy.Data
                 }, out totalCount, "@user", clientUser, "@authority", clientUserAuthority, "@ip", ipAddress, "@begin", FileTime(begin, localTimeOffset),
                 "@end", FileTime(end, localTimeOffset), "@event", eventId, "@subscription", subscription));
             int total = totalCount;
-            result.ForEach(l => l.TotalCount = total);
+            // The export's Account Type column reads UserCategoryName: the category's name, as the grid shows it.
+            result.ForEach(l => { l.TotalCount = total; l.UserCategoryName = l.UserCategoryDisplay; });
             return result;
         }
     }
