@@ -7,7 +7,7 @@
     <% } %>
     <table class="grid"><tr><th>Rule</th><th>Group</th><th></th></tr>
     <% foreach (var rule in Model.HostGroupingRules.Value) { if (rule.DataState == Proxy.Common.Enums.DataState.Deleted) continue; %>
-        <tr><td><%: rule.RuleDisplay %></td><td><%: rule.GroupNameDisplay %></td>
+        <tr><td><%= rule.RuleDisplay %></td><td><%: rule.GroupNameDisplay %></td>
             <td><a href="#" data-action="/Configuration/HostGroupingRulePopup" data-target="<%= (int)rule.RuleType %>" data-key="<%: rule.Key %>">Edit...</a>
                 <a href="#" data-action="/Configuration/RemoveHostGroupingRule" data-key="<%: rule.Key %>">Remove</a></td></tr>
     <% } %></table>
