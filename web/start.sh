@@ -56,6 +56,8 @@ CALL PrxUpdatePIMSetting('IdentityManagerRoot', '$ROOTURL/pim/');
 CALL PrxUpdatePIMSetting('WebConsoleRootInternal', '$ROOTURL/');
 CALL PrxUpdatePIMSetting('WebConsoleRootExternal', '$ROOTURL/');
 INSERT IGNORE INTO PrxNetworkConfig (ConfigKey, ConfigValue) VALUES ('LocalNetworkAddresses', '127.0.0.0/8,::1');
+-- The sample hosted subscription, Contoso, whose tenant and accounts are in the directory sample (Hosted mode's pages).
+INSERT IGNORE INTO PrxHostedSubscription (SubscriptionName) VALUES ('Contoso');
 INSERT INTO PrxComponent (ComponentId, ComponentType, ServerName, PIMAPIKey)
   SELECT UUID(), 2, @@hostname, SHA2(UUID(), 256) FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM PrxComponent WHERE ComponentType = 2);
 -- The web console (component 1) signs in to the identity manager with the PIM API key.
