@@ -62,6 +62,7 @@ namespace ProxyData.Tests
                 var listed = sessions.GetSessionForCriteria(new Proxy.Entity.Web.UserSessionSearchCriteria { UserCategory = ProxyUserCategory.usercatMaster, RowsPerPage = 10 }, 2, out int own);
                 Assert.Equal(new[] { 2, 1 }, new[] { all, own });
                 Assert.Equal("w=beta", listed.Single().HostKey);
+                Assert.Equal("1", listed.Single().SizeBytesDisplay);
             }
         }
 

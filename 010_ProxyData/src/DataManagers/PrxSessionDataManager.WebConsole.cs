@@ -46,6 +46,7 @@ namespace Proxy.Data
             {
                 SessionId = DataManagerDb.Id(r, "SessionId"), HostKey = DataManagerDb.Text(r, "HostKey"), WorkstationId = DataManagerDb.Id(r, "WorkstationId"),
                 WorkstationUser = DataManagerDb.Text(r, "WorkstationUser"), RecordingFile = DataManagerDb.Text(r, "RecordingFile"), SizeBytes = DataManagerDb.Long(r, "SizeBytes"),
+                SizeBytesDisplay = DataManagerDb.Long(r, "SizeBytes").ToString(),
                 StartTime = DataManagerDb.Time(r, "StartTime").Add(localTimeOffset), Duration = Convert.ToDouble(r["Duration"]), StartedBy = DataManagerDb.Text(r, "StartedBy"),
                 ExtensionTag = DataManagerDb.Text(r, "ExtensionTag"), StationName = DataManagerDb.Text(r, "StationName") ?? DataManagerDb.Text(r, "HostKey"),
                 HostIpAddress = DataManagerDb.Text(r, "IpAddress"), MachineName = DataManagerDb.Text(r, "MachineName"), FileTypeVersion = DataManagerDb.Long(r, "FileTypeVersion"), Transience = (int)DataManagerDb.Long(r, "Transience"), DateTimeFormat = dateTimeFormat
