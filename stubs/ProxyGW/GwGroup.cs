@@ -1,5 +1,5 @@
 // Part of the gateway stand-in (see ProxyGWClass.cs): a host group from the data file; its
-// <member key="..."/> children name the member hosts.
+// <member key="..."/> children name the member hosts; a member added or removed is written to the data file.
 using System;
 using System.Linq;
 using System.Xml.Linq;
@@ -34,9 +34,12 @@ namespace ProxyGWLib
             return new GwList(m_Element.Elements("member").Select(m => (object)m_Gateway.Host((string)m.Attribute("key"))).Where(h => h != null));
         }
 
-        public void addHost(IProxyGWHost pHost) => m_Element.Add(new XElement("member", new XAttribute("key", pHost.key)));
+        public void addHost(IProxyGWHost pHost) => m_Gateway.Edit(data => Same(data)?.Add(new XElement("member", new XAttribute("key", pHost.key))));
 
-        public void removeHost(IProxyGWHost pHost) => m_Element.Elements("member").Where(m => (string)m.Attribute("key") == pHost.key).Remove();
+        public void removeHost(IProxyGWHost pHost) => m_Gateway.Edit(data => Same(data)?.Elements("member").Where(m => (string)m.Attribute("key") == pHost.key).Remove());
+
+        /// <summary>This group in a load of the data (the connection's, or the file's).</summary>
+        private XElement Same(XElement data) => data.Elements("group").FirstOrDefault(g => (string)g.Attribute("groupID") == groupID);
 
         public void deleteGroup() => throw new NotSupportedException("deleteGroup is not available on the stand-in gateway.");
     }

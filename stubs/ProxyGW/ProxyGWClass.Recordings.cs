@@ -54,7 +54,7 @@ namespace ProxyGWLib
             data.Descendants(element.Name).FirstOrDefault(e => (string)e.Attribute("key") == (string)element.Attribute("key"));
 
         /// <summary>Applies a change to the data in memory and to the data file (replaced whole, so a reader never sees it half written).</summary>
-        private void Edit(Action<XElement> change)
+        internal void Edit(Action<XElement> change)
         {
             lock (m_Lock)
             {

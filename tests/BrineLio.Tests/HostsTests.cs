@@ -87,19 +87,23 @@ namespace BrineLio.Tests
         [Fact]
         public void MembershipChangesGoThroughTheGatewayAndTheLastGroupIsKept()
         {
-            var console = new Console("alice@corp.example.com");
-            console.SignIn();
-            Group("Front office", FrontOffice);
-            var hosts = console.Request<HostsController>("Hosts");
+            // Membership is written to the gateway's data file: a copy of the sample.
+            using (new GatewayDataCopy())
+            {
+                var console = new Console("alice@corp.example.com");
+                console.SignIn();
+                Group("Front office", FrontOffice);
+                var hosts = console.Request<HostsController>("Hosts");
 
-            int before = Members(FrontOffice);
-            hosts.AddHostToGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}", FrontOffice);
-            Assert.Equal(before + 1, Members(FrontOffice));
+                int before = Members(FrontOffice);
+                hosts.AddHostToGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}", FrontOffice);
+                Assert.Equal(before + 1, Members(FrontOffice));
 
-            // LAB01's only membership in the database now: it is kept (the console offers to unmanage it instead).
-            var last = (JsonResult)console.Request<HostsController>("Hosts").RemoveHostFromGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}", FrontOffice);
-            Assert.Contains("UNMANAGE", Newtonsoft.Json.JsonConvert.SerializeObject(last.Data));
-            Assert.Equal(before + 1, Members(FrontOffice));
+                // LAB01's only membership in the database now: it is kept (the console offers to unmanage it instead).
+                var last = (JsonResult)console.Request<HostsController>("Hosts").RemoveHostFromGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}", FrontOffice);
+                Assert.Contains("UNMANAGE", Newtonsoft.Json.JsonConvert.SerializeObject(last.Data));
+                Assert.Equal(before + 1, Members(FrontOffice));
+            }
         }
 
         [Fact]
@@ -117,17 +121,21 @@ namespace BrineLio.Tests
         [Fact]
         public void UnmanagedHostIsAddedToAGatewayGroupAndLeavesItOnToUnmanaged()
         {
-            var console = new Console("alice@corp.example.com");
-            console.SignIn();
-            Group("Front office", FrontOffice);
-            int before = Members(FrontOffice);
+            // Membership is written to the gateway's data file: a copy of the sample.
+            using (new GatewayDataCopy())
+            {
+                var console = new Console("alice@corp.example.com");
+                console.SignIn();
+                Group("Front office", FrontOffice);
+                int before = Members(FrontOffice);
 
-            var result = console.Request<HostsController>("Hosts").AddHostToGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a003}", FrontOffice);
+                var result = console.Request<HostsController>("Hosts").AddHostToGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a003}", FrontOffice);
 
-            Assert.DoesNotContain("error", Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)result).Data));
-            Assert.Equal(before + 1, Members(FrontOffice));
-            console.Request<HostsController>("Hosts").MoveToUnManagedGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a003}");
-            Assert.Equal(before, Members(FrontOffice));
+                Assert.DoesNotContain("error", Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)result).Data));
+                Assert.Equal(before + 1, Members(FrontOffice));
+                console.Request<HostsController>("Hosts").MoveToUnManagedGroup("w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a003}");
+                Assert.Equal(before, Members(FrontOffice));
+            }
         }
 
         [Fact]
