@@ -66,6 +66,8 @@ INSERT INTO PrxComponent (ComponentId, ComponentType, ServerName, PIMAPIKey)
 INSERT INTO PrxPIMApplication (ApplicationName, PIMRedirectURI, PIMPostLogoutRedirectURI)
   SELECT 'WebConsole', '$ROOTURL/wc/', '$ROOTURL/' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM PrxPIMApplication WHERE PIMRedirectURI = '$ROOTURL/wc/');
 -- The installed gateway server, as its installation records it: the gateway stand-in (its id from its data file), TCP on 2303.
+INSERT INTO PrxComponent (ComponentId, ComponentType, ServerName, PIMAPIKey)
+  SELECT UUID(), 0, @@hostname, PIMAPIKey FROM PrxComponent WHERE ComponentType = 2 AND NOT EXISTS (SELECT 1 FROM PrxComponent WHERE ComponentType = 0) LIMIT 1;
 INSERT IGNORE INTO PrxGateway (WorkstationId, DisplayName, ServerName, IpAddress, Protocol, RunAs, GatewayVersion)
   VALUES ('$GWID', 'Gateway', 'localhost', '127.0.0.1', 'TCP', 'LocalSystem', '1.0');
 INSERT IGNORE INTO PrxGatewayProtSetting (ProtocolName, GatewayId, IsEnabled, Port) VALUES ('TCP', '$GWID', 1, 2303);
