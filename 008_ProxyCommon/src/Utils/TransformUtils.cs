@@ -19,13 +19,17 @@ namespace Proxy.Common.Utils
             }
             catch (Exception)
             {
-                var account = DirectoryStandIn.DirectoryFile.Load().Accounts.FirstOrDefault(a => string.Equals(a.Id, sid.Value, StringComparison.OrdinalIgnoreCase));
+                var account = DirectoryAccount(sid);
                 return account == null ? sid.Value : account.Authority + "\\" + account.Name;
             }
         }
 
         /// <summary>A user of the directory (the directory stand-in's file) is a user account; any other SID (a directory or well-known group) a group.</summary>
         public static ProxyAccountType SIDAccountType(SecurityIdentifier sid) =>
-            DirectoryStandIn.DirectoryFile.Load().Accounts.Any(a => !a.IsGroup && string.Equals(a.Id, sid.Value, StringComparison.OrdinalIgnoreCase)) ? ProxyAccountType.User : ProxyAccountType.Group;
+            DirectoryAccount(sid) is DirectoryStandIn.DirectoryAccount account && !account.IsGroup ? ProxyAccountType.User : ProxyAccountType.Group;
+
+        /// <summary>The directory's account of a SID (the directory stand-in's file), or null.</summary>
+        private static DirectoryStandIn.DirectoryAccount DirectoryAccount(SecurityIdentifier sid) =>
+            DirectoryStandIn.DirectoryFile.Load().Accounts.FirstOrDefault(a => string.Equals(a.Id, sid.Value, StringComparison.OrdinalIgnoreCase));
     }
 }

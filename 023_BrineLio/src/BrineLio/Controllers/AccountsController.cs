@@ -1295,8 +1295,9 @@ namespace BrineLio.Controllers
                 UserCategoryData uaEdit =
                     (UserCategoryData)PrxContext.Current.HttpContext.Session["USERCATEGORYEDIT"];
                 // The groups step names the record's groups.
+                var userGroups = AllUserGroupsForLoggedInUser();
                 foreach (GroupsListItem item in uaEdit?.GroupsList?.DisplayList ?? new GroupsListItemCollection())
-                    item.GroupName = AllUserGroupsForLoggedInUser().FirstOrDefault(g => g.GroupId == item.GroupId)?.GroupName;
+                    item.GroupName = userGroups.FirstOrDefault(g => g.GroupId == item.GroupId)?.GroupName;
 
                 return PartialView("~/Views/Controls/Security/ImportUserWizard.ascx", uaEdit);
             }
