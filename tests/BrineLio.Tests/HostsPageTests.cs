@@ -26,6 +26,13 @@ namespace BrineLio.Tests
 
         private static string Json(ActionResult result) => JsonConvert.SerializeObject(((JsonResult)result).Data);
 
+        /// <summary>A console folder made under a group through the hosts page, and its id.</summary>
+        private static Guid InsertFolder(HostsController hosts, string name, Guid parent)
+        {
+            hosts.InsertGroup(name, "", parent.ToString(), false, false, false);
+            return Models.SessionUserGroupRepository.GetGroupsForUser(0, UserCategoryEnum.SystemAdministrator, true, false).Single(g => g.GroupName == name).GroupId;
+        }
+
         [Fact]
         public void EditGroupOpensEditableWithTheUsersRightsFromTheGateway()
         {
@@ -43,8 +50,7 @@ namespace BrineLio.Tests
             var console = new Console("alice@corp.example.com");
             console.SignIn();
             var hosts = console.Request<HostsController>("Hosts");
-            hosts.InsertGroup("Folder for hosts", "", Lab.ToString(), false, false, false);
-            Guid folder = Models.SessionUserGroupRepository.GetGroupsForUser(0, UserCategoryEnum.SystemAdministrator, true, false).Single(g => g.GroupName == "Folder for hosts").GroupId;
+            Guid folder = InsertFolder(hosts, "Folder for hosts", Lab);
 
             string answer = Json(console.Request<HostsController>("Hosts").AddHostToGroup(Reception, folder));
 
@@ -58,9 +64,7 @@ namespace BrineLio.Tests
             var console = new Console("alice@corp.example.com");
             console.SignIn();
             var hosts = console.Request<HostsController>("Hosts");
-            hosts.InsertGroup("Nest one", "", Lab.ToString(), false, false, false);
-            Guid one = Models.SessionUserGroupRepository.GetGroupsForUser(0, UserCategoryEnum.SystemAdministrator, true, false).Single(g => g.GroupName == "Nest one").GroupId;
-            hosts.InsertGroup("Nest two", "", one.ToString(), false, false, false);
+            InsertFolder(hosts, "Nest two", InsertFolder(hosts, "Nest one", Lab));
 
             string tree = Json(console.Request<HostsController>("Hosts").SelectGroups(Guid.Empty, true));
 
