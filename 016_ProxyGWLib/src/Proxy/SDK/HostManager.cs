@@ -48,7 +48,6 @@ namespace Proxy.SDK
             get
             {
                 var list = new ProxyRightsList();
-                var rights = Host.hostSecurity;
                 string[] keys = { "HostSpecificAdminRights", "HostSpecificServiceRights", "HostSpecificSettingsRights", "SessionSpecificViewRights" };
                 for (int i = 0; i < keys.Length; i++)
                     foreach (var item in GatewayManager.RightsOf(typeof(ProxyGWLib.HostRights), keys[i], i))
@@ -72,16 +71,17 @@ namespace Proxy.SDK
             AccountName = accountName;
             host.onConnectSucceeded += () =>
             {
+                // The handlers (the console's host security manager) are ready before the console sees the state.
                 m_Host = host;
-                ConnectedState = HostConnectedState.Connected;
                 ProxyConnectSucceededEvent?.Invoke(this, EventArgs.Empty);
+                ConnectedState = HostConnectedState.Connected;
             };
             host.onConnectFailed += hr =>
             {
                 HostConnectErrorCode = hr;
                 HostConnectError = GetProxyErrorInfo(hr);
-                ConnectedState = HostConnectedState.AuthenticationFailed;
                 ProxyConnectFailedEvent?.Invoke(this, new ProxyEventArgs(hr, HostConnectError));
+                ConnectedState = HostConnectedState.AuthenticationFailed;
             };
             host.onDisconnect += () =>
             {
