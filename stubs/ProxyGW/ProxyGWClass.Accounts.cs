@@ -14,15 +14,7 @@ namespace ProxyGWLib
                 element.SetAttributeValue(attribute, sddl);
                 if (DataPath == null || !File.Exists(DataPath))
                     return;
-                lock (s_FileLock)
-                {
-                    XElement file = XElement.Load(DataPath);
-                    XElement target = element.Parent == null ? file : Match(file, element);
-                    target?.SetAttributeValue(attribute, sddl);
-                    // Replaced whole, as Edit does, so a reader (another connection's re-read) never sees it half written.
-                    file.Save(DataPath + ".new");
-                    File.Replace(DataPath + ".new", DataPath, null);
-                }
+                EditFile(file => (element.Parent == null ? file : Match(file, element))?.SetAttributeValue(attribute, sddl));
                 m_Stamp = File.GetLastWriteTimeUtc(DataPath);
             }
         }

@@ -53,19 +53,25 @@ namespace ProxyGWLib
         private static XElement SameItem(XElement data, XElement element) =>
             data.Descendants(element.Name).FirstOrDefault(e => (string)e.Attribute("key") == (string)element.Attribute("key"));
 
-        /// <summary>Applies a change to the data in memory and to the data file (replaced whole, so a reader never sees it half written).</summary>
+        /// <summary>Applies a change to the data in memory and to the data file.</summary>
         internal void Edit(Action<XElement> change)
         {
             lock (m_Lock)
             {
                 change(Data);
-                lock (s_FileLock)
-                {
-                    XElement file = XElement.Load(DataPath);
-                    change(file);
-                    file.Save(DataPath + ".new");
-                    System.IO.File.Replace(DataPath + ".new", DataPath, null);
-                }
+                EditFile(change);
+            }
+        }
+
+        /// <summary>Applies a change to the data file, one writer at a time in the process; the file is replaced whole, so a reader never sees it half written.</summary>
+        internal static void EditFile(Action<XElement> change)
+        {
+            lock (s_FileLock)
+            {
+                XElement file = XElement.Load(DataPath);
+                change(file);
+                file.Save(DataPath + ".new");
+                System.IO.File.Replace(DataPath + ".new", DataPath, null);
             }
         }
     }

@@ -88,10 +88,7 @@ namespace PRXHALib
         {
             if (m_Gateway == null)
                 throw new InvalidOperationException("No host is connected.");
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ProxyGWClass.DataFile);
-            XElement data = XElement.Load(path);
-            data.Elements("host").First(h => (string)h.Attribute("key") == m_HostKey).SetAttributeValue("lastUpdate", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"));
-            data.Save(path);
+            ProxyGWClass.EditFile(data => data.Elements("host").First(h => (string)h.Attribute("key") == m_HostKey).SetAttributeValue("lastUpdate", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ")));
         }
     }
 }
