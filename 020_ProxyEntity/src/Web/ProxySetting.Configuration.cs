@@ -86,8 +86,9 @@ namespace Proxy.Entity.Web
             GroupsList = new GroupsListItemCollection();
             foreach (UserGroup g in userGroups)
                 GroupsList.Add(new GroupsListItem(g.GroupId, g.GroupNameWithParentPath ?? g.GroupName, g.GroupNameWithParentPath, (int)g.GroupType));
-            displayList = string.Join(",", GroupsArray.Select(id => GroupsList.FirstOrDefault(i => System.Guid.TryParse(id, out var gid) && i.GroupId == gid)?.GroupName));
-            return GroupsArray.All(id => { System.Guid gid; return System.Guid.TryParse(id, out gid) && GroupsList.Any(i => i.GroupId == gid); });
+            var recorded = GroupsArray.Select(id => GroupsList.FirstOrDefault(i => System.Guid.TryParse(id, out var gid) && i.GroupId == gid)).ToList();
+            displayList = string.Join(",", recorded.Select(i => i?.GroupName));
+            return recorded.All(i => i != null);
         }
     }
 
