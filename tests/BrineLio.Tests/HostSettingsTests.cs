@@ -19,23 +19,17 @@ namespace BrineLio.Tests
     public class HostSettingsTests : IDisposable
     {
         private const string Bob = "S-1-5-21-100-1002", H1 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}", Lab01 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}";
-        private readonly string m_Original = ProxyGWLib.ProxyGWClass.DataFile;
-        private readonly string m_Copy = Path.Combine(Path.GetTempPath(), "ProxyGW-hostsettings-" + Guid.NewGuid() + ".xml");
+        private readonly GatewayDataCopy m_Data = new GatewayDataCopy();
         private readonly Console m_Console = new Console("alice@corp.example.com");
         private GatewayContext m_Gateway;
 
         public HostSettingsTests()
         {
-            File.WriteAllText(m_Copy, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"))
+            File.WriteAllText(m_Data.File, File.ReadAllText(m_Data.File)
                 .Replace("security=\"O:BAG:BAD:(A;;0xF003F;;;BA)", "security=\"O:BAG:BAD:(A;;0xF003F;;;BA)(A;;0x60FFF;;;S-1-5-21-100-1001)"));
-            ProxyGWLib.ProxyGWClass.DataFile = m_Copy;
         }
 
-        public void Dispose()
-        {
-            ProxyGWLib.ProxyGWClass.DataFile = m_Original;
-            File.Delete(m_Copy);
-        }
+        public void Dispose() => m_Data.Dispose();
 
         private HostsController Hosts => m_Console.Request<HostsController>("Hosts");
 
@@ -81,7 +75,7 @@ namespace BrineLio.Tests
             Hosts.UpdateGeneralSettings("FRONT DESK", "1", "1", true, "30", true, false, false, "0", false, false, false, null, null);
 
             Assert.Equal("FRONT DESK", ((HostSetting)HttpContext.Current.Session["HOSTSETTINGS"]).StationName.Value);
-            string data = File.ReadAllText(m_Copy);
+            string data = File.ReadAllText(m_Data.File);
             Assert.Contains("stationName=\"FRONT DESK\"", data);
             Assert.Contains("<setting name=\"BeepInterval\" value=\"30\" />", data);
         }
@@ -90,7 +84,7 @@ namespace BrineLio.Tests
         public void GatewayAdminsEditTheSettingsAndSeeTheSavedNameOnReopening()
         {
             // The sample as it is: alice's host rights are those the All Hosts group grants its members.
-            File.WriteAllText(m_Copy, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml")));
+            File.WriteAllText(m_Data.File, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml")));
             Open();
             Assert.IsType<PartialViewResult>(Hosts.GeneralSettingsPopup());
             Hosts.UpdateGeneralSettings("FRONT DESK", "1", "1", false, "0", false, false, false, "0", false, false, false, null, null);
@@ -137,7 +131,7 @@ namespace BrineLio.Tests
             Hosts.UpdateNetworkItem(0, "", (int)NetworkTarget.TCP, ((int)NetworkItemType.StandardAddress).ToString(), "", "127.0.0.5", null, null);
             Hosts.UpdateProtocolSettings(false, "2303", true, "2303", true, "0", false, "2303");
 
-            Assert.Contains("<setting name=\"TCPProtocolRestrictions\" value=\"127.0.0.5\" />", File.ReadAllText(m_Copy));
+            Assert.Contains("<setting name=\"TCPProtocolRestrictions\" value=\"127.0.0.5\" />", File.ReadAllText(m_Data.File));
         }
 
         [Fact]
