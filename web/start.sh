@@ -24,13 +24,13 @@ stop() {
     [ -f "$RUN/fastcgi-root.pid" ] && kill "$(cat "$RUN/fastcgi-root.pid")" 2>/dev/null || true
     # A running application takes a while to exit; the next start binds the same ports.
     for f in nginx fastcgi fastcgi-root; do
-        while [ -f "$RUN/$f.pid" ] && kill -0 "$(cat "$RUN/$f.pid")" 2>/dev/null; do sleep 0.2; done
+        while [ -f "$RUN/$f.pid" ] && kill -0 "$(cat "$RUN/$f.pid" 2>/dev/null)" 2>/dev/null; do sleep 0.2; done
     done
     rm -f "$RUN/nginx.pid" "$RUN/fastcgi.pid" "$RUN/fastcgi-root.pid"
 }
 if [ "$1" = stop ]; then stop; exit 0; fi
 stop
-mkdir -p "$RUN/tmp"
+mkdir -p "$RUN/tmp" "$ROOT/024_BrineLioRoot/wcapps"
 
 # The TLS certificate, made once, and trusted by Mono so the applications can call themselves.
 if [ ! -f "$RUN/server.crt" ]; then

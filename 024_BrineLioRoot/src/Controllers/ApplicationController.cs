@@ -1012,11 +1012,11 @@ namespace BrineLioRoot.Controllers
                     int connPermission = 1;
                     int connPermissionTimeout = 300;
                     int lockOnSame = 0;
-                    int.TryParse(configCollection.Where(p => p.ConfigKey == "ConnectionPermission").First().ConfigValue, out connPermission);
-                    int.TryParse(configCollection.Where(p => p.ConfigKey == "ConnectionPermissionTimeout").First().ConfigValue, out connPermissionTimeout);
-                    int.TryParse(configCollection.Where(p => p.ConfigKey == "LockWorkstationOnDefault").First().ConfigValue, out lockOnSame);
-                    string extensionTag = configCollection.Where(p => p.ConfigKey == "ExtensionTag").First().ConfigValue;
-                    string stationName = configCollection.Where(p => p.ConfigKey == "StationName").First().ConfigValue;
+                    int.TryParse(configCollection.Where(p => p.ConfigKey == "HodPermissionToConnect").First().ConfigValue, out connPermission);
+                    int.TryParse(configCollection.Where(p => p.ConfigKey == "HodPermissionToConnectTimeout").First().ConfigValue, out connPermissionTimeout);
+                    int.TryParse(configCollection.Where(p => p.ConfigKey == "HodLockWorkstationOnDefault").First().ConfigValue, out lockOnSame);
+                    string extensionTag = configCollection.Where(p => p.ConfigKey == "HodExtensionTag").First().ConfigValue;
+                    string stationName = configCollection.Where(p => p.ConfigKey == "HodStationName").First().ConfigValue;
                     string extTagNameNoLocMax = ProxyUtils.ExtractTagName(extensionTag);
                     string extTagValNoLocMax = ProxyUtils.ExtractTagValue(extensionTag);
                     string proto = string.Empty;

@@ -214,11 +214,11 @@ namespace BrineLioRoot.Controllers
                         {
                             ClickOnceApplicationUrlMode = xProxyConfig.ConfigValue;
                         }
-                        if (xProxyConfig.ConfigKey.Equals("GatewaySpecifier"))
+                        if (xProxyConfig.ConfigKey.Equals("GatewaySpecifierInternal"))
                         {
                             ClickOnceGatewaySpecifier = xProxyConfig.ConfigValue;
                         }
-                        if (xProxyConfig.ConfigKey.Equals("GatewayProtocol"))
+                        if (xProxyConfig.ConfigKey.Equals("GatewayProtocolInternal"))
                         {
                             ClickOnceGatewayProtocol = xProxyConfig.ConfigValue;
                         }
@@ -234,11 +234,11 @@ namespace BrineLioRoot.Controllers
                         {
                             ClickOnceApplicationUrlModeExt = xProxyConfig.ConfigValue;
                         }
-                        if (xProxyConfig.ConfigKey.Equals("GatewaySpecifierExt"))
+                        if (xProxyConfig.ConfigKey.Equals("GatewaySpecifierExternal"))
                         {
                             ClickOnceGatewaySpecifierExt = xProxyConfig.ConfigValue;
                         }
-                        if (xProxyConfig.ConfigKey.Equals("GatewayProtocolExt"))
+                        if (xProxyConfig.ConfigKey.Equals("GatewayProtocolExternal"))
                         {
                             ClickOnceGatewayProtocolExt = xProxyConfig.ConfigValue;
                         }
@@ -266,7 +266,7 @@ namespace BrineLioRoot.Controllers
                         {
                             TrustedDeviceList = xProxyConfig.ConfigValue;
                         }
-                        if (xProxyConfig.ConfigKey.Equals("HODJsonDeliveryMode"))
+                        if (xProxyConfig.ConfigKey.Equals("HodJsonDeliveryMode"))
                         {
                             HODJsonDeliveryMode = xProxyConfig.ConfigValue;
                         }
