@@ -59,6 +59,7 @@ namespace BrineLioRoot.Tests
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
             context.Application["CONNECTIONSTRING"] = ConnectionString;
+            context.Application["REMOTEDESKTOPAPPNAME"] = "/wcapps";
             var controller = new HomeController();
             var routeData = new RouteData(RouteTable.Routes["Default"], new MvcRouteHandler());
             routeData.Values["controller"] = "Home";
@@ -86,6 +87,7 @@ namespace BrineLioRoot.Tests
             public override string GetHttpVerbName() => "POST";
             public override string GetRemoteAddress() => "127.0.0.1";
             public override string GetServerName() => "rootsite.localhost";
+            public override string MapPath(string path) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path.TrimStart('/'));
             public override string GetKnownRequestHeader(int index) => index == HeaderUserAgent ? m_UserAgent : base.GetKnownRequestHeader(index);
         }
     }
