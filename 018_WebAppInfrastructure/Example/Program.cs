@@ -6,6 +6,7 @@ public static class Program
 {
     public static void Main()
     {
+        Proxy.Log.LogManager.InitializeFileLogger("DatabaseAccessExample");
         bool accessible = DatabaseAccess.IsSQLDatabaseAccessible();
         Console.WriteLine("Database accessible: " + accessible);
         if (!accessible)
