@@ -146,6 +146,19 @@ namespace ProxyData.Tests
         }
 
         [Fact]
+        public void ServicesAuditFindsTheEventsWhoseProtocolPortAndSubscriptionContainTheSearchedText()
+        {
+            Sql("INSERT INTO PrxEventAudit (EventId, StartTime, ConnectionStatus, EventType, StationName, Protocol, Port, Subscription) VALUES " +
+                "(UUID(), @p0, 1, 1, 'a', 'TCP', '2303', 'Contoso'), (UUID(), @p0, 1, 1, 'b', 'SSL', '443', 'Fabrikam')", true, DateTime.UtcNow.ToFileTimeUtc());
+
+            using (var reports = new PrxReportDataManager())
+            {
+                var rows = reports.GetEventData(0, 10, null, null, null, null, null, null, null, null, null, "TC", "230", "onto", out int total, TimeSpan.Zero, "yyyy-MM-dd");
+                Assert.Equal("a", rows.Single().StationName);
+            }
+        }
+
+        [Fact]
         public void ConnectionReportFindsTheUsersThatContainTheSearchedText()
         {
             Sql("INSERT INTO PrxConnectionAudit (ConnectionKey, BeginTime, UserName) VALUES ('c1', @p0, 'CORP\\\\bob'), ('c2', @p0, 'CORP\\\\alice')", true, DateTime.UtcNow.ToFileTimeUtc());

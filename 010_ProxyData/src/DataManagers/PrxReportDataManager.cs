@@ -29,7 +29,8 @@ namespace Proxy.Data
                 "AND (@authority IS NULL OR e.ClientUserAuthority LIKE CONCAT('%', @authority, '%')) AND (@ip IS NULL OR e.ClientAddress LIKE CONCAT('%', @ip, '%')) " +
                 "AND (@begin IS NULL OR e.StartTime >= @begin) AND (@end IS NULL OR e.StartTime <= @end) AND (@status IS NULL OR e.ConnectionStatus = @status) " +
                 "AND (@station IS NULL OR e.StationName LIKE CONCAT('%', @station, '%') OR e.MachineName LIKE CONCAT('%', @station, '%')) AND (@services IS NULL OR FIND_IN_SET(e.EventType, @services) > 0) " +
-                "AND (@protocol IS NULL OR e.Protocol = @protocol) AND (@port IS NULL OR e.Port = @port) AND (@subscription IS NULL OR e.Subscription = @subscription)",
+                "AND (@protocol IS NULL OR e.Protocol LIKE CONCAT('%', @protocol, '%')) AND (@port IS NULL OR e.Port LIKE CONCAT('%', @port, '%')) " +
+                "AND (@subscription IS NULL OR e.Subscription LIKE CONCAT('%', @subscription, '%'))",
                 !string.IsNullOrEmpty(sortExpression) && s_OrderBy.IsMatch(sortExpression) ? sortExpression : "e.StartTime DESC",
                 lowerBound, upperBound - lowerBound, r => new ProxyEventData(localTimeOffset, dateTimeFormat)
                 {
