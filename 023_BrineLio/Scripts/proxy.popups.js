@@ -3,9 +3,12 @@
 // partial view it returns in #popup. A form with data-action posts its fields there and shows the result
 // (a partial view, or the JSON status and message); a field marked data-encode goes URI-encoded, as the
 // actions' ProxyUtils.DecodeInput expects. Also works for elements inside a loaded popup; a popup's own
-// button (Close, Cancel) answered with a plain "ok" closes the popup.
+// button (Close, Cancel) answered with a plain "ok" closes the popup. A popup opened from a popup is nested:
+// its form or button answered with a plain "ok" shows again (asked anew, so with the change) the popup it was
+// opened from, and a link in a popup answered so shows its own popup again.
 (function () {
     if (window.proxyPopups) return;
+    var opened = []; // the requests of the popups shown, each nested one after the one it was opened from
     window.proxyPopups = { fields: formFields, send: send };
     function token() {
         var input = document.querySelector('input[name="__RequestVerificationToken"]');
@@ -16,25 +19,30 @@
         if (!div) { div = document.createElement('div'); div.id = 'popup'; (document.querySelector('main') || document.body).appendChild(div); }
         return div;
     }
-    function show(close, response) {
+    function show(req, response) {
         var json = (response.headers.get('Content-Type') || '').indexOf('json') >= 0;
         return response.text().then(function (text) {
             if (text === 'logoff') { location.href = '/Logon/LogOut'; return; }
-            if (!json) { popup().innerHTML = text; return; }
+            if (!json) { if (!req.form) opened = req.nested ? opened.concat([req]) : [req]; popup().innerHTML = text; return; }
             var data = JSON.parse(text), p = document.createElement('p');
             if (data && (data.status === 'fatal' || data.status === 'fatalredirect')) { location.href = '/Logon/LogOut'; return; }
-            if (close && data && data.status === 'ok' && !data.firstparam) { popup().innerHTML = ''; return; }
+            if (req.nested && data && data.status === 'ok' && !data.firstparam) {
+                if (req.form || req.button) opened.pop();
+                if (opened.length) { req = opened.pop(); send(req.url, req.fields, req.method, { nested: true }); return; }
+                if (req.button) { popup().innerHTML = ''; return; }
+            }
             p.className = 'result ' + (data && data.status || '');
             p.textContent = data && data.status !== undefined ? data.status + (data.firstparam ? ': ' + unescape(String(data.firstparam)) : '') : String(data);
             popup().innerHTML = '';
             popup().appendChild(p);
         });
     }
-    function send(url, fields, method, close) {
+    function send(url, fields, method, req) {
+        req = Object.assign({ url: url, fields: fields, method: method }, req);
         if (!fields.has('__RequestVerificationToken')) fields.append('__RequestVerificationToken', token());
-        if (method === 'get') return fetch(url + (url.indexOf('?') < 0 ? '?' : '&') + fields, { credentials: 'same-origin' }).then(show.bind(null, close));
+        if (method === 'get') return fetch(url + (url.indexOf('?') < 0 ? '?' : '&') + fields, { credentials: 'same-origin' }).then(show.bind(null, req));
         return fetch(url, { method: 'POST', credentials: 'same-origin',
-            headers: { 'Content-Type': 'application/x-www-form-urlencoded' }, body: fields.toString() }).then(show.bind(null, close));
+            headers: { 'Content-Type': 'application/x-www-form-urlencoded' }, body: fields.toString() }).then(show.bind(null, req));
     }
     // A form's fields as the actions bind them (a checkbox without a value as true/false).
     function formFields(form) {
@@ -56,12 +64,12 @@
         Object.keys(el.dataset).forEach(function (k) {
             if (['popup', 'action', 'args', 'method'].indexOf(k) < 0) fields.append(k, el.dataset[k]);
         });
-        send(el.getAttribute('data-popup') || el.getAttribute('data-action'), fields, el.getAttribute('data-method'), el.tagName === 'BUTTON' && !!el.closest('#popup'));
+        send(el.getAttribute('data-popup') || el.getAttribute('data-action'), fields, el.getAttribute('data-method'), { nested: !!el.closest('#popup'), button: el.tagName === 'BUTTON' });
     });
     document.addEventListener('submit', function (e) {
         var form = e.target;
         if (!form.hasAttribute('data-action')) return;
         e.preventDefault();
-        send(form.getAttribute('data-action'), formFields(form), form.getAttribute('data-method'));
+        send(form.getAttribute('data-action'), formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true });
     });
 })();
