@@ -55,6 +55,33 @@
         });
         return fields;
     }
+    // The account pickers: finds the form's searchText in its searchDomain (SearchADByName) and
+    // fills the form's account fields from the one hit or the chosen one of several.
+    window.proxySearchAccount = function (form) {
+        var results = form.querySelector('.search-results');
+        fetch('/Security/SearchADByName', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams({ domainName: form.searchDomain.value,
+            text: encodeURIComponent(form.searchText.value), accountType: form.accountType.value, __RequestVerificationToken: token() }) }).then(function (r) { return r.text(); }).then(function (text) {
+            if (text === 'logoff') { location.href = '/Logon/LogOut'; return; }
+            var hit = JSON.parse(text);
+            if (typeof hit !== 'string') { pick(form, hit); results.innerHTML = ''; return; }
+            results.innerHTML = hit;
+            results.querySelector('#btnSelectPopupClose').onclick = function () { results.innerHTML = ''; };
+            results.querySelector('#btnSelectADObject').onclick = function () {
+                var r = results.querySelector('input[name=selectADObject]:checked');
+                if (r) pick(form, { AccountId: r.value, AccountName: r.getAttribute('text'), AccountAuthority: r.getAttribute('Authority'), DisplayName: r.getAttribute('DisplayName'), EmailAddress: r.getAttribute('Email') });
+                results.innerHTML = '';
+            };
+        });
+    };
+    function pick(form, hit) {
+        var set = function (name, value) { if (form.elements[name]) form.elements[name].value = value || ''; };
+        set('uniqueId', (form.dataset.prefix || '') + hit.AccountId);
+        set('accountId', hit.AccountId);
+        set('accountName', hit.AccountName);
+        set('accountAuthority', hit.AccountAuthority);
+        set('displayName', hit.DisplayName);
+        set('emailAddress', hit.EmailAddress);
+    }
     document.addEventListener('click', function (e) {
         var el = e.target.closest('[data-popup],[data-action]');
         if (!el || el.tagName === 'FORM') return;

@@ -82,30 +82,5 @@
             if (form.dataset.next) open(form.dataset.next, form.dataset.nextArgs.split(',').map(function (n) { return n + '=' + encodeURIComponent(form.elements[n].value); }).join('&'));
         });
     });
-    // The account pickers: finds the form's searchText in its searchDomain (SearchADByName) and
-    // fills the form's account fields from the one hit or the chosen one of several.
-    window.proxySearchAccount = function (form) {
-        var results = form.querySelector('.search-results');
-        post('/Security/SearchADByName', { domainName: form.searchDomain.value, text: encodeURIComponent(form.searchText.value), accountType: form.accountType.value }).then(function (text) {
-            var hit = JSON.parse(text);
-            if (typeof hit !== 'string') { pick(form, hit); results.innerHTML = ''; return; }
-            results.innerHTML = hit;
-            results.querySelector('#btnSelectPopupClose').onclick = function () { results.innerHTML = ''; };
-            results.querySelector('#btnSelectADObject').onclick = function () {
-                var r = results.querySelector('input[name=selectADObject]:checked');
-                if (r) pick(form, { AccountId: r.value, AccountName: r.getAttribute('text'), AccountAuthority: r.getAttribute('Authority'), DisplayName: r.getAttribute('DisplayName'), EmailAddress: r.getAttribute('Email') });
-                results.innerHTML = '';
-            };
-        });
-    };
-    function pick(form, hit) {
-        var set = function (name, value) { if (form.elements[name]) form.elements[name].value = value || ''; };
-        set('uniqueId', (form.dataset.prefix || '') + hit.AccountId);
-        set('accountId', hit.AccountId);
-        set('accountName', hit.AccountName);
-        set('accountAuthority', hit.AccountAuthority);
-        set('displayName', hit.DisplayName);
-        set('emailAddress', hit.EmailAddress);
-    }
     refill();
 })();
