@@ -1,7 +1,7 @@
 // The accounts and security pages: fills each table[data-read] (also those inside popups) with the
 // first page its action returns, with Edit.../Remove links where the table names data-edit /
 // data-remove ({Member} in their args is the row's value); [data-action] opens its popup (a layer
-// over the page, ahead of proxy.popups.js; on the hosts page only the /Security/ editors); a popup's form posts its fields (as proxy.popups.js reads them, data-encode too; and the pressed button) to its action (or the
+// over the page, ahead of proxy.popups.js; on the hosts page only the /Security/ editors and a host's Host permissions / Terminal services users); a popup's form posts its fields (as proxy.popups.js reads them, data-encode too; and the pressed button) to its action (or the
 // button's formaction): an ok answer closes the layer (or opens data-next with the named fields)
 // and refills the tables, an HTML answer replaces the layer. Every POST carries the anti-forgery token.
 (function () {
@@ -58,7 +58,7 @@
     // Captured before proxy.popups.js sees the click: these popups open as layers over the page,
     // so that an editor stays open under the popups it opens.
     document.addEventListener('click', function (e) {
-        var a = e.target.closest('main:not(#hosts) [data-action], #hosts [data-action^="/Security/"], .popup-layer [data-action], [data-remove]');
+        var a = e.target.closest('main:not(#hosts) [data-action], #hosts [data-action^="/Security/"], #hosts [data-action="/Hosts/RemoteHostSecurity"], #hosts [data-action="/Hosts/TSUsers"], .popup-layer [data-action], [data-remove]');
         if (!a || a.tagName === 'FORM') return;
         e.preventDefault();
         e.stopPropagation();

@@ -158,6 +158,24 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void HostPermissionAddedAndAppliedIsWrittenToTheHostAndReadAgain()
+        {
+            Open();
+            string uniqueId = "False|" + Bob + "|Allow";
+            Hosts.AddRemoteHostACE(H1, Bob, "Allow", ProxyAccountType.User, "CORP\\bob");
+            var entry = (ProxyRemoteHostSecurity)((PartialViewResult)Hosts.RemoteHostSecurityACEPopup(uniqueId, H1, ProxyAccountType.User, false)).Model;
+            Hosts.UpdateRemoteHostAce(H1, uniqueId, "sg", true, entry.HostServiceRights.GeneralRights.First().BitMask);
+            Hosts.UpdateRemoteHostAce(H1, uniqueId, "apply", false, 0);
+            Hosts.GetRemoteHostSecurity(new DataSourceRequest(), H1);
+
+            Hosts.ApplyRemoteHostSecurity();
+
+            Assert.Matches("serviceSecurity=\"[^\"]*;;;" + Bob + "\\)", File.ReadAllText(m_Data.File));
+            var grid = ((DataSourceResult)((JsonResult)Hosts.GetRemoteHostSecurity(new DataSourceRequest(), H1)).Data).Data.Cast<RemoteHostSecurityView>();
+            Assert.Contains(grid, r => r.AccountId == Bob);
+        }
+
+        [Fact]
         public void RemovingTheLastEditorOfTheHostsSecurityIsRefused()
         {
             Open();

@@ -201,8 +201,19 @@ namespace BrineLio.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult ApplyRemoteHostSecurity()
         {
-            // This returns an empty result and does not read the pending descriptor.
-            return JsonEmptyResult();
+            // The pending descriptor is written to the host; the cancel then drops it, so the
+            // list is read from the host again.
+            try
+            {
+                WriteRemoteHostSecurity((HostSetting)PrxContext.Current.HttpContext.Session["HOSTSETTINGS"]);
+                return CancelRemoteHostSecurity();
+            }
+            catch (Exception updateexc)
+            {
+                LogManager.PrxLog.WriteWarning("HostsController::ApplyRemoteHostSecurity");
+                LogManager.PrxLog.WriteException(updateexc);
+                return GenerateJsonResult(updateexc);
+            }
         }
 
 

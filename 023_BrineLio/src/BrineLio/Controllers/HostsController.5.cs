@@ -267,30 +267,7 @@ namespace BrineLio.Controllers
 						}
 					}
 
-					// ACL changes are pushed separately from ApplyHostSettings, and only when the
-					// session marks them as modified. The current read and write rights decide
-					// which parts SetRemoteHostSecurity may change.
-					if (hostSetting.RemoteHostSecurity != null && hostSetting.RemoteHostSecurityModified)
-					{
-						var hostSecurity = RemoteHostAccess();
-						bool readServiceRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.READ_DAC,
-																								 (SecurityRights)hostSecurity.HostServiceRights);
-						bool readSettingRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.READ_DAC,
-																								 (SecurityRights)hostSecurity.HostSettingsRights);
-						bool readAdminRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.READ_DAC,
-																							   (SecurityRights)hostSecurity.HostAdminRights);
-						bool writeServiceRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.WRITE_DAC,
-																								  (SecurityRights)hostSecurity.HostServiceRights);
-						bool writeSettingRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.WRITE_DAC,
-																								  (SecurityRights)hostSecurity.HostSettingsRights);
-						bool writeAdminRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.WRITE_DAC,
-																								(SecurityRights)hostSecurity.HostAdminRights);
-
-						HostContext.HostSecurityManager.SetRemoteHostSecurity(hostSetting.RemoteHostSecurity,
-																			  readServiceRights, writeServiceRights,
-																			  readSettingRights, writeSettingRights,
-																			  readAdminRights, writeAdminRights);
-					}
+					WriteRemoteHostSecurity(hostSetting);
 					return JsonEmptyResult();
 				}
 
@@ -302,6 +279,35 @@ namespace BrineLio.Controllers
 				LogManager.PrxLog.WriteWarning($"{nameof(HostsController)}::{nameof(UpdateHostSecuritySettings)}");
 				LogManager.PrxLog.WriteException(e);
 				return GenerateJsonResult(e);
+			}
+		}
+
+		// ACL changes are pushed separately from ApplyHostSettings, and only when the
+		// session marks them as modified. The current read and write rights decide
+		// which parts SetRemoteHostSecurity may change (the security settings' OK and the
+		// host permissions' Apply).
+		private void WriteRemoteHostSecurity(Entity.Web.HostSetting hostSetting)
+		{
+			if (hostSetting.RemoteHostSecurity != null && hostSetting.RemoteHostSecurityModified)
+			{
+				var hostSecurity = RemoteHostAccess();
+				bool readServiceRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.READ_DAC,
+																						 (SecurityRights)hostSecurity.HostServiceRights);
+				bool readSettingRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.READ_DAC,
+																						 (SecurityRights)hostSecurity.HostSettingsRights);
+				bool readAdminRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.READ_DAC,
+																					   (SecurityRights)hostSecurity.HostAdminRights);
+				bool writeServiceRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.WRITE_DAC,
+																						  (SecurityRights)hostSecurity.HostServiceRights);
+				bool writeSettingRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.WRITE_DAC,
+																						  (SecurityRights)hostSecurity.HostSettingsRights);
+				bool writeAdminRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.WRITE_DAC,
+																						(SecurityRights)hostSecurity.HostAdminRights);
+
+				HostContext.HostSecurityManager.SetRemoteHostSecurity(hostSetting.RemoteHostSecurity,
+																	  readServiceRights, writeServiceRights,
+																	  readSettingRights, writeSettingRights,
+																	  readAdminRights, writeAdminRights);
 			}
 		}
 
@@ -327,15 +333,7 @@ namespace BrineLio.Controllers
 						ApplyHostSettings(HostSettingGroup.TERMINAL_SERVICES, hostSettingsMode);
 					}
 
-					if (hostSetting.TSUsersSecurity != null && hostSetting.TSUsersSecurityModified)
-					{
-						var tsUsersSecurity = TSUsersAccess();
-						bool readRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.READ_DAC,
-																						  (SecurityRights)tsUsersSecurity.TSUsersRights);
-						bool writeRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.WRITE_DAC,
-																						   (SecurityRights)tsUsersSecurity.TSUsersRights);
-						HostContext.HostSecurityManager.SetTSUsersSecurity(hostSetting.TSUsersSecurity, readRights, writeRights);
-					}
+					WriteTSUsersSecurity(hostSetting);
 					#endregion
 					return JsonEmptyResult();
 				}
@@ -348,6 +346,21 @@ namespace BrineLio.Controllers
 				LogManager.PrxLog.WriteWarning($"{nameof(HostsController)}::{nameof(UpdateTerminalServiceSettings)}");
 				LogManager.PrxLog.WriteException(e);
 				return GenerateJsonResult(e);
+			}
+		}
+
+		// The TS users ACL, when the session marks it as modified (the terminal services settings' OK and the
+		// TS users' Apply).
+		private void WriteTSUsersSecurity(Entity.Web.HostSetting hostSetting)
+		{
+			if (hostSetting.TSUsersSecurity != null && hostSetting.TSUsersSecurityModified)
+			{
+				var tsUsersSecurity = TSUsersAccess();
+				bool readRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.READ_DAC,
+																				  (SecurityRights)tsUsersSecurity.TSUsersRights);
+				bool writeRights = HostContext.HostSecurityManager.CheckPermission(SecurityActions.WRITE_DAC,
+																				   (SecurityRights)tsUsersSecurity.TSUsersRights);
+				HostContext.HostSecurityManager.SetTSUsersSecurity(hostSetting.TSUsersSecurity, readRights, writeRights);
 			}
 		}
 

@@ -418,16 +418,25 @@ namespace BrineLio.Controllers
         }
 
         /// <summary>
-        /// If TSUsers ACL is edits present, do special handling like confirmation dialog.
+        /// Writes the pending TSUsers ACL to the host; the cancel then drops it, so the list is read from the host again.
         /// </summary>
         /// <returns>Json empty result.</returns>
         [HttpPost]
         [ValidateAntiForgeryToken]
         public ActionResult ApplyTSUsers()
         {
-            // Only an empty result is returned here, and the cached list in the session is left
-            // unchanged.
-            return JsonEmptyResult();
+            try
+            {
+                WriteTSUsersSecurity(Core.PrxContext.Current.HttpContext.Session["HOSTSETTINGS"] as HostSetting);
+                return CancelTSUsers();
+            }
+            catch (Exception ex)
+            {
+                Core.LogManager.PrxLog.WriteWarning("HostsController::ApplyTSUsers");
+                Core.LogManager.PrxLog.WriteException(ex);
+
+                return GenerateJsonResult(ex);
+            }
         }
 
         /// <summary>
