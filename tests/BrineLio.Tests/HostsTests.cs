@@ -139,6 +139,27 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void ToDefaultGroupPutsAnUnmanagedHostBackInAllHosts()
+        {
+            Guid allHosts = new Guid("5c11bd82-cfaa-11de-847b-005056c00008");
+            const string reception = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}";
+            using (var data = new GatewayDataCopy())
+            {
+                var console = new Console("alice@corp.example.com");
+                console.SignIn();
+                Group("All Hosts", allHosts);
+                console.Request<HostsController>("Hosts").MoveToUnManagedGroup(reception);
+                int before = Members(allHosts);
+
+                console.Request<HostsController>("Hosts").MoveToManagedGroup(reception);
+
+                Assert.Equal(before + 1, Members(allHosts));
+                Assert.Contains(System.Xml.Linq.XDocument.Load(data.File).Root.Elements("group").Single(g => (string)g.Attribute("groupName") == "All Hosts").Elements("member"),
+                    m => (string)m.Attribute("key") == reception);
+            }
+        }
+
+        [Fact]
         public void StationDetailsReadTheHostOfItsKey()
         {
             var console = new Console("alice@corp.example.com");

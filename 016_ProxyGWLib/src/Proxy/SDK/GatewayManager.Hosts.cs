@@ -79,11 +79,13 @@ namespace Proxy.SDK
                 dm.SetParentGroup(move, root ? (Guid?)null : to);
         }
 
+        /// <summary>A managed host is a member of the gateway's default group, All Hosts.</summary>
         public void MoveHostToManaged(string hostKey)
         {
             var host = FindHost(hostKey);
             host.isManaged = 1;
             m_HostHelper.ImportHost(host);
+            AddGroupMember(hostKey, Guid.Parse(Gateway.getGroups().Cast<IProxyGWGroup>().First(g => g.GroupType == ProxyGWLib.GroupType.groupTypeAllHosts).groupID));
         }
 
         /// <summary>An unmanaged host leaves its groups unless keepMemberships is set.</summary>
