@@ -176,15 +176,17 @@ namespace BrineLio.Tests
         }
 
         [Fact]
-        public void RemovingTheLastEditorOfTheHostsSecurityIsRefused()
+        public void RemovingAnEditorOfTheHostsSecurityIsTakenWhileAnotherRemainsAndTheLastIsRefused()
         {
             Open();
             var grid = ((DataSourceResult)((JsonResult)Hosts.GetRemoteHostSecurity(new DataSourceRequest(), H1)).Data).Data.Cast<RemoteHostSecurityView>();
             Assert.Contains(grid, r => r.AccountId == "S-1-5-21-100-1001");
 
-            var result = (JsonResult)Hosts.RemoveRemoteHostAce("x~False|S-1-5-21-100-1001|Allow");
+            var alice = (JsonResult)Hosts.RemoveRemoteHostAce("x~False|S-1-5-21-100-1001|Allow");
+            var administrators = (JsonResult)Hosts.RemoveRemoteHostAce("x~False|S-1-5-32-544|Allow");
 
-            Assert.Contains("Warning", Newtonsoft.Json.JsonConvert.SerializeObject(result.Data));
+            Assert.DoesNotContain("Warning", Newtonsoft.Json.JsonConvert.SerializeObject(alice.Data));
+            Assert.Contains("Warning", Newtonsoft.Json.JsonConvert.SerializeObject(administrators.Data));
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRXHALib;
+using Proxy.Common.Enums;
 using Proxy.Entity.Common;
 using Proxy.Entity.Security;
 
@@ -42,7 +43,7 @@ namespace Proxy.SDK
         /// <summary>The signed-in user's rights on the connected host.</summary>
         public int HostMaxAccess => Host.hostSecurity.maxAccess;
 
-        /// <summary>The host's rights, under the keys of the host's admin, service and settings rights and of the TS users.</summary>
+        /// <summary>The host's rights and the standard rights (WRITE_DAC: who may edit security), under the keys of the host's admin, service and settings rights and of the TS users.</summary>
         public ProxyRightsList HostRightsList
         {
             get
@@ -50,7 +51,7 @@ namespace Proxy.SDK
                 var list = new ProxyRightsList();
                 string[] keys = { "HostSpecificAdminRights", "HostSpecificServiceRights", "HostSpecificSettingsRights", "SessionSpecificViewRights" };
                 for (int i = 0; i < keys.Length; i++)
-                    foreach (var item in GatewayManager.RightsOf(typeof(ProxyGWLib.HostRights), keys[i], i))
+                    foreach (var item in GatewayManager.RightsOf(typeof(ProxyGWLib.HostRights), keys[i], i).Concat(GatewayManager.RightsOf(typeof(StandardRightsKey), keys[i], i)))
                         list.Add(item);
                 return list;
             }
