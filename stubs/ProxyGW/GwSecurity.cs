@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.AccessControl;
+using System.Text.RegularExpressions;
 using PRXCMNLib;
 
 namespace ProxyGWLib
@@ -27,8 +28,24 @@ namespace ProxyGWLib
             m_Caller = caller;
             m_Descriptor = string.IsNullOrEmpty(sddl)
                 ? new RawSecurityDescriptor(ControlFlags.DiscretionaryAclPresent, null, null, null, new RawAcl(GenericAcl.AclRevision, 0))
-                : new RawSecurityDescriptor(sddl);
+                : Parse(sddl);
             m_Rights = rights;
+        }
+
+        /// <summary>
+        /// Mono's SDDL reader refuses a DACL without entries ("D:", "D:P", as GetSddlForm writes an empty one):
+        /// the rest is read, and the DACL set empty with its flags.
+        /// </summary>
+        private static RawSecurityDescriptor Parse(string sddl)
+        {
+            Match empty = Regex.Match(sddl, "D:([A-Z]*)(?=S:|$)");
+            if (!empty.Success)
+                return new RawSecurityDescriptor(sddl);
+            var sd = new RawSecurityDescriptor(sddl.Remove(empty.Index, empty.Length));
+            string flags = empty.Groups[1].Value;
+            ControlFlags dacl = ControlFlags.DiscretionaryAclPresent | (flags.Contains("P") ? ControlFlags.DiscretionaryAclProtected : 0)
+                | (flags.Contains("AI") ? ControlFlags.DiscretionaryAclAutoInherited : 0) | (flags.Contains("AR") ? ControlFlags.DiscretionaryAclAutoInheritRequired : 0);
+            return new RawSecurityDescriptor(sd.ControlFlags | dacl, sd.Owner, sd.Group, sd.SystemAcl, new RawAcl(GenericAcl.AclRevision, 0));
         }
 
         /// <summary>
@@ -43,7 +60,7 @@ namespace ProxyGWLib
                     return 0;
                 var acl = m_Descriptor.DiscretionaryAcl.OfType<CommonAce>();
                 if (m_Inherited != null && (m_Descriptor.ControlFlags & ControlFlags.DiscretionaryAclProtected) == 0)
-                    acl = acl.Concat(m_Inherited.Where(s => !string.IsNullOrEmpty(s)).SelectMany(s => new RawSecurityDescriptor(s).DiscretionaryAcl?.OfType<CommonAce>() ?? Enumerable.Empty<CommonAce>()));
+                    acl = acl.Concat(m_Inherited.Where(s => !string.IsNullOrEmpty(s)).SelectMany(s => Parse(s).DiscretionaryAcl?.OfType<CommonAce>() ?? Enumerable.Empty<CommonAce>()));
                 var aces = acl.Where(a => m_Caller == null || m_Caller.Contains(a.SecurityIdentifier.Value)).ToList();
                 int allowed = aces.Where(a => a.AceType == AceType.AccessAllowed).Aggregate(0, (m, a) => m | a.AccessMask);
                 int denied = m_Caller == null ? 0 : aces.Where(a => a.AceType == AceType.AccessDenied).Aggregate(0, (m, a) => m | a.AccessMask);

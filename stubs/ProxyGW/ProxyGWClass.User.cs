@@ -3,7 +3,8 @@
 // groups) and opens the gateway under those SIDs: every security object's maxAccess is then the
 // user's, and the user's category follows from the gateway descriptors (full control: system
 // administrator; other gateway, settings or operation rights: administrator; connect only: master;
-// none: access denied). The credentials (the identity manager's access token) must be present;
+// none: access denied); its token is the account's row in the gateway database (PrxAccount), added
+// for an account never imported. The credentials (the identity manager's access token) must be present;
 // the stand-in does not check them with the identity manager.
 using System;
 using System.Collections.Generic;
@@ -21,6 +22,7 @@ namespace ProxyGWLib
         private const int HResultAccessDenied = unchecked((int)0x80070005), HResultNoneMapped = unchecked((int)0x80070534);
         private const int WriteDac = 0x40000;
         private DirectoryAccount m_Account;
+        private int m_TokenId;
 
         public event _ProxyGWEvents_onLicenseDataChangedEventHandler onLicenseDataChanged;
         private string m_Authority;
@@ -35,6 +37,8 @@ namespace ProxyGWLib
                 lock (m_Lock)
                 {
                     int hr = OpenAsUser(bstrUser, bstrCredentials);
+                    if (hr == 0)
+                        ReadToken();
                     if (hr != 0)
                     {
                         m_Data = null;
@@ -66,6 +70,20 @@ namespace ProxyGWLib
             return userCategory == UserCategory.usercatUnknown ? HResultAccessDenied : 0;
         }
 
+        /// <summary>The account's token: its row in the gateway database, added for an account never imported (0 without the database).</summary>
+        private void ReadToken()
+        {
+            try
+            {
+                using (var accounts = new Proxy.Data.PrxAccountDataManager())
+                    m_TokenId = accounts.GetTokenId(accountID, accountName, (int)userCategory);
+            }
+            catch (Exception)
+            {
+                m_TokenId = 0;
+            }
+        }
+
         /// <summary>"AUTHORITY\name", "name@dns.name" or a bare name, as the directory names its users.</summary>
         private static DirectoryAccount Resolve(DirectoryFile directory, string user)
         {
@@ -87,7 +105,7 @@ namespace ProxyGWLib
         public string accountName => m_Account == null ? null : m_Account.Authority + "\\" + m_Account.Name;
         public string accountID => m_Account?.Id;
         public string authority => m_Authority;
-        public int tokenID => (int?)AccountRecord?.Attribute("tokenID") ?? 0;
+        public int tokenID => m_TokenId;
         public int identityID => (int?)AccountRecord?.Attribute("identityID") ?? 0;
         public string subscription => (string)AccountRecord?.Attribute("subscription");
         public string gatewayName => (string)Data.Attribute("gatewayName") ?? Environment.MachineName;

@@ -36,7 +36,12 @@ namespace ProxyGWLib.Tests
         public void Dispose() => Scalar("DROP DATABASE IF EXISTS gwlib_test");
     }
 
-    public class HelperTests : IClassFixture<TestDb>
+    /// <summary>The test classes that work on gwlib_test share one database.</summary>
+    [CollectionDefinition("gwlib_test")]
+    public class TestDbCollection : ICollectionFixture<TestDb> { }
+
+    [Collection("gwlib_test")]
+    public class HelperTests
     {
         private const string Group = "a1000000-0000-4000-8000-00000000000{0}";
         private const string User = "S-1-5-21-1004336348-1177238915-682003330-1105";

@@ -60,6 +60,14 @@ namespace Proxy.Data
             m_Db.Execute("DELETE FROM PrxUserGroup WHERE UserName = @name; DELETE FROM PrxUserHost WHERE UserName = @name", "@name", accountName);
         }
 
+        /// <summary>The token (TokenId) of a signed-in account; an account never imported is added with the category the gateway gives it.</summary>
+        public int GetTokenId(string accountId, string accountName, int userCategory)
+        {
+            m_Db.Execute("INSERT IGNORE INTO PrxAccount (AccountSid, AccountFullName, UserCategory) VALUES (@sid, @name, @category)",
+                "@sid", accountId, "@name", accountName, "@category", userCategory);
+            return Convert.ToInt32(m_Db.Scalar("SELECT TokenId FROM PrxAccount WHERE AccountSid = @sid", "@sid", accountId));
+        }
+
         /// <summary>Removes the account, the groups it was given and its per-user group and host lists.</summary>
         public void RemoveUserCategory(int identityId)
         {

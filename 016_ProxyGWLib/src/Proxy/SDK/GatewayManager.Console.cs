@@ -101,7 +101,11 @@ namespace Proxy.SDK
 
         private void SubscribeConsole(ProxyGW gw)
         {
-            gw.onConnectSucceeded += () => ProxyConnectSucceededEvent?.Invoke(this, EventArgs.Empty);
+            gw.onConnectSucceeded += () =>
+            {
+                Event(ImportUserLists);
+                ProxyConnectSucceededEvent?.Invoke(this, EventArgs.Empty);
+            };
             gw.onConnectFailed += OnConsoleConnectFailed;
             gw.onGroupDataChanged += (flags, group) => RefreshGroupEvent?.Invoke(this, EventArgs.Empty);
             gw.onGroupMembershipChanged += (flags, group, host) => RefreshGroupEvent?.Invoke(this, EventArgs.Empty);
@@ -118,6 +122,26 @@ namespace Proxy.SDK
                         key = recording.key
                     }));
             });
+        }
+
+        /// <summary>
+        /// The user's group and host lists (PrxUserGroup, PrxUserHost, read for a user who is not an administrator,
+        /// under the name of the token's account) are made again from what this connection lets the user read on the gateway.
+        /// </summary>
+        private void ImportUserLists()
+        {
+            var category = (ProxyUserCategory)(int)User.userCategory;
+            string name;
+            using (var accounts = new Proxy.Data.PrxAccountDataManager())
+                name = accounts.GetAccountById(TokenId).First().AccountName;
+            m_GroupHelper.CleanGroupsForUser(name, category);
+            m_HostHelper.CleanHostsForUser(name, category);
+            foreach (IProxyGWGroup group in m_ProxyGW.getGroups())
+                if ((group.security.maxAccess & (int)ProxyGWLib.GroupRights.groupRead) != 0)
+                    m_GroupHelper.ImportGroupForUser(group, name, category);
+            foreach (IProxyGWHost host in m_ProxyGW.getHosts())
+                if ((host.security.maxAccess & (int)ProxyGWLib.HostRights.hostRead) != 0)
+                    m_HostHelper.ImportHostForUser(host, name, category);
         }
 
         private void OnConsoleConnectFailed(int hr)
