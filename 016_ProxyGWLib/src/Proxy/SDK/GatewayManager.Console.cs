@@ -134,14 +134,18 @@ namespace Proxy.SDK
             string name;
             using (var accounts = new Proxy.Data.PrxAccountDataManager())
                 name = accounts.GetAccountById(TokenId).First().AccountName;
-            m_GroupHelper.CleanGroupsForUser(name, category);
-            m_HostHelper.CleanHostsForUser(name, category);
-            foreach (IProxyGWGroup group in m_ProxyGW.getGroups())
-                if ((group.security.maxAccess & (int)ProxyGWLib.GroupRights.groupRead) != 0)
-                    m_GroupHelper.ImportGroupForUser(group, name, category);
-            foreach (IProxyGWHost host in m_ProxyGW.getHosts())
-                if ((host.security.maxAccess & (int)ProxyGWLib.HostRights.hostRead) != 0)
-                    m_HostHelper.ImportHostForUser(host, name, category);
+            using (var groups = new GroupHelper())
+            using (var hosts = new HostHelper())
+            {
+                groups.CleanGroupsForUser(name, category);
+                hosts.CleanHostsForUser(name, category);
+                foreach (IProxyGWGroup group in m_ProxyGW.getGroups())
+                    if ((group.security.maxAccess & (int)ProxyGWLib.GroupRights.groupRead) != 0)
+                        groups.ImportGroupForUser(group, name, category);
+                foreach (IProxyGWHost host in m_ProxyGW.getHosts())
+                    if ((host.security.maxAccess & (int)ProxyGWLib.HostRights.hostRead) != 0)
+                        hosts.ImportHostForUser(host, name, category);
+            }
         }
 
         private void OnConsoleConnectFailed(int hr)

@@ -11,7 +11,7 @@ namespace Proxy.SDK
   /// <summary>
   /// Group helper
   /// </summary>
-  public class GroupHelper: HelperBase
+  public class GroupHelper: HelperBase, IDisposable
   {
     PrxGroupDataManager m_GroupDataMgr;
 
@@ -280,6 +280,9 @@ namespace Proxy.SDK
     }
 
     #endregion
+
+    /// <summary>Gives the data manager's connection back.</summary>
+    public void Dispose() => m_GroupDataMgr.Dispose();
 
     /// <summary>
     /// Invalidates the user cache.

@@ -13,7 +13,7 @@ namespace Proxy.SDK
     /// <summary>
     /// Imports the hosts reported by the gateway into the database.
     /// </summary>
-    public class HostHelper : HelperBase
+    public class HostHelper : HelperBase, IDisposable
     {
         #region Fields
         private PrxHostDataManager m_HostDataMgr;
@@ -295,6 +295,9 @@ namespace Proxy.SDK
             }
         }
         #endregion
+
+        /// <summary>Gives the data manager's connection back.</summary>
+        public void Dispose() => m_HostDataMgr.Dispose();
 
         internal void DeleteHost(ProxyGWLib.IProxyGWHost8 host)
         {
