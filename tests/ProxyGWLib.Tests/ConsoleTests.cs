@@ -132,11 +132,10 @@ namespace ProxyGWLib.Tests
             HostConnectedState Open(string key, out HostManager host)
             {
                 host = new HostManager();
-                var done = new ManualResetEventSlim();
-                host.ProxyConnectSucceededEvent += (s, e) => done.Set();
-                host.ProxyConnectFailedEvent += (s, e) => done.Set();
                 host.ConnectToHost("TCP|2303", "localhost", key, "CORP\\bob", "access-token", "CORP\\bob", null, false);
-                Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+                // The state follows the connection's events (their handlers run first).
+                var manager = host;
+                Assert.True(SpinWait.SpinUntil(() => manager.ConnectedState != HostConnectedState.Connecting, TimeSpan.FromSeconds(10)));
                 return host.ConnectedState;
             }
 
