@@ -50,15 +50,12 @@
         layer.querySelectorAll('script').forEach(function (old) { var s = document.createElement('script'); s.text = old.text; old.replaceWith(s); });
         layer.querySelectorAll('table[data-read]').forEach(fill);
     }
-    function answer(text) {
+    function answer(text, warnOk) {
         try { var j = JSON.parse(text); } catch (e) { return null; }
         if (j && j.status && j.status !== 'ok') { alert(j.firstparam || j.status); return false; }
+        // A removal that was refused (the last editor of the security) is answered ok with its warning.
+        if (warnOk && j && j.firstparam) alert(unescape(j.firstparam));
         return true;
-    }
-    // A removal that was refused (the last editor of the security) is answered ok with its warning.
-    function warn(text) {
-        try { var j = JSON.parse(text); } catch (e) { return; }
-        if (j && j.firstparam) alert(unescape(j.firstparam));
     }
     // Captured before proxy.popups.js sees the click: these popups open as layers over the page,
     // so that an editor stays open under the popups it opens.
@@ -70,7 +67,7 @@
         if (a.classList.contains('disabled')) return;
         if (a.hasAttribute('data-action')) { open(a.getAttribute('data-action'), a.getAttribute('data-args')); return; }
         if (confirm('Remove this entry?'))
-            post(a.getAttribute('data-remove'), a.getAttribute('data-args')).then(function (text) { if (answer(text) !== false) { warn(text); refill(); } });
+            post(a.getAttribute('data-remove'), a.getAttribute('data-args')).then(function (text) { if (answer(text, true) !== false) refill(); });
     }, true);
     document.addEventListener('submit', function (e) {
         var form = e.target, layer = form.closest('.popup-layer');

@@ -37,8 +37,6 @@ namespace ProxyGWLib
                 lock (m_Lock)
                 {
                     int hr = OpenAsUser(bstrUser, bstrCredentials);
-                    if (hr == 0)
-                        ReadToken();
                     if (hr != 0)
                     {
                         m_Data = null;
@@ -46,6 +44,7 @@ namespace ProxyGWLib
                         onConnectFailed?.Invoke(hr);
                         return;
                     }
+                    ReadToken();
                     m_Watch = new Timer(Watch, null, 1000, 1000);
                     onConnectSucceeded?.Invoke();
                 }
