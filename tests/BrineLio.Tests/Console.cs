@@ -24,6 +24,13 @@ namespace BrineLio.Tests
             ProxyGWLib.ProxyGWClass.DataFile = File;
         }
 
+        /// <summary>Puts the text in place of the copy whole, as the stand-in writes it: gateway connections of earlier tests read it on their timers.</summary>
+        public void Write(string text)
+        {
+            System.IO.File.WriteAllText(File + ".new", text);
+            System.IO.File.Replace(File + ".new", File, null);
+        }
+
         public void Dispose()
         {
             ProxyGWLib.ProxyGWClass.DataFile = m_Original;

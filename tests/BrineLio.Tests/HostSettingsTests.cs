@@ -25,7 +25,7 @@ namespace BrineLio.Tests
 
         public HostSettingsTests()
         {
-            File.WriteAllText(m_Data.File, File.ReadAllText(m_Data.File)
+            m_Data.Write(File.ReadAllText(m_Data.File)
                 .Replace("security=\"O:BAG:BAD:(A;;0xF003F;;;BA)", "security=\"O:BAG:BAD:(A;;0xF003F;;;BA)(A;;0x60FFF;;;S-1-5-21-100-1001)"));
         }
 
@@ -84,7 +84,7 @@ namespace BrineLio.Tests
         public void GatewayAdminsEditTheSettingsAndSeeTheSavedNameOnReopening()
         {
             // The sample as it is: alice's host rights are those the All Hosts group grants its members.
-            File.WriteAllText(m_Data.File, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml")));
+            m_Data.Write(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml")));
             Open();
             Assert.IsType<PartialViewResult>(Hosts.GeneralSettingsPopup());
             Hosts.UpdateGeneralSettings("FRONT DESK", "1", "1", false, "0", false, false, false, "0", false, false, false, null, null);

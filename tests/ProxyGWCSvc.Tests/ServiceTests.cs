@@ -39,7 +39,9 @@ namespace ProxyGWCSvc.Tests
                 Assert.Equal(1, TestDb.Count("PrxConfiguration", "ConfigKey = 'Heartbeat' AND Module = 'Service'"));
 
                 // The gateway drops a host: the change event removes it with its membership.
-                File.WriteAllText(file, File.ReadAllText(file).Replace("<host key=\"w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}\"", "<removed key=\"w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}\"").Replace("<member key=\"w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}\"/>", ""));
+                // Replaced whole, as the gateway stand-in writes it: the service reads it on its timer.
+                File.WriteAllText(file + ".new", File.ReadAllText(file).Replace("<host key=\"w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}\"", "<removed key=\"w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}\"").Replace("<member key=\"w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}\"/>", ""));
+                File.Replace(file + ".new", file, null);
                 WaitFor(() => TestDb.Count("PrxHost", "HostId = '0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002'") == 0);
                 Assert.Equal(3, TestDb.Count("PrxGroupMember"));
             }
