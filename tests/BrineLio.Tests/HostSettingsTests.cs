@@ -112,6 +112,23 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void AccessTimesAreSavedWithTheAccessSettingsAndShownAgain()
+        {
+            Open();
+            string all = new string('1', 48);
+            Hosts.UpdateTimeZoneSettings(all, new string('0', 16) + new string('1', 32), all, all, all, all, new string('0', 48));
+            Hosts.UpdateHostAccessSettings(2, 0, "", "", false, false, "0", true, true, true, true, true, true, true, true);
+
+            Hosts.HostSettingsPopup(H1);
+            Connect(H1);
+            var times = (TimeZoneData)((PartialViewResult)Hosts.TimeZoneSettingsPopup()).Model;
+
+            Assert.Equal(16, times.Monday.Count(s => s == "tzr"));
+            Assert.All(times.Saturday, s => Assert.Equal("tzr", s));
+            Assert.DoesNotContain("tzr", times.Sunday);
+        }
+
+        [Fact]
         public void RemoteHostAcePopupShowsTheEntrysGeneralRights()
         {
             Open();

@@ -4,7 +4,7 @@
     <fieldset><legend>Access</legend>
         <label><input type="radio" name="rbAccessRestrictions" value="0" <%= Convert.ToInt32(Model.HostAccess.Value) == 0 ? "checked" : "" %> /> Always</label>
         <label><input type="radio" name="rbAccessRestrictions" value="1" <%= Convert.ToInt32(Model.HostAccess.Value) == 1 ? "checked" : "" %> /> Never</label>
-        <label><input type="radio" name="rbAccessRestrictions" value="2" <%= Convert.ToInt32(Model.HostAccess.Value) == 2 ? "checked" : "" %> /> By time (time zone settings)</label>
+        <label><input type="radio" name="rbAccessRestrictions" value="2" <%= Convert.ToInt32(Model.HostAccess.Value) == 2 ? "checked" : "" %> /> By time (time zone settings)</label> <a href="#" data-action="/Hosts/TimeZoneSettingsPopup">Access times...</a>
     </fieldset>
     <fieldset><legend>Permission to connect</legend>
         <label><input type="radio" name="rbConnectPerm" value="0" <%= Convert.ToInt32(Model.HostConnectionPermission.Value) == 0 ? "checked" : "" %> /> No prompts</label>

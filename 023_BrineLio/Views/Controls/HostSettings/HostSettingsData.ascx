@@ -15,5 +15,4 @@
 </table>
 <% if (Model.HostPermission.HostReadAnyPermissions) { %><a href="#" data-action="/Hosts/RemoteHostSecurity">Host permissions...</a><% } %>
 <% if (Model.HostPermission.TSUsersReadPermissions) { %><a href="#" data-action="/Hosts/TSUsers">Terminal services users...</a><% } %>
-<% if (Model.HostPermission.HostsettingsRead) { %><a href="#" data-action="/Hosts/TimeZoneSettingsPopup">Access times...</a><% } %>
 <% if (Model.HostPermission.HostsettingsRead) { %><a href="#" data-action="/Hosts/HostSysInfoPopup">System information...</a><% } %>
