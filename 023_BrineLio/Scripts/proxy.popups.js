@@ -5,7 +5,8 @@
 // actions' ProxyUtils.DecodeInput expects. Also works for elements inside a loaded popup; a popup's own
 // button (Close, Cancel) answered with a plain "ok" closes the popup. A popup opened from a popup is nested:
 // its form or button answered with a plain "ok" shows again (asked anew, so with the change) the popup it was
-// opened from, and a link in a popup answered so shows its own popup again.
+// opened from, and a link in a popup answered so shows its own popup again. An element with data-poll asks that
+// action (with the same fields) each second while the answer is WAIT; its last answer is shown over the popup shown again.
 (function () {
     if (window.proxyPopups) return;
     var opened = []; // the requests of the popups shown, each nested one after the one it was opened from
@@ -26,13 +27,14 @@
             if (!json) { if (!req.form) opened = req.nested ? opened.concat([req]) : [req]; popup().innerHTML = text; return; }
             var data = JSON.parse(text), p = document.createElement('p');
             if (data && (data.status === 'fatal' || data.status === 'fatalredirect')) { location.href = '/Logon/LogOut'; return; }
-            if (req.nested && data && data.status === 'ok' && !data.firstparam) {
-                if (req.form || req.button) opened.pop();
-                if (opened.length) { req = opened.pop(); send(req.url, req.fields, req.method, { nested: true }); return; }
-                if (req.button) { popup().innerHTML = ''; return; }
-            }
+            if (req.poll && data && data.firstparam === 'WAIT') { setTimeout(function () { send(req.poll, req.fields, req.method, req); }, 1000); return; }
             p.className = 'result ' + (data && data.status || '');
             p.textContent = data && data.status !== undefined ? data.status + (data.firstparam ? ': ' + unescape(String(data.firstparam)) : '') : String(data);
+            if (req.nested && data && (data.status === 'ok' && !data.firstparam || req.poll)) {
+                if (req.form || req.button) opened.pop();
+                if (opened.length) { req = opened.pop(); send(req.url, req.fields, req.method, { nested: true }).then(function () { if (data.firstparam) popup().prepend(p); }); return; }
+                if (req.button) { popup().innerHTML = ''; return; }
+            }
             popup().innerHTML = '';
             popup().appendChild(p);
         });
@@ -91,12 +93,13 @@
         Object.keys(el.dataset).forEach(function (k) {
             if (['popup', 'action', 'args', 'method'].indexOf(k) < 0) fields.append(k, el.dataset[k]);
         });
-        send(el.getAttribute('data-popup') || el.getAttribute('data-action'), fields, el.getAttribute('data-method'), { nested: !!el.closest('#popup'), button: el.tagName === 'BUTTON' });
+        send(el.getAttribute('data-popup') || el.getAttribute('data-action'), fields, el.getAttribute('data-method'), { nested: !!el.closest('#popup'), button: el.tagName === 'BUTTON', poll: el.getAttribute('data-poll') });
     });
     document.addEventListener('submit', function (e) {
         var form = e.target;
         if (!form.hasAttribute('data-action')) return;
         e.preventDefault();
-        send(form.getAttribute('data-action'), formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true });
+        var action = e.submitter && e.submitter.getAttribute('formaction') || form.getAttribute('data-action');
+        send(action, formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true, poll: form.getAttribute('data-poll') });
     });
 })();

@@ -19,8 +19,9 @@ namespace BrineLio.Tests
     public class HostSettingsTests : IDisposable
     {
         private const string Bob = "S-1-5-21-100-1002", H1 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}", Lab01 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}";
-        private readonly GatewayDataCopy m_Data = new GatewayDataCopy();
+        // The console first: its static constructor names the tracked sample as the data file, which the copy then replaces.
         private readonly Console m_Console = new Console("alice@corp.example.com");
+        private readonly GatewayDataCopy m_Data = new GatewayDataCopy();
         private GatewayContext m_Gateway;
 
         public HostSettingsTests()
@@ -161,6 +162,21 @@ namespace BrineLio.Tests
             Assert.Contains("\"1\"", Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)Hosts.GatewayConfigsApply()).Data));
             var grid = ((DataSourceResult)((JsonResult)Hosts.SelectGatewayConfigs()).Data).Data.Cast<GatewayConfig>();
             Assert.Equal(DataState.NEW, grid.Single(g => g.GatewayKey == key).DataState);
+        }
+
+        [Fact]
+        public void GatewayAddedByAddressIsTestedAndWrittenToTheHost()
+        {
+            Open();
+            string key = ((GatewayConfig)((PartialViewResult)Hosts.GatewayConnectionPropertiesPopUp("0")).Model).GatewayKey;
+            string answer = Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)Hosts.TestGatewayConnection(key, "TCP", "localhost")).Data);
+            for (int i = 0; i < 100 && answer.Contains("WAIT"); i++, Thread.Sleep(50))
+                answer = Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)Hosts.CheckGatewayTest(key)).Data);
+
+            Hosts.UpdateGatewaySettings("0");
+
+            Assert.Contains("\"ok\"", answer);
+            Assert.Contains("<setting name=\"GatewayConfigs\" value=\"" + key + ",TCP,localhost\" />", File.ReadAllText(m_Data.File));
         }
 
         [Fact]

@@ -27,5 +27,6 @@
     </main>
     <script src="/Scripts/proxy.hosts.js"></script>
     <script src="/Scripts/proxy.security.js"></script>
+    <script src="/Scripts/proxy.grids.js"></script>
 </body>
 </html>

@@ -1,7 +1,9 @@
 <%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<Proxy.Entity.Web.HostSetting>" %>
-<div class="popup gateways <%: ViewData["IsTSTemplateMode"] %>" data-grid="/Hosts/SelectGatewayConfigs">
+<form class="popup gateways <%: ViewData["IsTSTemplateMode"] %>" data-action="/Hosts/UpdateGatewaySettings"><%= Html.AntiForgeryToken() %>
+    <input type="hidden" name="hostSettingsMode" value="<%= Model.IsHostSettingsModeAdvanced ? "1" : "0" %>" />
     <p>Host ID <%: ViewData["WorkstationID"] %></p>
-    <table class="grid"><thead><tr><th>Gateway</th><th>Protocol</th><th>Status</th></tr></thead><tbody></tbody></table>
+    <table class="grid" data-read="/Hosts/SelectGatewayConfigs" data-columns="GatewayStationSpecifier,GatewayProtocol,GatewayLastStatusStr"
+        data-row-actions="Details...|/Hosts/GatewayConnectionDetailsPopUp|key=GatewayKey;Edit...|/Hosts/GatewayConnectionPropertiesPopUp|key=GatewayKey"></table>
     <a href="#" class="<%: ViewData["GatewayConfigsEditable"] %>" data-action="/Hosts/GatewayConnectionPropertiesPopUp" data-key="0">Add...</a>
-    <button type="button" onclick="this.parentNode.remove()">Close</button>
-</div>
+    <button type="submit">OK</button> <button type="button" onclick="this.form.remove()">Close</button>
+</form>

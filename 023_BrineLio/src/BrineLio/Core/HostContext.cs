@@ -269,10 +269,11 @@ namespace BrineLio.Core
                     gatewaySpecifierToKey.Clear();
                     gatewaySpecifierToKey.Add(gwyStationSpecifier, gatewayKey);
 
-                    m_HostManager.TestGatewayConnection(gwyProtocol, gwyStationSpecifier);
+                    // Set before the test starts: its answer may come at once, and is kept only while a test runs.
                     m_Locale = locale;
                     GatewayConnectionTest = true;
                     GatewayConnectionTestPending = true; //keep track of client side state of testconnection request
+                    m_HostManager.TestGatewayConnection(gwyProtocol, gwyStationSpecifier);
                 }
 
                 result = true;
