@@ -6,7 +6,8 @@
 // button (Close, Cancel) answered with a plain "ok" closes the popup. A popup opened from a popup is nested:
 // its form or button answered with a plain "ok" shows again (asked anew, so with the change) the popup it was
 // opened from, and a link in a popup answered so shows its own popup again. An element with data-poll asks that
-// action (with the same fields) each second while the answer is WAIT; its last answer is shown over the popup shown again.
+// action (with the same fields) each second while the answer is WAIT; its last answer, as any other answer to a link in a
+// popup, is shown over the popup shown again. An answer naming an exported file (GetExportedFile) downloads it.
 (function () {
     if (window.proxyPopups) return;
     var opened = []; // the requests of the popups shown, each nested one after the one it was opened from
@@ -30,9 +31,10 @@
             if (req.poll && data && data.firstparam === 'WAIT') { setTimeout(function () { send(req.poll, req.fields, req.method, req); }, 1000); return; }
             p.className = 'result ' + (data && data.status || '');
             p.textContent = data && data.status !== undefined ? data.status + (data.firstparam ? ': ' + unescape(String(data.firstparam)) : '') : String(data);
-            if (req.nested && data && (data.status === 'ok' && !data.firstparam || req.poll)) {
+            if (data && data.status === 'ok' && /\/GetExportedFile\?/.test(data.firstparam)) { location.href = data.firstparam; return; }
+            if (req.nested && data && (data.status === 'ok' && !data.firstparam || req.poll || !req.form && !req.button)) {
                 if (req.form || req.button) opened.pop();
-                if (opened.length) { req = opened.pop(); send(req.url, req.fields, req.method, { nested: true }).then(function () { if (data.firstparam) popup().prepend(p); }); return; }
+                if (opened.length) { req = opened.pop(); send(req.url, req.fields, req.method, { nested: true }).then(function () { if (data.status !== 'ok' || data.firstparam) popup().prepend(p); }); return; }
                 if (req.button) { popup().innerHTML = ''; return; }
             }
             popup().innerHTML = '';

@@ -96,16 +96,21 @@ namespace BrineLio.Tests
             Assert.Equal("FRONT DESK", reopened.StationName.Value);
         }
 
+        /// <summary>Generates a system information report of the connected host; the newest report's name.</summary>
+        private string GenerateReport()
+        {
+            Hosts.GenerateSysInfoReport();
+            for (int i = 0; i < 100 && Hosts.SysInfoReportStatus() is JsonResult r && r.Data.ToString().Contains("WAIT"); i++)
+                Thread.Sleep(50);
+            var reports = ((DataSourceResult)((JsonResult)Hosts.GetHostSysInfo()).Data).Data.Cast<SysInfoReport>().ToList();
+            return reports.OrderByDescending(r => r.Generated).First().FileName;
+        }
+
         [Fact]
         public void SystemInformationReportIsGeneratedListedReadAndDeleted()
         {
             Open();
-            Hosts.GenerateSysInfoReport();
-            for (int i = 0; i < 100 && Hosts.SysInfoReportStatus() is JsonResult r && r.Data.ToString().Contains("WAIT"); i++)
-                Thread.Sleep(50);
-
-            var reports = ((DataSourceResult)((JsonResult)Hosts.GetHostSysInfo()).Data).Data.Cast<SysInfoReport>().ToList();
-            string name = reports.OrderByDescending(r => r.Generated).First().FileName;
+            string name = GenerateReport();
             Assert.Contains("RECEPTION", (string)((JsonResult)Hosts.GetSysInfoReport(name)).Data);
 
             Hosts.DeleteSysInfoReport(name);
@@ -127,6 +132,19 @@ namespace BrineLio.Tests
             Assert.Equal(16, times.Monday.Count(s => s == "tzr"));
             Assert.All(times.Saturday, s => Assert.Equal("tzr", s));
             Assert.DoesNotContain("tzr", times.Sunday);
+        }
+
+        [Fact]
+        public void SystemInformationReportDownloadsAsATextFile()
+        {
+            Open();
+            string name = GenerateReport();
+            string path = (string)new System.Web.Routing.RouteValueDictionary(((JsonResult)Hosts.DownloadSysInfoReport(name)).Data)["firstparam"];
+            var file = (FileContentResult)Hosts.GetExportedFile(HttpUtility.ParseQueryString(path.Split('?')[1])["fileKey"], "text/plain", name);
+            Hosts.DeleteSysInfoReport(name);
+
+            Assert.Contains("fileName=" + name, path);
+            Assert.Contains("Host: RECEPTION", System.Text.Encoding.UTF8.GetString(file.FileContents));
         }
 
         [Fact]
