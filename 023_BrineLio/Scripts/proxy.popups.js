@@ -7,7 +7,8 @@
 // its form or button answered with a plain "ok" shows again (asked anew, so with the change) the popup it was
 // opened from, and a link in a popup answered so shows its own popup again. An element with data-poll asks that
 // action (with the same fields) each second while the answer is WAIT; its last answer, as any other answer to a link in a
-// popup, is shown over the popup shown again. An answer naming an exported file (GetExportedFile) downloads it.
+// popup, is shown over the popup shown again. An answer naming an exported file (GetExportedFile) downloads it. A nested
+// popup's form answered with an error stays, the error shown above it.
 (function () {
     if (window.proxyPopups) return;
     var opened = []; // the requests of the popups shown, each nested one after the one it was opened from
@@ -31,6 +32,7 @@
             if (req.poll && data && data.firstparam === 'WAIT') { setTimeout(function () { send(req.poll, req.fields, req.method, req); }, 1000); return; }
             p.className = 'result ' + (data && data.status || '');
             p.textContent = data && data.status !== undefined ? data.status + (data.firstparam ? ': ' + unescape(String(data.firstparam)) : '') : String(data);
+            if (req.el && req.nested && !req.poll && data && data.status === 'error') { req.el.querySelectorAll('p.result').forEach(function (old) { old.remove(); }); req.el.prepend(p); return; }
             if (data && data.status === 'ok' && /\/GetExportedFile\?/.test(data.firstparam)) { location.href = data.firstparam; return; }
             if (req.nested && data && (data.status === 'ok' && !data.firstparam || req.poll || !req.form && !req.button)) {
                 if (req.form || req.button) opened.pop();
@@ -102,6 +104,6 @@
         if (!form.hasAttribute('data-action')) return;
         e.preventDefault();
         var action = e.submitter && e.submitter.getAttribute('formaction') || form.getAttribute('data-action');
-        send(action, formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true, poll: form.getAttribute('data-poll') });
+        send(action, formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true, poll: form.getAttribute('data-poll'), el: form });
     });
 })();

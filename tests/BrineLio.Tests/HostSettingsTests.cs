@@ -161,13 +161,19 @@ namespace BrineLio.Tests
         }
 
         [Fact]
-        public void TcpAddressRestrictionIsAddedAndWrittenWithTheProtocols()
+        public void TcpAddressRestrictionsAreAddedEditedRemovedAndWrittenWithTheProtocols()
         {
             Open();
-            Hosts.UpdateNetworkItem(0, "", (int)NetworkTarget.TCP, ((int)NetworkItemType.StandardAddress).ToString(), "", "127.0.0.5", null, null);
+            int tcp = (int)NetworkTarget.TCP;
+            string single = ((int)NetworkItemType.StandardAddress).ToString();
+            Hosts.UpdateNetworkItem(0, "", tcp, single, "", "127.0.0.5", null, null);
+            Hosts.UpdateNetworkItem(0, "", tcp, single, "", "127.0.0.6", null, null);
+            var edited = (NetworkItem)((PartialViewResult)Hosts.SelectNetworkPopUp(1, "update", "127.0.0.5", tcp)).Model;
+            Hosts.UpdateNetworkItem(edited.Index, "127.0.0.5", tcp, ((int)edited.NetworkItemType).ToString(), "", "127.0.0.7", null, null);
+            Hosts.ModifyNetworkRange("delete", 2, "127.0.0.6", tcp);
             Hosts.UpdateProtocolSettings(false, "2303", true, "2303", true, "0", false, "2303");
 
-            Assert.Contains("<setting name=\"TCPProtocolRestrictions\" value=\"127.0.0.5\" />", File.ReadAllText(m_Data.File));
+            Assert.Contains("<setting name=\"TCPProtocolRestrictions\" value=\"127.0.0.7\" />", File.ReadAllText(m_Data.File));
         }
 
         [Fact]
