@@ -5,7 +5,8 @@
 // actions' ProxyUtils.DecodeInput expects. Also works for elements inside a loaded popup; a popup's own
 // button (Close, Cancel) answered with a plain "ok" closes the popup. A popup opened from a popup is nested:
 // its form or button answered with a plain "ok" shows again (asked anew, so with the change) the popup it was
-// opened from, and a link in a popup answered so shows its own popup again.
+// opened from, and a link in a popup answered so shows its own popup again; so does a Cancel/Close that removed
+// its popup (a top-level one leaves #popup empty). A form posts to the pressed button's formaction where it has one.
 (function () {
     if (window.proxyPopups) return;
     var opened = []; // the requests of the popups shown, each nested one after the one it was opened from
@@ -28,7 +29,7 @@
             if (data && (data.status === 'fatal' || data.status === 'fatalredirect')) { location.href = '/Logon/LogOut'; return; }
             if (req.nested && data && data.status === 'ok' && !data.firstparam) {
                 if (req.form || req.button) opened.pop();
-                if (opened.length) { req = opened.pop(); send(req.url, req.fields, req.method, { nested: true }); return; }
+                if (opened.length) { reopen(); return; }
                 if (req.button) { popup().innerHTML = ''; return; }
             }
             p.className = 'result ' + (data && data.status || '');
@@ -37,6 +38,9 @@
             popup().appendChild(p);
         });
     }
+    function reopen() { var req = opened.pop(); send(req.url, req.fields, req.method, { nested: true }); }
+    // Cancel/Close that removed its popup (this.form.remove()): the popup it was opened from again, or an empty #popup.
+    function back() { opened.pop(); if (opened.length) reopen(); else popup().innerHTML = ''; }
     function send(url, fields, method, req) {
         req = Object.assign({ url: url, fields: fields, method: method }, req);
         if (!fields.has('__RequestVerificationToken')) fields.append('__RequestVerificationToken', token());
@@ -83,6 +87,8 @@
         set('emailAddress', hit.EmailAddress);
     }
     document.addEventListener('click', function (e) {
+        var div = document.getElementById('popup');
+        if (div && !e.target.isConnected && e.composedPath().indexOf(div) >= 0 && !div.children.length) back();
         var el = e.target.closest('[data-popup],[data-action]');
         if (!el || el.tagName === 'FORM') return;
         e.preventDefault();
@@ -97,6 +103,24 @@
         var form = e.target;
         if (!form.hasAttribute('data-action')) return;
         e.preventDefault();
-        send(form.getAttribute('data-action'), formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true });
+        var action = e.submitter && e.submitter.getAttribute('formaction') || form.getAttribute('data-action');
+        send(action, formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true });
     });
+    // The menu's timer (ProxyMenu names the session's auto-suspend warning seconds and inactivity minutes): the recording
+    // errors the gateway reported (CheckNotifications) shown in the menu (GetNotifications) every 30 s; the warning seconds
+    // before the minutes without a click or key are up InActiveSessionPopup, then SuspendedSessionPopup (Continue: ContinueSession).
+    var menu = document.currentScript, idle = Date.now(), shown = 0, ticks = 0;
+    if (menu && +menu.getAttribute('data-suspend-timeout')) {
+        ['click', 'keydown'].forEach(function (name) { document.addEventListener(name, function () { idle = Date.now(); shown = 0; }, true); });
+        setInterval(function () {
+            var left = menu.getAttribute('data-suspend-timeout') * 60 - (Date.now() - idle) / 1000, stage = left <= 0 ? 2 : left <= +menu.getAttribute('data-suspend-warning') ? 1 : 0;
+            if (stage > shown) send(stage === 2 ? '/Home/SuspendedSessionPopup' : '/Home/InActiveSessionPopup', new URLSearchParams(), 'get', {});
+            shown = Math.max(shown, stage);
+            if (++ticks % 6) return;
+            get('/Home/CheckNotifications').then(function (text) {
+                if (JSON.parse(text).firstparam === '1') get('/Home/GetNotifications').then(function (html) { menu.insertAdjacentHTML('beforebegin', html); });
+            });
+        }, 5000);
+    }
+    function get(url) { return fetch(url, { credentials: 'same-origin' }).then(function (r) { return r.text(); }); }
 })();
