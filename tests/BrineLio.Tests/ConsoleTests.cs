@@ -105,6 +105,25 @@ namespace BrineLio.Tests
             SessionCollectionManager.ProcessOnEndSession(console.Session);
         }
 
+        /// <summary>A recording the gateway reports failed is the notification the menu's timer asks for and shows.</summary>
+        [Fact]
+        public void RecordingErrorTheGatewayReportsIsANotification()
+        {
+            var console = new Console("alice@corp.example.com");
+            using (var data = new GatewayDataCopy())
+            {
+                console.SignIn();
+                data.Write(System.IO.File.ReadAllText(data.File).Replace("status=\"1\" relativeStopTime", "status=\"-2147024891\" relativeStopTime"));
+
+                for (int i = 0; i < 100 && !((JsonResult)console.Request<HomeController>("Home").CheckNotifications()).Data.ToString().Contains("firstparam = 1 "); i++)
+                    System.Threading.Thread.Sleep(100);
+                var shown = (Notifications)((PartialViewResult)console.Request<HomeController>("Home").GetNotifications()).Model;
+
+                Assert.Contains("Unable to record", Assert.Single(shown.Items).Value);
+                Assert.Contains("(0x80070005)", shown.Items.Single().Value);
+            }
+        }
+
         [Fact]
         public void LoopbackIsInternalOnlyWhenInTheLocalNetworkList()
         {
