@@ -108,12 +108,13 @@
     });
     // The menu's timer (ProxyMenu names the session's auto-suspend warning seconds and inactivity minutes): the recording
     // errors the gateway reported (CheckNotifications) shown in the menu (GetNotifications) every 30 s; the warning seconds
-    // before the minutes without a click or key are up InActiveSessionPopup, then SuspendedSessionPopup (Continue: ContinueSession).
+    // before the minutes without a click or key are up (none: 0 minutes) InActiveSessionPopup, then SuspendedSessionPopup (Continue: ContinueSession).
     var menu = document.currentScript, idle = Date.now(), shown = 0, ticks = 0;
-    if (menu && +menu.getAttribute('data-suspend-timeout')) {
+    if (menu && menu.hasAttribute('data-suspend-timeout')) {
         ['click', 'keydown'].forEach(function (name) { document.addEventListener(name, function () { idle = Date.now(); shown = 0; }, true); });
         setInterval(function () {
-            var left = menu.getAttribute('data-suspend-timeout') * 60 - (Date.now() - idle) / 1000, stage = left <= 0 ? 2 : left <= +menu.getAttribute('data-suspend-warning') ? 1 : 0;
+            var minutes = +menu.getAttribute('data-suspend-timeout'), left = minutes * 60 - (Date.now() - idle) / 1000;
+            var stage = !minutes ? 0 : left <= 0 ? 2 : left <= +menu.getAttribute('data-suspend-warning') ? 1 : 0;
             if (stage > shown) send(stage === 2 ? '/Home/SuspendedSessionPopup' : '/Home/InActiveSessionPopup', new URLSearchParams(), 'get', {});
             shown = Math.max(shown, stage);
             if (++ticks % 6) return;
