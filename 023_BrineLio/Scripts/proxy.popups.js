@@ -55,15 +55,15 @@
         });
         return fields;
     }
-    // The account pickers: finds the form's searchText in its searchDomain (SearchADByName) and
-    // fills the form's account fields from the one hit or the chosen one of several.
+    // The account pickers: finds the form's searchText in its searchDomain (SearchADByName, or the form's
+    // data-search action) and fills the form's account fields from the one hit or the chosen one of several.
     window.proxySearchAccount = function (form) {
         var results = form.querySelector('.search-results');
-        fetch('/Security/SearchADByName', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams({ domainName: form.searchDomain.value,
+        fetch(form.dataset.search || '/Security/SearchADByName', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams({ domainName: form.searchDomain.value,
             text: encodeURIComponent(form.searchText.value), accountType: form.accountType.value, __RequestVerificationToken: token() }) }).then(function (r) { return r.text(); }).then(function (text) {
             if (text === 'logoff') { location.href = '/Logon/LogOut'; return; }
             var hit = JSON.parse(text);
-            if (typeof hit !== 'string') { pick(form, hit); results.innerHTML = ''; return; }
+            if (typeof hit !== 'string') { pick(form, hit.accountid ? { AccountId: hit.accountid, AccountName: hit.accountname, DisplayName: hit.displayname, EmailAddress: hit.email } : hit); results.innerHTML = ''; return; }
             results.innerHTML = hit;
             results.querySelector('#btnSelectPopupClose').onclick = function () { results.innerHTML = ''; };
             results.querySelector('#btnSelectADObject').onclick = function () {

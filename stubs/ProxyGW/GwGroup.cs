@@ -25,7 +25,7 @@ namespace ProxyGWLib
         public int ordinal => (int?)m_Element.Attribute("ordinal") ?? 0;
         /// <summary>The group's own security; the gateway's data descriptor (its right to create and manage groups) counts too unless the group's DACL is protected.</summary>
         public IProxySecurity security => new GwSecurity((string)m_Element.Attribute("security"), typeof(GroupRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "security", s),
-            new[] { (string)m_Element.Parent?.Attribute("security") });
+            new[] { (string)m_Element.Parent?.Attribute("security") }, true);
         public IProxySecurity sessionSecurity => new GwSecurity((string)m_Element.Attribute("sessionSecurity"), typeof(SessionRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "sessionSecurity", s));
         public IProxySecurity hostSecurity => new GwSecurity((string)m_Element.Attribute("hostSecurity"), typeof(HostRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "hostSecurity", s));
 

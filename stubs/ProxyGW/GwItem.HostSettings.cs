@@ -1,6 +1,6 @@
 // Part of the gateway stand-in (see ProxyGWClass.cs): a host's own descriptors, as its host
-// administration (ProxyHAClass) reads them. Until one is set it is the host's gateway descriptor
-// (with what the host's groups hand down).
+// administration (ProxyHAClass) reads them. Until one is set it is the host's gateway descriptor;
+// the host's groups hand their host descriptors down to either unless its DACL is protected.
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml.Linq;
@@ -19,7 +19,7 @@ namespace ProxyGWLib
 
         private IProxySecurity Own([CallerMemberName] string name = null) =>
             new GwSecurity(S(name) ?? S("security"), typeof(HostRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s),
-                S(name) == null ? GroupSecurity("hostSecurity") : null);
+                GroupSecurity("hostSecurity"));
     }
 
     public partial class ProxyGWClass

@@ -31,7 +31,7 @@ namespace ProxyGWLib
         }
         private string[] Ids([CallerMemberName] string name = null) => (S(name) ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         private IProxySecurity Sec(Type rights, string[] inherited = null, [CallerMemberName] string name = null) =>
-            new GwSecurity(S(name), rights, m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s), inherited);
+            new GwSecurity(S(name), rights, m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s), inherited, true);
 
         /// <summary>A host's groups hand their host or session security down to it (the descriptors of the groups it is a member of).</summary>
         private string[] GroupSecurity(string attribute) => m_Element.Parent == null ? null : m_Element.Parent.Elements("group")

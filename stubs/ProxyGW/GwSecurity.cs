@@ -16,15 +16,18 @@ namespace ProxyGWLib
         private RawSecurityDescriptor m_Descriptor;
         private readonly Action<string> m_Save;
         private readonly string[] m_Inherited;
+        private readonly bool m_HandDown;
 
         /// <summary>
         /// caller: the SIDs of a console user's connection (null for the gateway's own service connection);
-        /// inherited: the descriptors of the parents (a host's groups), whose entries count unless this DACL is protected.
+        /// inherited: the descriptors of the parents (a host's groups), whose entries count unless this DACL is protected;
+        /// handDown: sd also holds those entries, as inherited ones (a gateway object's descriptor).
         /// </summary>
-        public GwSecurity(string sddl, Type rights, ICollection<string> caller = null, Action<string> save = null, string[] inherited = null)
+        public GwSecurity(string sddl, Type rights, ICollection<string> caller = null, Action<string> save = null, string[] inherited = null, bool handDown = false)
         {
             m_Save = save;
             m_Inherited = inherited;
+            m_HandDown = handDown;
             m_Caller = caller;
             m_Descriptor = string.IsNullOrEmpty(sddl)
                 ? new RawSecurityDescriptor(ControlFlags.DiscretionaryAclPresent, null, null, null, new RawAcl(GenericAcl.AclRevision, 0))
@@ -58,9 +61,7 @@ namespace ProxyGWLib
             {
                 if (m_Descriptor.DiscretionaryAcl == null)
                     return 0;
-                var acl = m_Descriptor.DiscretionaryAcl.OfType<CommonAce>();
-                if (m_Inherited != null && (m_Descriptor.ControlFlags & ControlFlags.DiscretionaryAclProtected) == 0)
-                    acl = acl.Concat(m_Inherited.Where(s => !string.IsNullOrEmpty(s)).SelectMany(s => Parse(s).DiscretionaryAcl?.OfType<CommonAce>() ?? Enumerable.Empty<CommonAce>()));
+                var acl = m_Descriptor.DiscretionaryAcl.OfType<CommonAce>().Concat(Parents());
                 var aces = acl.Where(a => m_Caller == null || m_Caller.Contains(a.SecurityIdentifier.Value)).ToList();
                 int allowed = aces.Where(a => a.AceType == AceType.AccessAllowed).Aggregate(0, (m, a) => m | a.AccessMask);
                 int denied = m_Caller == null ? 0 : aces.Where(a => a.AceType == AceType.AccessDenied).Aggregate(0, (m, a) => m | a.AccessMask);
@@ -68,15 +69,35 @@ namespace ProxyGWLib
             }
         }
 
+        /// <summary>The parents' entries, unless this DACL is protected (denials first).</summary>
+        private IEnumerable<CommonAce> Parents() => m_Inherited == null || (m_Descriptor.ControlFlags & ControlFlags.DiscretionaryAclProtected) != 0 ? Enumerable.Empty<CommonAce>()
+            : m_Inherited.Where(s => !string.IsNullOrEmpty(s)).SelectMany(s => Parse(s).DiscretionaryAcl?.OfType<CommonAce>() ?? Enumerable.Empty<CommonAce>()).OrderBy(a => a.AceType != AceType.AccessDenied);
+
+        /// <summary>Handed out with the parents' entries after its own, marked inherited, where it hands them down; set, it keeps its own entries.</summary>
         public object sd
         {
             get
             {
-                var bytes = new byte[m_Descriptor.BinaryLength];
-                m_Descriptor.GetBinaryForm(bytes, 0);
+                var sd = m_Descriptor;
+                if (m_HandDown && Parents().Any())
+                {
+                    var acl = new RawAcl(GenericAcl.AclRevision, 0);
+                    foreach (CommonAce a in (sd.DiscretionaryAcl?.OfType<CommonAce>() ?? Enumerable.Empty<CommonAce>()).Concat(Parents().Select(a => new CommonAce(a.AceFlags | AceFlags.Inherited, a.AceQualifier, a.AccessMask, a.SecurityIdentifier, false, null))))
+                        acl.InsertAce(acl.Count, a);
+                    sd = new RawSecurityDescriptor(sd.ControlFlags, sd.Owner, sd.Group, sd.SystemAcl, acl);
+                }
+                var bytes = new byte[sd.BinaryLength];
+                sd.GetBinaryForm(bytes, 0);
                 return bytes;
             }
-            set { m_Descriptor = new RawSecurityDescriptor((byte[])value, 0); m_Save?.Invoke(m_Descriptor.GetSddlForm(AccessControlSections.All)); }
+            set
+            {
+                m_Descriptor = new RawSecurityDescriptor((byte[])value, 0);
+                for (int i = (m_Descriptor.DiscretionaryAcl?.Count ?? 0) - 1; i >= 0; i--)
+                    if (m_Descriptor.DiscretionaryAcl[i].IsInherited)
+                        m_Descriptor.DiscretionaryAcl.RemoveAce(i);
+                m_Save?.Invoke(m_Descriptor.GetSddlForm(AccessControlSections.All));
+            }
         }
 
         /// <summary>The name of the rights value the mask equals, else the mask in hex.</summary>

@@ -176,6 +176,39 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void AfterApplyingBothListsTheAllHostsGroupStillGrantsTheHostsSettingsAndLists()
+        {
+            m_Data.Write(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml")));
+            Open();
+            Hosts.AddRemoteHostACE(H1, "False|" + Bob + "|Allow", "Allow", ProxyAccountType.User, "CORP\\bob");
+            Hosts.GetRemoteHostSecurity(new DataSourceRequest(), H1);
+            Hosts.ApplyRemoteHostSecurity();
+            Hosts.AddTSUsersACE(H1, "False|" + Bob + "|Allow", "Allow", ProxyAccountType.User, "CORP\\bob");
+            Hosts.GetTSUsers(new DataSourceRequest(), H1);
+            Hosts.ApplyTSUsers();
+
+            Hosts.HostSettingsPopup(H1);
+            var reopened = (HostSetting)Connect(H1);
+
+            Assert.Contains("tsUsersSecurity=", File.ReadAllText(m_Data.File));
+            Assert.Contains("settingsSecurity=", File.ReadAllText(m_Data.File).Substring(File.ReadAllText(m_Data.File).IndexOf("Reception PC")));
+            Assert.True(reopened.HostPermission.HostsettingsRead && reopened.HostPermission.TSUsersReadPermissions);
+        }
+
+        [Fact]
+        public void AnAccountFoundInTheHostsDomainIsAddedOnceAndAgainRefused()
+        {
+            Open();
+            string hit = ((JsonResult)Hosts.SearchRemoteADByName("CORP (corp.example.com)", "bob", ProxyAccountType.User)).Data.ToString();
+            Hosts.AddRemoteHostACE(H1, "False|" + Bob + "|Allow", "Allow", ProxyAccountType.User, "CORP\\bob");
+
+            var again = (JsonResult)Hosts.AddRemoteHostACE(H1, "False|" + Bob + "|Allow", "Allow", ProxyAccountType.User, "CORP\\bob");
+
+            Assert.Contains("accountid = " + Bob + ",", hit);
+            Assert.Contains("PERMISSION_EXISTS", Newtonsoft.Json.JsonConvert.SerializeObject(again.Data));
+        }
+
+        [Fact]
         public void RemovingAnEditorOfTheHostsSecurityIsTakenWhileAnotherRemainsAndTheLastIsRefused()
         {
             Open();

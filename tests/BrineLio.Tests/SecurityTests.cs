@@ -40,6 +40,24 @@ namespace BrineLio.Tests
     
 
         [Fact]
+        public void UntickingAHostsInheritAndCopyingWritesTheGroupsEntriesIntoItsProtectedDescriptor()
+        {
+            const string reception = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}";
+            var console = new Console("alice@corp.example.com");
+            using (var gateway = new GatewayDataCopy())
+            {
+                console.SignIn();
+                console.Request<SecurityController>("Security").HostSecurity(reception);
+                var confirm = (PartialViewResult)console.Request<SecurityController>("Security").ConfirmHostInheritencePopup(reception);
+                console.Request<SecurityController>("Security").UpdateHostInheritence(reception, "add");
+                console.Request<SecurityController>("Security").ApplyHostSecurity(reception, "false");
+
+                Assert.Equal(reception, confirm.ViewData["CurrentHostKey"]);
+                Assert.Matches("name=\"Reception PC\"[^>]*\\ssecurity=\"O:BAG:BAD:P[^\"]*;;;S-1-5-21-100-2001\\)", File.ReadAllText(gateway.File));
+            }
+        }
+
+        [Fact]
         public void GatewaySecurityNamesTheDirectorysAccountsBySid()
         {
             var console = new Console("alice@corp.example.com");

@@ -48,22 +48,27 @@ namespace Proxy.Security
                 WriteChanged(m_Host.Admin.tsUsersSecurity, tss.TSUsersRights);
         }
 
-        /// <summary>The host's own machine is the authority its accounts are looked up in.</summary>
+        /// <summary>The host's own machine and the directory's domains (the host's domain) are the authorities its accounts are looked up in.</summary>
         public DomainInfoCollection SearchableDomains(out string defaultDomain, bool service, bool settings, bool admin, bool tsUsers)
         {
             defaultDomain = m_Host.Admin.getSetting("StationName") ?? Environment.MachineName;
-            return new DomainInfoCollection { new DomainInfo(defaultDomain) };
+            var domains = new DomainInfoCollection { new DomainInfo(defaultDomain) };
+            foreach (var domain in DirectoryStandIn.DirectoryFile.Load().Domains)
+                domains.Add(new DomainInfo(domain.Key + " (" + domain.Value + ")"));
+            return domains;
         }
 
         /// <summary>
-        /// The accounts the host knows (named in its descriptors, and the connected account) whose name holds the
-        /// text, at most 20; matchingItems counts them all.
+        /// The accounts of the directory's domain, or on the host's machine those the host knows (named in its
+        /// descriptors, and the connected account), whose name holds the text, at most 20; matchingItems counts them all.
         /// </summary>
         public ADSearchResultCollection SearchRemoteHostADByName(string domainName, string text, ProxyAccountType accountType, out int matchingItems,
             bool service, bool settings, bool admin)
         {
             var a = m_Host.Admin;
-            var sids = new[] { a.adminSecurity, a.serviceSecurity, a.settingsSecurity, a.tsUsersSecurity }.SelectMany(Aces)
+            var domain = new DomainInfo(domainName);
+            var sids = domain.IsActiveDirectory ? DirectoryStandIn.DirectoryFile.Load().Search(domain.NetBIOSName, "", true, true, int.MaxValue).Select(d => d.Id)
+                : new[] { a.adminSecurity, a.serviceSecurity, a.settingsSecurity, a.tsUsersSecurity }.SelectMany(Aces)
                 .Select(ace => ace.SecurityIdentifier.Value).Concat(new[] { m_Host.AccountId }).Where(s => s != null).Distinct();
             var hits = sids.Select(s => new ADSearchResult { AccountId = s, AccountName = TransformUtils.UserSIDToName(new SecurityIdentifier(s)), AccountType = ProxyAccountType.User, AccountAuthority = domainName })
                 .Where(r => r.AccountName != null && r.AccountName.IndexOf(text ?? string.Empty, StringComparison.OrdinalIgnoreCase) >= 0).OrderBy(r => r.AccountName).ToList();

@@ -1674,8 +1674,9 @@ namespace BrineLio.Controllers
 
         [HttpPost]
         [ValidateAntiForgeryToken]
-        public ActionResult ConfirmHostInheritencePopup()
+        public ActionResult ConfirmHostInheritencePopup(string hostKey)
         {
+            this.ViewData["CurrentHostKey"] = hostKey;
             return PartialView("~/Views/Controls/Security/ConfirmHostInheritence.ascx");
         }
 
