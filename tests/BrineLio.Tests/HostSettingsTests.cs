@@ -19,8 +19,9 @@ namespace BrineLio.Tests
     public class HostSettingsTests : IDisposable
     {
         private const string Bob = "S-1-5-21-100-1002", H1 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}", Lab01 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}";
-        private readonly GatewayDataCopy m_Data = new GatewayDataCopy();
+        // The console first: its first use points the gateway stand-in at the tracked sample, which the copy then replaces.
         private readonly Console m_Console = new Console("alice@corp.example.com");
+        private readonly GatewayDataCopy m_Data = new GatewayDataCopy();
         private GatewayContext m_Gateway;
 
         public HostSettingsTests()
