@@ -19,8 +19,9 @@ namespace BrineLio.Tests
     public class HostSettingsTests : IDisposable
     {
         private const string Bob = "S-1-5-21-100-1002", H1 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}", Lab01 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}";
-        private readonly GatewayDataCopy m_Data = new GatewayDataCopy();
+        // The console first: its first use points the gateway stand-in at the tracked sample, which the copy then replaces.
         private readonly Console m_Console = new Console("alice@corp.example.com");
+        private readonly GatewayDataCopy m_Data = new GatewayDataCopy();
         private GatewayContext m_Gateway;
 
         public HostSettingsTests()
@@ -173,6 +174,39 @@ namespace BrineLio.Tests
             Assert.Matches("serviceSecurity=\"[^\"]*;;;" + Bob + "\\)", File.ReadAllText(m_Data.File));
             var grid = ((DataSourceResult)((JsonResult)Hosts.GetRemoteHostSecurity(new DataSourceRequest(), H1)).Data).Data.Cast<RemoteHostSecurityView>();
             Assert.Contains(grid, r => r.AccountId == Bob);
+        }
+
+        [Fact]
+        public void AfterApplyingBothListsTheAllHostsGroupStillGrantsTheHostsSettingsAndLists()
+        {
+            m_Data.Write(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml")));
+            Open();
+            Hosts.AddRemoteHostACE(H1, "False|" + Bob + "|Allow", "Allow", ProxyAccountType.User, "CORP\\bob");
+            Hosts.GetRemoteHostSecurity(new DataSourceRequest(), H1);
+            Hosts.ApplyRemoteHostSecurity();
+            Hosts.AddTSUsersACE(H1, "False|" + Bob + "|Allow", "Allow", ProxyAccountType.User, "CORP\\bob");
+            Hosts.GetTSUsers(new DataSourceRequest(), H1);
+            Hosts.ApplyTSUsers();
+
+            Hosts.HostSettingsPopup(H1);
+            var reopened = (HostSetting)Connect(H1);
+
+            Assert.Contains("tsUsersSecurity=", File.ReadAllText(m_Data.File));
+            Assert.Contains("settingsSecurity=", File.ReadAllText(m_Data.File).Substring(File.ReadAllText(m_Data.File).IndexOf("Reception PC")));
+            Assert.True(reopened.HostPermission.HostsettingsRead && reopened.HostPermission.TSUsersReadPermissions);
+        }
+
+        [Fact]
+        public void AnAccountFoundInTheHostsDomainIsAddedOnceAndAgainRefused()
+        {
+            Open();
+            string hit = ((JsonResult)Hosts.SearchRemoteADByName("CORP (corp.example.com)", "bob", ProxyAccountType.User)).Data.ToString();
+            Hosts.AddRemoteHostACE(H1, "False|" + Bob + "|Allow", "Allow", ProxyAccountType.User, "CORP\\bob");
+
+            var again = (JsonResult)Hosts.AddRemoteHostACE(H1, "False|" + Bob + "|Allow", "Allow", ProxyAccountType.User, "CORP\\bob");
+
+            Assert.Contains("accountid = " + Bob + ",", hit);
+            Assert.Contains("PERMISSION_EXISTS", Newtonsoft.Json.JsonConvert.SerializeObject(again.Data));
         }
 
         [Fact]
