@@ -5,10 +5,11 @@
 // actions' ProxyUtils.DecodeInput expects. Also works for elements inside a loaded popup; a popup's own
 // button (Close, Cancel) answered with a plain "ok" closes the popup. A popup opened from a popup is nested:
 // its form or button answered with a plain "ok" shows again (asked anew, so with the change) the popup it was
-// opened from, and a link in a popup answered so shows its own popup again. An element with data-poll asks that
-// action (with the same fields) each second while the answer is WAIT; its last answer, as any other answer to a link in a
-// popup, is shown over the popup shown again. An answer naming an exported file (GetExportedFile) downloads it. A nested
-// popup's form answered with an error stays, the error shown above it.
+// opened from, and a link in a popup answered so shows its own popup again; so does a Cancel/Close that removed
+// its popup (a top-level one leaves #popup empty). A form posts to the pressed button's formaction where it has one.
+// An element with data-poll asks that action (with the same fields) each second while the answer is WAIT; its last
+// answer, as any other answer to a link in a popup, is shown over the popup shown again. An answer naming an exported
+// file (GetExportedFile) downloads it. A nested popup's form answered with an error stays, the error shown above it.
 (function () {
     if (window.proxyPopups) return;
     var opened = []; // the requests of the popups shown, each nested one after the one it was opened from
@@ -36,13 +37,16 @@
             if (data && data.status === 'ok' && /\/GetExportedFile\?/.test(data.firstparam)) { location.href = data.firstparam; return; }
             if (req.nested && data && (data.status === 'ok' && !data.firstparam || req.poll || !req.form && !req.button)) {
                 if (req.form || req.button) opened.pop();
-                if (opened.length) { req = opened.pop(); send(req.url, req.fields, req.method, { nested: true }).then(function () { if (data.status !== 'ok' || data.firstparam) popup().prepend(p); }); return; }
+                if (opened.length) { reopen().then(function () { if (data.status !== 'ok' || data.firstparam) popup().prepend(p); }); return; }
                 if (req.button) { popup().innerHTML = ''; return; }
             }
             popup().innerHTML = '';
             popup().appendChild(p);
         });
     }
+    function reopen() { var req = opened.pop(); return send(req.url, req.fields, req.method, { nested: true }); }
+    // Cancel/Close that removed its popup (this.form.remove()): the popup it was opened from again, or an empty #popup.
+    function back() { opened.pop(); if (opened.length) reopen(); else popup().innerHTML = ''; }
     function send(url, fields, method, req) {
         req = Object.assign({ url: url, fields: fields, method: method }, req);
         if (!fields.has('__RequestVerificationToken')) fields.append('__RequestVerificationToken', token());
@@ -61,15 +65,15 @@
         });
         return fields;
     }
-    // The account pickers: finds the form's searchText in its searchDomain (SearchADByName) and
-    // fills the form's account fields from the one hit or the chosen one of several.
+    // The account pickers: finds the form's searchText in its searchDomain (SearchADByName, or the form's
+    // data-search action) and fills the form's account fields from the one hit or the chosen one of several.
     window.proxySearchAccount = function (form) {
         var results = form.querySelector('.search-results');
-        fetch('/Security/SearchADByName', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams({ domainName: form.searchDomain.value,
+        fetch(form.dataset.search || '/Security/SearchADByName', { method: 'POST', credentials: 'same-origin', body: new URLSearchParams({ domainName: form.searchDomain.value,
             text: encodeURIComponent(form.searchText.value), accountType: form.accountType.value, __RequestVerificationToken: token() }) }).then(function (r) { return r.text(); }).then(function (text) {
             if (text === 'logoff') { location.href = '/Logon/LogOut'; return; }
             var hit = JSON.parse(text);
-            if (typeof hit !== 'string') { pick(form, hit); results.innerHTML = ''; return; }
+            if (typeof hit !== 'string') { pick(form, hit.accountid ? { AccountId: hit.accountid, AccountName: hit.accountname, DisplayName: hit.displayname, EmailAddress: hit.email } : hit); results.innerHTML = ''; return; }
             results.innerHTML = hit;
             results.querySelector('#btnSelectPopupClose').onclick = function () { results.innerHTML = ''; };
             results.querySelector('#btnSelectADObject').onclick = function () {
@@ -89,6 +93,8 @@
         set('emailAddress', hit.EmailAddress);
     }
     document.addEventListener('click', function (e) {
+        var div = document.getElementById('popup');
+        if (div && !e.target.isConnected && e.composedPath().indexOf(div) >= 0 && !div.children.length) back();
         var el = e.target.closest('[data-popup],[data-action]');
         if (!el || el.tagName === 'FORM') return;
         e.preventDefault();
@@ -106,4 +112,22 @@
         var action = e.submitter && e.submitter.getAttribute('formaction') || form.getAttribute('data-action');
         send(action, formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true, poll: form.getAttribute('data-poll'), el: form });
     });
+    // The menu's timer (ProxyMenu names the session's auto-suspend warning seconds and inactivity minutes): the recording
+    // errors the gateway reported (CheckNotifications) shown in the menu (GetNotifications) every 30 s; the warning seconds
+    // before the minutes without a click or key are up (none: 0 minutes) InActiveSessionPopup, then SuspendedSessionPopup (Continue: ContinueSession).
+    var menu = document.currentScript, idle = Date.now(), shown = 0, ticks = 0;
+    if (menu && menu.hasAttribute('data-suspend-timeout')) {
+        ['click', 'keydown'].forEach(function (name) { document.addEventListener(name, function () { idle = Date.now(); shown = 0; }, true); });
+        setInterval(function () {
+            var minutes = +menu.getAttribute('data-suspend-timeout'), left = minutes * 60 - (Date.now() - idle) / 1000;
+            var stage = !minutes ? 0 : left <= 0 ? 2 : left <= +menu.getAttribute('data-suspend-warning') ? 1 : 0;
+            if (stage > shown) send(stage === 2 ? '/Home/SuspendedSessionPopup' : '/Home/InActiveSessionPopup', new URLSearchParams(), 'get', {});
+            shown = Math.max(shown, stage);
+            if (++ticks % 6) return;
+            get('/Home/CheckNotifications').then(function (text) {
+                if (JSON.parse(text).firstparam === '1') get('/Home/GetNotifications').then(function (html) { menu.insertAdjacentHTML('beforebegin', html); });
+            });
+        }, 5000);
+    }
+    function get(url) { return fetch(url, { credentials: 'same-origin' }).then(function (r) { return r.text(); }); }
 })();
