@@ -7,6 +7,9 @@
 // its form or button answered with a plain "ok" shows again (asked anew, so with the change) the popup it was
 // opened from, and a link in a popup answered so shows its own popup again; so does a Cancel/Close that removed
 // its popup (a top-level one leaves #popup empty). A form posts to the pressed button's formaction where it has one.
+// An element with data-poll asks that action (with the same fields) each second while the answer is WAIT; its last
+// answer, as any other answer to a link in a popup, is shown over the popup shown again. An answer naming an exported
+// file (GetExportedFile) downloads it. A nested popup's form answered with an error stays, the error shown above it.
 (function () {
     if (window.proxyPopups) return;
     var opened = []; // the requests of the popups shown, each nested one after the one it was opened from
@@ -27,18 +30,21 @@
             if (!json) { if (!req.form) opened = req.nested ? opened.concat([req]) : [req]; popup().innerHTML = text; return; }
             var data = JSON.parse(text), p = document.createElement('p');
             if (data && (data.status === 'fatal' || data.status === 'fatalredirect')) { location.href = '/Logon/LogOut'; return; }
-            if (req.nested && data && data.status === 'ok' && !data.firstparam) {
-                if (req.form || req.button) opened.pop();
-                if (opened.length) { reopen(); return; }
-                if (req.button) { popup().innerHTML = ''; return; }
-            }
+            if (req.poll && data && data.firstparam === 'WAIT') { setTimeout(function () { send(req.poll, req.fields, req.method, req); }, 1000); return; }
             p.className = 'result ' + (data && data.status || '');
             p.textContent = data && data.status !== undefined ? data.status + (data.firstparam ? ': ' + unescape(String(data.firstparam)) : '') : String(data);
+            if (req.el && req.nested && !req.poll && data && data.status === 'error') { req.el.querySelectorAll('p.result').forEach(function (old) { old.remove(); }); req.el.prepend(p); return; }
+            if (data && data.status === 'ok' && /\/GetExportedFile\?/.test(data.firstparam)) { location.href = data.firstparam; return; }
+            if (req.nested && data && (data.status === 'ok' && !data.firstparam || req.poll || !req.form && !req.button)) {
+                if (req.form || req.button) opened.pop();
+                if (opened.length) { reopen().then(function () { if (data.status !== 'ok' || data.firstparam) popup().prepend(p); }); return; }
+                if (req.button) { popup().innerHTML = ''; return; }
+            }
             popup().innerHTML = '';
             popup().appendChild(p);
         });
     }
-    function reopen() { var req = opened.pop(); send(req.url, req.fields, req.method, { nested: true }); }
+    function reopen() { var req = opened.pop(); return send(req.url, req.fields, req.method, { nested: true }); }
     // Cancel/Close that removed its popup (this.form.remove()): the popup it was opened from again, or an empty #popup.
     function back() { opened.pop(); if (opened.length) reopen(); else popup().innerHTML = ''; }
     function send(url, fields, method, req) {
@@ -97,14 +103,14 @@
         Object.keys(el.dataset).forEach(function (k) {
             if (['popup', 'action', 'args', 'method'].indexOf(k) < 0) fields.append(k, el.dataset[k]);
         });
-        send(el.getAttribute('data-popup') || el.getAttribute('data-action'), fields, el.getAttribute('data-method'), { nested: !!el.closest('#popup'), button: el.tagName === 'BUTTON' });
+        send(el.getAttribute('data-popup') || el.getAttribute('data-action'), fields, el.getAttribute('data-method'), { nested: !!el.closest('#popup'), button: el.tagName === 'BUTTON', poll: el.getAttribute('data-poll') });
     });
     document.addEventListener('submit', function (e) {
         var form = e.target;
         if (!form.hasAttribute('data-action')) return;
         e.preventDefault();
         var action = e.submitter && e.submitter.getAttribute('formaction') || form.getAttribute('data-action');
-        send(action, formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true });
+        send(action, formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true, poll: form.getAttribute('data-poll'), el: form });
     });
     // The menu's timer (ProxyMenu names the session's auto-suspend warning seconds and inactivity minutes): the recording
     // errors the gateway reported (CheckNotifications) shown in the menu (GetNotifications) every 30 s; the warning seconds

@@ -96,20 +96,55 @@ namespace BrineLio.Tests
             Assert.Equal("FRONT DESK", reopened.StationName.Value);
         }
 
+        /// <summary>Generates a system information report of the connected host; the newest report's name.</summary>
+        private string GenerateReport()
+        {
+            Hosts.GenerateSysInfoReport();
+            for (int i = 0; i < 100 && Hosts.SysInfoReportStatus() is JsonResult r && r.Data.ToString().Contains("WAIT"); i++)
+                Thread.Sleep(50);
+            var reports = ((DataSourceResult)((JsonResult)Hosts.GetHostSysInfo()).Data).Data.Cast<SysInfoReport>().ToList();
+            return reports.OrderByDescending(r => r.Generated).First().FileName;
+        }
+
         [Fact]
         public void SystemInformationReportIsGeneratedListedReadAndDeleted()
         {
             Open();
-            Hosts.GenerateSysInfoReport();
-            for (int i = 0; i < 100 && Hosts.SysInfoReportStatus() is JsonResult r && r.Data.ToString().Contains("WAIT"); i++)
-                Thread.Sleep(50);
-
-            var reports = ((DataSourceResult)((JsonResult)Hosts.GetHostSysInfo()).Data).Data.Cast<SysInfoReport>().ToList();
-            string name = reports.OrderByDescending(r => r.Generated).First().FileName;
+            string name = GenerateReport();
             Assert.Contains("RECEPTION", (string)((JsonResult)Hosts.GetSysInfoReport(name)).Data);
 
             Hosts.DeleteSysInfoReport(name);
             Assert.DoesNotContain(((DataSourceResult)((JsonResult)Hosts.GetHostSysInfo()).Data).Data.Cast<SysInfoReport>(), r => r.FileName == name);
+        }
+
+        [Fact]
+        public void AccessTimesAreSavedWithTheAccessSettingsAndShownAgain()
+        {
+            Open();
+            string all = new string('1', 48);
+            Hosts.UpdateTimeZoneSettings(all, new string('0', 16) + new string('1', 32), all, all, all, all, new string('0', 48));
+            Hosts.UpdateHostAccessSettings(2, 0, "", "", false, false, "0", true, true, true, true, true, true, true, true);
+
+            Hosts.HostSettingsPopup(H1);
+            Connect(H1);
+            var times = (TimeZoneData)((PartialViewResult)Hosts.TimeZoneSettingsPopup()).Model;
+
+            Assert.Equal(16, times.Monday.Count(s => s == "tzr"));
+            Assert.All(times.Saturday, s => Assert.Equal("tzr", s));
+            Assert.DoesNotContain("tzr", times.Sunday);
+        }
+
+        [Fact]
+        public void SystemInformationReportDownloadsAsATextFile()
+        {
+            Open();
+            string name = GenerateReport();
+            string path = (string)new System.Web.Routing.RouteValueDictionary(((JsonResult)Hosts.DownloadSysInfoReport(name)).Data)["firstparam"];
+            var file = (FileContentResult)Hosts.GetExportedFile(HttpUtility.ParseQueryString(path.Split('?')[1])["fileKey"], "text/plain", name);
+            Hosts.DeleteSysInfoReport(name);
+
+            Assert.Contains("fileName=" + name, path);
+            Assert.Contains("Host: RECEPTION", System.Text.Encoding.UTF8.GetString(file.FileContents));
         }
 
         [Fact]
@@ -126,13 +161,19 @@ namespace BrineLio.Tests
         }
 
         [Fact]
-        public void TcpAddressRestrictionIsAddedAndWrittenWithTheProtocols()
+        public void TcpAddressRestrictionsAreAddedEditedRemovedAndWrittenWithTheProtocols()
         {
             Open();
-            Hosts.UpdateNetworkItem(0, "", (int)NetworkTarget.TCP, ((int)NetworkItemType.StandardAddress).ToString(), "", "127.0.0.5", null, null);
+            int tcp = (int)NetworkTarget.TCP;
+            string single = ((int)NetworkItemType.StandardAddress).ToString();
+            Hosts.UpdateNetworkItem(0, "", tcp, single, "", "127.0.0.5", null, null);
+            Hosts.UpdateNetworkItem(0, "", tcp, single, "", "127.0.0.6", null, null);
+            var edited = (NetworkItem)((PartialViewResult)Hosts.SelectNetworkPopUp(1, "update", "127.0.0.5", tcp)).Model;
+            Hosts.UpdateNetworkItem(edited.Index, "127.0.0.5", tcp, ((int)edited.NetworkItemType).ToString(), "", "127.0.0.7", null, null);
+            Hosts.ModifyNetworkRange("delete", 2, "127.0.0.6", tcp);
             Hosts.UpdateProtocolSettings(false, "2303", true, "2303", true, "0", false, "2303");
 
-            Assert.Contains("<setting name=\"TCPProtocolRestrictions\" value=\"127.0.0.5\" />", File.ReadAllText(m_Data.File));
+            Assert.Contains("<setting name=\"TCPProtocolRestrictions\" value=\"127.0.0.7\" />", File.ReadAllText(m_Data.File));
         }
 
         [Fact]
@@ -145,6 +186,21 @@ namespace BrineLio.Tests
             Assert.Contains("\"1\"", Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)Hosts.GatewayConfigsApply()).Data));
             var grid = ((DataSourceResult)((JsonResult)Hosts.SelectGatewayConfigs()).Data).Data.Cast<GatewayConfig>();
             Assert.Equal(DataState.NEW, grid.Single(g => g.GatewayKey == key).DataState);
+        }
+
+        [Fact]
+        public void GatewayAddedByAddressIsTestedAndWrittenToTheHost()
+        {
+            Open();
+            string key = ((GatewayConfig)((PartialViewResult)Hosts.GatewayConnectionPropertiesPopUp("0")).Model).GatewayKey;
+            string answer = Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)Hosts.TestGatewayConnection(key, "TCP", "localhost")).Data);
+            for (int i = 0; i < 100 && answer.Contains("WAIT"); i++, Thread.Sleep(50))
+                answer = Newtonsoft.Json.JsonConvert.SerializeObject(((JsonResult)Hosts.CheckGatewayTest(key)).Data);
+
+            Hosts.UpdateGatewaySettings("0");
+
+            Assert.Contains("\"ok\"", answer);
+            Assert.Contains("<setting name=\"GatewayConfigs\" value=\"" + key + ",TCP,localhost\" />", File.ReadAllText(m_Data.File));
         }
 
         [Fact]
