@@ -160,6 +160,25 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void ToUnmanagedTakesTheWebServicesHostOutOfItsGroupsInTheDatabase()
+        {
+            const string gws = "w=Application_GWS01_000"; // a virtual host: its workstation id is no GUID
+            using (new GatewayDataCopy())
+            {
+                var console = new Console("alice@corp.example.com");
+                console.SignIn();
+                Group("Front office", FrontOffice);
+                int before = Members(FrontOffice);
+                console.Request<HostsController>("Hosts").AddHostToGroup(gws, FrontOffice);
+                Assert.Equal(before + 1, Members(FrontOffice));
+
+                console.Request<HostsController>("Hosts").MoveToUnManagedGroup(gws);
+
+                Assert.Equal(before, Members(FrontOffice));
+            }
+        }
+
+        [Fact]
         public void StationDetailsReadTheHostOfItsKey()
         {
             var console = new Console("alice@corp.example.com");

@@ -270,7 +270,8 @@ namespace Proxy.SDK
     {
       try
       {
-        m_GroupDataMgr.RemoveGroupMember(new Guid(pGroup.groupID), new Guid(pHost.workstationID));
+        // the virtual hosts' ids are not GUIDs: theirs derives from the MD5 hash, as AddGroupMember's
+        m_GroupDataMgr.RemoveGroupMember(new Guid(pGroup.groupID), pHost.machine != "virtual" ? new Guid(pHost.workstationID) : System.Guid.Parse(ProxyUtils.GetMd5Hash(pHost.workstationID)));
       }
       catch (Exception ex)
       {
