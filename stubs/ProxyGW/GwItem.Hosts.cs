@@ -1,5 +1,6 @@
-// Part of the gateway stand-in (see ProxyGWClass.cs): the hosts page's actions. They change the
-// loaded data only (the data file is not written), as the gateway's own state would change.
+// Part of the gateway stand-in (see ProxyGWClass.cs): the hosts page's actions. Wake-up and status
+// requests change the loaded data only; a stopped instance and a deleted or disconnected item are written
+// to the data file too, so the companion service's import follows them.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -10,7 +11,11 @@ namespace ProxyGWLib
     internal partial class GwItem : IProxyGWHost9
     {
         /// <summary>A stopped host instance is no longer running.</summary>
-        public void stopHostInstance() => m_Element.SetAttributeValue("isRunning", 0);
+        public void stopHostInstance()
+        {
+            string itemKey = key;
+            m_Gateway.Edit(data => data.Elements(m_Element.Name).FirstOrDefault(h => (string)h.Attribute("key") == itemKey)?.SetAttributeValue("isRunning", 0));
+        }
 
         /// <summary>Records when the request was made (a wake-up packet, a status poll).</summary>
         private void Stamp(string attribute) =>
@@ -20,9 +25,9 @@ namespace ProxyGWLib
         private void Delete()
         {
             string itemKey = key;
-            if (m_Element.Name.LocalName == "host" && m_Element.Parent != null)
-                m_Element.Parent.Elements("group").Elements("member").Where(m => (string)m.Attribute("key") == itemKey).Remove();
-            m_Element.Remove();
+            if (m_Element.Name.LocalName == "host")
+                m_Gateway.Edit(data => data.Elements("group").Elements("member").Where(m => (string)m.Attribute("key") == itemKey).Remove());
+            m_Gateway.Remove(m_Element);
         }
     }
 }

@@ -47,13 +47,13 @@ namespace Proxy.Data
             return result;
         }
 
-        /// <summary>The services running on one host.</summary>
+        /// <summary>The services running on one host, by its host key ("w=" and the workstation id, which the import keeps as PrxActiveHost.HostKey).</summary>
         public ActiveHostServiceCollection GetActiveHostServices(string hostKey, TimeSpan localTimeOffset, string dateTimeFormat)
         {
             var result = new ActiveHostServiceCollection();
             result.AddRange(m_Db.Query("SELECT h.Id, h.HostKey, h.IpAddress, h.EncryptionDescription, h.Protocol, h.IsEncrypted, h.InputControlId AS InputControlid, h.EnumService, " +
                 string.Format(Shifted, "h.StartTime", "StartTime") + " FROM PrxActiveHost h WHERE h.HostKey = @hostKey ORDER BY h.EnumService",
-                r => With(DataManagerDb.Map<ActiveHostService>(r), s => s.DateTimeFormat = dateTimeFormat), "@hostKey", hostKey, "@offset", localTimeOffset.TotalSeconds));
+                r => With(DataManagerDb.Map<ActiveHostService>(r), s => s.DateTimeFormat = dateTimeFormat), "@hostKey", hostKey != null && hostKey.StartsWith("w=") ? hostKey.Substring(2) : hostKey, "@offset", localTimeOffset.TotalSeconds));
             return result;
         }
 
