@@ -25,6 +25,7 @@
         ['Groups...', 'data-popup', '/Popups/GroupForHostPopup', { hostKey: 'key' }],
         ['Permissions...', 'data-action', '/Security/HostSecurity', { hostKey: 'key' }],
         ['Remove from Group', 'data-action', '/Hosts/RemoveHostFromGroup', { hostKey: 'key', groupId: 'group' }],
+        ['Move to Group...', 'data-popup', '/Popups/SelectGroupPopup', { hostKey: 'key', groupId: 'group', popupAction: '=1' }],
         ['Active Services...', 'data-popup', '/Popups/ActiveHostServicePopup', { hostKey: 'key' }],
         ['Disconnect Services', 'data-action', '/Hosts/DisconnectServices', { hostKey: 'key' }],
         ['Disconnect Control Connection', 'data-action', '/Hosts/DisconnectHostControlConnection', { workstationId: 'id' }],
@@ -65,6 +66,7 @@
         return td;
     }
     function hosts(groupId) {
+        group = groupId;
         var table = document.getElementById('hostGrid'), columns = table.getAttribute('data-columns').split(',');
         document.querySelectorAll('#groupActions [data-group-id]').forEach(function (b) { b.setAttribute('data-group-id', groupId); });
         document.querySelectorAll('#groupActions [data-parent-group-id]').forEach(function (b) { b.setAttribute('data-parent-group-id', groupId); });
@@ -143,5 +145,25 @@
         settings(box, settingsForm(box.querySelector('form')));
     }).observe(document.getElementById('popup'), { childList: true, subtree: true });
     var group = document.getElementById('hosts').getAttribute('data-group');
-    post('/Hosts/SelectGroups', { groupId: group, clearCache: false }).then(function (json) { tree(document.getElementById('groups'), json.Data || json); hosts(group); });
+    function load(clearCache) {
+        post('/Hosts/SelectGroups', { groupId: group, clearCache: clearCache }).then(function (json) {
+            document.getElementById('groups').innerHTML = '';
+            tree(document.getElementById('groups'), json.Data || json); hosts(group);
+        });
+    }
+    load(false);
+    // A move's group picker (SelectGroupPopup, which raises groupselected with the group picked): a row's host leaves the
+    // link's group for it (MoveHostToGroup), else the selected group goes under it (MoveGroupToGroup; a system group is the top).
+    var moving;
+    document.addEventListener('click', function (e) {
+        var el = e.target.closest('[data-popup="/Popups/SelectGroupPopup"],[data-action="/Popups/SelectGroupPopup"]'), args;
+        if (!el) return;
+        args = new URLSearchParams(el.getAttribute('data-args') || '');
+        moving = { host: args.get('hostKey'), group: args.get('groupId') || el.getAttribute('data-group-id') };
+    }, true);
+    document.addEventListener('groupselected', function (e) {
+        if (!e.detail || !moving) return;
+        window.proxyPopups.send(moving.host ? '/Hosts/MoveHostToGroup' : '/Hosts/MoveGroupToGroup', new URLSearchParams(moving.host ?
+            { hostKey: moving.host, from: moving.group, to: e.detail } : { move: moving.group, to: e.detail })).then(function () { load(true); });
+    });
 })();

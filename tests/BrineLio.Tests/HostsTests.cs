@@ -179,6 +179,27 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void MoveToGroupTakesTheHostFromOneGatewayGroupToTheOther()
+        {
+            const string lab01 = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a002}";
+            Guid lab = new Guid("a1000000-0000-4000-8000-000000000002"), target = Group("Move target");
+            using (var data = new GatewayDataCopy())
+            {
+                var doc = System.Xml.Linq.XDocument.Load(data.File);
+                doc.Root.Add(new System.Xml.Linq.XElement("group", new System.Xml.Linq.XAttribute("groupID", target.ToString("B")), new System.Xml.Linq.XAttribute("groupName", "Move target"), new System.Xml.Linq.XAttribute("GroupType", "0")));
+                data.Write(doc.ToString());
+                var console = new Console("alice@corp.example.com");
+                console.SignIn();
+
+                console.Request<HostsController>("Hosts").MoveHostToGroup(lab01, lab, target);
+
+                Assert.Equal(1, Members(target));
+                var groups = System.Xml.Linq.XDocument.Load(data.File).Root.Elements("group").ToList();
+                Assert.Equal(new[] { "All Hosts", "Move target" }, groups.Where(g => g.Elements("member").Any(m => (string)m.Attribute("key") == lab01)).Select(g => (string)g.Attribute("groupName")));
+            }
+        }
+
+        [Fact]
         public void StationDetailsReadTheHostOfItsKey()
         {
             var console = new Console("alice@corp.example.com");

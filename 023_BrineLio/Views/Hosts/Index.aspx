@@ -20,6 +20,7 @@
             <button type="button" data-popup="/Popups/AddUserGroupPopup" data-parent-group-id="00000000-0000-0000-0000-000000000000">New group...</button>
             <button type="button" data-popup="/Popups/EditUserGroupPopup" data-group-id="<%: ViewData["SelectedGroupId"] %>" data-read-only="false">Edit group...</button>
             <button type="button" data-action="/Hosts/DeleteGroup" data-group-id="<%: ViewData["SelectedGroupId"] %>">Delete group</button>
+            <button type="button" data-popup="/Popups/SelectGroupPopup" data-group-id="<%: ViewData["SelectedGroupId"] %>" data-popup-action="2">Move group...</button>
             <button type="button" data-action="/Security/GroupSecurity" data-args="groupId=<%: ViewData["SelectedGroupId"] %>">Permissions...</button>
         </p>
         <table id="hostGrid" class="grid" data-columns="StationName,IpAddress,HostVersion,LastStatusDisplay,LoggedInUser"></table>
