@@ -28,5 +28,6 @@
     </main>
     <script src="/Scripts/proxy.hosts.js"></script>
     <script src="/Scripts/proxy.security.js"></script>
+    <script src="/Scripts/proxy.grids.js"></script>
 </body>
 </html>
