@@ -72,7 +72,7 @@
         document.querySelectorAll('#groupActions [data-parent-group-id]').forEach(function (b) { b.setAttribute('data-parent-group-id', groupId); });
         document.querySelectorAll('#groupActions [data-args^="groupId="]').forEach(function (b) { b.setAttribute('data-args', 'groupId=' + groupId); });
         document.querySelector('#groupActions [data-action="/Security/GroupSecurity"]').hidden = (menus[groupId] || '').indexOf('"Security"') < 0;
-        post('/Hosts/SelectHostForGroup', { groupId: groupId, page: 1, pageSize: 50 }).then(function (json) {
+        post('/Hosts/SelectHostForGroup', { groupId: groupId, page: 1, pageSize: 50, stationName: encodeURIComponent(document.getElementById('hostSearch').hostList.defaultValue) }).then(function (json) {
             table.innerHTML = '';
             var head = table.insertRow();
             columns.concat(['']).forEach(function (c) { head.appendChild(text('th', c)); });
@@ -81,6 +81,7 @@
                 columns.forEach(function (c) { tr.appendChild(text('td', row[c])); });
                 tr.appendChild(links(row, groupId));
             });
+            if (!(json.Data || []).length) table.insertRow().appendChild(text('td', 'No items'));
         });
     }
     function tree(list, nodes) {
@@ -152,6 +153,11 @@
         });
     }
     load(false);
+    // The find field: SearchHostsRedirect answers the Hosts page for the name, whose list holds the hosts named so.
+    document.getElementById('hostSearch').addEventListener('submit', function (e) {
+        e.preventDefault();
+        post('/Hosts/SearchHostsRedirect', { hostList: encodeURIComponent(e.target.hostList.value) }).then(function (json) { if (json.redirect) location.href = json.redirect; });
+    });
     // A move's group picker (SelectGroupPopup, which raises groupselected with the group picked): a row's host leaves the
     // link's group for it (MoveHostToGroup), else the selected group goes under it (MoveGroupToGroup; a system group is the top).
     var moving;

@@ -14,7 +14,9 @@
     <nav id="menu"><% Html.RenderAction("MainMenu"); %></nav>
     <%= Html.AntiForgeryToken() %>
     <% if (ViewData["QuickConnectErrMsg"] != null) { %><p class="error"><%: ViewData["QuickConnectErrMsg"] %></p><% } %>
+    <% var search = (BrineLio.Models.Home.QuickSearch)ViewData["QuickSearchModel"]; %>
     <main id="hosts" data-group="<%: ViewData["SelectedGroupId"] %>">
+        <form id="hostSearch"><label><%: search.Label %> <input name="hostList" placeholder="<%: search.Hint %>" value="<%: Proxy.Common.Utils.ProxyUtils.DecodeString(search.DefaultValue) %>" /></label> <button type="submit">Find</button></form>
         <ul id="groups"></ul>
         <p id="groupActions">Group:
             <button type="button" data-popup="/Popups/AddUserGroupPopup" data-parent-group-id="00000000-0000-0000-0000-000000000000">New group...</button>

@@ -208,7 +208,7 @@ namespace BrineLio.Controllers
 					// encoding and decoded that way instead.
 					try
 					{
-						var bytes = Server.UrlTokenDecode(stationName);
+						var bytes = HttpServerUtility.UrlTokenDecode(stationName); // the static form: Mono's HttpServerUtilityWrapper does not implement it
 
 						// A null result leaves stationName in its encoded form rather than
 						// replacing it with nothing.
@@ -732,7 +732,7 @@ namespace BrineLio.Controllers
                 // The list is URL-decoded and then re-encoded as a URL token, the form Index
                 // decodes first.
                 var decodedStationNames = System.Web.HttpUtility.UrlDecode(hostList, System.Text.Encoding.UTF8);
-                var encodedStationName = Server.UrlTokenEncode(System.Text.Encoding.UTF8.GetBytes(decodedStationNames));
+                var encodedStationName = HttpServerUtility.UrlTokenEncode(System.Text.Encoding.UTF8.GetBytes(decodedStationNames));
 
                 // Clearing the last group means Index uses the MyHostId group passed in the
                 // redirect.
