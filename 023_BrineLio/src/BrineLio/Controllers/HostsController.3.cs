@@ -618,11 +618,12 @@ namespace BrineLio.Controllers
                     // The data manager is disposed when the block ends, on every return path.
                     using (var dm = new Proxy.Data.PrxHostDataManager())
                     {
-                        // The key must be a two-character prefix followed by the host's Guid;
-                        // anything else makes Guid.Parse throw into the catch below. With exactly
+                        // The key is a two-character prefix followed by the host's Guid, or by a
+                        // virtual host's id (the gateway's web services host), whose Guid is the
+                        // MD5 hash of it, as the import keeps it. With exactly
                         // one membership nothing is removed and the client gets "UNMANAGE"
                         // instead, while zero or several memberships go on to removal.
-                        if (dm.MembershipCount(Guid.Parse(hostKey.Substring(2))) == 1)
+                        if (dm.MembershipCount(Guid.TryParse(hostKey.Substring(2), out Guid hostId) ? hostId : Guid.Parse(ProxyUtils.GetMd5Hash(hostKey.Substring(2)))) == 1)
                         {
                             // last group, force "All Hosts"
                             return GenerateJsonResult("UNMANAGE");
