@@ -48,6 +48,11 @@ namespace Proxy.Common.Utils
             }
         }
 
+        /// <summary>The host id of a host key (a two-character prefix and the workstation id): its Guid, or for a
+        /// virtual host (the gateway's web services host) the one derived from the MD5 hash, as the import keeps it.</summary>
+        public static Guid HostIdOfKey(string hostKey) =>
+            Guid.TryParse(hostKey.Substring(2), out Guid id) ? id : Guid.Parse(GetMd5Hash(hostKey.Substring(2)));
+
         /// <summary>Name of a service, as the audit filter lists them.</summary>
         public static string ServiceDisplay(HostService service)
         {

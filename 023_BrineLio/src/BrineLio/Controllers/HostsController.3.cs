@@ -623,7 +623,7 @@ namespace BrineLio.Controllers
                         // MD5 hash of it, as the import keeps it. With exactly
                         // one membership nothing is removed and the client gets "UNMANAGE"
                         // instead, while zero or several memberships go on to removal.
-                        if (dm.MembershipCount(Guid.TryParse(hostKey.Substring(2), out Guid hostId) ? hostId : Guid.Parse(ProxyUtils.GetMd5Hash(hostKey.Substring(2)))) == 1)
+                        if (dm.MembershipCount(ProxyUtils.HostIdOfKey(hostKey)) == 1)
                         {
                             // last group, force "All Hosts"
                             return GenerateJsonResult("UNMANAGE");

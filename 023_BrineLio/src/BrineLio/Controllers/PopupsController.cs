@@ -480,9 +480,9 @@ namespace BrineLio.Controllers
             // The literal text "null" from the client counts as no host key.
             if (!string.IsNullOrEmpty(hostKey) && !hostKey.Equals("null"))
             {
-                // The two-character prefix is dropped before the key is parsed as a Guid.
-                // Guid.Parse throws if the rest is not a Guid.
-                groups = Models.SessionUserGroupRepository.GetGroupForHost(Guid.Parse(hostKey.Substring(2)), ProxyTokenId, IsGWAAccessAllowed);
+                // The two-character prefix is dropped before the key is read as the host's id
+                // (a virtual host's is derived from the MD5 hash of the rest).
+                groups = Models.SessionUserGroupRepository.GetGroupForHost(ProxyUtils.HostIdOfKey(hostKey), ProxyTokenId, IsGWAAccessAllowed);
             }
             else if (groupId != Guid.Empty && groupId != SessionRepository.MyHostId)
             {
