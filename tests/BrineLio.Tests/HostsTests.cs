@@ -196,6 +196,7 @@ namespace BrineLio.Tests
                 Assert.Equal(1, Members(target));
                 var groups = System.Xml.Linq.XDocument.Load(data.File).Root.Elements("group").ToList();
                 Assert.Equal(new[] { "All Hosts", "Move target" }, groups.Where(g => g.Elements("member").Any(m => (string)m.Attribute("key") == lab01)).Select(g => (string)g.Attribute("groupName")));
+                m_Db.Sql("DELETE FROM PrxGroupMember WHERE GroupId = @g", "@g", target.ToString()); // LAB01 has no other row here, as the tests above expect
             }
         }
 
