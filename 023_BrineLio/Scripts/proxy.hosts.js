@@ -25,6 +25,11 @@
         ['Groups...', 'data-popup', '/Popups/GroupForHostPopup', { hostKey: 'key' }],
         ['Permissions...', 'data-action', '/Security/HostSecurity', { hostKey: 'key' }],
         ['Remove from Group', 'data-action', '/Hosts/RemoveHostFromGroup', { hostKey: 'key', groupId: 'group' }],
+        ['Move to Group...', 'data-popup', '/Popups/SelectGroupPopup', { hostKey: 'key', groupId: 'group', popupAction: '=1' }],
+        ['Active Services...', 'data-popup', '/Popups/ActiveHostServicePopup', { hostKey: 'key' }],
+        ['Disconnect Services', 'data-action', '/Hosts/DisconnectServices', { hostKey: 'key' }],
+        ['Disconnect Control Connection', 'data-action', '/Hosts/DisconnectHostControlConnection', { workstationId: 'id' }],
+        ['Stop Host', 'data-action', '/Hosts/StopHostInstance', { hostKey: 'key' }],
         ['Record...', 'data-popup', '/Popups/StartRecordingPopup', { hostKey: 'key' }],
         ['Adjust Recording...', 'data-popup', '/Popups/ModifyRecordingPopup', { hostKey: 'key', mode: '=MOD' }],
         ['Stop Recording...', 'data-popup', '/Popups/ModifyRecordingPopup', { hostKey: 'key', mode: '=STOP' }],
@@ -61,12 +66,15 @@
         return td;
     }
     function hosts(groupId) {
+        group = groupId;
         var table = document.getElementById('hostGrid'), columns = table.getAttribute('data-columns').split(',');
         document.querySelectorAll('#groupActions [data-group-id]').forEach(function (b) { b.setAttribute('data-group-id', groupId); });
         document.querySelectorAll('#groupActions [data-parent-group-id]').forEach(function (b) { b.setAttribute('data-parent-group-id', groupId); });
         document.querySelectorAll('#groupActions [data-args^="groupId="]').forEach(function (b) { b.setAttribute('data-args', 'groupId=' + groupId); });
         document.querySelector('#groupActions [data-action="/Security/GroupSecurity"]').hidden = (menus[groupId] || '').indexOf('"Security"') < 0;
-        post('/Hosts/SelectHostForGroup', { groupId: groupId, page: 1, pageSize: 50 }).then(function (json) {
+        var name = encodeURIComponent(document.getElementById('hostSearch').hostList.defaultValue);
+        table.setAttribute('data-args', 'groupId=' + groupId + '&stationName=' + encodeURIComponent(name)); // what the export popup sends (proxy.grids.js)
+        post('/Hosts/SelectHostForGroup', { groupId: groupId, page: 1, pageSize: 50, stationName: name }).then(function (json) {
             table.innerHTML = '';
             var head = table.insertRow();
             columns.concat(['']).forEach(function (c) { head.appendChild(text('th', c)); });
@@ -75,6 +83,7 @@
                 columns.forEach(function (c) { tr.appendChild(text('td', row[c])); });
                 tr.appendChild(links(row, groupId));
             });
+            if (!(json.Data || []).length) table.insertRow().appendChild(text('td', 'No items'));
         });
     }
     function tree(list, nodes) {
@@ -139,5 +148,35 @@
         settings(box, settingsForm(box.querySelector('form')));
     }).observe(document.getElementById('popup'), { childList: true, subtree: true });
     var group = document.getElementById('hosts').getAttribute('data-group');
-    post('/Hosts/SelectGroups', { groupId: group, clearCache: false }).then(function (json) { tree(document.getElementById('groups'), json.Data || json); hosts(group); });
+    function load(clearCache) {
+        post('/Hosts/SelectGroups', { groupId: group, clearCache: clearCache }).then(function (json) {
+            document.getElementById('groups').innerHTML = '';
+            tree(document.getElementById('groups'), json.Data || json); hosts(group);
+        });
+    }
+    load(false);
+    // The find field: SearchHostsRedirect answers the Hosts page for the name, whose list holds the hosts named so.
+    document.getElementById('hostSearch').addEventListener('submit', function (e) {
+        e.preventDefault();
+        post('/Hosts/SearchHostsRedirect', { hostList: encodeURIComponent(e.target.hostList.value) }).then(function (json) { if (json.redirect) location.href = json.redirect; });
+    });
+    // A move's group picker (SelectGroupPopup, which raises groupselected with the group picked): a row's host leaves the
+    // link's group for it (MoveHostToGroup), else the selected group goes under it (MoveGroupToGroup; a system group is the top).
+    var moving;
+    // Export... and Export groups... name the action the export popup's form goes to (proxy.grids.js posts it to the table's data-export).
+    document.addEventListener('click', function (e) {
+        var el = e.target.closest('button[data-export]');
+        if (el) document.getElementById('hostGrid').setAttribute('data-export', el.getAttribute('data-export'));
+    }, true);
+    document.addEventListener('click', function (e) {
+        var el = e.target.closest('[data-popup="/Popups/SelectGroupPopup"],[data-action="/Popups/SelectGroupPopup"]'), args;
+        if (!el) return;
+        args = new URLSearchParams(el.getAttribute('data-args') || '');
+        moving = { host: args.get('hostKey'), group: args.get('groupId') || el.getAttribute('data-group-id') };
+    }, true);
+    document.addEventListener('groupselected', function (e) {
+        if (!e.detail || !moving) return;
+        window.proxyPopups.send(moving.host ? '/Hosts/MoveHostToGroup' : '/Hosts/MoveGroupToGroup', new URLSearchParams(moving.host ?
+            { hostKey: moving.host, from: moving.group, to: e.detail } : { move: moving.group, to: e.detail })).then(function () { load(true); });
+    });
 })();
