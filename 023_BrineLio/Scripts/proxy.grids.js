@@ -1,8 +1,7 @@
 // The list pages (recordings, reports): fills each table[data-read] with the page its action returns
 // (grouped rows are listed group by group), with previous/next buttons; a form[data-grid] sends its
-// fields as the search; the export popup's form posts them to the table's data-export action and
-// downloads the file it names. Every POST carries the anti-forgery token. Tables that a popup brings
-// in are filled too. data-row-actions="Label|/action|field=Column;..." adds each row a link per action
+// fields as the search (Export... sends it through proxy.popups.js). Every POST carries the anti-forgery
+// token. Tables that a popup brings in are filled too. data-row-actions="Label|/action|field=Column;..." adds each row a link per action
 // (data-action, opened by proxy.popups.js) with the row's values as fields (a name the row does not
 // hold is the value itself; a field written %name goes URI-encoded, as the actions'
 // ProxyUtils.DecodeInput expects).
@@ -74,13 +73,6 @@
             table = document.getElementById(form.getAttribute('data-grid'));
             table.setAttribute('data-args', search(form));
             read(table, 1);
-        } else if (form.classList.contains('export') && (table = document.querySelector('table[data-export]'))) {
-            e.preventDefault();
-            post(table.getAttribute('data-export'), (table.getAttribute('data-args') || '') + '&pageNum=' + (table.getAttribute('data-page') || 1) +
-                '&pageSize=50&' + window.proxyPopups.fields(form)).then(function (json) {
-                if (json.status === 'ok') { location.href = json.firstparam; form.remove(); }
-                else form.insertAdjacentText('beforeend', ' ' + json.status + ': ' + unescape(String(json.firstparam)));
-            });
         }
     });
 })();

@@ -73,7 +73,7 @@
         document.querySelectorAll('#groupActions [data-args^="groupId="]').forEach(function (b) { b.setAttribute('data-args', 'groupId=' + groupId); });
         document.querySelector('#groupActions [data-action="/Security/GroupSecurity"]').hidden = (menus[groupId] || '').indexOf('"Security"') < 0;
         var name = encodeURIComponent(document.getElementById('hostSearch').hostList.defaultValue);
-        table.setAttribute('data-args', 'groupId=' + groupId + '&stationName=' + encodeURIComponent(name)); // what the export popup sends (proxy.grids.js)
+        table.setAttribute('data-args', 'groupId=' + groupId + '&stationName=' + encodeURIComponent(name)); // what the export popup sends (proxy.popups.js)
         post('/Hosts/SelectHostForGroup', { groupId: groupId, page: 1, pageSize: 50, stationName: name }).then(function (json) {
             table.innerHTML = '';
             var head = table.insertRow();
@@ -163,11 +163,6 @@
     // A move's group picker (SelectGroupPopup, which raises groupselected with the group picked): a row's host leaves the
     // link's group for it (MoveHostToGroup), else the selected group goes under it (MoveGroupToGroup; a system group is the top).
     var moving;
-    // Export... and Export groups... name the action the export popup's form goes to (proxy.grids.js posts it to the table's data-export).
-    document.addEventListener('click', function (e) {
-        var el = e.target.closest('button[data-export]');
-        if (el) document.getElementById('hostGrid').setAttribute('data-export', el.getAttribute('data-export'));
-    }, true);
     document.addEventListener('click', function (e) {
         var el = e.target.closest('[data-popup="/Popups/SelectGroupPopup"],[data-action="/Popups/SelectGroupPopup"]'), args;
         if (!el) return;

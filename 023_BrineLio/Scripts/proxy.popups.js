@@ -10,9 +10,12 @@
 // An element with data-poll asks that action (with the same fields) each second while the answer is WAIT; its last
 // answer, as any other answer to a link in a popup, is shown over the popup shown again. An answer naming an exported
 // file (GetExportedFile) downloads it. A nested popup's form answered with an error stays, the error shown above it.
+// Export... (data-export: the export action; data-table: the list it exports): the export popup's form posts the
+// list's search (its data-args), shown page (data-page) and page size with the choices to the action.
 (function () {
     if (window.proxyPopups) return;
     var opened = []; // the requests of the popups shown, each nested one after the one it was opened from
+    var exporter; // the Export... button the export popup was opened from
     window.proxyPopups = { fields: formFields, send: send };
     function token() {
         var input = document.querySelector('input[name="__RequestVerificationToken"]');
@@ -34,7 +37,7 @@
             p.className = 'result ' + (data && data.status || '');
             p.textContent = data && data.status !== undefined ? data.status + (data.firstparam ? ': ' + unescape(String(data.firstparam)) : '') : String(data);
             if (req.el && req.nested && !req.poll && data && data.status === 'error') { req.el.querySelectorAll('p.result').forEach(function (old) { old.remove(); }); req.el.prepend(p); return; }
-            if (data && data.status === 'ok' && /\/GetExportedFile\?/.test(data.firstparam)) { location.href = data.firstparam; return; }
+            if (data && data.status === 'ok' && /\/GetExportedFile\?/.test(data.firstparam)) { location.href = data.firstparam; if (!req.nested) popup().innerHTML = ''; return; }
             if (req.nested && data && (data.status === 'ok' && !data.firstparam || req.poll || !req.form && !req.button)) {
                 if (req.form || req.button) opened.pop();
                 if (opened.length) { reopen().then(function () { if (data.status !== 'ok' || data.firstparam) popup().prepend(p); }); return; }
@@ -99,6 +102,7 @@
         if (!el || el.tagName === 'FORM') return;
         e.preventDefault();
         if (el.classList.contains('disabled') || el.disabled) return;
+        if (el.hasAttribute('data-export')) exporter = el;
         var fields = new URLSearchParams(el.getAttribute('data-args') || '');
         Object.keys(el.dataset).forEach(function (k) {
             if (['popup', 'action', 'args', 'method'].indexOf(k) < 0) fields.append(k, el.dataset[k]);
@@ -106,7 +110,17 @@
         send(el.getAttribute('data-popup') || el.getAttribute('data-action'), fields, el.getAttribute('data-method'), { nested: !!el.closest('#popup'), button: el.tagName === 'BUTTON', poll: el.getAttribute('data-poll') });
     });
     document.addEventListener('submit', function (e) {
-        var form = e.target;
+        var form = e.target, table, fields;
+        if (form.classList.contains('export') && exporter) {
+            e.preventDefault();
+            table = document.getElementById(exporter.getAttribute('data-table'));
+            fields = new URLSearchParams(table.getAttribute('data-args') || '');
+            fields.set('pageNum', table.getAttribute('data-page') || 1);
+            fields.set('pageSize', 50);
+            formFields(form).forEach(function (v, k) { fields.append(k, v); });
+            send(exporter.getAttribute('data-export'), fields, 'post', { form: true, el: form });
+            return;
+        }
         if (!form.hasAttribute('data-action')) return;
         e.preventDefault();
         var action = e.submitter && e.submitter.getAttribute('formaction') || form.getAttribute('data-action');

@@ -94,6 +94,26 @@ namespace BrineLio.Tests
             Assert.Equal(new[] { "3", "PC-REC" }, detail.Items.Where(i => i.SettingDescription == "Station name" || i.SettingDescription == "File Type version").Select(i => i.SettingValue));
         }
 
+        /// <summary>The recordings' Export... popup offers CSV and the current page with the values ExportUserSession reads for them.</summary>
+        [Fact]
+        public void RecordingsExportPopupChoicesMeanWhatTheExportReads()
+        {
+            var console = Admin();
+            Guid host = m_Db.Host("PC-EXP", "HE1");
+            foreach (var (user, minutes) in new[] { ("ursula", 3), ("victor", 2), ("wendy", 1) })
+                m_Db.Sql("INSERT INTO PrxSession (SessionId, GatewayId, HostKey, WorkstationId, WorkstationUser, RecordingFile, SizeBytes, StartTime, Duration, StartedBy, FileTypeVersion, ExtensionTag) " +
+                    "VALUES (@s, @s, 'HE1', @h, @u, 'rec/he1.prx', 2048, UTC_TIMESTAMP() - INTERVAL @m MINUTE, 90, 'alice', 3, '')", "@s", Guid.NewGuid().ToString(), "@h", host.ToString(), "@u", user, "@m", minutes);
+
+            var choices = (Models.Misc.Export)((PartialViewResult)console.Request<PopupsController>("Popups").ExportPopup("Section.Recordings")).Model;
+            var json = (JsonResult)console.Request<RecordingsController>("Recordings").ExportUserSession(null, null, null, null, null, null, null, null, null, null, host.ToString(),
+                2, 2, choices.CsvValue.ToString(), "0", choices.CurrentPageValue.ToString());
+
+            Assert.Contains("Recordings.csv", (string)((dynamic)json.Data).firstparam);
+            var session = console.Session;
+            string csv = session.Keys.Cast<string>().Select(k => session[k]).OfType<byte[]>().Select(Encoding.UTF8.GetString).Single();
+            Assert.Equal(new[] { false, false, true }, new[] { "ursula", "victor", "wendy" }.Select(csv.Contains));
+        }
+
         /// <summary>The session's browser description, as the console's first page records it.</summary>
         private sealed class Browser : RecordingsController
         {

@@ -17,6 +17,7 @@
         <h2>Gateway Identities</h2>
         <table id="identities" data-read="/Accounts/GetGatewayIdentities" data-args="" data-columns="AccountName,AccountAuthority,DisplayName,EmailAddress,LastLoginDisplay,Subscription"
             data-edit="/Accounts/AccountDetails" data-edit-args="identityId={IdentityId}"></table>
+        <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Accounts.GatewayIdentities" data-export="/Accounts/ExportGatewayIdentities" data-table="identities">Export...</button>
     </main>
     <script src="/Scripts/proxy.security.js"></script>
 </body>

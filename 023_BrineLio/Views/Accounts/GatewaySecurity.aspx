@@ -18,6 +18,7 @@
         <table id="gatewaysecurity" data-read="/Accounts/GetGatewaySecurity" data-args="" data-columns="AccountName,AccountImage,AceTypeText,DataRightsDisplay,SettingRightsDisplay,OperationRightsDisplay"
             data-edit="/Security/GatewaySecurityACEPopup" data-edit-args="uniqueId={UniqueId}" data-remove="/Security/RemoveGatewayAce" data-remove-args="identityId={IdentityId}"></table>
         <a href="#" class="<%: ViewData["AddGatewayAcePermission"] %>" data-action="/Security/AddNewGatewayACEPopup">Add...</a>
+        <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Accounts.GatewaySecurity" data-export="/Accounts/ExportGatewaySecurity" data-table="gatewaysecurity">Export...</button>
     </main>
     <script src="/Scripts/proxy.security.js"></script>
 </body>

@@ -23,11 +23,14 @@
         </form>
         <% if ((ViewData["IdentityId"] as int?) > 0) { %>
         <h3>Gateway</h3>
-        <table data-read="/Accounts/GetGatewayPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="DataRightsDisplay,SettingRightsDisplay,OperationRightsDisplay"></table>
+        <table id="gatewayPermissions" data-read="/Accounts/GetGatewayPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="DataRightsDisplay,SettingRightsDisplay,OperationRightsDisplay"></table>
+        <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Accounts.IdentityPermissions" data-export="/Accounts/ExportGatewayPermissions" data-table="gatewayPermissions">Export...</button>
         <h3>Groups</h3>
-        <table data-read="/Accounts/GetGroupPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="GroupName,ParentName,GroupRightsDisplay,HostRightsDisplay,SessionRightsDisplay"></table>
+        <table id="groupPermissions" data-read="/Accounts/GetGroupPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="GroupName,ParentName,GroupRightsDisplay,HostRightsDisplay,SessionRightsDisplay"></table>
+        <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Accounts.IdentityPermissions" data-export="/Accounts/ExportGroupPermissions" data-table="groupPermissions">Export...</button>
         <h3>Hosts</h3>
-        <table data-read="/Accounts/GetHostPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="HostName,ParentName,HostRightsDisplay,SessionRightsDisplay"></table>
+        <table id="hostPermissions" data-read="/Accounts/GetHostPermissions" data-args="identityId=<%: ViewData["IdentityId"] %>" data-columns="HostName,ParentName,HostRightsDisplay,SessionRightsDisplay"></table>
+        <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Accounts.IdentityPermissions" data-export="/Accounts/ExportHostPermissions" data-table="hostPermissions">Export...</button>
         <% } %>
         <script>
             function findAccounts(text) {

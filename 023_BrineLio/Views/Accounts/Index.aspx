@@ -18,6 +18,7 @@
         <table id="accounts" data-read="/Accounts/GetGatewayAccounts" data-args="" data-columns="AccountName,AccountAuthority,UserCategoryDisplay,AssignedTo,LastLoginDisplay"
             data-edit="/Accounts/GetUserAccountPopup" data-edit-args="identityId={IdentityId}" data-remove="/Accounts/RemoveUserAccount" data-remove-args="IdentityId={IdentityId}"></table>
         <a href="#" class="<%: ViewData["AddGatewayAccount"] %>" data-action="/Accounts/GetUserAccountPopup" data-args="identityId=0">Import...</a>
+        <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Accounts.GatewayAccounts" data-export="/Accounts/ExportGatewayAccounts" data-table="accounts">Export...</button>
     </main>
     <script src="/Scripts/proxy.security.js"></script>
 </body>

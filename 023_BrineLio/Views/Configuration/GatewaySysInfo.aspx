@@ -22,7 +22,7 @@
         </table>
         <h3>Reports</h3>
         <table data-read="/Configuration/GetGatewaySysInfo" data-columns="FileName,GeneratedDisplay"
-            data-row-actions="View|/Configuration/GetSysInfoReport|fileName=FileName;Delete|/Configuration/DeleteSysInfoReport|fileName=FileName"></table>
+            data-row-actions="View|/Configuration/GetSysInfoReport|fileName=FileName;Download|/Configuration/DownloadSysInfoReport|fileName=FileName;Delete|/Configuration/DeleteSysInfoReport|fileName=FileName"></table>
         <button type="button" data-action="/Configuration/GenerateSysInfoReport">Generate Report</button>
         <button type="button" data-action="/Configuration/SysInfoReportStatus">Report Status</button>
         <div id="popup"></div>

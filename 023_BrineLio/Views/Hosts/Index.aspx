@@ -23,11 +23,11 @@
             <button type="button" data-popup="/Popups/EditUserGroupPopup" data-group-id="<%: ViewData["SelectedGroupId"] %>" data-read-only="false">Edit group...</button>
             <button type="button" data-action="/Hosts/DeleteGroup" data-group-id="<%: ViewData["SelectedGroupId"] %>">Delete group</button>
             <button type="button" data-popup="/Popups/SelectGroupPopup" data-group-id="<%: ViewData["SelectedGroupId"] %>" data-popup-action="2">Move group...</button>
-            <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Hosts" data-export="/Hosts/ExportGroupsData">Export groups...</button>
+            <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Hosts" data-export="/Hosts/ExportGroupsData" data-table="hostGrid">Export groups...</button>
             <button type="button" data-action="/Security/GroupSecurity" data-args="groupId=<%: ViewData["SelectedGroupId"] %>">Permissions...</button>
         </p>
-        <table id="hostGrid" class="grid" data-columns="StationName,IpAddress,HostVersion,LastStatusDisplay,LoggedInUser" data-export="/Hosts/ExportHostsData"></table>
-        <p><button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Hosts" data-export="/Hosts/ExportHostsData">Export...</button></p>
+        <table id="hostGrid" class="grid" data-columns="StationName,IpAddress,HostVersion,LastStatusDisplay,LoggedInUser"></table>
+        <p><button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Hosts" data-export="/Hosts/ExportHostsData" data-table="hostGrid">Export...</button></p>
         <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.hosts.js"></script>

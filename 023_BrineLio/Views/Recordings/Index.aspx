@@ -16,6 +16,7 @@
     <main>
         <h2>Recordings</h2>
         <table id="recordings" class="grid" data-args="hostId=<%: ViewData["WorkstationId"] %>&amp;stationName=<%: Uri.EscapeDataString(Uri.EscapeDataString(Proxy.Common.Utils.ProxyUtils.DecodeString(((BrineLio.Models.Home.QuickSearch)ViewData["QuickSearchModel"]).DefaultValue) ?? "")) %>" data-columns="StationName,StartTimeDisplay,DurationDisplay,SizeBytesDisplay,WorkstationUser,StartedBy,ExtensionTag"></table>
+        <p><button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Recordings" data-export="/Recordings/ExportUserSession" data-table="recordings">Export...</button></p>
         <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.recordings.js"></script>

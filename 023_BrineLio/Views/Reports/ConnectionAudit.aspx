@@ -17,9 +17,9 @@
         <h2>Connection Audit</h2>
         <form class="search" data-grid="grid">
             <label>Connection mode <input name="applicationName" data-encode /></label> <label>User <input name="clientUser" data-encode /></label> <label>Authority <input name="clientUserAuthority" data-encode /></label> <label>Address <input name="ipAddress" data-encode /></label> <% if ("Hosted".Equals(Application["OPERATIONMODE"])) { %><label>Subscription <input name="subscription" data-encode /></label><% } %> <label>From <input type="datetime-local" name="startTime" data-encode /></label> <label>To <input type="datetime-local" name="endTime" data-encode /></label> <label>Status <select name="connectionStatus"><option value="2">Any</option><option value="1">Succeeded</option><option value="0">Failed</option></select></label>
-            <button type="submit">Search</button> <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Analytics.ConnectionsAudit">Export...</button>
+            <button type="submit">Search</button> <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Analytics.ConnectionsAudit" data-export="/Reports/ExportConnectionAudit" data-table="grid">Export...</button>
         </form>
-        <table id="grid" data-read="/Reports/GetConnectionAudit" data-export="/Reports/ExportConnectionAudit" data-columns="BeginTimeDisplay,EndTimeDisplay,ClientUser,ClientAddress,ApplicationName,ConnectionStatus"></table>
+        <table id="grid" data-read="/Reports/GetConnectionAudit" data-columns="BeginTimeDisplay,EndTimeDisplay,ClientUser,ClientAddress,ApplicationName,ConnectionStatus"></table>
         <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>

@@ -17,9 +17,9 @@
         <h2>License Audit</h2>
         <form class="search" data-grid="grid">
             <label>User <input name="clientUser" data-encode /></label> <label>Authority <input name="clientUserAuthority" data-encode /></label> <label>Address <input name="ipAddress" data-encode /></label> <% if ("Hosted".Equals(Application["OPERATIONMODE"])) { %><label>Subscription <input name="subscription" data-encode /></label><% } %> <label>From <input type="datetime-local" name="startTime" data-encode /></label> <label>To <input type="datetime-local" name="endTime" data-encode /></label> <label>Event <select name="eventId"><option value="0">All</option><option value="700">Gateway Admin</option><option value="701">Remote Desktop</option><option value="702">Limited Admin</option></select></label>
-            <button type="submit">Search</button> <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Analytics.LicensesAudit">Export...</button>
+            <button type="submit">Search</button> <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Analytics.LicensesAudit" data-export="/Reports/ExportLicenseAudit" data-table="grid">Export...</button>
         </form>
-        <table id="grid" data-read="/Reports/GetLicenseAudit" data-export="/Reports/ExportLicenseAudit" data-columns="LicenseExceedTimeDisplay,EventIdDisplay,ClientUser,ClientAddress,UserCategoryDisplay,MaxLicenseCount"></table>
+        <table id="grid" data-read="/Reports/GetLicenseAudit" data-columns="LicenseExceedTimeDisplay,EventIdDisplay,ClientUser,ClientAddress,UserCategoryDisplay,MaxLicenseCount"></table>
         <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>

@@ -17,9 +17,9 @@
         <h2>Recording Audit</h2>
         <form class="search" data-grid="grid">
             <label>Host <input name="stationName" data-encode /></label> <label>User <input name="clientUser" data-encode /></label> <label>Authority <input name="clientUserAuthority" data-encode /></label> <label>Address <input name="ipAddress" data-encode /></label> <% if ("Hosted".Equals(Application["OPERATIONMODE"])) { %><label>Subscription <input name="subscription" data-encode /></label><% } %> <label>From <input type="datetime-local" name="startTime" data-encode /></label> <label>To <input type="datetime-local" name="endTime" data-encode /></label>
-            <button type="submit">Search</button> <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Analytics.RecordingsAudit">Export...</button>
+            <button type="submit">Search</button> <button type="button" data-popup="/Popups/ExportPopup" data-sid="Section.Analytics.RecordingsAudit" data-export="/Reports/ExportRecordingAudit" data-table="grid">Export...</button>
         </form>
-        <table id="grid" data-read="/Reports/GetRecordingAudit" data-export="/Reports/ExportRecordingAudit" data-columns="AuditTimeDisplay,EventDescripton,ClientUser,ClientAddress,StationName,RecordingFile"></table>
+        <table id="grid" data-read="/Reports/GetRecordingAudit" data-columns="AuditTimeDisplay,EventDescripton,ClientUser,ClientAddress,StationName,RecordingFile"></table>
         <div id="popup"></div>
     </main>
     <script src="/Scripts/proxy.grids.js"></script>

@@ -1242,6 +1242,10 @@ namespace BrineLio.Controllers
                     // The target and its display name are encoded before they reach the view.
                     exportModel.ExptTarget = ProxyUtils.EncodeString(sid);
                     exportModel.ExptTargetDisplay = ProxyUtils.EncodeString(SiteManager.SectionDisplayName(sid));
+                    // The Reports' export actions read expPage 0 as the current page, the lists' ones (hosts,
+                    // accounts, recordings) 1; the recordings' one reads expType 0 as CSV.
+                    exportModel.CurrentPageValue = sid.StartsWith("Section.Analytics") ? (int)ExportDataScope.ExportCurrent : 1;
+                    exportModel.CsvValue = sid == "Section.Recordings" ? 0 : (int)ExportTo.CSV;
 
                     return PartialView("~/Views/Controls/Popups/Export.ascx", exportModel);
                 }

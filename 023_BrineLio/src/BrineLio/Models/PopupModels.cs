@@ -30,6 +30,10 @@ namespace BrineLio.Models.Misc
         public ExportPage ExptPage { get; set; }
         public string ExptTarget { get; set; }
         public string ExptTargetDisplay { get; set; }
+        /// <summary>The expPage value the section's export action reads as the current page (the other of 0 and 1: all pages).</summary>
+        public int CurrentPageValue { get; set; }
+        /// <summary>The expType value the section's export action reads as CSV (the other of 0 and 1: Excel).</summary>
+        public int CsvValue { get; set; }
     }
 
     /// <summary>The start-recording popup: host, extension tag and length in minutes.</summary>
