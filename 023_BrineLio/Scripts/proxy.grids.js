@@ -1,10 +1,10 @@
 // The list pages (recordings, reports): fills each table[data-read] with the page its action returns
 // (grouped rows are listed group by group), with previous/next buttons; a form[data-grid] sends its
 // fields as the search (Export... sends it through proxy.popups.js). Every POST carries the anti-forgery
-// token. Tables that a popup brings in are filled too. data-row-actions="Label|/action|field=Column;..." adds each row a link per action
-// (data-action, opened by proxy.popups.js) with the row's values as fields (a name the row does not
-// hold is the value itself; a field written %name goes URI-encoded, as the actions'
-// ProxyUtils.DecodeInput expects).
+// token. Tables that a popup brings in are filled too. data-row-actions="Label|/action|field=Column;..."
+// adds each row a link per action (data-action, opened by proxy.popups.js) with the row's values as
+// fields (a name the row does not hold is the value itself; a field written %name goes URI-encoded, as
+// the actions' ProxyUtils.DecodeInput expects).
 (function () {
     function post(url, body) {
         var token = document.querySelector('input[name="__RequestVerificationToken"]').value;
