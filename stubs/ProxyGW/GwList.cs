@@ -6,7 +6,7 @@ using System.Linq;
 namespace ProxyGWLib
 {
     internal class GwList : IProxyGWHosts, IProxyGWGroups, IProxyGWSessions, IProxyGWActiveHosts, IProxyGWActiveMasters,
-        IProxyGWClientConnections, IProxyGWActiveRecordings, IProxyGWHostCtrlConnections, IProxyGWActiveConcurrentUsers
+        IProxyGWClientConnections, IProxyGWActiveRecordings, IProxyGWHostCtrlConnections, IProxyGWActiveConcurrentUsers, PRXCMNLib.IProxyProtocolDescriptors
     {
         private readonly List<object> m_Items;
 

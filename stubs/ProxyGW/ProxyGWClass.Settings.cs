@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using PRXCMNLib;
 
@@ -102,11 +103,45 @@ namespace ProxyGWLib
         IProxyVersion IProxyGWSettings11.gatewayVersion => ((IProxyGWSettings)this).gatewayVersion;
         IProxySecurity IProxyGWSettings11.security => ((IProxyGWSettings)this).security;
 
-        // Not held by the stand-in: certificates, protocols, screen profiles, schedules and the local-network check.
-        IProxyGWSchedule IProxyGWSettings11.cleanupSchedule => throw new NotSupportedException();
-        IProxyProtocolDescriptors IProxyGWSettings11.getProtocols() => throw new NotSupportedException();
+        /// <summary>
+        /// The gateway's protocols (&lt;protocol protocol isEnabled port actualPort fullAddress status/&gt;), its cleanup
+        /// schedule and its current screen profile (the attributes of &lt;cleanupSchedule/&gt; and &lt;userModeProfile/&gt;,
+        /// missing ones empty or 0), as read; the stand-in changes none of them.
+        /// </summary>
+        private class Part : IProxyProtocolDescriptor, IProxyGWSchedule, IProxyUserModeProfile
+        {
+            private readonly XElement m_Element;
+            public Part(XElement element) { m_Element = element ?? new XElement("none"); }
+            private string S([CallerMemberName] string name = null) => (string)m_Element.Attribute(name);
+            private int I([CallerMemberName] string name = null) => (int?)m_Element.Attribute(name) ?? 0;
+            private static NotSupportedException Fixed => new NotSupportedException("The stand-in gateway's protocols, schedule and profiles are read only.");
+            public string protocol => S();
+            public int isEnabled => I();
+            public int port => I();
+            public int actualPort => I();
+            public string fullAddress => S();
+            public int status => I();
+            public string months { get => S(); set => throw Fixed; }
+            public string daysofmonth { get => S(); set => throw Fixed; }
+            public string daysofweek { get => S(); set => throw Fixed; }
+            public string hours { get => S(); set => throw Fixed; }
+            public string minutes { get => S(); set => throw Fixed; }
+            public string profileKey { get => S(); set => throw Fixed; }
+            public string description { get => S(); set => throw Fixed; }
+            public UserModeImageType imageType { get => (UserModeImageType)I(); set => throw Fixed; }
+            public int imageQuality { get => I(); set => throw Fixed; }
+            public int fgPollingFrequency { get => I(); set => throw Fixed; }
+            public int bgPollingFrequency { get => I(); set => throw Fixed; }
+            public int captureFrequency { get => I(); set => throw Fixed; }
+            public int bandwidthLimit { get => I(); set => throw Fixed; }
+        }
+
+        IProxyGWSchedule IProxyGWSettings11.cleanupSchedule => new Part(Data.Element("cleanupSchedule"));
+        IProxyProtocolDescriptors IProxyGWSettings11.getProtocols() => new GwList(Data.Elements("protocol").Select(p => (object)new Part(p)));
+        IProxyUserModeProfile IProxyGWSettings11.currentUserModeProfile { get => new Part(Data.Element("userModeProfile")); set => throw new NotSupportedException(); }
+
+        // Not held by the stand-in: certificates, the screen profiles to choose from, poll schedules and the local-network check.
         IProxyUserModeProfiles IProxyGWSettings11.getUserModeProfiles() => throw new NotSupportedException();
-        IProxyUserModeProfile IProxyGWSettings11.currentUserModeProfile { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
         IProxyEncodedCert IProxyGWSettings11.gatewayCertificate { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
         IProxyEncodedCert IProxyGWSettings7.gatewayCertificate { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
         IProxyGWPollSchedules IProxyGWSettings7.getPollSchedules() => throw new NotSupportedException();

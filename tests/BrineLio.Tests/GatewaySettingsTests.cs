@@ -16,8 +16,9 @@ namespace BrineLio.Tests
     [Collection("Console")]
     public class GatewaySettingsTests : IDisposable
     {
-        private readonly GatewayDataCopy m_Gateway = new GatewayDataCopy();
+        // The console first: its type's start-up points the gateway at the sample, which the copy then replaces.
         private readonly Console m_Console = new Console("alice@corp.example.com");
+        private readonly GatewayDataCopy m_Gateway = new GatewayDataCopy();
         private readonly Database m_Db;
 
         public GatewaySettingsTests(Database db)
@@ -67,6 +68,17 @@ namespace BrineLio.Tests
             ProxySetting read = SessionConfigurationRepository.GetGatewaySetting("en-US", "Proxy");
             Assert.True(read.AutoRecordingEnabled.Value);
             Assert.Equal("{5C11BD82-CFAA-11DE-847B-005056C00008}", read.AutoRecordingGroups.Value);
+        }
+
+        [Fact]
+        public void RecordingSettingsSavedGoToTheGatewayAndAreReadBack()
+        {
+            Page.CancelUpdateSettings();
+            Page.UpdateRecordingSettings("D:\\Rec", "0", "1048576", "60", "500", "45", "1", "0");
+
+            Assert.Contains("recordingDirectory=\"D:\\Rec\"", File.ReadAllText(m_Gateway.File));
+            ProxySetting read = SessionConfigurationRepository.GetGatewaySetting("en-US", "Proxy");
+            Assert.Equal(new object[] { "D:\\Rec", 45, true }, new object[] { read.RecordingFileDirectory.Value, read.MaxRecordedSessionDuration.Value, read.OverrideHostScrCapSettings.Value });
         }
 
         [Fact]

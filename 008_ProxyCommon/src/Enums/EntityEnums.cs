@@ -229,7 +229,7 @@ namespace Proxy.Common.Enums
         Network,
         HostGrouping,
         Session,
-        Schedule, Database, SMTP, ReserveSettings, Grouping, WebConsoleApplication, WebConsole = WebConsoleApplication, AccessInternal, AccessExternal, OnDemandAppsUrl, HODApplication, HostOnDemand = HODApplication, Event, HostGroupingRules = Grouping
+        Schedule, Database, SMTP, ReserveSettings, Grouping, WebConsoleApplication, WebConsole = WebConsoleApplication, AccessInternal, AccessExternal, OnDemandAppsUrl, HODApplication, HostOnDemand = HODApplication, HostGroupingRules = Grouping
     }
 
     /// <summary>Groups of the host settings page.</summary>

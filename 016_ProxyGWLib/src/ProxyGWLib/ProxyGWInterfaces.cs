@@ -1,6 +1,7 @@
 // Interop interfaces the other ProxyGWLib files name but that were not in the tree: the
 // intermediate versions of the host/active/settings interfaces and the gateway object itself
-// (ProxyGW with its event interface). Members are only those the Proxy.SDK code reaches.
+// (ProxyGW with its event interface), and the protocol descriptor item of PRXCMNLib. Members are
+// only those the Proxy.SDK code reaches.
 using System.Collections;
 using PRXCMNLib;
 
@@ -65,4 +66,18 @@ namespace ProxyGWLib
 
     /// <summary>The coclass interface: what "new ProxyGW()" hands out on Windows.</summary>
     public interface ProxyGW : IProxyGW, _ProxyGWEvents_Event { }
+}
+
+namespace PRXCMNLib
+{
+    /// <summary>An item of IProxyProtocolDescriptors: one of the gateway's protocols (its name, e.g. "TCP").</summary>
+    public interface IProxyProtocolDescriptor
+    {
+        string protocol { get; }
+        int isEnabled { get; }
+        int port { get; }
+        int actualPort { get; }
+        string fullAddress { get; }
+        int status { get; }
+    }
 }

@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage<Proxy.Entity.Web.ProxySetting>" %>
+<%@ Import Namespace="Proxy.Common.Enums" %>
 <!DOCTYPE html>
 <html>
 <head>
@@ -26,18 +27,14 @@
         </table>
         <button type="button" data-popup="/Configuration/WebConsoleSettingsPopup">Edit...</button>
         <% } %>
-        <% if (Model.ViewAutoRecordingPermission && Model.AutoRecordingSupported) { %>
-        <h3>Auto Recording</h3>
-        <table>
-            <tr><th>Enabled</th><td><%: Model.AutoRecordingEnabled.Value %></td></tr>
-            <tr><th>Groups</th><td><%: Model.AutoRecordingGroups.GroupsDisplayList %></td></tr>
+        <% var popups = new System.Collections.Generic.Dictionary<SettingGroup, string> { { SettingGroup.Recording, "/Configuration/RecordingSettingsPopup" },
+               { SettingGroup.AutoRecording, "/Configuration/AutoRecordingSettingsPopup" }, { SettingGroup.HostGrouping, "/Configuration/HostGroupingRulesPopup" } }; %>
+        <table class="grid">
+        <% foreach (var group in Model.DisplaySettings.Where(g => g.Key != SettingGroup.AutoRecording || Model.AutoRecordingSupported)) { foreach (var item in group.Value) { %>
+            <tr><td><%: item.GroupName %></td><td><%: item.Description %></td><td><%= item.Value %></td>
+                <td><% if (item.EditPermission == true && popups.ContainsKey(group.Key)) { %><a href="#" data-popup="<%= popups[group.Key] %>"><%: item.Text %></a><% } %></td></tr>
+        <% } } %>
         </table>
-        <button type="button" data-popup="/Configuration/AutoRecordingSettingsPopup">Edit...</button>
-        <% } %>
-        <% if (Model.ViewGroupingPermission) { %>
-        <h3>Host Grouping Rules</h3>
-        <button type="button" data-popup="/Configuration/HostGroupingRulesPopup">Edit...</button>
-        <% } %>
         <% if (Model.ViewHodSettingPermission) { %>
         <h3>Host on Demand</h3>
         <table>

@@ -63,7 +63,7 @@ namespace Proxy.SDK
         /// <summary>
         /// Saves one settings group. The console's own groups (network access, on-demand apps,
         /// Host on Demand, web console) are the gateway's configuration rows in its database; the
-        /// gateway-held groups (auto recording, host grouping) go to the gateway's settings.
+        /// gateway-held groups (recording, auto recording, host grouping) go to the gateway's settings.
         /// </summary>
         public void SetGatewaysettings(ProxySetting settings, SettingGroup group)
         {
@@ -116,6 +116,16 @@ namespace Proxy.SDK
                             ((IProxySecurity2)GatewaySettings.autoRecordingSecurity).sd = bytes;
                         }
                         break;
+                    case SettingGroup.Recording:
+                        GatewaySettings.recordingDirectory = settings.RecordingFileDirectory.Value;
+                        GatewaySettings.minCheckpointBytes = settings.MinCheckpointBytes.Value;
+                        GatewaySettings.checkpointBytes = settings.CheckpointBytes.Value;
+                        GatewaySettings.checkpointSeconds = settings.CheckpointSeconds.Value;
+                        GatewaySettings.maxRecordedSessionSize = settings.MaxRecordedSessionSize.Value;
+                        GatewaySettings.maxRecordedSessionDuration = settings.MaxRecordedSessionDuration.Value;
+                        GatewaySettings.overrideHostScrCapSettings = settings.OverrideHostScrCapSettings.Value ? 1 : 0;
+                        GatewaySettings.preferUserModeScrCap = settings.PreferUserModeScrCap.Value ? 1 : 0;
+                        break;
                     case SettingGroup.Grouping:
                         HostGroupingRuleItem rules = settings.HostGroupingRules;
                         GatewaySettings.globalHostGroupingPolicy = (ProxyGWLib.HostGroupingPolicy)(int)rules.GlobalHostGroupingPolicy;
@@ -135,10 +145,79 @@ namespace Proxy.SDK
 
         private IProxyGWSettings11 GatewaySettings => (IProxyGWSettings11)Gateway.settings;
 
-        /// <summary>Reads the gateway-held settings groups (auto recording, host grouping rules) into the settings pages' model.</summary>
+        /// <summary>
+        /// Reads the gateway-held settings groups (general, audit, protocols, encryption, cleanup schedule, recording,
+        /// network, auto recording, host grouping rules) into the settings pages' model, with the recording fields'
+        /// bounds (a path as long as a Windows path, numbers not below 0).
+        /// </summary>
         public void ReadGatewaySettings(ProxySetting settings, string locale)
         {
             IProxyGWSettings11 gw = GatewaySettings;
+            BoolSettingItem B(string n, SettingGroup g, int v) => new BoolSettingItem(n, g, v != 0, locale);
+            IntSettingItem I(string n, SettingGroup g, int v) => new IntSettingItem(n, g, v);
+            StringSettingItem S(string n, SettingGroup g, string v) => new StringSettingItem(n, g, v ?? string.Empty);
+            var protocols = gw.getProtocols().Cast<IProxyProtocolDescriptor>().ToList();
+            ProtocolSettingItem P(string name)
+            {
+                IProxyProtocolDescriptor d = protocols.FirstOrDefault(p => p.protocol == name);
+                return new ProtocolSettingItem
+                {
+                    Name = name + "Protocol", Group = SettingGroup.Protocol,
+                    Value = new GatewayProtocolDescriptor { ProtocolName = name, BrowserLocale = locale, IsEnabled = d?.isEnabled > 0, Port = d?.port ?? 0, ActualPort = d?.actualPort ?? 0, FullAddress = d?.fullAddress, Status = d?.status ?? 0 }
+                };
+            }
+            settings.UDPProtocol = P("UDP");
+            settings.TCPProtocol = P("TCP");
+            settings.SSLProtocol = P("SSL");
+            settings.GatewayVersion = S("GatewayVersion", SettingGroup.General, GetGatewayInternalVersionString());
+            settings.GatewayName = S("GatewayName", SettingGroup.General, gw.gatewayName);
+            settings.HostManagement = new HostManagementSettingItem { Name = "HostManagement", Group = SettingGroup.General, Value = (HostManagement)(int)gw.HostManagementPolicy };
+            settings.ManageUsers = B("ManageUsers", SettingGroup.General, gw.manageUsers);
+            settings.ReportUserAuthority = B("ReportUserAuthority", SettingGroup.General, gw.reportUserAuthority);
+            settings.MaxHostStatusAge = I("MaxHostStatusAge", SettingGroup.General, gw.maxHostStatusAge);
+            settings.MaxHostAge = I("MaxHostAge", SettingGroup.General, gw.maxHostAge);
+            settings.AutoLogoutWarningSeconds = I("AutoLogoutWarningSeconds", SettingGroup.General, gw.autoLogoutWarningSeconds);
+            settings.AutoLogoutAdditionalSeconds = I("AutoLogoutAdditionalSeconds", SettingGroup.General, gw.autoLogoutAdditionalSeconds);
+            settings.AutoInputTimeoutSeconds = I("AutoInputTimeoutSeconds", SettingGroup.General, gw.autoInputTimeoutSeconds);
+            settings.AuditLogToEventLog = B("AuditLogToEventLog", SettingGroup.Audit, gw.auditLogToEventLog);
+            settings.AuditLogToTextFile = B("AuditLogToTextFile", SettingGroup.Audit, gw.auditLogToTextFile);
+            settings.AuditOnlyLogFailures = B("AuditOnlyLogFailures", SettingGroup.Audit, gw.auditOnlyLogFailures);
+            settings.AuditOutputFileName = S("AuditOutputFileName", SettingGroup.Audit, gw.auditOutputFileName);
+            settings.AuditMaxFileAge = I("AuditMaxFileAge", SettingGroup.Audit, gw.auditMaxFileAge);
+            settings.AuditFileRollover = new AuditFileRolloverSettingItem { Name = "AuditFileRollover", Group = SettingGroup.Audit, BrowserLocale = locale, Value = (AuditFileRollover)(int)gw.auditFileRollover };
+            settings.AuditDataProvider = gw.auditDataProvider;
+            settings.AuditDataSource = gw.auditDataSource;
+            settings.AuditDatabase = gw.auditDatabase;
+            settings.AuditConnectionState = B("AuditIsOpen", SettingGroup.Audit, gw.auditIsOpen).DisplayValue;
+            settings.EncryptServerConnection = new GatewayEncryptionSettingItem("EncryptServerConnection", SettingGroup.Encryption, gw.encryptServerConnection,
+                gw.supportedCiphers, gw.preferredCiphersConnectionServices, gw.preferredCiphersDataServices, locale);
+            settings.UseLDAPS = B("UseLDAPS", SettingGroup.Encryption, gw.useLDAPS);
+            IProxyGWSchedule cleanup = gw.cleanupSchedule;
+            settings.GatewaySchedule = new GatewaySchedule { BrowserLocale = locale, Months = cleanup.months ?? "", DaysOfMonth = cleanup.daysofmonth ?? "", DaysOfWeek = cleanup.daysofweek ?? "", Hours = cleanup.hours ?? "", Minutes = cleanup.minutes ?? "" };
+            settings.RecordingFileDirectory = S("RecordingFileDirectory", SettingGroup.Recording, gw.recordingDirectory);
+            settings.MaxRecordedSessionSize = I("MaxRecordedSessionSize", SettingGroup.Recording, gw.maxRecordedSessionSize);
+            settings.MaxRecordedSessionDuration = I("MaxRecordedSessionDuration", SettingGroup.Recording, gw.maxRecordedSessionDuration);
+            settings.MaxRecordedSessionAge = I("MaxRecordedSessionAge", SettingGroup.Recording, gw.maxRecordedSessionAge);
+            settings.MinCheckpointBytes = I("MinCheckpointBytes", SettingGroup.Recording, gw.minCheckpointBytes);
+            settings.CheckpointBytes = I("CheckpointBytes", SettingGroup.Recording, gw.checkpointBytes);
+            settings.CheckpointSeconds = I("CheckpointSeconds", SettingGroup.Recording, gw.checkpointSeconds);
+            settings.OverrideHostScrCapSettings = B("OverrideHostScrCapSettings", SettingGroup.Recording, gw.overrideHostScrCapSettings);
+            settings.PreferUserModeScrCap = B("PreferUserModeScrCap", SettingGroup.Recording, gw.preferUserModeScrCap);
+            IProxyUserModeProfile profile = gw.currentUserModeProfile;
+            settings.CurrentUserModeProfile = new ProfileSettingItem
+            {
+                Name = "CurrentUserModeProfile", Group = SettingGroup.Recording, BrowserLocale = locale,
+                Value = new GatewayUserModeProfile
+                {
+                    ProfileId = profile.profileKey ?? "", Description = profile.description, BrowserLocale = locale, ImageType = (ImageType)(int)profile.imageType, ImageQuality = profile.imageQuality,
+                    FpPollingFrequency = profile.fgPollingFrequency, BgPollingFrequency = profile.bgPollingFrequency, CaptureFrequency = profile.captureFrequency, GatewayBandWidthLimit = profile.bandwidthLimit
+                }
+            };
+            settings.ConfigFilePathMaxLength = 260;
+            settings.MaxRecordedSessionSizeMax = settings.MaxRecordedSessionDurationMax = settings.MinCheckpointBytesMax = settings.CheckpointBytesMax = settings.CheckpointSecondsMax = int.MaxValue;
+            settings.LocalNetworkAddresses = S("LocalNetworkAddresses", SettingGroup.Network, gw.localNetworkAddresses);
+            settings.LocalNetworkAddressExceptions = S("LocalNetworkAddressExceptions", SettingGroup.Network, gw.localNetworkAddressExceptions);
+            settings.TrustedDeviceList = S("TrustedDeviceList", SettingGroup.Network, gw.trustedDeviceList);
             settings.AutoRecordingEnabled = new BoolSettingItem("AutoRecordingEnabled", SettingGroup.AutoRecording, gw.autoRecordingEnabled != 0, locale);
             settings.AutoRecordingGroups = new AutoRecordingGroupsList { Name = "AutoRecordingGroups", Group = SettingGroup.AutoRecording, Value = gw.autoRecordingGroups, GroupsList = new GroupsListItemCollection() };
             var users = new ProxyAccountCollection();

@@ -157,9 +157,8 @@ namespace BrineLio.Controllers
                     // Store the edited object before applying, so ApplyGatewaySettings reads these
                     // values from session state.
                     PrxContext.Current.HttpContext.Session["GATEWAYSETTINGS"] = gwSettings;
-                    // Only the Event group is applied, although every recording field was set
-                    // above.
-                    ApplyGatewaySettings(SettingGroup.Event);
+                    // The Recording group carries every recording field set above to the gateway.
+                    ApplyGatewaySettings(SettingGroup.Recording);
 
                     // Read the settings back from session after applying them, so the check below
                     // compares against whatever ApplyGatewaySettings left stored rather than the

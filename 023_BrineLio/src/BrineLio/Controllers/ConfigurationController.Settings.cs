@@ -1,6 +1,8 @@
 using System;
 using System.Web.Mvc;
 using BrineLio.Core;
+using BrineLio.Models.Misc;
+using Proxy.PrxException;
 
 namespace BrineLio.Controllers
 {
@@ -18,6 +20,31 @@ namespace BrineLio.Controllers
         public ActionResult NetworkSettings()
         {
             return SettingsPage("NetworkSettings", "Section.Gateway.Network", () => DisplayNetworkSubMenu);
+        }
+
+        /// <summary>The Recording group's Edit on Gateway Settings: the fields UpdateRecordingSettings reads, with the session's values.</summary>
+        [HttpPost, ValidateAntiForgeryToken]
+        public ActionResult RecordingSettingsPopup()
+        {
+            try
+            {
+                if (CheckInitialization(true))
+                {
+                    return PartialView("~/Views/Controls/Settings/RecordingSettings.ascx", PrxContext.Current.HttpContext.Session["GatewaySettings"]);
+                }
+                LogOffRedirectError = CheckInitializationFailedError();
+                return PartialView("~/Views/Controls/Popups/ErrorDisplay.ascx", new ErrorData { ViewMode = "logoff", Message = LogOffRedirectError });
+            }
+            catch (InvalidSessionStartException)
+            {
+                LogOffRedirectError = SERVERSESSIONERROR;
+                return PartialView("~/Views/Controls/Popups/ErrorDisplay.ascx", new ErrorData { ViewMode = "logoff", Message = SERVERSESSIONERROR });
+            }
+            catch (Exception exc)
+            {
+                LogManager.PrxLog.WriteException(exc);
+                return PartialView("~/Views/Controls/Popups/ErrorDisplay.ascx", new ErrorData { ExceptionToReport = exc });
+            }
         }
 
         private ActionResult SettingsPage(string view, string section, Func<bool> subMenu)
