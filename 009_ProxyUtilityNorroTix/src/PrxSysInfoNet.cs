@@ -153,12 +153,11 @@ namespace Proxy.Utility.NorroTix
                     //
                     // If we have a list, and the cert is on the list, report more detail... and remove from the list
                     //
-                    if (listCertThumbprints != null && !string.IsNullOrEmpty(listCertThumbprints.Find(x => String.Compare(x, cert.Thumbprint, StringComparison.InvariantCultureIgnoreCase) == 0)))
+                    string listed = listCertThumbprints?.Find(x => String.Compare(x, cert.Thumbprint, StringComparison.InvariantCultureIgnoreCase) == 0);
+                    if (!string.IsNullOrEmpty(listed))
                     {
                         DumpCertificate(ReportFile, cert, 0, true, true);
-                        // List.Remove compares exactly, so an entry that matched only ignoring
-                        // case stays in the list and is later reported as missing.
-                        listCertThumbprints.Remove(cert.Thumbprint);
+                        listCertThumbprints.Remove(listed);
                         // This skips the ordinary dump so a matched certificate is written only
                         // once.
                         continue;

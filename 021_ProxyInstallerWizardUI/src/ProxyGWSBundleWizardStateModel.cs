@@ -111,8 +111,9 @@ namespace ProxyInstallerWizardUI
                 // in case of exception
 
                 lastDbPreLoadInfo = "";
-                // the mode follows the database named now: only a readable database below joins
+                // the mode and the licence keys follow the database named now: only a readable database below joins
                 FarmDbInstallationMode = FarmDbInstallationModeEnum.Create;
+                GatewayLicenseKeys.Clear();
                 Version instVersion;
                 SqlVersionDescription = dbmaster.GetSqlVersionString(out instVersion);
                 SqlVersionNumber = instVersion;
@@ -164,15 +165,13 @@ namespace ProxyInstallerWizardUI
                     {
                         try
                         {
-                            // Keys are appended, never cleared, so loading a second database adds
-                            // to the first one's list. For example "K1,,K2," adds K1 and K2, while
-                            // " K3" keeps its leading space.
+                            // For example "K1,,K2, K3 " adds K1, K2 and K3.
                             string[] licenses = dbprx.GetGatewaySetting("Licenses").Split(new char[] { ',' });
                             foreach (string s1 in licenses)
                             {
                                 // filter out trailing/leading empty and blank spaces
                                 if (!String.IsNullOrEmpty(s1) && !String.IsNullOrWhiteSpace(s1))
-                                    GatewayLicenseKeys.Add(s1);
+                                    GatewayLicenseKeys.Add(s1.Trim());
                             }
                         }
                         catch (Exception e1)

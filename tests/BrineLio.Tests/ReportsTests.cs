@@ -5,6 +5,8 @@ using System.Text;
 using System.Web.Mvc;
 using System.Xml.Linq;
 using BrineLio.Controllers;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
 using Kendo.Mvc.UI;
 using Proxy.Entity.Web;
 using Xunit;
@@ -65,6 +67,19 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void CsvExportQuotesAValueHoldingACommaOrAQuote()
+        {
+            var console = Admin();
+            m_Db.Sql("INSERT INTO PrxConnectionAudit (ConnectionKey, BeginTime, UserName, ClientAddress, HostKey, Status, ApplicationName) VALUES ('RQ1', @now, 'quinn, \"jr\"', '127.0.0.1', 'H1', 0, 'Proxy Master')",
+                "@now", DateTime.UtcNow.AddMinutes(-5).ToFileTimeUtc());
+
+            console.Request<ReportsController>("Reports").ExportConnectionAudit(null, null, null, null, null, null, null, null, 1, 10, "1", "1", "1");
+            var session = console.Session;
+            string csv = session.Keys.Cast<string>().Select(k => session[k]).OfType<byte[]>().Select(Encoding.UTF8.GetString).Single();
+            Assert.Contains(",\"quinn, \"\"jr\"\"\",", csv);
+        }
+
+        [Fact]
         public void LicenseAuditExportNamesTheAccountType()
         {
             var console = Admin();
@@ -112,6 +127,25 @@ namespace BrineLio.Tests
             var session = console.Session;
             string csv = session.Keys.Cast<string>().Select(k => session[k]).OfType<byte[]>().Select(Encoding.UTF8.GetString).Single();
             Assert.Equal(new[] { false, false, true }, new[] { "ursula", "victor", "wendy" }.Select(csv.Contains));
+        }
+
+        /// <summary>The recordings' Excel export of all columns writes the raw numbers as number cells.</summary>
+        [Fact]
+        public void RecordingsExcelExportWritesNumbersAsNumbers()
+        {
+            var console = Admin();
+            Guid host = m_Db.Host("PC-XLS", "HX1");
+            m_Db.Sql("INSERT INTO PrxSession (SessionId, GatewayId, HostKey, WorkstationId, WorkstationUser, RecordingFile, SizeBytes, StartTime, Duration, StartedBy, FileTypeVersion, ExtensionTag) " +
+                "VALUES (@s, @s, 'HX1', @h, 'xena', 'rec/hx1.prx', 4096, UTC_TIMESTAMP(), 75, 'alice', 3, '')", "@s", Guid.NewGuid().ToString(), "@h", host.ToString());
+
+            console.Request<RecordingsController>("Recordings").ExportUserSession(null, null, null, null, null, null, null, null, null, null, host.ToString(), 1, 10, "1", "1", "1");
+            var session = console.Session;
+            using (var xlsx = SpreadsheetDocument.Open(new MemoryStream(session.Keys.Cast<string>().Select(k => session[k]).OfType<byte[]>().Single()), false))
+            {
+                var rows = xlsx.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<Row>().Select(r => r.Elements<Cell>().ToList()).ToList();
+                Cell size = rows[1][rows[0].FindIndex(c => c.InnerText == "Size (bytes)")];
+                Assert.Equal(new object[] { CellValues.Number, "4096" }, new object[] { size.DataType.Value, size.InnerText });
+            }
         }
 
         /// <summary>The session's browser description, as the console's first page records it.</summary>

@@ -22,6 +22,14 @@ namespace ProxyEntity.Tests
         }
 
         [Fact]
+        public void DayNamesTickTheirDaysInAnyCase()
+        {
+            var schedule = Schedule("mon,WED", "9", "5");
+
+            Assert.True(schedule.Monday && schedule.Wednesday && !schedule.Sunday);
+        }
+
+        [Fact]
         public void SeveralHoursWithNoDaysArePeriodic()
         {
             var schedule = Schedule("", "0,6,12,18", "30");

@@ -10,10 +10,10 @@ using Xunit;
 
 namespace ProxyInstallerWizardUI.Tests
 {
-    /// <summary>Makes the SQL Server catalog stand-in and a farm database wiz_test_farm made by the product's database installer.</summary>
+    /// <summary>Makes the SQL Server catalog stand-in and a farm database wiz_test_farm made by the product's database installer, and wiz_test_farm2 holding only licence keys.</summary>
     public class FarmDatabase : IDisposable
     {
-        public const string Name = "wiz_test_farm";
+        public const string Name = "wiz_test_farm", Other = "wiz_test_farm2";
 
         public FarmDatabase()
         {
@@ -30,6 +30,8 @@ namespace ProxyInstallerWizardUI.Tests
             var farm = new FarmDbInfo(new PrxDbConnectionInfo("localhost", Name, SqlAuthenticationType.Windows, null, null));
             farm.SetPIMSetting("IdentityManagerRoot", "https://gw.example.test/pim");
             farm.SetPIMSetting("AzureADDomain", "contoso.test");
+            Execute("DROP DATABASE IF EXISTS " + Other + "; CREATE DATABASE " + Other + "; CREATE TABLE " + Other + ".PrxGatewaySetting (Id INT, SettingName TEXT, SettingValue TEXT);" +
+                "INSERT INTO " + Other + ".PrxGatewaySetting VALUES (1, 'Licenses', ' K3 ,K4');");
         }
 
         private static void Execute(string sql)
@@ -41,7 +43,7 @@ namespace ProxyInstallerWizardUI.Tests
             }
         }
 
-        public void Dispose() => Execute("DROP DATABASE IF EXISTS " + Name);
+        public void Dispose() => Execute("DROP DATABASE IF EXISTS " + Name + "; DROP DATABASE IF EXISTS " + Other);
     }
 
     public class ModelTests : IClassFixture<FarmDatabase>
@@ -68,6 +70,16 @@ namespace ProxyInstallerWizardUI.Tests
             Assert.Equal("ab12", model.SecretCertThumbprint);
             Assert.True(model.IsAzureActiveDirectoryInUse);
             Assert.NotNull(model.SqlVersionNumber);
+        }
+
+        [Fact]
+        public void LicenceKeysAreThoseOfTheDatabaseLastLoadedWithoutSpaces()
+        {
+            var model = Model("localhost", FarmDatabase.Name);
+            model.PreLoadDbData(false);
+            model.SqlAdmin.SqlDatabaseName = FarmDatabase.Other;
+            model.PreLoadDbData(false);
+            Assert.Equal(new[] { "K3", "K4" }, model.GatewayLicenseKeys);
         }
 
         [Fact]

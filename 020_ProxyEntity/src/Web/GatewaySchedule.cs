@@ -136,8 +136,7 @@ namespace Proxy.Entity.Web
         public string Months { get; set; }
 
         /// <summary>
-        /// Matching is case-sensitive, so "Sun" counts but "sun" does not, even though
-        /// IsValidWeekDay accepts both. Day 1 is Sunday.
+        /// Names match in any case, as IsValidWeekDay accepts them. Day 1 is Sunday.
         /// </summary>
         public bool Sunday { get { return this.ParsedDaysOfWeek.Contains("1") || this.ParsedDaysOfWeek.Contains("Sun"); } }
 
@@ -355,7 +354,7 @@ namespace Proxy.Entity.Web
             {
                 if (this._weekdays == null)
                 {
-                    this._weekdays = new HashSet<string>();
+                    this._weekdays = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
                     if (!string.IsNullOrEmpty(this.DaysOfWeek.Trim()))
                     {

@@ -736,8 +736,7 @@ namespace Proxy.Entity.Web
         public SuppressKeysSettingItem KeySuppression { get; set; }
         
         /// <summary>
-        /// The lock action takes priority over reboot if both are set. The logout flag is not
-        /// checked here, so a host set only to log out is shown with the "none" text.
+        /// The lock action takes priority over reboot, and reboot over log-out, if several are set.
         /// </summary>
         public string ActionOnDisconnectDisplay
         {
@@ -751,6 +750,11 @@ namespace Proxy.Entity.Web
                 if (this.RebootComputerOnDisconnect.Value == true)
                 {
                     return LocalizeManager.Localize.LocalizeString("IDC_REBOOT_ON_DISC", this.browserLocale);
+                }
+
+                if (this.LogoutOnDisconnect.Value == true)
+                {
+                    return LocalizeManager.Localize.LocalizeString("IDC_LOGOUT_ON_DISC", this.browserLocale);
                 }
 
                 return LocalizeManager.Localize.LocalizeString("IDC_NONE_ON_DISC", this.browserLocale); 

@@ -610,8 +610,8 @@ namespace BrineLio.Controllers
                     var convMode = int.TryParse(expMode, out intExpMode);
                     var convType = int.TryParse(expType, out intExpType);
 
-                    // Type 0 gives CSV and every other parsed type gives an .xlsx. The mode and
-                    // type numbers are cast straight to ExportMode and ExportTo.
+                    // Type 0 gives CSV and every other parsed type gives an .xlsx. The mode number
+                    // is cast straight to ExportMode.
                     if (convMode && convType)
                     {
                         string downloadLink = string.Empty;
@@ -625,7 +625,7 @@ namespace BrineLio.Controllers
 
                             downloadLink = Url.Action("GetExportedFile", new { fileKey = tempGuid, fileType = "text/csv", fileName = "Recordings.csv" });
 
-                            PrxContext.Current.HttpContext.Session[tempGuid] = GenerateCSV(CreateSessionExportRows(sessions, (ExportMode)intExpMode, (ExportTo)intExpType));
+                            PrxContext.Current.HttpContext.Session[tempGuid] = GenerateCSV(CreateSessionExportRows(sessions, (ExportMode)intExpMode, ExportTo.CSV));
                         }
                         else
                         {
@@ -633,7 +633,7 @@ namespace BrineLio.Controllers
 
                             downloadLink = Url.Action("GetExportedFile", new { fileKey = tempGuid, fileType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", fileName = "Recordings.xlsx" });
 
-                            PrxContext.Current.HttpContext.Session[tempGuid] = GenerateExcel("hosts", CreateSessionExportRows(sessions, (ExportMode)intExpMode, (ExportTo)intExpType));
+                            PrxContext.Current.HttpContext.Session[tempGuid] = GenerateExcel("hosts", CreateSessionExportRows(sessions, (ExportMode)intExpMode, ExportTo.ExcelXSSF));
                         }
                          
                         return GenerateJsonFilePathResult(downloadLink);

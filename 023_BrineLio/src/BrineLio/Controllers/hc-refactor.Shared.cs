@@ -1921,10 +1921,8 @@ namespace BrineLio.Controllers
                 stylePart.Stylesheet = new Stylesheet();
                 stylePart.Stylesheet.NumberingFormats = new NumberingFormats();
                 string format = UserDateTimeFormat;
-                // Excel's number format needs AM/PM where a .NET format uses "tt". Only a trailing
-                // "tt" triggers this, although every "tt" is then replaced.
-                if (format.EndsWith("tt"))
-                    format = format.Replace("tt", "AM/PM");
+                // Excel's number format needs AM/PM where a .NET format uses "tt".
+                format = format.Replace("tt", "AM/PM");
                 // Format id 2 is redefined here with the user's date format, and CreateCell uses
                 // StyleIndex 2 for dates.
                 NumberingFormat nfDT = new NumberingFormat()
@@ -1974,12 +1972,13 @@ namespace BrineLio.Controllers
         protected byte[] GenerateCSV(List<ExpRow> expRows)
         {
             StringBuilder csvStrb = new StringBuilder();
-            // A byte-order mark lets Excel detect UTF-8. Values are joined without quoting, so a
-            // comma inside a value shifts the columns.
+            // A byte-order mark lets Excel detect UTF-8. A value holding a comma, a quote or a line
+            // break is quoted, with its quotes doubled.
             csvStrb.Append('\uFEFF');
             foreach (ExpRow row in expRows)
             {
-                csvStrb.AppendLine(string.Join(",", row.ExpCells.Select(p => p.Value).ToArray()));
+                csvStrb.AppendLine(string.Join(",", row.ExpCells.Select(p => p.Value != null && p.Value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0
+                    ? "\"" + p.Value.Replace("\"", "\"\"") + "\"" : p.Value).ToArray()));
             }
             return Encoding.UTF8.GetBytes(csvStrb.ToString());
         }
