@@ -22,6 +22,7 @@
     }
     function fill(table) {
         var columns = table.getAttribute('data-columns').split(','), edit = table.getAttribute('data-edit'), remove = table.getAttribute('data-remove');
+        table.setAttribute('data-filled', ''); // proxy.grids.js, loaded with it on the hosts page, leaves the table to it
         post(table.getAttribute('data-read'), 'page=1&pageSize=50&' + (table.getAttribute('data-args') || '')).then(function (text) {
             var rows = [];
             (JSON.parse(text).Data || []).forEach(function (row) { rows = rows.concat(row.Items ? [{ group: row.Key }].concat(row.Items) : [row]); });

@@ -26,15 +26,23 @@ namespace ProxyGWLib
         /// <summary>The group's own security; the gateway's data descriptor (its right to create and manage groups) counts too unless the group's DACL is protected.</summary>
         public IProxySecurity security => new GwSecurity((string)m_Element.Attribute("security"), typeof(GroupRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "security", s),
             new[] { (string)m_Element.Parent?.Attribute("security") }, true);
-        public IProxySecurity sessionSecurity => new GwSecurity((string)m_Element.Attribute("sessionSecurity"), typeof(SessionRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "sessionSecurity", s));
-        public IProxySecurity hostSecurity => new GwSecurity((string)m_Element.Attribute("hostSecurity"), typeof(HostRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "hostSecurity", s));
+        public IProxySecurity sessionSecurity => new GwSecurity((string)m_Element.Attribute("sessionSecurity"), typeof(SessionRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "sessionSecurity", s),
+            AllHosts("sessionSecurity"), true);
+        public IProxySecurity hostSecurity => new GwSecurity((string)m_Element.Attribute("hostSecurity"), typeof(HostRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "hostSecurity", s),
+            AllHosts("hostSecurity"), true);
+
+        /// <summary>All Hosts' descriptor of that kind, which its subgroups (every other group) hold too unless their DACL is protected.</summary>
+        private string[] AllHosts(string attribute) => GroupType == GroupType.groupTypeAllHosts ? null : m_Element.Parent?.Elements("group")
+            .Where(g => (int?)g.Attribute("GroupType") == (int)GroupType.groupTypeAllHosts).Select(g => (string)g.Attribute(attribute)).ToArray();
 
         public IProxyGWHosts getHosts()
         {
             return new GwList(m_Element.Elements("member").Select(m => (object)m_Gateway.Host((string)m.Attribute("key"))).Where(h => h != null));
         }
 
-        public void addHost(IProxyGWHost pHost) => m_Gateway.Edit(data => Same(data)?.Add(new XElement("member", new XAttribute("key", pHost.key))));
+        /// <summary>A host already a member stays one member.</summary>
+        public void addHost(IProxyGWHost pHost) => m_Gateway.Edit(data => Same(data)?.Add(Same(data).Elements("member").Any(m => (string)m.Attribute("key") == pHost.key)
+            ? null : new XElement("member", new XAttribute("key", pHost.key))));
 
         public void removeHost(IProxyGWHost pHost) => m_Gateway.Edit(data => Same(data)?.Elements("member").Where(m => (string)m.Attribute("key") == pHost.key).Remove());
 

@@ -201,6 +201,20 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void AConsoleFolderMovesUnderAnotherWhichIsRefusedUnderIt()
+        {
+            var console = new Console("alice@corp.example.com");
+            console.SignIn();
+            Guid folder = Group("Move folder"), moving = Group("Moving folder"); // neither is on the gateway
+
+            console.Request<HostsController>("Hosts").MoveGroupToGroup(moving, folder);
+            var loop = (JsonResult)console.Request<HostsController>("Hosts").MoveGroupToGroup(folder, moving);
+
+            Assert.Equal(folder, SessionUserGroupRepository.GetGroupsForUser(0, UserCategoryEnum.SystemAdministrator, true, false).Single(g => g.GroupId == moving).ParentGroupId);
+            Assert.Contains("cannot be moved under itself", loop.Data.ToString());
+        }
+
+        [Fact]
         public void StationDetailsReadTheHostOfItsKey()
         {
             var console = new Console("alice@corp.example.com");

@@ -58,6 +58,23 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void UntickingAGroupsInheritAndCopyingProtectsItsDescriptorsWithAllHostsEntries()
+        {
+            var lab = new Guid("a1000000-0000-4000-8000-000000000002");
+            var console = new Console("sysadmin@corp.example.com");
+            using (var gateway = new GatewayDataCopy())
+            {
+                console.SignIn();
+                console.Request<SecurityController>("Security").GroupSecurity(lab);
+                console.Request<SecurityController>("Security").UpdateGroupInheritence(lab, "add");
+                var result = (JsonResult)console.Request<SecurityController>("Security").ApplyGroupSecurity(lab, "false");
+
+                Assert.Contains("status = ok", result.Data.ToString());
+                Assert.Matches("groupName=\"Lab\"[^>]*\\shostSecurity=\"[^\"]*D:P[^\"]*;;;S-1-5-21-100-2001\\)", File.ReadAllText(gateway.File));
+            }
+        }
+
+        [Fact]
         public void GatewaySecurityNamesTheDirectorysAccountsBySid()
         {
             var console = new Console("alice@corp.example.com");

@@ -66,6 +66,7 @@ namespace Proxy.Common.Utils
                 case HostService.Chat: return "Chat";
                 case HostService.RemoteSpeaker: return "Remote Speaker";
                 case HostService.RemoteTerminal: return "Remote Terminal";
+                case HostService.Management: return "Management";
                 default: return ((int)service).ToString();
             }
         }

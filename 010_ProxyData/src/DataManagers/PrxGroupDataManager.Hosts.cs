@@ -28,10 +28,12 @@ namespace Proxy.Data
                 "@bit", (int)GroupType.FixedGroup, "@touch", touch);
         }
 
-        /// <summary>A group under another; a group cannot go under itself or one of its own subgroups.</summary>
+        /// <summary>A group under another (both in PrxGroup); a group cannot go under itself or one of its own subgroups.</summary>
         public void SetParentGroup(Guid groupId, Guid? parentGroupId)
         {
             var parents = GetParentGroups();
+            if (!parents.ContainsKey(groupId) || (parentGroupId.HasValue && !parents.ContainsKey(parentGroupId.Value)))
+                throw new KeyNotFoundException("No group " + groupId + " or " + parentGroupId);
             for (Guid? p = parentGroupId; p.HasValue; p = parents.TryGetValue(p.Value, out Guid? up) ? up : null)
                 if (p.Value == groupId)
                     throw new InvalidOperationException("A group cannot be moved under itself or one of its subgroups.");

@@ -70,11 +70,13 @@ namespace Proxy.SDK
             RemoveGroupMember(hostKey, from);
         }
 
-        /// <summary>Group nesting is the console's own (the gateway's groups are flat); a system group or Guid.Empty as target is the root.</summary>
+        /// <summary>
+        /// Group nesting is the console's own (the gateway's groups are flat), so either group may be a console folder;
+        /// a system group of the gateway or Guid.Empty as target is the root.
+        /// </summary>
         public void MoveGroupToGroup(Guid move, Guid to)
         {
-            FindGroup(move);
-            bool root = to == Guid.Empty || (((int)FindGroup(to).GroupType & (int)ProxyGWLib.GroupType.groupTypeSystem) != 0);
+            bool root = to == Guid.Empty || (HasGroup(to) && ((int)FindGroup(to).GroupType & (int)ProxyGWLib.GroupType.groupTypeSystem) != 0);
             using (var dm = new Proxy.Data.PrxGroupDataManager())
                 dm.SetParentGroup(move, root ? (Guid?)null : to);
         }

@@ -551,6 +551,11 @@ namespace BrineLio.Controllers
                 LogOffRedirectError = CheckInitializationFailedError();
                 return GenerateJsonResultLogoff(CheckInitializationFailedError());
             }
+            catch (InvalidOperationException ex)
+            {
+                // The move would make a loop (PrxGroupDataManager.SetParentGroup): the user reads the refusal.
+                return GenerateJsonResultError(ex.Message);
+            }
             catch (Exception ex)
             {
                 PrxLog.WriteWarning("HostsController::MoveGroupToGroup", new object[] { });
