@@ -8,7 +8,7 @@
 // opened from, and a link in a popup answered so shows its own popup again; so does a Cancel/Close that removed
 // its popup (a top-level one leaves #popup empty). A form posts to the pressed button's formaction where it has one.
 // An element with data-poll asks that action (with the same fields) each second while the answer is WAIT; its last
-// answer, as any other answer to a link in a popup, is shown over the popup shown again. An answer naming an exported
+// answer, as any other answer to a link in a popup, is shown atop, in the popup shown again. An answer naming an exported
 // file (GetExportedFile) downloads it. A nested popup's form answered with an error stays, the error shown above it.
 // Export... (data-export: the export action; data-table: the list it exports): the export popup's form posts the
 // list's search (its data-args), shown page (data-page) and page size with the choices to the action.
@@ -40,7 +40,7 @@
             if (data && data.status === 'ok' && /\/GetExportedFile\?/.test(data.firstparam)) { location.href = data.firstparam; if (!req.nested) popup().innerHTML = ''; return; }
             if (req.nested && data && (data.status === 'ok' && !data.firstparam || req.poll || !req.form && !req.button)) {
                 if (req.form || req.button) opened.pop();
-                if (opened.length) { reopen().then(function () { if (data.status !== 'ok' || data.firstparam) popup().prepend(p); }); return; }
+                if (opened.length) { reopen().then(function () { if (data.status !== 'ok' || data.firstparam) (popup().querySelector('.popup') || popup()).prepend(p); }); return; }
                 if (req.button) { popup().innerHTML = ''; return; }
             }
             popup().innerHTML = '';
@@ -126,15 +126,17 @@
         var action = e.submitter && e.submitter.getAttribute('formaction') || form.getAttribute('data-action');
         send(action, formFields(form), form.getAttribute('data-method'), { nested: !!form.closest('#popup'), form: true, poll: form.getAttribute('data-poll'), el: form });
     });
-    // The menu's timer (ProxyMenu names the session's auto-suspend warning seconds and inactivity minutes): the recording
-    // errors the gateway reported (CheckNotifications) shown in the menu (GetNotifications) every 30 s; the warning seconds
-    // before the minutes without a click or key are up (none: 0 minutes) InActiveSessionPopup, then SuspendedSessionPopup (Continue: ContinueSession).
+    // The menu's timer (ProxyMenu names the session's auto-suspend warning seconds, inactivity minutes and auto-logout seconds
+    // past the suspend): the recording errors the gateway reported (CheckNotifications) shown in the menu (GetNotifications)
+    // every 30 s; the warning seconds before the minutes without a click or key are up (none: 0 minutes) InActiveSessionPopup,
+    // then SuspendedSessionPopup (Continue: ContinueSession), and when its seconds are up too, signed out as its Sign out link.
     var menu = document.currentScript, idle = Date.now(), shown = 0, ticks = 0;
     if (menu && menu.hasAttribute('data-suspend-timeout')) {
         ['click', 'keydown'].forEach(function (name) { document.addEventListener(name, function () { idle = Date.now(); shown = 0; }, true); });
         setInterval(function () {
             var minutes = +menu.getAttribute('data-suspend-timeout'), left = minutes * 60 - (Date.now() - idle) / 1000;
-            var stage = !minutes ? 0 : left <= 0 ? 2 : left <= +menu.getAttribute('data-suspend-warning') ? 1 : 0;
+            var stage = !minutes ? 0 : left <= -menu.getAttribute('data-logout-timeout') ? 3 : left <= 0 ? 2 : left <= +menu.getAttribute('data-suspend-warning') ? 1 : 0;
+            if (stage === 3) { location.href = '/Logon/LogOut'; return; }
             if (stage > shown) send(stage === 2 ? '/Home/SuspendedSessionPopup' : '/Home/InActiveSessionPopup', new URLSearchParams(), 'get', {});
             shown = Math.max(shown, stage);
             if (++ticks % 6) return;

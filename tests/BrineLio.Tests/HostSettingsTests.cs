@@ -200,7 +200,20 @@ namespace BrineLio.Tests
             Hosts.UpdateGatewaySettings("0");
 
             Assert.Contains("\"ok\"", answer);
-            Assert.Contains("<setting name=\"GatewayConfigs\" value=\"" + key + ",TCP,localhost\" />", File.ReadAllText(m_Data.File));
+            Assert.Contains("<setting name=\"GatewayConfigs\" value=\"" + key + ",TCP,localhost,0\" />", File.ReadAllText(m_Data.File));
+        }
+
+        [Fact]
+        public void CertificateActionsChosenInDetailsAreWrittenWithTheGatewaysAndShownAgain()
+        {
+            m_Data.Write(File.ReadAllText(m_Data.File).Replace("<session key=\"{9d0c1e8a-1111", "<setting name=\"GatewayConfigs\" value=\"1A,TCP,localhost;2B,TCP,vm,1\" /><session key=\"{9d0c1e8a-1111"));
+            Open();
+            Hosts.UpdateCertificateAction("1A", 1);
+            Hosts.UpdateCertificateAction("2B", 0);
+            Hosts.UpdateGatewaySettings("0");
+
+            Assert.Contains("<setting name=\"GatewayConfigs\" value=\"1A,TCP,localhost,1;2B,TCP,vm,0\" />", File.ReadAllText(m_Data.File));
+            Assert.Equal(1, ((GatewayConfig)((PartialViewResult)Hosts.GatewayConnectionDetailsPopUp("1A")).Model).ProxyCertError.CertAction);
         }
 
         [Fact]

@@ -227,7 +227,7 @@ namespace Proxy.SDK
                 }
                 else if (v is GatewayConfigCollection configs)
                     values["GatewayConfigs"] = string.Join(";", configs.Where(c => c.DataState != DataState.DELETED && c.DataState != DataState.CANCELNEW)
-                        .OrderBy(c => c.GatewayOrdinal).Select(c => c.GatewayKey + "," + c.GatewayProtocol + "," + c.GatewayStationSpecifier));
+                        .OrderBy(c => c.GatewayOrdinal).Select(c => c.GatewayKey + "," + c.GatewayProtocol + "," + c.GatewayStationSpecifier + "," + (c.ProxyCertError?.CertAction ?? 0)));
             }
             if (group == G.Network)
                 values["PreferredCiphers"] = hs.UseEncryption.PreferredCiphers ?? string.Empty;
@@ -236,7 +236,7 @@ namespace Proxy.SDK
             Admin.putSettings(values.Keys.ToArray(), values.Values.ToArray());
         }
 
-        /// <summary>The gateways the host reports to ("key,protocol,station;..."), in order, as stored on the host.</summary>
+        /// <summary>The gateways the host reports to ("key,protocol,station,certificate action;..."), in order, as stored on the host.</summary>
         public GatewayConfigCollection GetGatewayConfigs(string locale, string dateTimeFormat, string calendarTimeFormat)
         {
             var list = new GatewayConfigCollection();
@@ -248,7 +248,7 @@ namespace Proxy.SDK
                 {
                     GatewayKey = f[0], GatewayProtocol = f[1], GatewayStationSpecifier = f[2], GatewayDisplayName = f[2],
                     GatewayOrdinal = list.Count, GatewaySecurityModel = GatewayConfigSecurityModel.IP,
-                    ProxyCertError = new ProxyCertError { GatewayKey = f[0], Locale = locale }
+                    ProxyCertError = new ProxyCertError { GatewayKey = f[0], Locale = locale, CertAction = f.Length > 3 ? int.Parse(f[3], CultureInfo.InvariantCulture) : 0 }
                 });
             }
             return list;

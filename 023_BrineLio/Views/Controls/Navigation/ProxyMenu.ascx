@@ -14,4 +14,4 @@
 <% } %>
 </ul>
 <a href="#" class="about" data-action="<%: Url.Action("About", "Home") %>" data-method="get">About</a>
-<script src="/Scripts/proxy.popups.js" data-suspend-warning="<%= ViewData["AutoSuspendWarning"] %>" data-suspend-timeout="<%= ViewData["AutoSuspendTimeout"] %>"></script>
+<script src="/Scripts/proxy.popups.js" data-suspend-warning="<%= ViewData["AutoSuspendWarning"] %>" data-suspend-timeout="<%= ViewData["AutoSuspendTimeout"] %>" data-logout-timeout="<%= ViewData["AutoLogoutTimeout"] %>"></script>

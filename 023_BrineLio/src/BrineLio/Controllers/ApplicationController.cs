@@ -2117,12 +2117,13 @@ namespace BrineLio.Controllers
             //Session Manager Related - Placing the licenseModel Value.
             if ((int)PrxContext.Current.HttpContext.Session["GATEWAYLICENSEMODEL"] == 1)
             {
-                this.ViewData["AutoSuspendWarning"] = this.ViewData["AutoSuspendTimeout"] = 0;
+                this.ViewData["AutoSuspendWarning"] = this.ViewData["AutoSuspendTimeout"] = this.ViewData["AutoLogoutTimeout"] = 0;
             }
             else
             {
                 this.ViewData["AutoSuspendWarning"] = PrxContext.Current.HttpContext.Session["AUTOSUSPENDWARNING"] != null ? (int)PrxContext.Current.HttpContext.Session["AUTOSUSPENDWARNING"] : 15;
                 this.ViewData["AutoSuspendTimeout"] = PrxContext.Current.HttpContext.Session["AUTOSUSPENDTIMEOUT"] != null ? (int)PrxContext.Current.HttpContext.Session["AUTOSUSPENDTIMEOUT"] : 5;
+                this.ViewData["AutoLogoutTimeout"] = PrxContext.Current.HttpContext.Session["AUTOLOGOUTPASTSUSPENDTIMEOUT"] != null ? (int)PrxContext.Current.HttpContext.Session["AUTOLOGOUTPASTSUSPENDTIMEOUT"] : 180;
             }
 
             try
