@@ -96,6 +96,18 @@ namespace BrineLio.Tests
             Assert.Equal("FRONT DESK", reopened.StationName.Value);
         }
 
+        [Fact]
+        public void TheDialogReadsAsWordsAndATooLongNameIsRefusedWithItsFieldAndLimit()
+        {
+            HostSetting settings = Open();
+            Assert.Equal("Host Settings", settings.Title);
+            Assert.Contains(settings.DisplaySettings[HostSettingGroup.Settings], i => i.GroupName == "General" && i.Description == "Station name" && i.Text == "Edit...");
+
+            var answer = (JsonResult)Hosts.UpdateGeneralSettings(new string('x', 81), "1", "1", false, "0", false, false, false, "0", false, false, false, null, null);
+
+            Assert.Equal("\"Station name\" can't be longer than 80 characters.", (string)Newtonsoft.Json.Linq.JObject.FromObject(answer.Data)["firstparam"]);
+        }
+
         /// <summary>Generates a system information report of the connected host; the newest report's name.</summary>
         private string GenerateReport()
         {
@@ -262,7 +274,7 @@ namespace BrineLio.Tests
             var again = (JsonResult)Hosts.AddRemoteHostACE(H1, "False|" + Bob + "|Allow", "Allow", ProxyAccountType.User, "CORP\\bob");
 
             Assert.Contains("accountid = " + Bob + ",", hit);
-            Assert.Contains("PERMISSION_EXISTS", Newtonsoft.Json.JsonConvert.SerializeObject(again.Data));
+            Assert.Equal("CORP\\bob already has a host services permission entry (Allow).", (string)Newtonsoft.Json.Linq.JObject.FromObject(again.Data)["firstparam"]);
         }
 
         [Fact]

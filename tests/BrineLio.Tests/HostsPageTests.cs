@@ -54,7 +54,7 @@ namespace BrineLio.Tests
 
             string answer = Json(console.Request<HostsController>("Hosts").AddHostToGroup(Reception, folder));
 
-            Assert.Contains("IDS_INVALID_GROUP", answer);
+            Assert.Contains("The selected group is not valid.", answer);
             Assert.DoesNotContain("unexpected", answer);
         }
 

@@ -8,17 +8,18 @@ namespace ProxyEntity.Tests
     public class SettingTests
     {
         [Fact]
-        public void MissingStringsAnswerWithTheirKey()
+        public void AnyLocaleReadsTheNeutralTextsAndAMissingKeyAnswersItself()
         {
-            Assert.Equal("IDS_YES", LocalizeManager.Localize.LocalizeString("IDS_YES", "de-DE"));
-            Assert.Equal("IDS_NO", LocalizeManager.Localize.LocalizeString("IDS_NO", "no-such-locale"));
+            Assert.Equal("Yes", LocalizeManager.Localize.LocalizeString("IDS_YES", "de-DE"));
+            Assert.Equal("No", LocalizeManager.Localize.LocalizeString("IDS_NO", "no-such-locale"));
+            Assert.Equal("IDS_NO_SUCH_KEY", LocalizeManager.Localize.LocalizeString("IDS_NO_SUCH_KEY", "en-US"));
         }
 
         [Fact]
         public void BoolSettingShowsYesOrNo()
         {
-            Assert.Equal("IDS_YES", new BoolSettingItem("x", SettingGroup.General, true, "en-US").DisplayValue);
-            Assert.Equal("IDS_NO", new BoolSettingItem("x", SettingGroup.General, false, "en-US").DisplayValue);
+            Assert.Equal("Yes", new BoolSettingItem("x", SettingGroup.General, true, "en-US").DisplayValue);
+            Assert.Equal("No", new BoolSettingItem("x", SettingGroup.General, false, "en-US").DisplayValue);
         }
 
         [Fact]
@@ -31,7 +32,7 @@ namespace ProxyEntity.Tests
         public void AuditRolloverShowsItsOptionAndBlankOtherwise()
         {
             var item = new AuditFileRolloverSettingItem { Value = AuditFileRollover.Daily };
-            Assert.Equal("IDS_AUDIT_ROLLOVER_DAILY", item.DisplayValue);
+            Assert.Equal("Daily", item.DisplayValue);
             Assert.Equal(new[] { "6", "24", "168" }, item.AuditRolloverItems.ConvertAll(i => i.Value).ToArray());
 
             item.Value = (AuditFileRollover)12;
@@ -43,10 +44,10 @@ namespace ProxyEntity.Tests
         {
             var item = new SuppressKeysSettingItem { Value = SuppressKeys.Windows };
             Assert.True(item.SuppressAlways);
-            Assert.Equal("IDC_SUPPRESS_ALWAYS", item.SuppressKeysDisplay);
+            Assert.Equal("Always", item.SuppressKeysDisplay);
 
             item.Value = SuppressKeys.None;
-            Assert.Equal("IDC_SUPPRESS_NEVER", item.SuppressKeysDisplay);
+            Assert.Equal("Never", item.SuppressKeysDisplay);
         }
 
         [Fact]
@@ -66,9 +67,9 @@ namespace ProxyEntity.Tests
         {
             var item = new HostServicesEnabledItem { Value = HostServicesEnabled.RemoteControl | HostServicesEnabled.Chat };
 
-            Assert.Equal("IDS_YES", item.ServicesEnabledInputControlDisplay);
-            Assert.Equal("IDS_NO", item.ServicesEnabledFileTransferDisplay);
-            Assert.Equal("IDS_YES", item.ServicesEnabledChatDisplay);
+            Assert.Equal("Yes", item.ServicesEnabledInputControlDisplay);
+            Assert.Equal("No", item.ServicesEnabledFileTransferDisplay);
+            Assert.Equal("Yes", item.ServicesEnabledChatDisplay);
         }
 
         [Fact]

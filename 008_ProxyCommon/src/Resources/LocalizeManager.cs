@@ -13,8 +13,8 @@ namespace Proxy.Common.Resources
 
     /// <summary>
     /// Looks the IDS_* keys up in the embedded string table (Proxy.Common.Resources.Strings) for a
-    /// browser locale such as "de-DE". The table's texts are not in the tree, so it ships empty; a
-    /// key with no text answers the key itself, which callers format and show as it is.
+    /// browser locale such as "de-DE"; the table holds the neutral culture only, which every locale
+    /// falls back to. A key with no text answers the key itself.
     /// </summary>
     public class Localize
     {
