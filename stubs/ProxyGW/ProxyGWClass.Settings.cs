@@ -91,8 +91,8 @@ namespace ProxyGWLib
         string IProxyGWSettings10.localNetworkAddresses { get => Text("localNetworkAddresses"); set => Set("localNetworkAddresses", value); }
         int IProxyGWSettings11.autoLogoutWarningSeconds { get => autoLogoutWarningSeconds; set => Set("autoLogoutWarningSeconds", value); }
         int IProxyGWSettings10.autoLogoutWarningSeconds { get => autoLogoutWarningSeconds; set => Set("autoLogoutWarningSeconds", value); }
-        int IProxyGWSettings11.autoLogoutAdditionalSeconds { get => Number("autoLogoutAdditionalSeconds"); set => Set("autoLogoutAdditionalSeconds", value); }
-        int IProxyGWSettings10.autoLogoutAdditionalSeconds { get => Number("autoLogoutAdditionalSeconds"); set => Set("autoLogoutAdditionalSeconds", value); }
+        int IProxyGWSettings11.autoLogoutAdditionalSeconds { get => autoLogoutAdditionalSeconds; set => Set("autoLogoutAdditionalSeconds", value); }
+        int IProxyGWSettings10.autoLogoutAdditionalSeconds { get => autoLogoutAdditionalSeconds; set => Set("autoLogoutAdditionalSeconds", value); }
         int IProxyGWSettings11.useLDAPS { get => Number("useLDAPS"); set => Set("useLDAPS", value); }
         int IProxyGWSettings10.useLDAPS { get => Number("useLDAPS"); set => Set("useLDAPS", value); }
         string IProxyGWSettings11.localNetworkAddressExceptions { get => Text("localNetworkAddressExceptions"); set => Set("localNetworkAddressExceptions", value); }
