@@ -128,7 +128,7 @@
     });
     // The menu's timer (ProxyMenu names the session's auto-suspend warning seconds, inactivity minutes and auto-logout seconds
     // past the suspend): the recording errors the gateway reported (CheckNotifications) shown in the menu (GetNotifications)
-    // every 30 s; the warning seconds before the minutes without a click or key are up (none: 0 minutes) InActiveSessionPopup,
+    // every 30 s, each list in place of the one before; the warning seconds before the minutes without a click or key are up (none: 0 minutes) InActiveSessionPopup,
     // then SuspendedSessionPopup (Continue: ContinueSession), and when its seconds are up too, signed out as its Sign out link.
     var menu = document.currentScript, idle = Date.now(), shown = 0, ticks = 0;
     if (menu && menu.hasAttribute('data-suspend-timeout')) {
@@ -141,7 +141,10 @@
             shown = Math.max(shown, stage);
             if (++ticks % 6) return;
             get('/Home/CheckNotifications').then(function (text) {
-                if (JSON.parse(text).firstparam === '1') get('/Home/GetNotifications').then(function (html) { menu.insertAdjacentHTML('beforebegin', html); });
+                if (JSON.parse(text).firstparam === '1') get('/Home/GetNotifications').then(function (html) {
+                    document.querySelectorAll('ul.notifications').forEach(function (list) { list.remove(); });
+                    menu.insertAdjacentHTML('beforebegin', html);
+                });
             });
         }, 5000);
     }

@@ -26,10 +26,12 @@ namespace ProxyGWLib
         /// <summary>The group's own security; the gateway's data descriptor (its right to create and manage groups) counts too unless the group's DACL is protected.</summary>
         public IProxySecurity security => new GwSecurity((string)m_Element.Attribute("security"), typeof(GroupRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "security", s),
             new[] { (string)m_Element.Parent?.Attribute("security") }, true);
-        public IProxySecurity sessionSecurity => new GwSecurity((string)m_Element.Attribute("sessionSecurity"), typeof(SessionRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "sessionSecurity", s),
-            AllHosts("sessionSecurity"), true);
-        public IProxySecurity hostSecurity => new GwSecurity((string)m_Element.Attribute("hostSecurity"), typeof(HostRights), m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, "hostSecurity", s),
-            AllHosts("hostSecurity"), true);
+        public IProxySecurity sessionSecurity => Descriptor("sessionSecurity", typeof(SessionRights));
+        public IProxySecurity hostSecurity => Descriptor("hostSecurity", typeof(HostRights));
+
+        /// <summary>The group's host or session descriptor, which holds All Hosts' entries too unless its DACL is protected.</summary>
+        internal GwSecurity Descriptor(string attribute, Type rights) => new GwSecurity((string)m_Element.Attribute(attribute), rights, m_Gateway.Caller,
+            s => m_Gateway.SaveSecurity(m_Element, attribute, s), AllHosts(attribute), true);
 
         /// <summary>All Hosts' descriptor of that kind, which its subgroups (every other group) hold too unless their DACL is protected.</summary>
         private string[] AllHosts(string attribute) => GroupType == GroupType.groupTypeAllHosts ? null : m_Element.Parent?.Elements("group")

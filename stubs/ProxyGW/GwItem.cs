@@ -33,9 +33,10 @@ namespace ProxyGWLib
         private IProxySecurity Sec(Type rights, string[] inherited = null, [CallerMemberName] string name = null) =>
             new GwSecurity(S(name), rights, m_Gateway.Caller, s => m_Gateway.SaveSecurity(m_Element, name, s), inherited, true);
 
-        /// <summary>A host's groups hand their host or session security down to it (the descriptors of the groups it is a member of).</summary>
+        /// <summary>A host's groups hand their host or session security down to it (the descriptors of the groups it is a member of, as the groups hold them).</summary>
         private string[] GroupSecurity(string attribute) => m_Element.Parent == null ? null : m_Element.Parent.Elements("group")
-            .Where(g => g.Elements("member").Any(m => (string)m.Attribute("key") == key)).Select(g => (string)g.Attribute(attribute)).ToArray();
+            .Where(g => g.Elements("member").Any(m => (string)m.Attribute("key") == key))
+            .Select(g => new GwGroup(g, m_Gateway).Descriptor(attribute, typeof(HostRights)).Sddl).ToArray();
 
         public string key => S();
         public string name => S();

@@ -69,9 +69,10 @@ namespace ProxyGWLib
             }
         }
 
-        /// <summary>The parents' entries, unless this DACL is protected (denials first).</summary>
+        /// <summary>The parents' entries, each once, unless this DACL is protected (denials first).</summary>
         private IEnumerable<CommonAce> Parents() => m_Inherited == null || (m_Descriptor.ControlFlags & ControlFlags.DiscretionaryAclProtected) != 0 ? Enumerable.Empty<CommonAce>()
-            : m_Inherited.Where(s => !string.IsNullOrEmpty(s)).SelectMany(s => Parse(s).DiscretionaryAcl?.OfType<CommonAce>() ?? Enumerable.Empty<CommonAce>()).OrderBy(a => a.AceType != AceType.AccessDenied);
+            : m_Inherited.Where(s => !string.IsNullOrEmpty(s)).SelectMany(s => Parse(s).DiscretionaryAcl?.OfType<CommonAce>() ?? Enumerable.Empty<CommonAce>())
+                .GroupBy(a => new { a.AceQualifier, a.AccessMask, a.SecurityIdentifier }).Select(g => g.First()).OrderBy(a => a.AceType != AceType.AccessDenied);
 
         /// <summary>Handed out with the parents' entries after its own, marked inherited, where it hands them down; set, it keeps its own entries.</summary>
         public object sd
@@ -99,6 +100,9 @@ namespace ProxyGWLib
                 m_Save?.Invoke(m_Descriptor.GetSddlForm(AccessControlSections.All));
             }
         }
+
+        /// <summary>The descriptor as it is handed out, in SDDL.</summary>
+        internal string Sddl => new RawSecurityDescriptor((byte[])sd, 0).GetSddlForm(AccessControlSections.All);
 
         /// <summary>The name of the rights value the mask equals, else the mask in hex.</summary>
         public string GetNameForPermissions(int dwPermissions)

@@ -201,6 +201,24 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void AHostMovedOutOfAllHostsKeepsTheEntriesAllHostsHandsDownThroughItsOtherGroups()
+        {
+            const string reception = "w={0b3f0a52-8a43-4a35-9a6e-2d2c54f1a001}";
+            Guid allHosts = new Guid("5c11bd82-cfaa-11de-847b-005056c00008"), lab = new Guid("a1000000-0000-4000-8000-000000000002");
+            m_Db.Host("RECEPTION", reception);
+            var console = new Console("sysadmin@corp.example.com");
+            using (new GatewayDataCopy())
+            {
+                console.SignIn();
+                console.Request<HostsController>("Hosts").MoveHostToGroup(reception, allHosts, lab);
+                var editor = (PartialViewResult)console.Request<SecurityController>("Security").HostSecurity(reception);
+                console.Request<HostsController>("Hosts").MoveHostToGroup(reception, lab, allHosts);
+
+                Assert.Equal(string.Empty, editor.ViewData["AddHostAcePermission"]);
+            }
+        }
+
+        [Fact]
         public void AConsoleFolderMovesUnderAnotherWhichIsRefusedUnderIt()
         {
             var console = new Console("alice@corp.example.com");
