@@ -99,8 +99,29 @@ namespace ProxyServerConfigUtil.Tests
                 throw new Exception(why);
         }
 
-        /// <summary>A self-signed certificate for name with its key in the machine's personal store; returns its thumbprint.</summary>
+        /// <summary>
+        /// A self-signed certificate for name with its key in the machine's personal store; returns its thumbprint. Mono's
+        /// store does not pair a certificate with every key (one whose private exponent is a byte short, say): such a
+        /// certificate is taken out again and a new key made.
+        /// </summary>
         private string AddCertificate(string name)
+        {
+            while (true)
+            {
+                string thumb = ImportCertificate(name);
+                var store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+                store.Open(OpenFlags.ReadWrite);
+                var found = store.Certificates.Find(X509FindType.FindByThumbprint, thumb, false);
+                bool paired = found.Count == 1 && found[0].HasPrivateKey;
+                if (!paired)
+                    store.RemoveRange(found);
+                store.Close();
+                if (paired)
+                    return thumb;
+            }
+        }
+
+        private string ImportCertificate(string name)
         {
             string pem = Path.Combine(Dir, name + ".pem"), key = Path.Combine(Dir, name + ".key"), cer = Path.Combine(Dir, name + ".cer"), pfx = Path.Combine(Dir, name + ".pfx");
             Run("openssl", $"req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN={name} -addext subjectAltName=DNS:{name} -keyout {key} -out {pem}");

@@ -235,7 +235,7 @@ namespace Proxy.SDK
                 rules.Add(new HostGroupingRule { Key = r.key, RuleType = (Proxy.Common.Enums.HostGroupingRuleType)(int)r.ruleType, Content = r.content, Group = r.group, BrowserLocale = locale, DataState = DataState.Unchanged });
             settings.HostGroupingRules = new HostGroupingRuleItem
             {
-                Name = "HostGroupingRules", Group = SettingGroup.Grouping, Value = rules,
+                Name = "HostGroupingRules", Group = SettingGroup.Grouping, BrowserLocale = locale, Value = rules,
                 GlobalHostGroupingPolicy = (Proxy.Common.Enums.HostGroupingPolicy)(int)gw.globalHostGroupingPolicy,
                 UseGlobalHostGroupingGroup = gw.useGlobalHostGroupingGroup != 0, GlobalHostGroupingGroup = gw.globalHostGroupingGroup,
             };

@@ -3,7 +3,7 @@
     <%= Html.AntiForgeryToken() %>
     <% if (Model.HostGroupingRules == null) { %><p>No host grouping rules.</p><% } else { %>
     <% foreach (Proxy.Common.Enums.HostGroupingPolicy policy in new[] { Proxy.Common.Enums.HostGroupingPolicy.Managment, Proxy.Common.Enums.HostGroupingPolicy.AdditiveOnly, Proxy.Common.Enums.HostGroupingPolicy.ManageIfMatched, Proxy.Common.Enums.HostGroupingPolicy.RuleGroupsOnly }) { %>
-    <label><input type="radio" name="rbGroupingOption" value="<%= (int)policy %>" <%= Model.HostGroupingRules.GlobalHostGroupingPolicy == policy ? "checked" : "" %> /> <%: policy %></label>
+    <label><input type="radio" name="rbGroupingOption" value="<%= (int)policy %>" <%= Model.HostGroupingRules.GlobalHostGroupingPolicy == policy ? "checked" : "" %> /> <%: new Proxy.Entity.Web.HostGroupingRuleItem { GlobalHostGroupingPolicy = policy, BrowserLocale = Model.HostGroupingRules.BrowserLocale }.GroupPolicyDisplay %></label>
     <% } %>
     <table class="grid"><tr><th>Rule</th><th>Group</th><th></th></tr>
     <% foreach (var rule in Model.HostGroupingRules.Value) { if (rule.DataState == Proxy.Common.Enums.DataState.Deleted) continue; %>
