@@ -20,8 +20,8 @@ namespace Proxy.Common.DirectoryServices
         /// </summary>
         private Dictionary<string, string> domainHash;
         /// <summary>
-        /// Per-character replacements for filter escaping; built in the constructor only after the
-        /// computer domain is found, so it is null when that lookup throws.
+        /// Per-character replacements for filter escaping; built in the constructor before the
+        /// computer domain is looked up, so it exists even when that lookup throws.
         /// </summary>
         private Dictionary<string, string> translator;
 
@@ -58,13 +58,13 @@ namespace Proxy.Common.DirectoryServices
             // Created before the try so DomainHash is never null, even when domain lookup throws
             // and the searcher is left with no domains.
             domainHash = new Dictionary<string, string>();
+            // The translator must exist before any search escapes input; it is built here,
+            // ahead of domain lookup, so a lookup or discovery failure does not leave it null.
+            CreateTranslator();
             try
             {
                 var cDomain = Domain.GetComputerDomain();
                 CurrentDomainName = cDomain.Name;
-                // The translator must exist before any search escapes input; it is built here,
-                // ahead of discovery, so a discovery failure does not leave it null.
-                CreateTranslator();
                 DiscoverDomains(useLDAPS);
             }
             catch (ActiveDirectoryObjectNotFoundException)
@@ -180,7 +180,7 @@ namespace Proxy.Common.DirectoryServices
                     // The bitwise-AND rule matches groupType bits. int.MinValue sets only the top
                     // bit, so in the current domain any security group matches, including
                     // domain-local groups.
-                    if (CurrentDomainName.Equals(domainName, StringComparison.CurrentCultureIgnoreCase))
+                    if (string.Equals(CurrentDomainName, domainName, StringComparison.CurrentCultureIgnoreCase))
                     {
                         filter = string.Format(
                             // (groupType:1.2.840.113556.1.4.803:=-2147483648) --> any security group
