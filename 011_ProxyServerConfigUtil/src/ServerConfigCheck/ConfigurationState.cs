@@ -899,7 +899,7 @@ namespace ServerConfigCheck
                     }
                     else
                     {
-                        if (binding.cert == null || (IsIISBindingMentionedInUrl(binding.port) && !binding.cert.Thumbprint.Equals(newCertificateSelection.Thumbprint)))
+                        if (binding.cert == null || (IsIISBindingMentionedInUrl(binding.port) && !String.Equals(binding.cert.Thumbprint, newCertificateSelection.Thumbprint)))
                         {
                             /* change selected cert if it doesn't match the current recommendation */
                             changeRequestList.Add(new ChangeRequest_ChangeIISCertificate(newCertificateSelection, binding.port));
