@@ -102,6 +102,7 @@ namespace Proxy.GWCSvc
             catch (Exception ex)
             {
                 prxLog.WriteException(ex);
+                throw;
             }
         }
 
