@@ -180,6 +180,7 @@ namespace Phs
                             Log.WriteException(LogMask, e);
                             fileStream.Item2.Close();
                             fileStreams_.Remove(id);
+                            throw;
                         }
                         Log.WriteInfo(LogMask, "PhClaHostedService.ReadFromFileStream({0}) read {1} bytes", id, avail);
                     }
