@@ -77,8 +77,8 @@ namespace Phs
             {
                 var client = new PhdService.PhdServiceClient(host_.Channel);
                 parms = await client.GetSessionParametersAsync(request, null, DateTime.UtcNow.AddSeconds(5), host_.Channel.ShutdownToken);
-                // Logs the HostPIN value as well as the other parameters.
-                Log.WriteInfo("PhaHostedService[{0}] GetSessionParameters({6}) Protocol:{1}, Station:{2}, Gateway:{3}, HostPIN:{4}, WksID:{5}", host_.Id, parms.Protocol, parms.Station, parms.Gateway, parms.HostPIN, parms.WorkstationID, Context);
+                // Logs the parameters other than the HostPIN value.
+                Log.WriteInfo("PhaHostedService[{0}] GetSessionParameters({5}) Protocol:{1}, Station:{2}, Gateway:{3}, WksID:{4}", host_.Id, parms.Protocol, parms.Station, parms.Gateway, parms.WorkstationID, Context);
             }
 
             catch (Exception x)
@@ -918,7 +918,7 @@ namespace Phs
         /// <param name="HostPIN">Workstation HostPIN</param>
         public Task<Empty> SettingsContextAdded(string Context, string WorkstationID, string HostPIN)
         {
-            Debug.WriteInfo("PhaHostedService.SettingsContextAdded(Context:{0} WorkstationID:{1} HostPIN:{2})", Context, WorkstationID, HostPIN);
+            Debug.WriteInfo("PhaHostedService.SettingsContextAdded(Context:{0} WorkstationID:{1})", Context, WorkstationID);
             try
             {
                 // Do this on another thread, because if we do this here, we deadlock (we (this thread) wait for a response while responding to a call - uh oh).   
