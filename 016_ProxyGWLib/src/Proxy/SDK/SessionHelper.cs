@@ -83,10 +83,12 @@ namespace Proxy.SDK
             //Add all sessions to a list
             foreach (IProxyGWHost host in hostsCollection)
             {
-                // Only physical hosts are collected here, so sessions held only by the virtual
-                // application hosts look absent from the gateway and are removed from the store
+                // Physical hosts and the two virtual application hosts that ImportSessions reads
+                // are collected here; sessions absent from this list are removed from the store
                 // further down.
-                if(host.machine != "virtual")
+                if(host.machine != "virtual" ||
+                   host.workstationID.Equals("Application_GLANCE01_000") ||
+                   host.workstationID.Equals("Application_GWS01_000"))
                 { 
                     foreach (IProxyGWSession session in host.getRecordedSessions())
                     {
