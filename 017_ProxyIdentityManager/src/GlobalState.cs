@@ -55,13 +55,13 @@ namespace ProxyIdentityManager
 
                     ProxySDKv10.IProxyNetworkUtilities INetUtils = (ProxySDKv10.ProxyNetworkUtilities)new ProxySDKv10.ProxyNetworkUtilities();
                     // Appending remoteAddr makes it the first entry after reversing. With "a, b"
-                    // and r the order is r, " b", "a"; entries after the first comma keep their
-                    // leading space.
+                    // and r the order is r, "b", "a"; each entry is trimmed of surrounding
+                    // whitespace.
                     string combinedIPAddressList = xForwardedFor + "," + remoteAddr;
                     LogManager.PrxLog.WriteInfo("ProxyUtils::EvaluateClientIpAddress - IPAddresslist before reversing {0}", combinedIPAddressList);
 
                     // Evaluate the IP addresses: Note that Reverse() respect the order of compound IP address (XFF + RA).
-                    var ipAddressList = new List<string>(combinedIPAddressList.Split(','));
+                    var ipAddressList = new List<string>(combinedIPAddressList.Split(',').Select(s => s.Trim()));
                     ipAddressList.Reverse();
                     foreach (var item in ipAddressList)
                     {
