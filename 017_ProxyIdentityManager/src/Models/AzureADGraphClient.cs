@@ -113,8 +113,8 @@ namespace ProxyIdentityManager.Models
                 return null; //let caller know it must fallback
             }
 
-            // From this point the method always returns a collection, possibly empty; a Graph
-            // query failure is only logged and never triggers the fallback.
+            // From this point the method returns a collection, possibly empty; a Graph query
+            // failure returns null so that the caller falls back to local search.
             PIMInterface.PIMAccountCollection results = new PIMInterface.PIMAccountCollection();
 
 
@@ -152,6 +152,7 @@ namespace ProxyIdentityManager.Models
                 {
                     LogManager.PrxLog.WriteError("SearchForAccounts({0}, '{1}', flags={2}, size={3}) failed to enuerate groups:", Authority, SearchText, Flags, SizeLimit);
                     LogManager.PrxLog.WriteException(ex);
+                    return null; //let caller know it must fallback
                 }
             }
 
@@ -194,6 +195,7 @@ namespace ProxyIdentityManager.Models
                 {
                     LogManager.PrxLog.WriteError("SearchForAccounts({0}, '{1}', flags={2}, size={3}) failed to enuerate users:", Authority, SearchText, Flags, SizeLimit);
                     LogManager.PrxLog.WriteException(ex);
+                    return null; //let caller know it must fallback
                 }
 
             }
