@@ -9,6 +9,8 @@ namespace ProxyIdentityManager
     {
         private readonly Dictionary<string, T> _cache;
         private readonly TimeSpan _duration;
+        private readonly Dictionary<string, DateTime> _stored = new Dictionary<string, DateTime>();
+        private readonly object _sync = new object();
 
         public ProxyDefaultCache()
         {
@@ -26,11 +28,20 @@ namespace ProxyIdentityManager
         {
             T value = null;
 
-            if (!_cache.TryGetValue(key, out value))
+            lock (_sync)
             {
-                // global dictionary seems to be "live" as is detectable from multiple servers accessing us
-                // global caches are also possible if actual shared cache is used
-                value = null;
+                if (!_cache.TryGetValue(key, out value))
+                {
+                    // global dictionary seems to be "live" as is detectable from multiple servers accessing us
+                    // global caches are also possible if actual shared cache is used
+                    value = null;
+                }
+                else if (_duration > TimeSpan.Zero && DateTime.UtcNow - _stored[key] >= _duration)
+                {
+                    _cache.Remove(key);
+                    _stored.Remove(key);
+                    value = null;
+                }
             }
 
             return System.Threading.Tasks.Task.FromResult(value);
@@ -38,8 +49,12 @@ namespace ProxyIdentityManager
 
         public Task SetAsync(string key, T item)
         {
-            bool blnRemoved = _cache.Remove(key);        // remove existing if it exists
-            _cache.Add(key, item);
+            lock (_sync)
+            {
+                bool blnRemoved = _cache.Remove(key);        // remove existing if it exists
+                _cache.Add(key, item);
+                _stored[key] = DateTime.UtcNow;
+            }
 
             return System.Threading.Tasks.Task.FromResult(0);
         }
