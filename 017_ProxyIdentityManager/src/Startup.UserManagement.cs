@@ -129,6 +129,7 @@ namespace ProxyIdentityManager
                     PrxLog.WriteError("ProxyRedirectToCannonicalURLClass disallowed external access for IP='{0}' X-Forwarded-For='{1}'", ipaddr, xff);
                     context.Response.StatusCode = 307;
                     context.Response.Headers.Set("Location", GlobalState.StartupConfiguration.WebConsoleRootExternal);
+                    return;
                 }
             }
 
