@@ -722,6 +722,7 @@ namespace WebApp.Infrastructure
            };
           
            command.Connection.Open();
+           ReadMultiSetting(command, new string[] { "PIMRedirectURI", "PIMPostLogoutRedirectURI" }, ref rowCollection);
            command.Connection.Close();
            
            foreach (ProxyRow row in rowCollection)
