@@ -37,9 +37,10 @@ namespace Proxy.Identity.PIMInterfaceLib
 
         private async Task<HttpClient> GetSharedHttpClient()
         {
-            // The token is fetched before taking the lock because a lock block cannot contain an
-            // await. A token request therefore never runs while the lock is held.
-            var token = await ComputeBearerTokenValue();
+            // The token is fetched, and cached for the request, before taking the lock because a
+            // lock block cannot contain an await. A token request therefore never runs while the
+            // lock is held.
+            await ComputeBearerTokenValue();
             lock (lock_) // C# 4.8 doesn't support lock with await so use this inside function after await
             {
                 if (sharedHttpClient_ == null)
@@ -56,9 +57,7 @@ namespace Proxy.Identity.PIMInterfaceLib
                     sharedHttpClient_.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     sharedHttpClient_.DefaultRequestHeaders.Add("User-Agent", "PIMInterfaceLib");
                 }
-                // The default Authorization header is replaced on every call. The shared client
-                // then carries whatever token the cache held when this caller took the lock.
-                sharedHttpClient_.SetBearerToken(token);
+                // The Authorization header is set on each request, not on the shared client.
                 return sharedHttpClient_;
             }
         }
@@ -164,6 +163,7 @@ namespace Proxy.Identity.PIMInterfaceLib
                     {
                         PrxLog.WriteError("PIMWebInterface::GetDiscoveryInformation failed on discovery:");
                         PrxLog.WriteException(ex);
+                        pimdiscoveryinfo_ = null;
                     }
                 }
             }
@@ -185,7 +185,9 @@ namespace Proxy.Identity.PIMInterfaceLib
                 {
                     var client = await GetSharedHttpClient();
                     Uri uri = new Uri(pimconfiguration_.serverURL + urlSuffix);
-                    HttpResponseMessage response = await client.GetAsync(uri);
+                    var request = new HttpRequestMessage(HttpMethod.Get, uri);
+                    request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", await ComputeBearerTokenValue());
+                    HttpResponseMessage response = await client.SendAsync(request);
 
                     if (response.StatusCode == HttpStatusCode.Unauthorized)
                     {
