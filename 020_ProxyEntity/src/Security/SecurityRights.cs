@@ -104,7 +104,12 @@ namespace Proxy.Entity.Security
             }
             set
             {
-                this.AccessControlType = value;
+                if (ACE != null)
+                {
+                    ACE = new CommonAce(ACE.AceFlags, (value == AccessControlType.Allow) ?
+                        AceQualifier.AccessAllowed : AceQualifier.AccessDenied, ACE.AccessMask,
+                        ACE.SecurityIdentifier, ACE.IsCallback, ACE.GetOpaque());
+                }
             }
         }
         
