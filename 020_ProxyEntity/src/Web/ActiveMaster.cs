@@ -18,9 +18,9 @@ namespace Proxy.Entity.Web
         /// <summary>
         /// Builds HTML for the grid cell that includes a Disconnect action link. HostKey must not
         /// be null, and it is lowercased before it goes into the script call. StationName is
-        /// inserted without escaping.
+        /// HTML-encoded before it is inserted.
         /// </summary>
-        public string StationNameExt { get { return StationName + " <a href=\"javascript:LoadHostServices('" + HostKey.ToLower() + "', null)\" onclick=\"this.blur();javascript:LoadHostServices('" + HostKey.ToLower() + "', this)\" class=\"t-grid-action t-button\">Disconnect</a>"; } }
+        public string StationNameExt { get { return System.Net.WebUtility.HtmlEncode(StationName) + " <a href=\"javascript:LoadHostServices('" + HostKey.ToLower() + "', null)\" onclick=\"this.blur();javascript:LoadHostServices('" + HostKey.ToLower() + "', this)\" class=\"t-grid-action t-button\">Disconnect</a>"; } }
         public string HostMachineName { get; set; }
         public string MasterKey { get; set; }
         public string EncryptionDescription { get; set; }
