@@ -33,9 +33,9 @@ namespace Proxy.Entity.Web
                     item.IsSelected = false;
                 }
 
-                // Every id in Value must parse as a Guid; an empty Value splits to one empty
-                // string, and Guid.Parse throws on that.
-                foreach (string groupId in this.GroupsArray)
+                // Every id in Value must parse as a Guid; the empty entry of an empty Value is
+                // skipped.
+                foreach (string groupId in this.GroupsArray.Where(id => id.Length > 0))
                 {
                     // Ids with no matching entry in GroupsList are ignored rather than reported.
                     GroupsListItem item = (from g in this.GroupsList where g.GroupId == Guid.Parse(groupId) select g).FirstOrDefault();
@@ -81,7 +81,7 @@ namespace Proxy.Entity.Web
                 GroupsListItem item;
                 StringBuilder groups = new StringBuilder();
 
-                foreach (string group in this.GroupsArray)
+                foreach (string group in this.GroupsArray.Where(id => id.Length > 0))
                 {
                     item = (from g in this.GroupsList where g.GroupId == Guid.Parse(@group) select g).FirstOrDefault();
 
