@@ -12,11 +12,13 @@ namespace Proxy.Entity.Web
         private HashSet<string> cipherDataEnabledHash = new HashSet<string>();
 
         /// <summary>
-        /// The name and group arguments are not stored by this constructor; value is cast directly
+        /// The name and group arguments are stored on the item; value is cast directly
         /// to the GatewayEncryption flags.
         /// </summary>
         public GatewayEncryptionSettingItem(string name, SettingGroup group, int value, string sC, string pCCS, string pCDS, string locale)
         {
+            this.Name = name;
+            this.Group = group;
             this.Value = (GatewayEncryption)value;
 
             // Cipher strings are runs of two-character codes, for example "A4A233" holds A4, A2
