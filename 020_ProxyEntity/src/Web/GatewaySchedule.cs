@@ -339,12 +339,12 @@ namespace Proxy.Entity.Web
                     {
                         foreach (string day in this.DaysOfMonth.Split(new char[] { ',' }))
                         {
-                            this._weekdays.Add(day);
+                            this._days.Add(int.Parse(day));
                         }
                     }
                 }
 
-                return this._weekdays;
+                return new HashSet<string>(this._days.Select(d => d.ToString()));
             }
         }
 
