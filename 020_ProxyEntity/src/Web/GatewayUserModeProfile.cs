@@ -75,7 +75,7 @@ namespace Proxy.Entity.Web
                             FpPollingFrequency,
                             BgPollingFrequency,
                             BandwidthLimit == 200 ? Proxy.Common.Utils.ProxyUtils.EncodeString( Localize.LocalizeString("IDS_BANDWIDTH_UNLIMITED", BrowserLocale)) :
-                            (BandwidthLimit / 1024).ToString() + " KB/sec");
+                            BandwidthLimit.ToString() + " KB/sec");
 
                     }
                     else if (ImageType == Proxy.Common.Enums.ImageType.JPEG)
@@ -90,7 +90,7 @@ namespace Proxy.Entity.Web
                             FpPollingFrequency,
                             BgPollingFrequency,
                             BandwidthLimit == 200 ? Proxy.Common.Utils.ProxyUtils.EncodeString(Localize.LocalizeString("IDS_BANDWIDTH_UNLIMITED", BrowserLocale)) :
-                            (BandwidthLimit / 1024).ToString() + " KB/sec");
+                            BandwidthLimit.ToString() + " KB/sec");
                     }
                     else
                     {
