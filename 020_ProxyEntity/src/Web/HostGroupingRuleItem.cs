@@ -98,7 +98,7 @@ namespace Proxy.Entity.Web
             if (UseGlobalHostGroupingGroup && userGroups.ContainsKey(GlobalHostGroupingGroup.ToLower()))
                 GlobalHostGroupingGroupDisplay = Proxy.Common.Utils.ProxyUtils.EncodeString(userGroups[GlobalHostGroupingGroup.ToLower()]);
             else
-                GlobalHostGroupingGroupDisplay = GlobalHostGroupingGroup;
+                GlobalHostGroupingGroupDisplay = Proxy.Common.Utils.ProxyUtils.EncodeString(GlobalHostGroupingGroup);
         }
     }
 }
