@@ -464,7 +464,7 @@ namespace Proxy.Entity.Web
                     // The workstation ID row is left out when the ID is null or empty.
                     if (!string.IsNullOrEmpty(this.WorkstationID.Value))
                     {
-                        items.Add(new SettingItem { GroupId = (int)HostSettingsTab.Gateways, GroupName = N, GroupPrefix = T, SettingType = (int)eHostSettingsType.simpleString, Description = "Host workstation ID", Text = edit, EditPermission = readOnly, Value = this.WorkstationID.Value });
+                        items.Add(new SettingItem { GroupId = (int)HostSettingsTab.Gateways, GroupName = N, GroupPrefix = T, SettingType = (int)eHostSettingsType.simpleString, Description = "Host workstation ID", Text = edit, EditPermission = readOnly, Value = this.WorkstationID.EncodedValue });
                     }
 
                     if (m_ProxyHostPermission.HostsettingsReadGatewayConfigs)
@@ -568,7 +568,7 @@ namespace Proxy.Entity.Web
                         // Each row reads as the value followed by its timestamp, formatted with
                         // DateTimeFormat, e.g. "OK, 2001-01-01 10:00" for a yyyy-MM-dd HH:mm
                         // format.
-                        items.Add(new SettingItem { GroupId = (int)HostSettingsTab.Diagnostics, GroupName = N, GroupPrefix = T, SettingType = (int)eHostSettingsType.simpleString, Description = item.Key, Text = edit, EditPermission = readOnly, Value = item.Value + ", " + ProxyUtils.ToDateTimeString(item.Timestamp, this.DateTimeFormat) });
+                        items.Add(new SettingItem { GroupId = (int)HostSettingsTab.Diagnostics, GroupName = N, GroupPrefix = T, SettingType = (int)eHostSettingsType.simpleString, Description = ProxyUtils.EncodeString(item.Key), Text = edit, EditPermission = readOnly, Value = ProxyUtils.EncodeString(item.Value) + ", " + ProxyUtils.ToDateTimeString(item.Timestamp, this.DateTimeFormat) });
                     }
 
                     // Add setting item list per main group
@@ -605,9 +605,8 @@ namespace Proxy.Entity.Web
                     {
                         foreach (ProxyNamedValue item in this.ExtensionTags.Value)
                         {
-                            // Tag values are encoded for HTML. Tag names are placed in the page as
-                            // they are.
-                            items.Add(new SettingItem { GroupId = (int)HostSettingsTab.ExtensionTags, GroupName = N, GroupPrefix = T, SettingType = (int)eHostSettingsType.simpleString, Description = item.ItemName, Text = edit, EditPermission = readOnly, Value = ProxyUtils.EncodeString(item.ItemValue) });
+                            // Tag names and values are encoded for HTML.
+                            items.Add(new SettingItem { GroupId = (int)HostSettingsTab.ExtensionTags, GroupName = N, GroupPrefix = T, SettingType = (int)eHostSettingsType.simpleString, Description = ProxyUtils.EncodeString(item.ItemName), Text = edit, EditPermission = readOnly, Value = ProxyUtils.EncodeString(item.ItemValue) });
                         }
                     }
 
@@ -642,7 +641,7 @@ namespace Proxy.Entity.Web
                         {
                             foreach (ProxyLicenseKey item in LicenseList)
                             {
-                                items.Add(new SettingItem { GroupId = (int)HostSettingsTab.Licenses, GroupName = N, GroupPrefix = T, SettingType = (int)eHostSettingsType.simpleString, Description = item.Description, Text = "Add License...", EditPermission = readOnly, Value = item.ProxyKey});
+                                items.Add(new SettingItem { GroupId = (int)HostSettingsTab.Licenses, GroupName = N, GroupPrefix = T, SettingType = (int)eHostSettingsType.simpleString, Description = ProxyUtils.EncodeString(item.Description), Text = "Add License...", EditPermission = readOnly, Value = item.ProxyKey});
                             }
                         }
                     }

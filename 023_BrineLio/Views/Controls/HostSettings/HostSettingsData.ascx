@@ -9,7 +9,7 @@
 <h3><%: Model.Title %></h3>
 <table class="grid">
 <% foreach (var group in Model.DisplaySettings) { foreach (var item in group.Value) { %>
-    <tr><td><%: item.GroupName %></td><td><%: item.Description %></td><td><%= item.Value %></td>
+    <tr><td><%: item.GroupName %></td><td><%= item.Description %></td><td><%= item.Value %></td>
         <td><% if (item.EditPermission == true && popups.ContainsKey(group.Key)) { %><a href="#" data-action="<%= popups[group.Key] %>"><%: item.Text %></a><% } %></td></tr>
 <% } } %>
 </table>
