@@ -51,6 +51,16 @@ namespace ProxyEntity.Tests
         }
 
         [Fact]
+        public void CustomUserModeProfilesShowTheirBandwidthLimitInKBPerSecond()
+        {
+            var gateway = new GatewayUserModeProfile { ProfileId = "0", ImageType = ImageType.JPEG, BandwidthLimit = 100, BrowserLocale = "en-US" };
+            var host = new HostUserModeProfile { ProfileId = "0", ImageType = ImageType.TightJpeg, BandwidthLimit = 100, BrowserLocale = "en-US" };
+
+            Assert.EndsWith("100 KB/sec", gateway.DescriptionDisplay);
+            Assert.EndsWith("100 KB/sec", host.DescriptionDisplay);
+        }
+
+        [Fact]
         public void GatewayEncryptionReadsItsServiceBits()
         {
             var item = new GatewayEncryptionSettingItem("x", SettingGroup.Encryption, 5, "A4A233", "", "", "en-US");

@@ -440,7 +440,7 @@ namespace Proxy.Entity.Web
                             LocalizeManager.Localize.LocalizeString("IDS_IMAGETYPE_HEXTILE", BrowserLocale),
                             ImageQualityValue.ToString() + " bpp",
                             CaptureFrequency, FpPollingFrequency, BgPollingFrequency, BandwidthLimit == 200 ? LocalizeManager.Localize.LocalizeString("IDS_BANDWIDTH_UNLIMITED", BrowserLocale) :
-                            (BandwidthLimit / 1024) + " KB/sec");
+                            BandwidthLimit + " KB/sec");
                     }
                     else if (this.ImageType == Proxy.Common.Enums.ImageType.TightJpeg)
                     {
@@ -448,7 +448,7 @@ namespace Proxy.Entity.Web
                             LocalizeManager.Localize.LocalizeString("IDS_USERMODEPROFILE_DEFAULT_CUSTOM", BrowserLocale),
                             LocalizeManager.Localize.LocalizeString("IDS_IMAGETYPE_JPEG", BrowserLocale),
                             ImageQuality.ToString() + "%", CaptureFrequency, FpPollingFrequency, BgPollingFrequency, BandwidthLimit == 200 ? LocalizeManager.Localize.LocalizeString("IDS_BANDWIDTH_UNLIMITED", BrowserLocale) :
-                            (BandwidthLimit / 1024) + " KB/sec");
+                            BandwidthLimit + " KB/sec");
                     }
                     else
                     {
@@ -1199,6 +1199,8 @@ namespace Proxy.Entity.Web
         /// <param name="locale">Browser locale</param>
         public EncryptionSettingItem(string name, HostSettingGroup group, bool value, string sC, string pC, string locale)
         {
+            Name = name;
+            this.Group = group;
             Value = value;
             SupportedCiphers = sC;
             PreferredCiphers = pC;
