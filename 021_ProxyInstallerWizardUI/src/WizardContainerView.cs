@@ -230,7 +230,7 @@ namespace ProxyInstallerWizardUI
 				{
 					if (value)
 					{
-						this.nextButton.Text = Resources.InstallButtonLabel;
+						this.nextButton.Text = Resources.RemoveButtonLabel;
 						return;
 					}
 					this.nextButton.Text = Resources.NextButtonLabel;
