@@ -127,6 +127,19 @@ namespace BrineLio.Tests
         }
 
         [Fact]
+        public void RemovingAServerAdminAccountNeedsTheGatewaySecurityRights()
+        {
+            var console = new Console("bob@corp.example.com");
+            console.SignIn();
+            Save("S-1-5-21-100-3008", "CORP\\hank", UserCategoryEnum.USER_CATEGORY_SVR_ADMIN);
+
+            string json = ((JsonResult)console.Request<AccountsController>("Accounts").RemoveUserAccount(Row("S-1-5-21-100-3008").IdentityId)).Data.ToString();
+
+            Assert.Contains("must have security access rights to change the gateway security settings", json);
+            Assert.NotNull(Row("S-1-5-21-100-3008"));
+        }
+
+        [Fact]
         public void RemovingAnAccountChecksItsGroupsAgainstTheAllHostsGroupAndDeletesIt()
         {
             var console = new Console("alice@corp.example.com");

@@ -1350,9 +1350,11 @@ namespace BrineLio.Controllers
 
                         UserCategoryEnum userCategory = uaCol.UserCategory;
 
-                        // Admin is checked at the gateway level first. Each saved group and the
-                        // workstation are then checked under the record's category.
-                        if (userCategory == UserCategoryEnum.USER_CATEGORY_ADMIN)
+                        // Admin and Server Admin are checked at the gateway level first. Each
+                        // saved group and the workstation are then checked under the record's
+                        // category.
+                        if (userCategory == UserCategoryEnum.USER_CATEGORY_ADMIN ||
+                            userCategory == UserCategoryEnum.USER_CATEGORY_SVR_ADMIN)
                         {
                             ProcessPrivilegeCheckResult(
                                 CheckUserPrivileges(userCategory, null, null), userCategory, false);
