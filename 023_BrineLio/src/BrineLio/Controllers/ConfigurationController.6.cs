@@ -693,20 +693,20 @@ namespace BrineLio.Controllers
             {
 
                 // The access failures below record the reason in LogOffRedirectError, then send a
-                // permanent (301) redirect to the log-off URL.
+                // temporary (302) redirect to the log-off URL.
                 if (!CheckGatewayContext())
                     return View("~/Views/Account/LogOn.aspx");
                 if (!SetTopLevelAccess())
                 {
                     LogManager.PrxLog.WriteWarning("ConfigurationController::GatewaySysInfo::GatewayDisconnect");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
                 ProcessDisabledLinks();
                 if (!CheckUserAccessByRole("Section.Gateway.SystemInformation") || !DisplaySysInfoSubMenu)
                 {
                     LogOffRedirectError = ACCESSDENIED;
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 // Marks the system information section as this session's current secondary
