@@ -200,7 +200,7 @@ namespace BrineLio.Controllers
 									{
 										return GenerateJsonResult("1");
 									}
-									else if (simplePwdOk.Equals("1"))
+									else if (simplePwdOk.Equals("1") && hostSetting.HostPermission.PasswordEditable)
 									{
 										hostSetting.SimplePassword.SetValue(String.Empty);
 									}
