@@ -145,7 +145,7 @@ namespace BrineLio.Controllers
                         // Generate HTML radio buttons for each found item
                         foreach (ADSearchResult item in adItems)
                         {
-                            string idAccount = "rb" + item.AccountName;
+                            string idAccount = "rb" + ProxyUtils.EncodeString(item.AccountName);
                             html.Append("<li class=\"detailText detailWidthL\"><input class=\"k-radio\" id=\"" + idAccount + "\" ");
                             // Only the first radio button is pre-checked, so OK always has a
                             // selection.
