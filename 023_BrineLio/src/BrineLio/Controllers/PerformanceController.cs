@@ -23,7 +23,7 @@ namespace BrineLio.Controllers
                 // The error is recorded before redirecting, so the log-off page can report why
                 // initialization failed.
                 LogOffRedirectError = CheckInitializationFailedError();
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
      
             ViewData["Message"] = "Future home of Performance Page";
