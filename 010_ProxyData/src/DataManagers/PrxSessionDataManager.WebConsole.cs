@@ -12,8 +12,6 @@ namespace Proxy.Data
         private const string SessionColumns = "s.SessionId, s.HostKey, s.WorkstationId, s.WorkstationUser, s.RecordingFile, s.SizeBytes, s.StartTime, s.Duration, s.StartedBy, " +
             "s.ExtensionTag, s.FileTypeVersion, w.StationName, w.MachineName, w.IpAddress, w.Transience";
         private static readonly Regex s_OrderBy = new Regex(@"^[\w\., ]*$");
-        // The export's order "StationName StartTime" names its columns apart by spaces, the grid's "StationName ASC, StartTime DESC" by commas.
-        private static readonly Regex s_ColumnList = new Regex(@"(?<=\w) +(?!(ASC|DESC)\b)(?=\w)", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// A page (0-based PageNumber) of the sessions matching the criteria (null or empty: any; texts match a part, LIKE-escaped; recording spans in seconds). A user who is
@@ -28,7 +26,7 @@ namespace Proxy.Data
                 "AND (NULLIF(@startedBy, '') IS NULL OR s.StartedBy LIKE CONCAT('%', @startedBy, '%')) AND (@minSpan IS NULL OR s.Duration >= @minSpan) AND (@maxSpan IS NULL OR s.Duration <= @maxSpan) " +
                 "AND (NULLIF(@wsUser, '') IS NULL OR s.WorkstationUser LIKE CONCAT('%', @wsUser, '%')) AND (@admin = 1 " +
                 "OR s.WorkstationId IN (SELECT u.HostId FROM PrxUserHost u JOIN PrxAccount a ON a.AccountFullName = u.UserName AND a.UserCategory = u.UserCategory WHERE a.TokenId = @token))",
-                !string.IsNullOrEmpty(sc.SortExpression) && s_OrderBy.IsMatch(sc.SortExpression) ? s_ColumnList.Replace(sc.SortExpression, ", ") : "StartTime DESC",
+                !string.IsNullOrEmpty(sc.SortExpression) && s_OrderBy.IsMatch(sc.SortExpression) ? sc.SortExpression : "StartTime DESC",
                 sc.PageNumber * sc.RowsPerPage, sc.RowsPerPage, r => With(ReadSession(r, sc.LocalTimeOffset, sc.DateTimeFormat), admin), out totalCount,
                 "@station", sc.StationName, "@from", sc.StartTime, "@to", sc.EndTime, "@startedBy", sc.StartedBy, "@minSpan", sc.StartRecSpan, "@maxSpan", sc.EndRecSpan,
                 "@wsUser", sc.WorkstationUser, "@machine", sc.MachineName, "@ws", sc.WorkstationId, "@token", tokenId, "@admin", admin));

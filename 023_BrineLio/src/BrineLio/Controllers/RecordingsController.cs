@@ -591,7 +591,7 @@ namespace BrineLio.Controllers
                         }
                     }
 
-                    gsearchcriteria.SortExpression = "StationName StartTime";
+                    gsearchcriteria.SortExpression = "StationName, StartTime";
 
                     if (!string.IsNullOrEmpty(hostId) && Guid.TryParse(hostId, out Guid hostGuid))
                     {
