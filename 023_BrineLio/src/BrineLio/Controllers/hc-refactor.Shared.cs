@@ -1931,6 +1931,10 @@ namespace BrineLio.Controllers
                     FormatCode = StringValue.FromString(format)
                 };
                 stylePart.Stylesheet.NumberingFormats.Append(nfDT);
+                stylePart.Stylesheet.Fonts = new Fonts(new Font());
+                stylePart.Stylesheet.Fills = new Fills(new Fill(new PatternFill() { PatternType = PatternValues.None }), new Fill(new PatternFill() { PatternType = PatternValues.Gray125 }));
+                stylePart.Stylesheet.Borders = new Borders(new Border());
+                stylePart.Stylesheet.CellFormats = new CellFormats(new CellFormat(), new CellFormat(), new CellFormat() { NumberFormatId = 2, ApplyNumberFormat = true });
 
                 Sheets sheets = spreadsheetDocument.WorkbookPart.Workbook.AppendChild(new Sheets());
                 Sheet sheet = new Sheet()
@@ -2002,7 +2006,7 @@ namespace BrineLio.Controllers
                     // string.
                     if (DateTime.TryParse(cell.Value, out dateTime))
                     {
-                        newCell.DataType = cell.ValueType;
+                        newCell.DataType = CellValues.Number;
                         newCell.StyleIndex = 2;
                         CellValue cdt = new CellValue(DateTime.Parse(cell.Value).ToOADate().ToString());
                         newCell.AppendChild(cdt);
