@@ -53,7 +53,7 @@ namespace BrineLio.Core
                 {
                     filterContext.Result = new System.Web.Mvc.JsonResult
                     {
-                        JsonRequestBehavior = System.Web.Mvc.JsonRequestBehavior.AllowGet, Data = new { status = "fatal", message = filterContext.Exception.Message }
+                        JsonRequestBehavior = System.Web.Mvc.JsonRequestBehavior.AllowGet, Data = new { status = "fatal", message = (SiteManager.IsDeveloperMode()) ? filterContext.Exception.Message : string.Empty }
                     };
                 }
                 else
