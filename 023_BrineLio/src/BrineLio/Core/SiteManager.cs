@@ -36,7 +36,7 @@ namespace BrineLio.Core
     public static class SiteManager
     {
         #region PIM APIs
-        private static PIMInterface_v11 pim_;
+        private static volatile PIMInterface_v11 pim_;
         private static object syncPIM_ = new object();
 
         /// <summary>
@@ -53,14 +53,15 @@ namespace BrineLio.Core
                 if (pim_ != null) { return pim_; }
                 try
                 {
-                    pim_ = new PIMInterface_v11();
-                    pim_.configuration.serverURL = GlobalState.StartupConfiguration.IdentityManagerRoot;
-                    pim_.configuration.PIMAPIClient = "proxy.gatewaysystem";
-                    pim_.configuration.PIMAPIKey = GlobalState.WebConsoleKey;
-                    pim_.configuration.Logger = LogManager.GetIParentDiagnosticLogSink("PIMInterfaceLib", "PIX");
+                    PIMInterface_v11 pim = new PIMInterface_v11();
+                    pim.configuration.serverURL = GlobalState.StartupConfiguration.IdentityManagerRoot;
+                    pim.configuration.PIMAPIClient = "proxy.gatewaysystem";
+                    pim.configuration.PIMAPIKey = GlobalState.WebConsoleKey;
+                    pim.configuration.Logger = LogManager.GetIParentDiagnosticLogSink("PIMInterfaceLib", "PIX");
                     // Reading the operation mode is inside the try. If it throws, the instance is
                     // discarded like any other setup failure.
-                    PrxLog.WriteInfo("GetPIMInterface instantiated PIMInterface and found mode={0}", pim_.GetPIMOperationMode);
+                    PrxLog.WriteInfo("GetPIMInterface instantiated PIMInterface and found mode={0}", pim.GetPIMOperationMode);
+                    pim_ = pim;
                 }
                 catch (Exception e)
                 {
