@@ -134,7 +134,7 @@ namespace BrineLio.Core
                 // A missing offset is treated as zero, meaning times are not shifted.
                 var localtimeoffset = currentSession["LOCALTIMEOFFSET"] != null ? (TimeSpan)currentSession["LOCALTIMEOFFSET"] : new TimeSpan();
                 var userdatetimeformat = (string)currentSession["USERDATETIMEFORMAT"];
-                var usercategory = ((GatewayContext)currentSession["GATEWAYCONTEXT"]).UserCategory;
+                var usercategory = currentSession["GATEWAYCONTEXT"] == null ? Proxy.Common.Enums.UserCategoryEnum.Unknown : ((GatewayContext)currentSession["GATEWAYCONTEXT"]).UserCategory;
                 // -1 stands for "no logon token" when the session holds no gateway context.
                 var userlogontokenid = currentSession["GATEWAYCONTEXT"] == null ? -1 : ((GatewayContext)PrxContext.Current.HttpContext.Session["GATEWAYCONTEXT"]).TokenId;
 
@@ -270,7 +270,7 @@ namespace BrineLio.Core
             {
                 var localtimeoffset = currentSession["LOCALTIMEOFFSET"] != null ? (TimeSpan)currentSession["LOCALTIMEOFFSET"] : new TimeSpan();
                 var userdatetimeformat = (string)currentSession["USERDATETIMEFORMAT"];
-                var usercategory = ((GatewayContext)currentSession["GATEWAYCONTEXT"]).UserCategory;
+                var usercategory = currentSession["GATEWAYCONTEXT"] == null ? Proxy.Common.Enums.UserCategoryEnum.Unknown : ((GatewayContext)currentSession["GATEWAYCONTEXT"]).UserCategory;
                 var userlogontokenid = currentSession["GATEWAYCONTEXT"] == null ? -1 : ((GatewayContext)PrxContext.Current.HttpContext.Session["GATEWAYCONTEXT"]).TokenId;
 
                 var host = SessionUserHostRepository.GetHostByHostKey(hostkey, usercategory, localtimeoffset, userdatetimeformat, userlogontokenid, false);
@@ -307,8 +307,6 @@ namespace BrineLio.Core
             {
                 var localtimeoffset = currentSession["LOCALTIMEOFFSET"] != null ? (TimeSpan)currentSession["LOCALTIMEOFFSET"] : new TimeSpan();
                 var userdatetimeformat = (string)currentSession["USERDATETIMEFORMAT"];
-                var usercategory = ((GatewayContext)currentSession["GATEWAYCONTEXT"]).UserCategory;
-                var userlogontokenid = currentSession["GATEWAYCONTEXT"] == null ? -1 : ((GatewayContext)PrxContext.Current.HttpContext.Session["GATEWAYCONTEXT"]).TokenId;
 
                 var thissession = SessionUserSessionRepository.GetUserSessionById(Guid.Parse(sessionkey), localtimeoffset, userdatetimeformat);
                 if (thissession != null)
