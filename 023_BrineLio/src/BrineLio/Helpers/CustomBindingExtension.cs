@@ -238,16 +238,15 @@ namespace BrineLio.Helpers
                     {
                         selector = (hosts) =>
                         {
-                            // The leaf level is built from the full data captured by this lambda,
-                            // not from its parameter.
-                            return BuildInnerGatewaySettingsGroup(data, o => o.Group);
+                            // The leaf level is built from the rows passed to this lambda.
+                            return BuildInnerGatewaySettingsGroup(hosts, o => o.Group);
                         };
                     }
                 }
                 else
                 {
-                    // An outer level is added only when a descriptor names IpAddress, and that
-                    // level still keys on Group.
+                    // An outer level is added only when a descriptor names IpAddress; a setting
+                    // has no address, so that level keys on Group.
                     if (groupDescriptor.Member == "IpAddress")
                     {
                         selector = BuildGatewaySettingsGroup(o => o.Group, selector);
@@ -307,19 +306,18 @@ namespace BrineLio.Helpers
                     {
                         selector = (hosts) =>
                         {
-                            // Like the gateway version, the leaf level reads the captured data,
-                            // not the lambda parameter.
-                            return BuildInnerHostSettingsGroup(data, o => o.Group);
+                            // Like the gateway version, the leaf level reads the lambda parameter.
+                            return BuildInnerHostSettingsGroup(hosts, o => o.Group);
                         };
                     }
                 }
                 else
                 {
-                    // An outer level is added only for a ValueExt descriptor, and it still keys on
-                    // Group.
+                    // An outer level is added only for a ValueExt descriptor, and it keys on
+                    // ValueExt.
                     if (groupDescriptor.Member == "ValueExt")
                     {
-                        selector = BuildHostSettingsGroup(o => o.Group, selector);
+                        selector = BuildHostSettingsGroup(o => o.ValueExt, selector);
                     }
                 }
             }
