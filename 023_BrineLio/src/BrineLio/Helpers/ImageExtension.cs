@@ -67,13 +67,19 @@ namespace BrineLio.Helpers
             const int Size = 4096;
             byte[] bytes = new byte[Size];
             int NumBytes;
-            while ((NumBytes = this.ImageStream.Read(bytes, 0, Size)) > 0)
+            try
             {
-                response.OutputStream.Write(bytes, 0, NumBytes);
-            }
+                while ((NumBytes = this.ImageStream.Read(bytes, 0, Size)) > 0)
+                {
+                    response.OutputStream.Write(bytes, 0, NumBytes);
+                }
 
-            response.End();
-            this.ImageStream.Dispose();
+                response.End();
+            }
+            finally
+            {
+                this.ImageStream.Dispose();
+            }
         }
     }
 }
