@@ -353,7 +353,7 @@ namespace ConnectionWindow.Controllers
                 return new HttpStatusCodeResult(HttpStatusCode.NotFound);
             }
 
-            var audiofile = new FileInfo(description.AudioUri);
+            var audiofile = new FileInfo(new Uri(description.AudioUri).LocalPath);
 
             return new RangeFilePathResult(MimeMapping.GetMimeMapping(Path.GetExtension(description.AudioUri)), audiofile.FullName, audiofile.LastWriteTimeUtc, audiofile.Length);
         }
