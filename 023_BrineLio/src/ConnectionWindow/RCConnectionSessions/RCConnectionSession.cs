@@ -79,6 +79,7 @@ namespace ConnectionWindow.RCConnectionSessions
         private ImageEncoder Jpeg85Encoder = new ImageEncoder(new WebCodecInfoJpeg(85));
         private AsyncProducerConsumerQueue<InternalMessage> InternalMessagesQ = new AsyncProducerConsumerQueue<InternalMessage>();
         private DateTime LastDataExchangeTime = DateTime.Now;
+        private Decoder ClientTextDecoder = Encoding.UTF8.GetDecoder();
 
         // Ctor
         public RCConnectionSession(string connectionId, string programName, string enduserClientAddr, IRCConnectionSessionContainer container)
@@ -542,7 +543,10 @@ namespace ConnectionWindow.RCConnectionSessions
             if (receiveResult.MessageType == WebSocketMessageType.Text)
             {
                 this.LastDataExchangeTime = DateTime.Now;
-                string rxmsg = Encoding.UTF8.GetString(receiveBuffer.Array, 0, receiveResult.Count);
+                int rxcharCount = ClientTextDecoder.GetCharCount(receiveBuffer.Array, 0, receiveResult.Count, receiveResult.EndOfMessage);
+                char[] rxchars = new char[rxcharCount];
+                ClientTextDecoder.GetChars(receiveBuffer.Array, 0, receiveResult.Count, rxchars, 0, receiveResult.EndOfMessage);
+                string rxmsg = new string(rxchars);
 
                 if (LastMessageFromClient != null || !receiveResult.EndOfMessage)
                 {
