@@ -89,6 +89,7 @@ namespace BrineLioRoot.Controllers
                 {
                     ViewBag.LogoutTime = (string)System.Web.HttpContext.Current.Session["LogoutTime"];
                     ViewBag.LogOutProcess = "1";
+                    System.Web.HttpContext.Current.Session.Remove("LogoutTime");
                 }
                 else
                 {
