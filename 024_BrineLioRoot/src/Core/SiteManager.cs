@@ -271,9 +271,9 @@ namespace BrineLioRoot.Core
 
             if (oExists == null)
             {
-                // MapPath with a leading slash resolves from the site root, not the application
-                // root, so a console hosted in a virtual directory looks outside its own folder.
-                string css = System.IO.Path.Combine(HttpContext.Current.Server.MapPath(@"/content/custom"), "proxy.custom.css");
+                // MapPath with a leading tilde resolves from the application root, so a console
+                // hosted in a virtual directory looks inside its own folder.
+                string css = System.IO.Path.Combine(HttpContext.Current.Server.MapPath(@"~/content/custom"), "proxy.custom.css");
 
                 try
                 {
@@ -300,7 +300,7 @@ namespace BrineLioRoot.Core
 
             if (oModdedTick == null)
             {
-                string css = System.IO.Path.Combine(HttpContext.Current.Server.MapPath(@"/content/custom"), "proxy.custom.css");
+                string css = System.IO.Path.Combine(HttpContext.Current.Server.MapPath(@"~/content/custom"), "proxy.custom.css");
                 PrxLog.WriteInfo("SiteManager::CustomCSSModifiedTime, custom css path " + css);
 
                 try
@@ -333,7 +333,7 @@ namespace BrineLioRoot.Core
 
             if (oExists == null)
             {
-                string html = System.IO.Path.Combine(HttpContext.Current.Server.MapPath(@"/Views/Home/Custom"), "_custom.cshtml");
+                string html = System.IO.Path.Combine(HttpContext.Current.Server.MapPath(@"~/Views/Home/Custom"), "_custom.cshtml");
 
                 try
                 {
