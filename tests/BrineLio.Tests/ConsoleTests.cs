@@ -101,7 +101,7 @@ namespace BrineLio.Tests
 
             SessionCollectionManager.InvalidateLoginSession("sub-1", "sid-1");
             var ended = Assert.IsType<RedirectResult>(console.Request<HomeController>("Home").Index());
-            Assert.True(ended.Permanent);
+            Assert.False(ended.Permanent);
             SessionCollectionManager.ProcessOnEndSession(console.Session);
         }
 

@@ -60,7 +60,7 @@ namespace BrineLio.Controllers
             if (!DisplayIdentitySubMenu && !DisplaySecuritySubMenu && !DisplayAccountSubMenu)
             {
                 LogOffRedirectError = ACCESSDENIED;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
 
             LogManager.PrxLog.WriteInfo("AccountsController.Index()");
@@ -93,7 +93,7 @@ namespace BrineLio.Controllers
                 LogManager.PrxLog.WriteWarning("AccountController::SearchAccountByName");
                 LogManager.PrxLog.WriteException(ex);
                 LogOffRedirectError = IsSqlException(ex) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 
@@ -118,7 +118,7 @@ namespace BrineLio.Controllers
                 {
                     LogManager.PrxLog.WriteWarning("AccountsController::GatewayAccounts::GatewayDisconnect");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 ProcessDisabledLinks();
@@ -127,7 +127,7 @@ namespace BrineLio.Controllers
                     || !DisplayAccountSubMenu)
                 {
                     LogOffRedirectError = ACCESSDENIED;
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 if (Request.QueryString.Count > 0)
@@ -166,7 +166,7 @@ namespace BrineLio.Controllers
                 LogManager.PrxLog.WriteWarning("AccountsController::GatewayAccounts");
                 LogManager.PrxLog.WriteException(ex);
                 LogOffRedirectError = IsSqlException(ex) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 
@@ -1457,7 +1457,7 @@ namespace BrineLio.Controllers
                 {
                     LogManager.PrxLog.WriteWarning("AccountsController::GatewayIdentities::GatewayDisconnect");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 ProcessDisabledLinks();
@@ -1466,7 +1466,7 @@ namespace BrineLio.Controllers
                     || !DisplayIdentitySubMenu)
                 {
                     LogOffRedirectError = ACCESSDENIED;
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 if (Request.QueryString.Count > 0)
@@ -1501,7 +1501,7 @@ namespace BrineLio.Controllers
                 LogManager.PrxLog.WriteWarning("AccountsController::GatewayIdentities");
                 LogManager.PrxLog.WriteException(ex);
                 LogOffRedirectError = IsSqlException(ex) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 
@@ -2071,7 +2071,7 @@ namespace BrineLio.Controllers
                 {
                     LogManager.PrxLog.WriteWarning("ConfigurationController::GatewaySecurity::GatewayDisconnect");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 ProcessDisabledLinks();
@@ -2080,7 +2080,7 @@ namespace BrineLio.Controllers
                     || !DisplaySecuritySubMenu)
                 {
                     LogOffRedirectError = ACCESSDENIED;
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 if (Request.QueryString.Count > 0)
@@ -2101,7 +2101,7 @@ namespace BrineLio.Controllers
                 LogManager.PrxLog.WriteWarning("AccountsController::GatewaySecurity");
                 LogManager.PrxLog.WriteException(ex);
                 LogOffRedirectError = UNEXPECTEDERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
         #endregion
@@ -2411,7 +2411,7 @@ namespace BrineLio.Controllers
                 {
                     LogManager.PrxLog.WriteWarning("AccountsController::GatewayAccounts::GatewayDisconnect");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 ProcessDisabledLinks();
@@ -2420,7 +2420,7 @@ namespace BrineLio.Controllers
                     || !DisplayIdentitySubMenu)
                 {
                     LogOffRedirectError = ACCESSDENIED;
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 PrxContext.Current.HttpContext.Session
@@ -2472,7 +2472,7 @@ namespace BrineLio.Controllers
                 LogManager.PrxLog.WriteWarning("AccountsController::IdentityPermissions");
                 LogManager.PrxLog.WriteException(ex);
                 LogOffRedirectError = IsSqlException(ex) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
 
         }

@@ -1659,14 +1659,14 @@ namespace BrineLio.Controllers
                 {
                     PrxLog.WriteWarning("HostsController::RC");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
             }
             catch (InvalidSessionStartException)
             {
                 PrxLog.WriteWarning("HostsController::RC - InvalidSessionStartException");
                 LogOffRedirectError = SERVERSESSIONERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
             catch (ApplicationException appex)
             {
@@ -1728,14 +1728,14 @@ namespace BrineLio.Controllers
                 {
                     PrxLog.WriteWarning("RecordingController::RP");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
             }
             catch (InvalidSessionStartException)
             {
                 PrxLog.WriteWarning("RecordingController::RP");
                 LogOffRedirectError = SERVERSESSIONERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 
@@ -1783,14 +1783,14 @@ namespace BrineLio.Controllers
                 {
                     PrxLog.WriteWarning("ApplicationController::TM");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
             }
             catch (InvalidSessionStartException)
             {
                 PrxLog.WriteWarning("ApplicationController::TM");
                 LogOffRedirectError = SERVERSESSIONERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 
@@ -1964,14 +1964,14 @@ namespace BrineLio.Controllers
                 {
                     PrxLog.WriteWarning("ApplicationController::LaunchRemoteControl");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
             }
             catch (InvalidSessionStartException)
             {
                 PrxLog.WriteWarning("ApplicationController::LaunchRemoteControl");
                 LogOffRedirectError = SERVERSESSIONERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 
@@ -2256,7 +2256,7 @@ namespace BrineLio.Controllers
                 PrxLog.WriteError("Exception in ApplicationController!MainMenu");
                 PrxLog.WriteException(e);
                 LogOffRedirectError = SESSIONERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 

@@ -819,7 +819,7 @@ namespace BrineLio.Controllers
         {
             // Serves GET and HEAD only, so there is no anti-forgery check. A missing gateway
             // context returns the LogOn view in place, while the later failures redirect to
-            // LogOffUrl with HTTP 301.
+            // LogOffUrl.
             try
             {
                 // Validate gateway context and authentication
@@ -833,7 +833,7 @@ namespace BrineLio.Controllers
                 {
                     LogManager.PrxLog.WriteWarning("ConfigurationController::GatewayPollingSchedule::GatewayDisconnect");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
                 // Runs only after SetTopLevelAccess has succeeded.
                 this.ProcessDisabledLinks();
@@ -844,7 +844,7 @@ namespace BrineLio.Controllers
                     // Both the role check and DisplayPollingSubMenu must pass; failing either one
                     // logs off with ACCESSDENIED.
                     this.LogOffRedirectError = ACCESSDENIED;
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }                    
                 
                 // Set navigation context for breadcrumb
@@ -865,7 +865,7 @@ namespace BrineLio.Controllers
                 // SQL failures report DBCONNECTIONERROR and everything else reports
                 // UNEXPECTEDERROR; both end in the logoff redirect.
                 LogOffRedirectError = IsSqlException(exc) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
     }

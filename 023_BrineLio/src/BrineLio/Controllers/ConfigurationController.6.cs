@@ -781,7 +781,7 @@ namespace BrineLio.Controllers
                 LogManager.PrxLog.WriteWarning("ConfigurationController::GatewaySysInfo");
                 LogManager.PrxLog.WriteException(e);
                 LogOffRedirectError = IsSqlException(e) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 

@@ -210,14 +210,14 @@ namespace BrineLio.Controllers
 				// When there is no gateway context the logon view is rendered directly rather than
 				// redirected.
 				if (!CheckGatewayContext()) return View("~/Views/Account/LogOn.aspx");
-				// A failed top-level access check sends a permanent redirect to the logoff URL,
+				// A failed top-level access check sends a redirect to the logoff URL,
 				// with the reason stored in LogOffRedirectError for that page to show.
-				if (!SetTopLevelAccess()) { LogOffRedirectError = CheckInitializationFailedError(); return RedirectPermanent(LogOffUrl); }
+				if (!SetTopLevelAccess()) { LogOffRedirectError = CheckInitializationFailedError(); return Redirect(LogOffUrl); }
 				ProcessDisabledLinks();
 				// ProcessDisabledLinks runs before this check, so DisplayIntegritySubMenu is read
 				// after the links have been processed. Either a missing role or a hidden submenu
 				// denies access.
-				if (!CheckUserAccessByRole("Section.Gateway.Integrity") || !DisplayIntegritySubMenu){ LogOffRedirectError = ACCESSDENIED; return RedirectPermanent(LogOffUrl); }
+				if (!CheckUserAccessByRole("Section.Gateway.Integrity") || !DisplayIntegritySubMenu){ LogOffRedirectError = ACCESSDENIED; return Redirect(LogOffUrl); }
                 // Records the active secondary navigation section in the session so the rendered
                 // page highlights the integrity entry.
                 PrxContext.Current.HttpContext.Session["SECONDARYNAVIGATIONSECTIONID"] = "Section.Gateway.Integrity";

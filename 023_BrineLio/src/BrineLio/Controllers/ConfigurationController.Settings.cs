@@ -59,13 +59,13 @@ namespace BrineLio.Controllers
                 {
                     LogManager.PrxLog.WriteWarning("ConfigurationController::" + view + "::GatewayDisconnect");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
                 ProcessDisabledLinks();
                 if (!CheckUserAccessByRole(section) || !subMenu())
                 {
                     LogOffRedirectError = ACCESSDENIED;
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
                 PrxContext.Current.HttpContext.Session["SECONDARYNAVIGATIONSECTIONID"] = section;
                 ReadGatewaySettings();
@@ -76,7 +76,7 @@ namespace BrineLio.Controllers
                 LogManager.PrxLog.WriteWarning("ConfigurationController::" + view);
                 LogManager.PrxLog.WriteException(ex);
                 LogOffRedirectError = IsSqlException(ex) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
     }

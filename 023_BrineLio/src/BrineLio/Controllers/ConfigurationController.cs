@@ -101,7 +101,7 @@ namespace BrineLio.Controllers
             if (!DisplaySettingsSubMenu && !DisplayNetworkSubMenu && !DisplayLicenseSubMenu && !DisplayPollingSubMenu && !DisplaySysInfoSubMenu && !DisplayIntegritySubMenu)
             {
                 LogOffRedirectError = ACCESSDENIED;
-                return RedirectPermanent(LogOffUrl); // no access
+                return Redirect(LogOffUrl); // no access
             }
 
             LogManager.PrxLog.WriteInfo("ConfigurationController.Index()");
@@ -161,7 +161,7 @@ namespace BrineLio.Controllers
                 {
                     LogManager.PrxLog.WriteWarning("ConfigurationController::GatewayLicense::GatewayDisconnect");
                     LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 // This runs before the access check, so the navigation state is set even on the
@@ -172,7 +172,7 @@ namespace BrineLio.Controllers
                 if (!CheckUserAccessByRole("Section.Gateway.Licenses") || !DisplayLicenseSubMenu)
                 {
                     LogOffRedirectError = ACCESSDENIED;
-                    return RedirectPermanent(LogOffUrl); // no access
+                    return Redirect(LogOffUrl); // no access
                 }
 
                 // Marks Licenses as the active entry in the secondary navigation for the views.
@@ -198,7 +198,7 @@ namespace BrineLio.Controllers
                 // Database failures get their own log-off message, distinct from other unexpected
                 // errors.
                 LogOffRedirectError = IsSqlException(ex) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 

@@ -289,7 +289,7 @@ namespace BrineLio.Controllers
                 if (!Regex.IsMatch (pin, "^[A-Za-z0-9]+$")) {
                     PrxLog.WriteWarning ("HostsController::ModRouter - kicking user out because of invalid PIN parameter");
                     LogOffRedirectError = "Invalid PIN value provided.  PIN must be alphanumeric only.";
-                    return RedirectPermanent (LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 ProxyHostCollection ueCol = SessionUserHostRepository.SearchHostByPin (pin,
@@ -322,7 +322,7 @@ namespace BrineLio.Controllers
             } else {
                 PrxLog.WriteWarning ("HostsController::ModRouter");
                 LogOffRedirectError = CheckInitializationFailedError ();
-                return RedirectPermanent (LogOffUrl);
+                return Redirect(LogOffUrl);
             }
 
         }
@@ -555,7 +555,7 @@ namespace BrineLio.Controllers
             } else {
                 PrxLog.WriteWarning ("HomeController::Mod");
                 LogOffRedirectError = CheckInitializationFailedError ();
-                return RedirectPermanent (LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 
@@ -653,7 +653,7 @@ namespace BrineLio.Controllers
             } else {
                 PrxLog.WriteWarning ("HomeController::Rec");
                 LogOffRedirectError = CheckInitializationFailedError ();
-                return RedirectPermanent (LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 
@@ -709,14 +709,14 @@ namespace BrineLio.Controllers
             // error.
             if (!SetTopLevelAccess ()) {
                 LogOffRedirectError = CheckInitializationFailedError ();
-                return RedirectPermanent (LogOffUrl);
+                return Redirect(LogOffUrl);
             }
 
             // The dashboard needs the Section.AtAGlance role. Without it the user is logged off
             // with access denied.
             if (!CheckUserAccessByRole ("Section.AtAGlance")) {
                 LogOffRedirectError = ACCESSDENIED;
-                return RedirectPermanent (LogOffUrl);
+                return Redirect(LogOffUrl);
             }
 
             #region Log .Index() call

@@ -191,12 +191,12 @@ namespace BrineLio.Controllers
                 {
                     LogManager.PrxLog.WriteWarning("HostsController::Index::GatewayDisconnect");
                     this.LogOffRedirectError = CheckInitializationFailedError();
-                    return RedirectPermanent(this.LogOffUrl);
+                    return Redirect(this.LogOffUrl);
                 }
 
                 if(!CheckUserAccessByRole("Section.Hosts")) {
                     this.LogOffRedirectError = ACCESSDENIED;
-                    return RedirectPermanent(this.LogOffUrl);
+                    return Redirect(this.LogOffUrl);
                 }
 
                 PrxContext.Current.HttpContext.Session["SECONDARYNAVIGATIONSECTIONID"] = "Section.Hosts";
@@ -302,7 +302,7 @@ namespace BrineLio.Controllers
                 LogManager.PrxLog.WriteWarning("HostsController::Groups");
                 LogManager.PrxLog.WriteException(e);
                 this.LogOffRedirectError = IsSqlException(e) ? DBCONNECTIONERROR : UNEXPECTEDERROR;
-                return RedirectPermanent(this.LogOffUrl);
+                return Redirect(this.LogOffUrl);
             }
         }
         /// <summary>

@@ -39,14 +39,14 @@ namespace BrineLio.Controllers
                 {
                     LogOffRedirectError = CheckInitializationFailedError();
 
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 if (!CheckUserAccessByRole("Section.Recordings"))
                 {
                     LogOffRedirectError = ACCESSDENIED;
 
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 // A host id is used only when it matches the key pattern. Anything else is logged
@@ -57,7 +57,7 @@ namespace BrineLio.Controllers
 
                     LogOffRedirectError = UNEXPECTEDERROR;
 
-                    return RedirectPermanent(LogOffUrl);
+                    return Redirect(LogOffUrl);
                 }
 
                 LogManager.PrxLog.WriteInfo("RecordingsController.Index()");
@@ -136,7 +136,7 @@ namespace BrineLio.Controllers
                 // every other failure as unexpected.
                 LogOffRedirectError = (IsSqlException(ex) ? DBCONNECTIONERROR : UNEXPECTEDERROR);
 
-                return RedirectPermanent(LogOffUrl);
+                return Redirect(LogOffUrl);
             }
         }
 

@@ -67,7 +67,7 @@ namespace BrineLio.Controllers
 				if (!SetTopLevelAccess())
 				{
 					LogOffRedirectError = CheckInitializationFailedError();
-					return RedirectPermanent(LogOffUrl);
+					return Redirect(LogOffUrl);
 				}
 
 				// This must run before the role check. It adds the license audit link to the
@@ -80,7 +80,7 @@ namespace BrineLio.Controllers
 				if (!CheckUserAccessByRole("Section.Analytics.ConnectionsAudit") || !DisplayAnalyticsSubMenu)
 				{
 					LogOffRedirectError = RM.ACCESSDENIED;
-					return RedirectPermanent(LogOffUrl);
+					return Redirect(LogOffUrl);
 				}
 
 				// This page takes no parameters. Any query string at all is answered with 403
@@ -123,7 +123,7 @@ namespace BrineLio.Controllers
 				PrxLog.WriteWarning("ReportsController::ConnectionAudit");
 				log.PrxLog.WriteException(ex);
 				LogOffRedirectError = IsSqlException(ex) ? RM.DBCONNECTIONERROR : RM.UNEXPECTEDERROR;
-				return RedirectPermanent(LogOffUrl);
+				return Redirect(LogOffUrl);
 			}
 		}
 
@@ -683,7 +683,7 @@ namespace BrineLio.Controllers
 				if (!SetTopLevelAccess())
 				{
 					LogOffRedirectError = CheckInitializationFailedError();
-					return RedirectPermanent(LogOffUrl);
+					return Redirect(LogOffUrl);
 				}
 
 				ProcessDisabledLinks();
@@ -692,7 +692,7 @@ namespace BrineLio.Controllers
 				if (!CheckUserAccessByRole("Section.Analytics.ServicesAudit") || !DisplayAnalyticsSubMenu)
 				{
 					LogOffRedirectError = RM.ACCESSDENIED;
-					return RedirectPermanent(LogOffUrl);
+					return Redirect(LogOffUrl);
 				}
 
 				if (Request.QueryString.Count > 0)
@@ -728,7 +728,7 @@ namespace BrineLio.Controllers
 				PrxLog.WriteWarning("ReportsController::EventAudit");
 				log.PrxLog.WriteException(ex);
 				LogOffRedirectError = IsSqlException(ex) ? RM.DBCONNECTIONERROR : RM.UNEXPECTEDERROR;
-				return RedirectPermanent(LogOffUrl);
+				return Redirect(LogOffUrl);
 			}
 		}
 
@@ -1455,14 +1455,14 @@ namespace BrineLio.Controllers
 				if (!SetTopLevelAccess())
 				{
 					LogOffRedirectError = CheckInitializationFailedError();
-					return RedirectPermanent(LogOffUrl);
+					return Redirect(LogOffUrl);
 				}
 
 				ProcessDisabledLinks();
 				if (!CheckUserAccessByRole("Section.Analytics.RecordingsAudit") || !DisplayAnalyticsSubMenu)
 				{
 					LogOffRedirectError = RM.ACCESSDENIED;
-					return RedirectPermanent(LogOffUrl);
+					return Redirect(LogOffUrl);
 				}
 
 				if (Request.QueryString.Count > 0)
@@ -1499,7 +1499,7 @@ namespace BrineLio.Controllers
 				PrxLog.WriteWarning("ReportsController::RecordingAudit");
 				log.PrxLog.WriteException(ex);
 				LogOffRedirectError = IsSqlException(ex) ? RM.DBCONNECTIONERROR : RM.UNEXPECTEDERROR;
-				return RedirectPermanent(LogOffUrl);
+				return Redirect(LogOffUrl);
 			}
 		}
 
@@ -1994,7 +1994,7 @@ namespace BrineLio.Controllers
 				if (!SetTopLevelAccess())
 				{
 					LogOffRedirectError = CheckInitializationFailedError();
-					return RedirectPermanent(LogOffUrl);
+					return Redirect(LogOffUrl);
 				}
 
 				ProcessDisabledLinks();
@@ -2003,7 +2003,7 @@ namespace BrineLio.Controllers
 				if (!CheckUserAccessByRole("Section.Analytics.LicensesAudit") || !DisplayAnalyticsSubMenu)
 				{
 					LogOffRedirectError = RM.ACCESSDENIED;
-					return RedirectPermanent(LogOffUrl);
+					return Redirect(LogOffUrl);
 				}
 
 				if (Request.QueryString.Count > 0)
@@ -2040,7 +2040,7 @@ namespace BrineLio.Controllers
 				PrxLog.WriteWarning("ReportsController::LicenseAudit");
 				log.PrxLog.WriteException(ex);
 				LogOffRedirectError = IsSqlException(ex) ? RM.DBCONNECTIONERROR : RM.UNEXPECTEDERROR;
-				return RedirectPermanent(LogOffUrl);
+				return Redirect(LogOffUrl);
 			}
 		}
 

@@ -65,7 +65,7 @@ namespace BrineLio.Controllers
       if (!this.CheckUserAccessByRole("Section.Subscriptions"))
       {
         this.LogOffRedirectError = PrxTokenManager.ACCESSDENIED;
-        return this.RedirectPermanent(this.LogOffUrl);
+        return this.Redirect(this.LogOffUrl);
       }
 
       string sectionId = "HostedSubscription";
@@ -98,14 +98,14 @@ namespace BrineLio.Controllers
         {
           LogManager.PrxLog.WriteWarning("SubscriptionController::HostedSubscription::GatewayDisconnect");
           this.LogOffRedirectError = this.CheckInitializationFailedError();
-          return this.RedirectPermanent(this.LogOffUrl);
+          return this.Redirect(this.LogOffUrl);
         }
 
         this.ProcessDisabledLinks();
         if (!this.CheckUserAccessByRole("Section.Subscriptions.HostedSubscriptions"))
         {
           this.LogOffRedirectError = PrxTokenManager.ACCESSDENIED;
-          return this.RedirectPermanent(this.LogOffUrl);
+          return this.Redirect(this.LogOffUrl);
         }
 
         // Keep track of the current secondary section
@@ -135,7 +135,7 @@ namespace BrineLio.Controllers
         LogManager.PrxLog.WriteWarning("SubscriptionController::HostedSubscription");
         LogManager.PrxLog.WriteException(e);
         this.LogOffRedirectError = this.IsSqlException(e) ? PrxTokenManager.DBCONNECTIONERROR : PrxTokenManager.UNEXPECTEDERROR;
-        return this.RedirectPermanent(this.LogOffUrl);
+        return this.Redirect(this.LogOffUrl);
       }
     }
 
@@ -968,7 +968,7 @@ namespace BrineLio.Controllers
       {
         LogManager.PrxLog.WriteWarning("SubscriptionController::UpdateHostedSubscriptionLogo::InvalidSessionStart");
         this.LogOffRedirectError = PrxTokenManager.SERVERSESSIONERROR;
-        return this.RedirectPermanent(this.LogOffUrl);
+        return this.Redirect(this.LogOffUrl);
       }
       catch (Exception e)
       {
@@ -1029,7 +1029,7 @@ namespace BrineLio.Controllers
       {
         LogManager.PrxLog.WriteWarning("SubscriptionController::RemoveSubscriptionLicense::InvalidSessionStart");
         this.LogOffRedirectError = PrxTokenManager.SERVERSESSIONERROR;
-        return this.RedirectPermanent(this.LogOffUrl);
+        return this.Redirect(this.LogOffUrl);
       }
       catch (Exception e)
       {
@@ -1061,14 +1061,14 @@ namespace BrineLio.Controllers
         {
           LogManager.PrxLog.WriteWarning("SubscriptionController::SubscriptionAccounts::GatewayDisconnect");
           this.LogOffRedirectError = this.CheckInitializationFailedError();
-          return this.RedirectPermanent(this.LogOffUrl);
+          return this.Redirect(this.LogOffUrl);
         }
 
         this.ProcessDisabledLinks();
         if (!this.CheckUserAccessByRole("Section.Subscriptions.SubscriptionAccounts") || !this.DisplaySubscriptionAccountsSubMenu)
         {
           this.LogOffRedirectError = PrxTokenManager.ACCESSDENIED;
-          return this.RedirectPermanent(this.LogOffUrl);
+          return this.Redirect(this.LogOffUrl);
         }
 
         // Keep track of the current secondary section
@@ -1102,7 +1102,7 @@ namespace BrineLio.Controllers
         LogManager.PrxLog.WriteWarning("SubscriptionController::SubscriptionAccounts");
         LogManager.PrxLog.WriteException(e);
         this.LogOffRedirectError = this.IsSqlException(e) ? PrxTokenManager.DBCONNECTIONERROR : PrxTokenManager.UNEXPECTEDERROR;
-        return this.RedirectPermanent(this.LogOffUrl);
+        return this.Redirect(this.LogOffUrl);
       }
     }
 
