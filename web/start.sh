@@ -11,7 +11,7 @@ ROOT=$(cd "$(dirname "$0")/.." && pwd)
 RUN=${WEB_RUN_DIR:-$ROOT/web/run}
 PORT=${WEB_HTTPS_PORT:-8443}
 FASTCGI=${WEB_FASTCGI_PORT:-9010}
-APPS=${WEB_APPS:-/:$ROOT/023_BrineLio,/pim:$ROOT/017_ProxyIdentityManager}
+APPS=${WEB_APPS:-/:$ROOT/BrineLio,/pim:$ROOT/ProxyIdentityManager}
 ROOTSITE_PORT=${WEB_ROOT_SITE_PORT:-8444}
 ROOTSITE_FASTCGI=${WEB_ROOT_FASTCGI_PORT:-9011}
 DB=${PROXY_DB_NAME:-RemoteControlGatewayDb}
@@ -30,7 +30,7 @@ stop() {
 }
 if [ "$1" = stop ]; then stop; exit 0; fi
 stop
-mkdir -p "$RUN/tmp" "$ROOT/024_BrineLioRoot/wcapps"
+mkdir -p "$RUN/tmp" "$ROOT/BrineLioRoot/wcapps"
 
 # The TLS certificate, made once, and trusted by Mono so the applications can call themselves.
 if [ ! -f "$RUN/server.crt" ]; then
@@ -46,11 +46,11 @@ cp "$RUN/server.crt" "$HOME/.config/.mono/new-certs/Trust/$(openssl x509 -hash -
 
 # The product database, made by the database installer, and the identity manager's settings.
 if ! mysql -e "USE \`$DB\`" 2>/dev/null; then
-    mono "$ROOT/007_ProxyDbInstallerCmd/bin/Debug/net48/ProxyDbInstallerCmd.exe" install . "$DB"
+    mono "$ROOT/ProxyDbInstallerCmd/bin/Debug/net48/ProxyDbInstallerCmd.exe" install . "$DB"
 fi
 # Mono checks certificate names but not IP addresses, so the canonical URL names localhost (127.0.0.1).
 ROOTURL="https://localhost:$PORT"
-GWID=$(sed -n 's/.*<gateway workstationID="G_{\([0-9a-fA-F-]*\)}".*/\1/p' "$ROOT/012_ProxyGWCSvc/ProxyGW.xml")
+GWID=$(sed -n 's/.*<gateway workstationID="G_{\([0-9a-fA-F-]*\)}".*/\1/p' "$ROOT/ProxyGWCSvc/ProxyGW.xml")
 mysql "$DB" <<SQL
 CALL PrxUpdatePIMSetting('IdentityManagerRoot', '$ROOTURL/pim/');
 CALL PrxUpdatePIMSetting('WebConsoleRootInternal', '$ROOTURL/');
@@ -75,7 +75,7 @@ SQL
 
 fastcgi-mono-server4 --applications="$APPS" --socket=tcp:127.0.0.1:$FASTCGI --printlog=false >"$RUN/fastcgi.log" 2>&1 &
 echo $! >"$RUN/fastcgi.pid"
-fastcgi-mono-server4 --applications="/:$ROOT/024_BrineLioRoot" --socket=tcp:127.0.0.1:$ROOTSITE_FASTCGI --printlog=false >"$RUN/fastcgi-root.log" 2>&1 &
+fastcgi-mono-server4 --applications="/:$ROOT/BrineLioRoot" --socket=tcp:127.0.0.1:$ROOTSITE_FASTCGI --printlog=false >"$RUN/fastcgi-root.log" 2>&1 &
 echo $! >"$RUN/fastcgi-root.pid"
 sed -e "s|@RUN@|$RUN|g" -e "s|@PORT@|$PORT|g" -e "s|@FASTCGI@|$FASTCGI|g" -e "s|@ROOTSITE_PORT@|$ROOTSITE_PORT|g" -e "s|@ROOTSITE_FASTCGI@|$ROOTSITE_FASTCGI|g" -e "s|@ROOTURL@|$ROOTURL|g" "$ROOT/web/nginx.conf.template" >"$RUN/nginx.conf"
 nginx -c "$RUN/nginx.conf" -p "$RUN"

@@ -20,7 +20,7 @@ namespace BrineLio.Tests
 
         public GatewayDataCopy()
         {
-            System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml"), File);
+            System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../ProxyGWCSvc/ProxyGW.xml"), File);
             ProxyGWLib.ProxyGWClass.DataFile = File;
         }
 
@@ -48,7 +48,7 @@ namespace BrineLio.Tests
         static Console()
         {
             MvcApplication.RegisterRoutes(RouteTable.Routes);
-            ProxyGWLib.ProxyGWClass.DataFile = "../../../../../012_ProxyGWCSvc/ProxyGW.xml";
+            ProxyGWLib.ProxyGWClass.DataFile = "../../../../../ProxyGWCSvc/ProxyGW.xml";
             Environment.SetEnvironmentVariable("PROXY_DIRECTORY_FILE", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../web/directory.sample.txt"));
         }
 

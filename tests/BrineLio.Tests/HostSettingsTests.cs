@@ -85,7 +85,7 @@ namespace BrineLio.Tests
         public void GatewayAdminsEditTheSettingsAndSeeTheSavedNameOnReopening()
         {
             // The sample as it is: alice's host rights are those the All Hosts group grants its members.
-            m_Data.Write(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml")));
+            m_Data.Write(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../ProxyGWCSvc/ProxyGW.xml")));
             Open();
             Assert.IsType<PartialViewResult>(Hosts.GeneralSettingsPopup());
             Hosts.UpdateGeneralSettings("FRONT DESK", "1", "1", false, "0", false, false, false, "0", false, false, false, null, null);
@@ -260,7 +260,7 @@ namespace BrineLio.Tests
         [Fact]
         public void AfterApplyingBothListsTheAllHostsGroupStillGrantsTheHostsSettingsAndLists()
         {
-            m_Data.Write(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../012_ProxyGWCSvc/ProxyGW.xml")));
+            m_Data.Write(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../ProxyGWCSvc/ProxyGW.xml")));
             Open();
             Hosts.AddRemoteHostACE(H1, "False|" + Bob + "|Allow", "Allow", ProxyAccountType.User, "CORP\\bob");
             Hosts.GetRemoteHostSecurity(new DataSourceRequest(), H1);

@@ -26,7 +26,7 @@ namespace BrineLio.Tests
             var console = new Console("alice@corp.example.com");
             string gateway = Path.GetTempFileName(), directory = Path.GetTempFileName(), gatewayBefore = ProxyGWLib.ProxyGWClass.DataFile;
             string directoryBefore = Environment.GetEnvironmentVariable("PROXY_DIRECTORY_FILE");
-            File.WriteAllText(gateway, Sample("012_ProxyGWCSvc/ProxyGW.xml").Replace("</gateway>", "<account id=\"S-1-5-21-100-1001\" subscription=\"Acme\"/></gateway>"));
+            File.WriteAllText(gateway, Sample("ProxyGWCSvc/ProxyGW.xml").Replace("</gateway>", "<account id=\"S-1-5-21-100-1001\" subscription=\"Acme\"/></gateway>"));
             File.WriteAllText(directory, Sample("web/directory.sample.txt") + "entra|tenant.example\ngroup|tenant.example|Acme_Admins|Acme admins|g-1\n" +
                 "group|tenant.example|Acme_Users|Acme users|g-2\n" + directoryLines);
             ProxyGWLib.ProxyGWClass.DataFile = gateway;
