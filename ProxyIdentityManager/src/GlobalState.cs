@@ -53,7 +53,7 @@ namespace ProxyIdentityManager
                 {
                     LogManager.PrxLog.WriteInfo("ProxyUtils::EvaluateClientIpAddress - includes xForwardedFor try to find client's IP Address");
 
-                    ProxySDKv10.IProxyNetworkUtilities INetUtils = (ProxySDKv10.ProxyNetworkUtilities)new ProxySDKv10.ProxyNetworkUtilities();
+                    ProxySDKv10.IProxyNetworkUtilities INetUtils = new ProxySDKv10.ProxyNetworkUtilities();
                     // Appending remoteAddr makes it the first entry after reversing. With "a, b"
                     // and r the order is r, "b", "a"; each entry is trimmed of surrounding
                     // whitespace.
@@ -176,7 +176,7 @@ namespace ProxyIdentityManager
             try
             {
                 string clientIpAddress = EvaluateClientIpAddress(xForwardedFor, remoteAddr);
-                ProxySDKv10.IProxyNetworkUtilities INetUtils = (ProxySDKv10.ProxyNetworkUtilities)new ProxySDKv10.ProxyNetworkUtilities();
+                ProxySDKv10.IProxyNetworkUtilities INetUtils = new ProxySDKv10.ProxyNetworkUtilities();
                 isIPAddressLocal = (INetUtils.EvaluateLocalNetworkAddressWithExceptions(clientIpAddress,
                                                                                     StartupConfiguration.LocalNetworkAddresses,
                                                                                     StartupConfiguration.LocalNetworkAddressExceptions) == 0

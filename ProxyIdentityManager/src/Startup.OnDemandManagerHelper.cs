@@ -23,8 +23,7 @@ namespace ProxyIdentityManager
             // Use our COM object for now (express script needs to do this via WMI)
             try
             {
-                Guid proxyOnDemandMgrGuid = new Guid("F632320E-2910-11E2-A0AC-005056C00008");
-                IProxyOnDemandMgr2 proxyOnDemandMgr = (ProxyOnDemandMgr)new ProxyOnDemandMgr();
+                IProxyOnDemandMgr2 proxyOnDemandMgr = new ProxyOnDemandMgr();
 
                 // indirect through HttpRuntime, not global
                 // also confirm this via the path so we don't mis-match
@@ -50,8 +49,7 @@ namespace ProxyIdentityManager
             // Use our COM object for now (express script needs to do this via WMI)
             try
             {
-                Guid proxyOnDemandMgrGuid = new Guid("F632320E-2910-11E2-A0AC-005056C00008");
-                ProxyOnDemandMgr proxyOnDemandMgr = (ProxyOnDemandMgr)new ProxyOnDemandMgr();
+                ProxyOnDemandMgr proxyOnDemandMgr = new ProxyOnDemandMgr();
                 return proxyOnDemandMgr.CreateIdentityManagerSigningCertificate();
             }
             catch (COMException exc)

@@ -142,8 +142,7 @@ namespace ProxyIdentityManager
             if (String.IsNullOrWhiteSpace(trusteddevicelist_) == false)
             {
                 PrxLog.WriteInfo("ProxyRedirectToCannonicalURLClass remote ipaddress='{0}'", ipaddr);
-                Guid proxyNetLocGuid = new Guid("F63231F9-2910-11E2-A0AC-005056C00008");
-                ProxyNetworkUtilities proxyNetLoc = (ProxyNetworkUtilities)new ProxyNetworkUtilities();
+                ProxyNetworkUtilities proxyNetLoc = new ProxyNetworkUtilities();
                 blnIsPIMTrustedDevice = proxyNetLoc.EvaluateLocalNetworkAddress(ipaddr, trusteddevicelist_) == 0 ? false : true;
             }
 
