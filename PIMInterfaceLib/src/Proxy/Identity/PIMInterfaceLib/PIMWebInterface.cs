@@ -35,13 +35,10 @@ namespace Proxy.Identity.PIMInterfaceLib
         private static DateTime s_access_token_expiration = DateTime.MinValue;
 
 
-        private async Task<HttpClient> GetSharedHttpClient()
+        private HttpClient GetSharedHttpClient()
         {
-            // The token is fetched, and cached for the request, before taking the lock because a
-            // lock block cannot contain an await. A token request therefore never runs while the
-            // lock is held.
-            await ComputeBearerTokenValue();
-            lock (lock_) // C# 4.8 doesn't support lock with await so use this inside function after await
+            // The token is not fetched here: each request fetches it outside this lock.
+            lock (lock_) // C# 4.8 doesn't support lock with await so use this inside function
             {
                 if (sharedHttpClient_ == null)
                 {
@@ -183,7 +180,7 @@ namespace Proxy.Identity.PIMInterfaceLib
                 // the second pass builds a new client with a freshly fetched token.
                 while (retryCount < 2)
                 {
-                    var client = await GetSharedHttpClient();
+                    var client = GetSharedHttpClient();
                     Uri uri = new Uri(pimconfiguration_.serverURL + urlSuffix);
                     var request = new HttpRequestMessage(HttpMethod.Get, uri);
                     request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", await ComputeBearerTokenValue());
