@@ -266,10 +266,10 @@ namespace Proxy.Utility.NorroTix
                                     X509Store store = new X509Store(binding.CertificateStoreName, StoreLocation.LocalMachine);
                                     store.Open(OpenFlags.ReadOnly);
 
-                                    // With validOnly set to true, expired or untrusted
-                                    // certificates are not returned. They are then reported as not
-                                    // found even when present.
-                                    X509Certificate2Collection certCollection = store.Certificates.Find(X509FindType.FindByThumbprint, sbThumbPrint.ToString(), true);
+                                    // validOnly is false so that an expired or untrusted
+                                    // certificate is found too; DumpCertificate reports its
+                                    // chain status.
+                                    X509Certificate2Collection certCollection = store.Certificates.Find(X509FindType.FindByThumbprint, sbThumbPrint.ToString(), false);
 
                                     if (certCollection.Count > 0)
                                     {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using MySqlConnector;
 using Proxy.Utility.NorroTix;
 using Proxy.Utility.NorroTix.Example;
@@ -79,16 +80,24 @@ namespace ProxyUtilityNorroTix.Tests
         }
 
         [Fact]
-        public void IisBindingCertificateMissingFromStoreIsReported()
+        public void IisBindingCertificatesAreShownWithTheirProblemOrReportedMissing()
         {
             string dir = Path.Combine(Path.GetTempPath(), db);
             Directory.CreateDirectory(dir);
+            // A self-signed certificate in the machine's personal store: present, but untrusted.
+            var openssl = System.Diagnostics.Process.Start("openssl", $"req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN={db} -keyout {dir}/k.pem -outform DER -out {dir}/c.cer");
+            openssl.WaitForExit();
+            var untrusted = new X509Certificate2(Path.Combine(dir, "c.cer"));
+            var store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(untrusted);
             string config = Path.Combine(dir, "applicationHost.config");
             File.WriteAllText(config, $@"<configuration>
   <system.applicationHost>
     <applicationPools><add name='DiagPool' managedPipelineMode='Classic' /></applicationPools>
     <sites><site name='Diag' id='7'>
-      <bindings><binding protocol='https' bindingInformation='*:8443:' certificateHash='00DEADBEEF' certificateStoreName='My' /></bindings>
+      <bindings><binding protocol='https' bindingInformation='*:8443:' certificateHash='00DEADBEEF' certificateStoreName='My' />
+        <binding protocol='https' bindingInformation='*:9443:' certificateHash='{untrusted.Thumbprint}' certificateStoreName='My' /></bindings>
       <application path='/' applicationPool='DiagPool'><virtualDirectory path='/' physicalPath='{dir}' /></application>
     </site></sites>
   </system.applicationHost>
@@ -104,6 +113,8 @@ namespace ProxyUtilityNorroTix.Tests
             }
             finally
             {
+                store.Remove(untrusted);
+                store.Close();
                 Environment.SetEnvironmentVariable("IIS_APPLICATIONHOST_CONFIG", null);
                 Directory.Delete(dir, true);
             }
@@ -111,6 +122,8 @@ namespace ProxyUtilityNorroTix.Tests
             string s = text.ToString();
             Assert.Contains("ManagedPipelineMode: Classic", s);
             Assert.Contains("ERROR: Unable to find certificate in store 'My'", s);
+            Assert.Contains($"Certificate: CN={db}", s);
+            Assert.Contains("Status: UntrustedRoot", s);
             Assert.Contains("Anonymous Auth: Yes", s);
             Assert.Contains("Forms Auth: Yes", s);
             Assert.Contains("Windows Auth: No", s);
