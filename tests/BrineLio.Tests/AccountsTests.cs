@@ -20,10 +20,10 @@ namespace BrineLio.Tests
             m_Db = db;
         }
 
-        private Guid Group(string name)
+        private Guid Group(string name, Guid? id = null)
         {
-            Guid g = Guid.NewGuid();
-            m_Db.Sql("INSERT INTO PrxGroup (GroupId, Name, Ordinal, GroupType) VALUES (@id, @name, 1, 0)", "@id", g.ToString(), "@name", name);
+            Guid g = id ?? Guid.NewGuid();
+            m_Db.Sql("INSERT IGNORE INTO PrxGroup (GroupId, Name, Ordinal, GroupType) VALUES (@id, @name, 1, 0)", "@id", g.ToString(), "@name", name);
             return g;
         }
 
@@ -108,6 +108,28 @@ namespace BrineLio.Tests
 
             var row = Row("S-1-5-21-100-3005");
             Assert.Equal((UserCategoryEnum.USER_CATEGORY_IMPORTED, "CORP\\erin"), (row.UserCategory, row.AccountName));
+        }
+
+        [Fact]
+        public void ImportSaveStepChecksTheSelectedGroupsRights()
+        {
+            // In a copy of the sample, alice is denied the right to change Front office's host security.
+            using (var gateway = new GatewayDataCopy())
+            {
+                gateway.Write(System.IO.File.ReadAllText(gateway.File).Replace("security=\"O:BAG:BAD:(A;;0xF0003;;;BA)\" hostSecurity=\"O:BAG:BAD:\"",
+                    "security=\"O:BAG:BAD:(A;;0xF0003;;;BA)\" hostSecurity=\"O:BAG:BAD:(D;;0x40000;;;S-1-5-21-100-1001)\""));
+                var console = new Console("alice@corp.example.com");
+                console.SignIn();
+                BrineLio.Models.GlobalState.StartupConfiguration = BrineLio.Models.GlobalState.StartupConfiguration ?? new BrineLio.Models.RootUrlSettings();
+                string group = Group("Front office", new Guid("a1000000-0000-4000-8000-000000000001")).ToString();
+                console.Request<AccountsController>("Accounts").GetUserAccountPopup(-1);
+                foreach (int step in new[] { 1, 2, 3 })
+                    Step(console, step, "S-1-5-21-100-3009", "CORP\\ivan", UserCategoryEnum.USER_CATEGORY_IMPORTED, group);
+
+                string json = Step(console, 5, "S-1-5-21-100-3009", "CORP\\ivan", UserCategoryEnum.USER_CATEGORY_IMPORTED, group).Data.ToString();
+                Assert.Contains("must have security access rights to change the selected group's security settings", json);
+                Assert.Null(Row("S-1-5-21-100-3009"));
+            }
         }
 
         [Fact]

@@ -3134,7 +3134,8 @@ namespace BrineLio.Controllers
         {
             var gwMax = GatewayAccess;
             // grpSec is GroupAccess for the group at SessionRepository.AllHostId. The Admin,
-            // Imported/All Groups and Standard branches compare against its masks.
+            // Imported/All Groups and Standard branches compare against its masks; Imported/All
+            // Groups then sets it to the selected group's.
             var grpSec = GroupAccess(Models.SessionRepository.AllHostId);
             // Admin needs all three gateway masks and all three rights of the All Hosts group. The
             // gateway masks are tested first, so missing rights in both sets reports 1 rather than
@@ -3195,15 +3196,17 @@ namespace BrineLio.Controllers
             else if (accountCategory == UserCategoryEnum.USER_CATEGORY_IMPORTED ||
                     accountCategory == UserCategoryEnum.USER_CATEGORY_ALL_GROUPS)
             {
-                // Imported and All Groups need the gateway data mask and the All Hosts group's
-                // group, session and host rights. The codes are 1 for the data mask, 2 for the
-                // first group-rights check and 3 for the rest. groupId must not be null on this
-                // branch, because the log call uses groupId.ToString().
+                // Imported and All Groups need the gateway data mask, the All Hosts group's group
+                // rights and the selected group's group, session and host rights. The codes are 1
+                // for the data mask, 2 for the All Hosts check and 3 for the selected group. A
+                // console folder has the rights of its nearest parent the gateway holds, else All
+                // Hosts', as on the hosts page. groupId must not be null on this branch.
                 var bEdtDatSec = GatewayContext.SecurityManager.CheckPermission(WRITE_DAC, gwMax.DataMaxAccess);
 
                 var bEdtGrpSec1 = GatewayContext.SecurityManager.CheckPermission(WRITE_DAC, grpSec.GroupRights.AccessMask);
 
-                grpSec = GroupAccess(Models.SessionRepository.AllHostId);
+                using (var groupDM = new PrxGroupDataManager())
+                    grpSec = GroupAccess(SessionUserGroupRepository.GatewayGroup(GatewayContext, groupDM.GetParentGroups(), Guid.Parse(groupId)) ?? Models.SessionRepository.AllHostId);
                 var bEdtGrpSec = GatewayContext.SecurityManager.CheckPermission(WRITE_DAC, grpSec.GroupRights.AccessMask);
                 var bEdtSesSec = GatewayContext.SecurityManager.CheckPermission(WRITE_DAC, grpSec.SessionRights.AccessMask);
                 var bEdtHstSec = GatewayContext.SecurityManager.CheckPermission(WRITE_DAC, grpSec.HostRights.AccessMask);

@@ -25,6 +25,14 @@ namespace BrineLio.Models
             SetMaxAccess(groups, parents);
         }
 
+        /// <summary>The group the gateway holds that gives a group its rights: the group itself, else (a console folder) its nearest parent the gateway holds, else null.</summary>
+        internal static Guid? GatewayGroup(GatewayContext context, Dictionary<Guid, Guid?> parents, Guid? id)
+        {
+            while (id.HasValue && !context.ProxyGatewayManager.HasGroup(id.Value))
+                id = parents.TryGetValue(id.Value, out Guid? p) ? p : null;
+            return id;
+        }
+
         /// <summary>
         /// The signed-in user's rights on each group, from the session's gateway connection; a group the
         /// gateway does not hold (a console folder) has those of its nearest parent the gateway holds, else All Hosts'.
@@ -36,9 +44,7 @@ namespace BrineLio.Models
                 return;
             foreach (var g in groups)
             {
-                Guid? id = g.GroupId;
-                while (id.HasValue && !context.ProxyGatewayManager.HasGroup(id.Value))
-                    id = parents.TryGetValue(id.Value, out Guid? p) ? p : null;
+                Guid? id = GatewayGroup(context, parents, g.GroupId);
                 if (!id.HasValue && !context.ProxyGatewayManager.HasGroup(SessionRepository.AllHostId))
                     continue;
                 var rights = context.SecurityManager.GetGroupPermissionForUser(id ?? SessionRepository.AllHostId, null, null, 0, null, 0, null);
